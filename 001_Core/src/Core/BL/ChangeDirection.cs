@@ -1,0 +1,12 @@
+namespace Core.BL
+{
+	/// <summary>
+	/// Direction a value has moved; the signs match the direction of the change.
+	/// </summary>
+	public enum ChangeDirection
+	{
+		Down = -1,
+		None,
+		Up
+	}
+}

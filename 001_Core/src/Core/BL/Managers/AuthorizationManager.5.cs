@@ -1,0 +1,135 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Core.DL;
+
+
+#pragma warning disable 1591
+
+namespace Core.BL.Managers
+{
+    /// <summary>Менеджер авторизации.</summary>
+    public static partial class AuthorizationManager
+    {
+        #region ResetPaypass
+        public static async Task<ResetPaypassCompletedEventArgs> ResetPaypassTask(CancellationToken ct)
+        {
+            ResetPaypassCompletedEventArgs t_e;
+            if (!IsAuthorized)
+            {
+                // Without a session no request is sent; the caller receives status NA and a BL
+                // error with code 0.
+                t_e = new ResetPaypassCompletedEventArgs(PaypassStatus.NA, null, new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null));
+                return t_e;
+            }
+
+            var t_retVal = await Core.DAL.AuthorizationManager.ResetPaypassTaskAsync(ct, AuthorizationToken, LanguageMapper.CurrentLanguage);
+            // Cached paypass data is updated only on success; on error CheckAuthorizationError
+            // handles the failure and the cache keeps its previous values.
+            if (t_retVal.Error == null)
+                accountInfo.Paypass.Message = t_retVal.Message;
+            else
+                CheckAuthorizationError(t_retVal.Error);
+
+            t_e = t_retVal;
+
+            return t_e;
+        }
+        #endregion
+
+        #region GetPaypass
+        public static async Task<GetPaypassCompletedEventArgs> GetPaypassTask(CancellationToken ct)
+        {
+            GetPaypassCompletedEventArgs t_e;
+            if (!IsAuthorized)
+            {
+                t_e = new GetPaypassCompletedEventArgs(PaypassStatus.NA, null, new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null));
+                return t_e;
+            }
+
+            var t_retVal = await Core.DAL.AuthorizationManager.GetPaypassTaskAsync(ct, AuthorizationToken, LanguageMapper.CurrentLanguage);
+            if (t_retVal.Error == null)
+                accountInfo.Paypass.Status = t_retVal.Status;
+            else
+                CheckAuthorizationError(t_retVal.Error);
+
+            t_e = t_retVal;
+
+            return t_e;
+        }
+        #endregion
+
+        #region CheckPaypassStatus
+        public static async Task<CheckPaypassStatusCompletedEventArgs> CheckPaypassStatusTask(CancellationToken ct)
+        {
+            CheckPaypassStatusCompletedEventArgs t_e;
+            if (!IsAuthorized)
+            {
+                // DateTime.MinValue marks that no reset date is known.
+                t_e = new CheckPaypassStatusCompletedEventArgs(PaypassStatus.NA, DateTime.MinValue, new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null));
+                return t_e;
+            }
+
+            var t_retVal = await Core.DAL.AuthorizationManager.CheckPaypassStatusTaskAsync(ct, AuthorizationToken, LanguageMapper.CurrentLanguage);
+            if (t_retVal.Error == null)
+            {
+                accountInfo.Paypass.Status = t_retVal.Status;
+                // Status and reset date are updated together so the cached paypass never mixes
+                // values from different responses.
+                accountInfo.Paypass.ResetDate = t_retVal.ResetDate;
+            }
+            else
+                CheckAuthorizationError(t_retVal.Error);
+
+            t_e = t_retVal;
+
+            return t_e;
+        }
+        #endregion
+
+
+
+
+        #region RenewTokenWithInfo
+        /// <summary>
+        /// Renews the session token and reloads account details in one call; on success both cached
+        /// values are replaced and listeners are notified.
+        /// </summary>
+        public static async Task<RenewTokenWithInfoCompletedEventArgs> RenewTokenWithInfoTask(CancellationToken ct, string v_userId)
+        {
+            RenewTokenWithInfoCompletedEventArgs t_e;
+            if (string.IsNullOrEmpty(authToken.Value))
+            {
+                t_e = new RenewTokenWithInfoCompletedEventArgs(null, null, new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null));
+                return t_e;
+            }
+            else if (authToken.Expiration < DateTime.Now)
+            {
+                t_e = new RenewTokenWithInfoCompletedEventArgs(null, null, new CallError(CallError.ErrorTypes.BL, 1, null, null, null, null));
+                return t_e;
+            }
+
+            RenewTokenWithInfoCompletedEventArgs t_retVal = await Core.DAL.AuthorizationManager.RenewTokenWithInfoTaskAsync(ct, authToken.Value, v_userId);
+            if (t_retVal.Error == null)
+            {
+                // Captured before authToken is overwritten, so authorizationChanged fires only on
+                // the transition from unauthorized to authorized, not on every renewal.
+                bool t_isAuthorized = authToken.IsAuthorized;
+
+                authToken = t_retVal.Token;
+                accountInfo = t_retVal.Info;
+
+                if (!t_isAuthorized)
+                    authorizationChanged.Invoke(true);
+
+                // Raised after every successful renewal, since accountInfo is always replaced by
+                // the returned instance.
+                accountInfoChanged.Invoke(accountInfo);
+            }
+            t_e = t_retVal;
+
+            return t_e;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,14 @@
+namespace Core.BL
+{
+	/// <summary>
+	/// Tells which parsing stage failed on a server message.
+	/// </summary>
+	public enum ParseErrorCodes
+	{
+		GeneralError,
+		EnvelopeError,
+		MessageStructureError,
+		JsonError,
+		NotificationError
+	}
+}

@@ -1,0 +1,13 @@
+namespace Core.BL
+{
+	/// <summary>
+	/// Holds no state; construction has no effect.
+	/// </summary>
+	public class Settings
+	{
+		public Settings()
+		{
+
+		}
+	}
+}

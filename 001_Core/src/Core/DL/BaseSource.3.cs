@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Core.BL;
+using Core.BL.Common;
+using Core.BL.DataBase;
+using Core.BL.DataSources;
+using Core.DL.DataModels;
+using Core.DL.Entities;
+
+namespace Core.DL
+{
+    public partial class BaseSource
+    {
+        public static event EventHandler NetworkTroubles
+        {
+            add { adv += value; }
+            remove { adv -= value; }
+        }
+
+        public static event EventHandler SourcesSyncronized
+        {
+            add { adw += value; }
+            remove { adw -= value; }
+        }
+
+        public static event EventHandler ReSelectSegmentNeedeEvent
+        {
+            add { adx += value; }
+            remove { adx -= value; }
+        }
+
+        public static event WebSocketMessageReceivedEventHandler WebSocketMessageReceivedEvent
+        {
+            add { ab += value; }
+            remove { ab -= value; }
+        }
+
+        public static event WebSocketEventHandler WebSocketConnectionLostEvent
+        {
+            add { ac += value; }
+            remove { ac -= value; }
+        }
+
+        public static event WebSocketEventHandler WebSocketConnectionSetEvent
+        {
+            add { ad += value; }
+            remove { ad -= value; }
+        }
+
+        public static event EventHandler<CudEventArgs> CudValueReceived
+        {
+            add { ah += value; }
+            remove { ah -= value; }
+        }
+
+        public static string CUD
+        {
+            get
+            {
+                return ag;
+            }
+            set
+            {
+                // Rejects null, empty and whitespace-only values, so once set the cookie can never
+                // be cleared through this setter.
+                if (string.IsNullOrWhiteSpace(value))
+                {
+                    throw new InvalidDataException("CUD Cookie value was set to an empty string.");
+                }
+
+                // Writes are serialized through the shared lock object; reads return the field
+                // without taking it.
+                lock (ade)
+                {
+                    ag = value;
+                }
+            }
+        }
+
+        private static object RandomElementOrDefault(IEnumerable<object> src)
+        {
+            // An empty source yields null instead of letting Random.Next(0) return 0 and ElementAt
+            // throw.
+            if (src.Count() < 1) return null;
+
+            // The source is enumerated again for each Count and ElementAt call; Next's upper bound
+            // is exclusive, so the index stays within the elements.
+            int index = new Random().Next(src.Count());
+
+            return src.ElementAt(index);
+        }
+
+        private async Task<CudModel> CreateClientUniqueDevice(CoreServer server, CancellationToken cancellationToken, string clientInfo = null, string siteId = null)
+        {   
+            string cudJson;
+
+            // The client is disposed before deserialization; the body is copied out first so it
+            // stays usable.
+            using (var httpClient = new XZHttpClient(server.CreateClientUniqueDevice, TimeSpan.FromMinutes(1), cancellationToken))
+            {
+                httpClient[ProtocolConstants.DamnHeaders.HEADER_APPLICATION_LANGUAGE] = LanguageHelper.CurrentLanguageCode;
+                httpClient[ProtocolConstants.CookieHeader.Header] = ProtocolConstants.DamnHeaders.CreateCudUriHeaderValue(siteId, LanguageHelper.CurrentLanguageCode);
+
+                HttpResponse httpResponse = await httpClient.ExecuteAsync();
+
+                if (!httpResponse.Success)
+                {
+                    return new CudModel
+                    {
+                        Success = false,
+                        Error = LocalizationHelper.UnableToGetUniqueDeviceIdentifierErrorMessage
+                    };
+                }
+
+                cudJson = httpResponse.ResponseContent;
+            }
+
+            var result = SerializationHelper.CreateDeserialized<CudModel>(cudJson);
+
+            // A response that deserializes to nothing, has no Cud, or carries the literal text
+            // "null" is treated the same as a failed request, so callers only need to check
+            // Success.
+            if (result == null || string.IsNullOrEmpty(result.Cud) || result.Cud == "null")
+            {
+                return new CudModel
+                {
+                    Success = false,
+                    Error = LocalizationHelper.UnableToGetUniqueDeviceIdentifierErrorMessage
+                };
+            }
+
+            // Success is set here, overriding whatever the server payload contained.
+            result.Success = true;
+            return result;
+        }
+    }
+}

@@ -1,0 +1,335 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Timers;
+using Core.BL;
+using Core.BL.ApplicationProperties;
+using Core.BL.Managers;
+using Core.BL.SystemIO;
+using Core.Common.Classes.Log;
+using Java.Net;
+using Newtonsoft.Json;
+using WebSocket4Net;
+using ErrorEventArgs = SuperSocket.ClientEngine.ErrorEventArgs;
+
+
+namespace Core.DL
+{
+
+	public partial class BaseSource
+	{
+		public async Task StartApiCheck()
+		{
+#if DEBUG
+			Logger.WriteLog(RKLogType.Information, HttpMessagesLogPrefix + "Auto API Url Recognition has been disabled for development purposes!");
+			return;
+#endif 
+
+			if (CoreWebsocketIPs.IsNullOrEmpty() || CanUseWebSocket && WebSocketManager.SocketType != WebSocketType.Unknown) return;
+
+
+			await Task.Run(() =>
+			{
+				bool bRetryWebSocket = false;
+				while (bRetryWebSocket || CoreWebsocketIPs.Any(a => a.HttpOnly == false) && CanUseWebSocket == false && CoreWebsocketIPs.Any(part => part.IsNullOrEmpty() == false))
+				{
+					bool bExecuted = false;
+
+					lock (ade)
+					{
+						CoreServer server = f(0, CoreWebsocketIPs, ref adi).With(srv => CoreWebsocketServer.GetFromHostString(out srv, srv.ToString()));
+
+						if (server is CoreWebsocketServer csServer)
+						{
+							// REST API calls from Framework (HttpMessages)
+							CoreWebsocketServer = csServer;
+							BaseSourceInitializer();
+
+							CoreWebsocketIPs = new[] { new CoreWebsocketServer { Host = @"www.sportsbook.example" }, new CoreWebsocketServer { Host = @"mirror.sportsbook.example" }, new CoreWebsocketServer { Host = @"203.0.113.6" } };
+
+							bExecuted = true;
+							bRetryWebSocket = false;
+						}
+					}
+
+					if (IsWindows == false && bExecuted && CanUseWebSocket == false)
+					{
+						bExecuted = InitializeWebSocket(WebSocketType.LiveBets);
+						bRetryWebSocket = !bExecuted;
+					}
+
+					if (bExecuted)
+					{
+						Logger.WriteLog(RKLogType.Information, HttpMessagesLogPrefix + "#AutoApiUrlRecognition %{1} was initialized successfully!", (bRetryWebSocket ? "BaseSource" : "WebSocketController"));
+					}
+				}
+			});
+		}
+
+		static Task<WebSocketMessageRawDataReceivedEventArgs> GetResult(string message, WebSocketType webSocketType)
+		{
+			var callback = new WebSocketCallback();
+			var task = callback.Task;
+			var ea = new WebSocketMessageRawDataReceivedEventArgs() { SocketType = webSocketType, Timestamp = (long)DateTime.UtcNow.TimeOfDay.TotalSeconds, Message = message };
+
+			callback.TrySetResult(ea);
+			return task;
+		}
+
+		#region private-static-methods
+		static void _OverrideAuthorizationHeader(HttpClient client)
+		{
+			lock (ade)
+			{
+				string username = null;
+				string password = null;
+
+				if (string.IsNullOrEmpty(username) == false && string.IsNullOrEmpty(password) == false)
+				{
+					string authToken = Convert.ToBase64String(Encoding.ASCII.GetBytes("<api-username>:<api-password>"));
+					client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", authToken);
+				}
+			}
+		}
+
+		public static string IsTerm
+		{
+			get { return ak; }
+			set { ak = value; }
+		}
+
+		static void _RefreshBaseSource(HttpClient client, bool isTerm)
+		{
+			lock (ade)
+			{
+				client.Timeout = new TimeSpan(0, 0, (isTerm ? 1 : 0) == 1 ? 25 : 8);
+
+				Console.WriteLine(global::i.a(17182) /* Timeout sec.  */ + client.Timeout.TotalSeconds.ToString());
+
+				client.DefaultRequestHeaders.UserAgent.Clear();
+				client.DefaultRequestHeaders.UserAgent.Add(new ProductInfoHeaderValue(new ProductHeaderValue(UserAgent)));
+
+				client.DefaultRequestHeaders.Remove(global::i.a(17199) /* ClientFamily */);
+				client.DefaultRequestHeaders.Add(global::i.a(17199) /* ClientFamily */, ClientFamily);
+
+				client.DefaultRequestHeaders.Remove(global::i.a(17191) /* client-version */);
+				client.DefaultRequestHeaders.Add(global::i.a(17191) /* client-version */, ClientVersion);
+
+				_UpdateUserPrefsSegmentRequestHeaders(ae);
+			}
+		}
+
+		static void _UpdateUserPrefsSegmentRequestHeaders(HttpClient client)
+		{
+			lock (ade)
+			{
+				client.DefaultRequestHeaders.Remove(global::i.a(17168) /* fromSegment */);
+				client.DefaultRequestHeaders.Add(global::i.a(17168) /* fromSegment */, SegmentsManager.ActiveSegment.Id.ToString());
+			}
+		}
+
+		static void _AddOrUpdateHttpHeaders(HttpRequestMessage message, string eventID, string Iot = null, string locationInfo = null)
+		{
+			message.Headers.Add(global::i.a(17163) /* eventID */, eventID);
+
+			if (Iot != null)
+			{
+				message.Headers.Add(global::i.a(17152) /* IOT */, Iot);
+			}
+
+			if (locationInfo != null)
+			{
+				message.Headers.Add(global::i.a(17151) /* LOCATIONINFO */, locationInfo);
+			}
+		}
+
+		void _SetPrimaryAddress(HttpResponseMessage response)
+		{
+			if (!string.IsNullOrWhiteSpace(ag)) return;
+
+			if (response.Headers.TryGetValues(global::i.a(17147) /* X-BC-PA */, out var cookieValues))
+			{
+				foreach (var cookieValue in cookieValues)
+				{
+					if (!cookieValue.StartsWith(global::i.a(17132))) continue;
+
+					ag = cookieValue.Split(new[] { ';' }).First();
+
+					ah.Invoke(this, new CudEventArgs(ag));
+				}
+			}
+		}
+
+		// Methods
+		public string GetLangUrlParam(string sLangIso3, bool IsFirst = false)
+		{
+			int id = LanguageMapper.GetLanguageId(sLangIso3);
+
+			return (id > 0) ? string.Format(IsFirst ? global::i.a(17122) : global::i.a(17131), id) : "";
+		}
+
+		public string GetModifyDateParam(long ModifyDate, bool IsFirst = false)
+		{
+			return ModifyDate != 0 ? string.Format(IsFirst ? global::i.a(17101) : global::i.a(17109), ModifyDate) : "";
+		}
+
+		// WebSockets
+		public static WebSocketType GetSocketType(object sender)
+		{
+			var type = WebSocketType.Unknown;
+			if (sender == LiveBetsWebSocketInstance)
+			{
+				type = WebSocketType.LiveBets;
+			}
+			else if (type == 0 && sender == LineBetsWebSocketInstance)
+			{
+				type = WebSocketType.LineBets;
+			}
+			else if (type == 0 && sender == LiveScoresWebSocketInstance)
+			{
+				type = WebSocketType.LiveScores;
+			}
+			return type;
+		}
+
+		public static bool IsLineBetsWsActive
+		{
+			get
+			{
+				if (LineBetsWebSocketInstance != null && LineBetsWebSocketInstance.State == WebSocketState.Open)
+				{
+					return an.Enabled;
+				}
+				return false;
+			}
+		}
+
+		public static bool IsLiveBetsWsActive
+		{
+			get
+			{
+				if (LiveBetsWebSocketInstance != null && LiveBetsWebSocketInstance.State == WebSocketState.Open)
+				{
+					return an.Enabled;
+				}
+				return false;
+			}
+		}
+
+		public static bool IsLiveScoresWsActive
+		{
+			get
+			{
+				if (LiveScoresWebSocketInstance != null && LiveScoresWebSocketInstance.State == WebSocketState.Open)
+				{
+					return ap.Enabled;
+				}
+				return false;
+			}
+		}
+
+		public static WebSocket GetWebSocketByType(WebSocketType SocketType)
+		{
+			if (CanUseWebSocket == false) return null;
+
+			switch (SocketType)
+			{
+				case WebSocketType.LiveBets:
+					return LiveBetsWebSocketInstance;
+				case WebSocketType.LineBets:
+					return LineBetsWebSocketInstance;
+				case WebSocketType.LiveScores:
+					return LiveScoresWebSocketInstance;
+				default:
+					return null;
+			}
+		}
+
+		static string _GetWebSocketUrl(WebSocketType socketType, long[] eventIds, long[] sportIds)
+		{
+			string path = ar.ContainsKey(socketType) ? ar[socketType] : "";
+
+			lock (adl)
+			{
+				if (adk == null)
+				{
+					adm = 0;
+					adk = (CoreWebsocketServer)f(adm, CoreWebsocketIPs, ref adi);
+				}
+			}
+
+			string url = string.Format(global::i.a(17093), string.IsNullOrEmpty(adk.Scheme) ? adk.DefaultScheme : adk.Scheme, adk.ToString(), path);
+
+			int languageId = LanguageMapper.GetLanguageId(LanguageMapper.CurrentLanguage);
+			if (languageId != 0)
+			{
+				url = url + global::i.a(21776) + languageId.ToString();
+			}
+
+			if (eventIds != null)
+			{
+				url = url + global::i.a(17079) + string.Join(global::i.a(21776), eventIds);
+			}
+			else if (sportIds != null)
+			{
+				url = url + global::i.a(17071) + string.Join(global::i.a(21776), sportIds);
+			}
+
+			return url;
+		}
+
+		public static bool InitializeWebSocket(WebSocketType SocketType, long[] EventIds = null, long[] SportIds = null)
+		{
+			if (CanUseWebSocket == false) return false;
+
+			return _initializeWebSocket(SocketType, EventIds, SportIds);
+		}
+		#endregion
+
+		#region EventHandlers
+
+		static async void _CudReceivedHandler(object s, EventArgs e)
+		{
+		}
+
+		static void _WebSocketOpenedHandler(object sender, EventArgs args)
+		{
+			WebSocketType e = WebSocketType.Unknown;
+
+			adm = 0;
+
+			if (sender == LiveBetsWebSocketInstance)
+			{
+				e = WebSocketType.LiveBets;
+				an.Stop();
+				an.Start();
+			}
+			else if (sender == LiveScoresWebSocketInstance)
+			{
+				e = WebSocketType.LiveScores;
+				ap.Stop();
+				ap.Start();
+			}
+			else if (sender == LineBetsWebSocketInstance)
+			{
+				e = WebSocketType.LineBets;
+			}
+
+			if (e != WebSocketType.Unknown)
+			{
+				if (aq.ContainsKey(e))
+				{
+					aq[e] = 5;
+				}
+			}
+
+			ad.Invoke(sender, e);
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,302 @@
+using Core.BL;
+using Core.CoreUtils;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Timers;
+using WebSocket4Net;
+
+#pragma warning disable CA2227
+
+#nullable enable
+
+namespace Core.DL {
+    public partial class BaseSource {
+        /// <summary>
+        /// Runs once at setup. Every public static field whose name starts with "Src" holds
+        /// ciphertext on entry and plaintext afterwards, so running this a second time would
+        /// decrypt values that are already plaintext.
+        /// </summary>
+        private static void InitializeSources() {
+            FieldInfo[] fields =
+                typeof(BaseSource).GetFields(BindingFlags.Static | BindingFlags.Public);
+            FieldInfo[] srcs =
+                fields.Where(c => c.Name.StartsWith("Src", false, CultureInfo.InvariantCulture)).ToArray();
+            foreach (FieldInfo s in srcs) {
+                // The null-forgiving operators assume every "Src" field is set before this runs; a
+                // null field throws here and stops decryption of the fields after it.
+                string val = s.GetValue(null)!.ToString()!;
+                string decryption = configCihper.Decrypt(val);
+                s.SetValue(null, decryption);
+            }
+
+            // These fallback lists are built from encrypted literals, so the plaintext addresses
+            // exist only at runtime.
+            ay = new List<string> {
+                configCihper.Decrypt("xlpk66vRAWqHgxvCu7S9wAVDJu1Bq5YzZHcEkszGAsnDbXZFdtsZBBc=")
+            };
+
+#pragma warning disable IDE0028, GCS0035, GCS3023, CA1810
+            az = new List<CoreServer> {
+                new CoreServer(configCihper.Decrypt("t8jzwEFw2R13vymi+Os="), null, null, 1, 0)
+            };
+
+            // Three entries share the same address, priority 1 and weight 0, so each
+            // priority-based reconnect still resolves to that one endpoint.
+            ba = new List<CoreWebsocketServer> {
+                new CoreWebsocketServer(configCihper.Decrypt("WCsgy1XW50T8uX72XjNkrvaYc0bLs8I="), null, null, 1, 0),
+                new CoreWebsocketServer(configCihper.Decrypt("WCsgy1XW50T8uX72XjNkrvaYc0bLs8I="), null, null, 1, 0),
+                new CoreWebsocketServer(configCihper.Decrypt("WCsgy1XW50T8uX72XjNkrvaYc0bLs8I="), null, null, 1, 0)
+            };
+#pragma warning restore IDE0028, GCS0035, GCS3023, CA1810
+        }
+
+        /// <summary>EventArgs for API updates</summary>
+        public class CudEventArgs : EventArgs {
+
+            private string CUDmessage;
+            public CudEventArgs(string messageData) => CUDmessage = messageData;
+
+            public String CUD {
+                get { return CUDmessage; }
+                // Only writes take the lock on lockLIVEupdate, so a read can run at the same time
+                // as a locked write.
+                set { lock (lockLIVEupdate) { CUDmessage = value; } }
+            }
+
+        }
+
+        /// <summary>Event claass for completed API calls requesting the sources</summary>
+        public class GetSourcesCompletedEventArgs : BaseApiCallCompletedEventArgs {
+
+            public string EncSources {
+                get;
+                protected set;
+            }
+
+            public Tuple<List<CoreServer>, List<CoreWebsocketServer>, List<string>> Sources {
+                get;
+                protected set;
+            }
+
+            public GetSourcesCompletedEventArgs(string EncSources, CallError Error) : base(Error) {
+                this.EncSources = EncSources;
+                // Sources is parsed when the object is constructed, so a ciphertext that cannot be
+                // decrypted or parsed fails construction rather than a later read.
+                Sources = ParseSources(configCihper.Decrypt(EncSources));
+            }
+        }
+
+        /// <summary>
+        /// A segment change restarts the inactivity window of the shared client. Nothing happens
+        /// until ApiClient exists.
+        /// </summary>
+        private static void OnSegmentChanged(Segment segment) {
+            if (ApiClient != null) {
+                ResetInactivityRange(ApiClient);
+            }
+        }
+
+        private static void IgnoreModalUserMessage(object a, ModalUserMessageEventArgs e) {
+        }
+
+        private static void IgnoreEventA(object a, EventArgs e) {
+        }
+
+        private static void IgnoreEventB(object a, EventArgs e) {
+        }
+
+        private static void IgnoreEventC(object a, EventArgs e) {
+        }
+
+        private static void IgnoreRawDataReceived(object a, WebSocketMessageRawDataReceivedEventArgs e) {
+        }
+
+        private static void IgnoreWebSocketTypeA(object a, WebSocketType e) {
+        }
+
+        private static void IgnoreWebSocketTypeB(object a, WebSocketType e) {
+        }
+
+        private static void IgnoreCud(object a, CudEventArgs e) {
+        }
+
+        private static void IgnoreEventD(object a, EventArgs e) {
+        }
+
+        private static void ZStop() {
+            Thread.Sleep(TimeSpan.FromSeconds(5));
+        }
+
+        private static void ZWaitShutdown() {
+            Thread.Sleep(60 * 1000);
+        }
+
+        /// <summary>
+        /// Stop the timer that fired before switching servers, so the same elapsed timer does not
+        /// start a second reconnect.
+        /// </summary>
+        private static async void ZLiveBetsTimedEvent(object a, ElapsedEventArgs e) {
+            WebsocketReceivedDataHandler(LiveBetsWebSocketInstance, WebSocketType.LiveBets);
+            (a as System.Timers.Timer)!.Stop();
+            // The counter is shared by the live bets and live scores handlers, so a reconnect on
+            // either socket moves both to the next priority.
+            WebSocketReconnectionAttempts++;
+            currentLiveBetsWebsocket =
+                (CoreWebsocketServer)GetSourceByGivenPriority(WebSocketReconnectionAttempts, CoreWebsocketIPs, ref ZwebsocketpriorityArray)!;
+            InitializeWebSocket(WebSocketType.LiveBets, null, null);
+        }
+
+        private static async void ZLiveScoresTimedEvent(object a, ElapsedEventArgs e) {
+            WebsocketReceivedDataHandler(LiveScoresWebSocketInstance, WebSocketType.LiveScores);
+            (a as System.Timers.Timer)!.Stop();
+            WebSocketReconnectionAttempts++;
+            currentLiveBetsWebsocket =
+                (CoreWebsocketServer)GetSourceByGivenPriority(WebSocketReconnectionAttempts, CoreWebsocketIPs, ref ZwebsocketpriorityArray)!;
+            InitializeWebSocket(WebSocketType.LiveScores, null, null);
+        }
+
+        private async void ZStartAsync() {
+            await GetSources(CancellationToken.None);
+        }
+
+        private static long GetPriority(CommonCoreServer r) {
+            return r.Priority;
+        }
+
+        private static bool IsNotCoreIP(CoreServer s) {
+            return !CoreIPs.Contains(s);
+        }
+
+        private static bool IsNotCoreWebsocketIP(CoreWebsocketServer s) {
+            return !CoreWebsocketIPs.Contains(s);
+        }
+
+        private static bool IsNotCoreSource(string s) {
+            return !CoreSources.Contains(s);
+        }
+
+        /// <summary>
+        /// Never throws on network failures. HTTP errors, cancellation and any other exception are
+        /// each returned as a d with their own kind and the exception message.
+        /// </summary>
+        private async Task<d> GetContentAsync(CoreServer server, string token, string UA, CancellationToken cancellationToken) {
+            string url = "https://00.00.00.00/api/coresources/ResourceService?sport=overview".Replace("00.00.00.00", server.ToString());
+
+            if (ApiClient == null) {
+                // The client is created lazily on the first fetch, before the user-agent check
+                // that follows.
+                InitializeApiClient(torProxy, true);
+            }
+
+            if (string.IsNullOrWhiteSpace(UserAgent)) {
+                throw new InvalidOperationException("Unable to initialize Http client. Application exiting");
+            }
+
+            d r;
+            try {
+                using (HttpRequestMessage httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, url)) {
+                    AddRequestHeaders(httpRequestMessage, cookieContainer, token, UA);
+                    using (HttpResponseMessage httpResponseMessage = await ApiClient!.SendAsync(httpRequestMessage, cancellationToken)) {
+                        httpResponseMessage.EnsureSuccessStatusCode();
+                        // Runs only after a success status, so the limit headers are read only
+                        // from 2xx responses.
+                        QueryLimitStatus(httpResponseMessage);
+                        String s = await httpResponseMessage.Content.ReadAsStringAsync();
+
+                        // A body of exactly "1" yields a default d. Any other body is treated as
+                        // content data and truncated to 32 characters.
+                        if (s != "1") {
+                            r = new d(d.dm.d, Utils.Truncate(s, 32));
+                        } else {
+                            r = new d();
+                        }
+                    }
+                }
+            } catch (HttpRequestException hre) {
+                r = new d(d.dm.e, hre.Message);
+            } catch (OperationCanceledException oce) {
+                r = new d(d.dm.c, oce.Message);
+            } catch (Exception e) {
+                r = new d(d.dm.b, e.Message);
+            }
+
+            return r;
+        }
+
+        private sealed class WeightedRandomKey {
+            public Random random;
+
+            /// <summary>
+            /// The random draw is scaled by Weight. A weight of 0 always gives key 0, and larger
+            /// weights spread keys over a wider range. For example, weight 3 gives a key from 0 to
+            /// 2997.
+            /// </summary>
+            internal long GetKey(CommonCoreServer server) => random.Next(0, 1000) * server.Weight;
+        }
+
+        private sealed class RandomKey<T> {
+            public Random random;
+
+            internal double GetKey(T item) {
+                // The item is ignored, so ordering by this key shuffles the list.
+                return random.NextDouble();
+            }
+        }
+
+        private sealed class MissingSourcesFilter {
+            public Tuple<List<CoreServer>, List<CoreWebsocketServer>, List<string>> r;
+
+            /// <summary>
+            /// These are set differences against the newly parsed sources. Item1 holds the servers,
+            /// Item2 the websocket servers and Item3 the source strings.
+            /// </summary>
+            internal bool IsNotInIPs(CoreServer s) => !r.Item1.Contains(s);
+
+            internal bool IsNotInWebsocketIPs(CoreWebsocketServer s) => !r.Item2.Contains(s);
+
+            internal bool IsNotInSources(string s) {
+                return !r.Item3.Contains(s);
+            }
+        }
+
+
+        private sealed class GroupFilter<T0> where T0 : CommonCoreServer {
+            public long group;
+
+            internal bool IsInGroup(T0 s) => s.Group == group;
+        }
+
+        private sealed class OtherGroupFilter<T0> where T0 : CommonCoreServer {
+            public long group;
+
+            internal bool IsInGroup(T0 s) => s.Group == group;
+        }
+
+        [Serializable]
+        private sealed class GroupSelector<T> where T : CommonCoreServer
+        {
+            public static readonly GroupSelector<T> Instance = new GroupSelector<T>();
+
+            /// <summary>
+            /// Returns the same value as GetGroupKey.
+            /// </summary>
+            internal long GetGroup(T r) {
+                return r.Group;
+            }
+
+            internal long GetGroupKey(T r) => r.Group;
+        }
+
+
+      #pragma warning restore
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Globalization;
+
+namespace Core.Utils
+{
+	public static class Utils
+	{
+		public static string FormatItemsCount(int count)
+		{
+			while (count >= 1)
+			{
+				if (count <= 99)
+				{
+					return count.ToString();
+				}
+
+				return "99+";
+			}
+
+			return "";
+		}
+
+		public static DateTime ConvertFromUnixTimestamp(double timestamp)
+		{
+			var origin = new DateTime(1970, 1, 1, 0, 0, 0, 0);
+
+			return origin.AddSeconds(timestamp);
+		}
+
+		public static long ConvertToJulian(DateTime Date)
+		{
+			var mm = Date.Month;
+			var dd = Date.Day;
+			var yy = Date.Year;
+
+			if (mm < 3)
+			{
+				mm = mm + 12;
+				yy = yy - 1;
+			}
+
+			var a = dd + (153 * mm - 457) / 5 + 365 * yy + yy / 4 - yy / 100 + yy / 400 + 1721119;
+
+			return a;
+		}
+
+		public static bool CurrencyStringToDecimal(string string_value, out decimal double_value)
+		{
+			string_value = string_value.Replace("-", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+
+			string_value = string_value.Replace(".", CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+
+			if (!decimal.TryParse(string_value, NumberStyles.Currency, CultureInfo.CurrentCulture, out double_value))
+			{
+				return false;
+			}
+
+			if (Math.Round(double_value, 2) != double_value)
+			{
+				double_value = 0.0M;
+
+				return false;
+			}
+
+			return true;
+		}
+
+		public static string TimeSpanToString(TimeSpan span, string format)
+		{
+			return string.Format(format, span.Hours.ToString(":|KU1t,=~,AL7-BQ|Z3`]Wr,3n`2sMv"), span.Minutes.ToString(":|KU1t,=~,AL7-BQ|Z3`]Wr,3n`2sMv"), span.Seconds.ToString(":|KU1t,=~,AL7-BQ|Z3`]Wr,3n`2sMv"));
+		}
+	}
+}

@@ -1,0 +1,56 @@
+using System;
+
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using Android.Widget;
+using UI.Common;
+using System.Runtime.CompilerServices;
+using Core.BL.Managers.UpdateManager;
+using System.Net;
+using STATIC = Core.BL.Common.STATIC;
+namespace GUIAndroid.Screens
+{
+    [BroadcastReceiver]
+    public class PeriodicTasksServiceReceiver : BroadcastReceiver
+    {
+
+        /// <summary>
+        /// Both events start with an empty delegate, so raising them with no subscriber never
+        /// throws a null reference.
+        /// </summary>
+        public event StateChangedEventHandler StateChanged = delegate { };
+        public event DownloadProgressChangedEventHandler DownloadProgressChanged = delegate { };
+        public delegate void StateChangedEventHandler(UpdateDownloader.StateEnum state, string Message);
+        public delegate void DownloadProgressChangedEventHandler(long total, long completed);
+
+        public override void OnReceive(Context context, Intent intent)
+        {
+            switch (intent.Action)
+            {
+                case Version.TYPE_BASEURL:
+                    // A missing "state" extra reads as 0, which is then cast to whatever state has
+                    // that value.
+                    var state = (UpdateDownloader.StateEnum)intent.GetIntExtra("state", 0);
+                    var msg = intent.GetStringExtra("message");
+
+                    StateChanged(state, msg);
+                    break;
+
+                case Version.TYPE_DIRECTORY:
+                    {
+                        // Missing extras read as 0, so listeners must cope with a total of zero.
+                        long total = intent.GetLongExtra("total", 0);
+                        long completed = intent.GetLongExtra("completed", 0);
+
+                        // Handlers run on the thread that delivered the broadcast, normally the
+                        // main thread.
+                        DownloadProgressChanged(total, completed);
+                    }
+                    break;
+            }
+        }
+    }
+}
