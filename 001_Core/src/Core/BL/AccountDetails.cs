@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Core.CoreUtils;
+using Core.Utils;
 
 namespace Core.BL
 {
@@ -159,7 +159,7 @@ namespace Core.BL
 			}
 		}
 
-		public bool IsEmailValid() => Core.CoreUtils.Utils.IsEmailValid(Email);
+		public bool IsEmailValid() => Core.Utils.Utils.IsEmailValid(Email);
 
 		private string city;
 		public string City {

@@ -2,7 +2,6 @@ namespace Core.BL
 {
   using System;
    
-  using Android.Graphics;
   using System.Linq;
   
 

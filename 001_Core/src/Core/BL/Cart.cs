@@ -2,7 +2,6 @@ using Core.BL.Managers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.BL.Helpers;
 
 namespace Core.BL
 {

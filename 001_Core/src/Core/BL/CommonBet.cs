@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Core.CoreUtils;
+using Core.Utils;
 
 namespace Core.BL
 {

@@ -1,5 +1,5 @@
 using System;
-using Core.CoreUtils;
+using Core.Utils;
 
 namespace Core.BL
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Security.Cryptography;
-using Core.CoreUtils;
+using Core.Utils;
 using Newtonsoft.Json;
 
 namespace Core.BL
@@ -37,7 +37,7 @@ namespace Core.BL
 		{
 			using (MD5 md5Hash = MD5.Create()) {
 				// Plain concatenation, so ("a","bc") and ("ab","c") hash the same.
-				return Core.CoreUtils.Utils.GetMd5Hash(md5Hash, Url + Message);
+				return Core.Utils.Utils.GetMd5Hash(md5Hash, Url + Message);
 			}
 		}
 

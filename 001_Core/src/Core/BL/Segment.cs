@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Core.DAL;
-using Core.Network;
 
 namespace Core.BL
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Core.Data;
 using Newtonsoft.Json;
 
 // ReSharper disable once CheckNamespace

@@ -2,8 +2,6 @@
 using Core.BL.Managers;
 using Core.DL;
 using Core.Utils;
-using Core.Utils.Language;
-using Core.Utils.Service;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -13,7 +11,6 @@ using System.Threading.Tasks;
 
 namespace Core.BL
 {
-    [Serializable]
     public partial class SportTypePayloadCompletedEventArgs : BasePayloadCompletedEventArgs<SportType>
     {
         #region EventDelegates

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Core.BL.Managers;
-using Core.CoreUtils;
+using Core.Utils;
 
 namespace Core.BL
 {

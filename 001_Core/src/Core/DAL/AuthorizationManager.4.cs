@@ -5,7 +5,6 @@ using System.Security;
 using System.Threading;
 using System.Threading.Tasks;
 
-using Android.Runtime;
 
 using Core.BL;
 using Core.BL.Managers;

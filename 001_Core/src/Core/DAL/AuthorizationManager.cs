@@ -13,7 +13,7 @@ namespace Core.DAL
 	/// <summary>
 	/// Authorization manager.
 	/// </summary>
-	public class AuthorizationManager
+	public partial class AuthorizationManager
 	{
 		#region Private declarations
 		/// <summary>

@@ -11,7 +11,7 @@ using Newtonsoft.Json;
 
 namespace Core.DAL
 {
-    public partial class BetsManager : BetWebsocketManager
+    public partial class BetsManager
     {
         #region Private
         async Task ParseGroupsAsync(Dictionary<string, object> data, string parentErrorData, SportEvent sportEvent, Dictionary<long, SportEvent.GroupsContainer> groups, BaseApiCallCompletedEventArgs args)

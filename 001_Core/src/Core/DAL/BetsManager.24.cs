@@ -4,12 +4,8 @@ using System.Net.Http;
 using System.Threading;
 
 using Core.BL.Managers;
-using GameModel;
 using System.Threading.Tasks;
 using Core.DL;
-using Core.Helpers;
-using Core.Web;
-using OddsFeedCore.WS.Client;
 using WebSocket4Net;
 
 namespace Core.DAL

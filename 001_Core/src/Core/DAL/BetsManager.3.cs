@@ -10,27 +10,20 @@ namespace Core.DAL
 	using Core;
 	using Core.DL;
 	using Core.BL;
-	using Core.Services;
-	using Core.BL.CommonForm;
-	using Core.BL.Events;
 	using Core.BL.Managers;
 	using GetSportsCompletedEventArgs = Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs;
 
-	using GUIAndroid;
-	using GUIAndroid.Screens;
 	using System.Threading.Tasks;
 	using System.Runtime.CompilerServices;
 
-	public class BetsManager
+	public partial class BetsManager
 	{
 		/// <summary>
 		/// Cached templates keyed by id. They are valid only for _templatesLangIso.
 		/// </summary>
-		private Dictionary<long, Template> _templates;
 
 		private string _templatesLangIso;
 
-		public static BetsManager _me;
 
 		/// <summary>
 		/// Shared by all instances and read by TemplatesLoadingFinished.

@@ -1,13 +1,11 @@
 using System;
 
-using Core.BL.Caching;
 
 using Core.BL;
 using System.Threading;
 using System.Threading.Tasks;
 using fastJSON;
 using System.Net.Http;
-using Core.BL.RestMessages;
 using System.Net.Http.Headers;
 using Core.BL.Managers;
 

@@ -7,8 +7,6 @@ using Core.DAL;
 using Core.BL;
 using Core.BL.Managers;
 using Core.DL;
-using FormsHelpers.BL;
-using FormsHelpers.DL;
 using Newtonsoft.Json;
 
 namespace Core.DAL

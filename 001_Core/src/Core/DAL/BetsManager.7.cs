@@ -1,27 +1,10 @@
 using System;
 using Core.BL;
 using System.Collections.Generic;
-using Core.BL.Filter;
-using Core.BL.Statistic;
 using Core.DL;
-using Core.Hermes;
-using Databases.Objects;
-using GUIAndroid;
-using Core.BL.CommonForm;
-using Core.BL.Deposits;
-using Core.BL.Live;
-using Core.Collections;
-using Core.Collections.Builders;
-using Core.Extensions;
-using Core.Logging;
-using Core.Models.TopBetGridModels;
-using Core.Parsers;
+using static Core.Logging;
 using Newtonsoft.Json;
 using SQLite;
-using GUIAndroid.Controls;
-using Garrivo.MobileApps.Android.Core.Steps.Ticket;
-using GUIAndroid.Screens;
-using Core.Helpers;
 using System.Threading.Tasks;
 
 namespace Core.DAL

@@ -12,7 +12,7 @@ namespace Core.DAL
 	public partial class BetsManager
 	{
 		#region Fi async api calls handling
-		public async Task<Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs> GetSports(ApiCallCompletedEventArgs e)
+		public async Task<Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs> ParseSportsTree(ApiCallCompletedEventArgs e)
 		{
 			Dictionary<long, SportType> SportTypes = null;
 			try

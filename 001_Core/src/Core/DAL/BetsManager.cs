@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Center.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using Core.DL;

@@ -1,5 +1,4 @@
 using Core.BL;
-using Core.BL.Interfaces;
 using Core.DL;
 using System;
 using System.Threading;

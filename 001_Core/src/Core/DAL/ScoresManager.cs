@@ -10,8 +10,6 @@ using System.Net.Http;
 using Core.BL.Managers;
 using System.Threading;
 using System.Threading.Tasks;
-using Core.DL.Parsers;
-using Core.DL.DTOs;
 
 namespace Core.DAL
 {

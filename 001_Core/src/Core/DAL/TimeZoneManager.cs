@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Core.BL.Managers;
-using Core.CoreUtils;
+using Core.Utils;
 using Core.DL;
 
 namespace Core.DAL

@@ -6,17 +6,12 @@ using System.Net;
 using System.Net.Http.Headers;
 using System.IO;
 using Core.BL;
-using Core.BL.LiveEvents;
-using Core.BL.HybridEvents;
 using Newtonsoft.Json;
-using Core.BL.CommonForm;
-using Core.BL.Codes;
-using Core.CoreUtils;
+using Core.Utils;
 using WebSocket4Net;
 using System.Timers;
 using System.Collections;
 using System.Net.Security;
-using Core.BL.Account;
 using Core.BL.Managers;
 
 namespace Core.DL

@@ -5,11 +5,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Core.BL;
-using Core.BL.Common;
-using Core.BL.DataBase;
-using Core.BL.DataSources;
-using Core.DL.DataModels;
-using Core.DL.Entities;
 
 namespace Core.DL
 {
@@ -92,50 +87,6 @@ namespace Core.DL
             int index = new Random().Next(src.Count());
 
             return src.ElementAt(index);
-        }
-
-        private async Task<CudModel> CreateClientUniqueDevice(CoreServer server, CancellationToken cancellationToken, string clientInfo = null, string siteId = null)
-        {   
-            string cudJson;
-
-            // The client is disposed before deserialization; the body is copied out first so it
-            // stays usable.
-            using (var httpClient = new XZHttpClient(server.CreateClientUniqueDevice, TimeSpan.FromMinutes(1), cancellationToken))
-            {
-                httpClient[ProtocolConstants.DamnHeaders.HEADER_APPLICATION_LANGUAGE] = LanguageHelper.CurrentLanguageCode;
-                httpClient[ProtocolConstants.CookieHeader.Header] = ProtocolConstants.DamnHeaders.CreateCudUriHeaderValue(siteId, LanguageHelper.CurrentLanguageCode);
-
-                HttpResponse httpResponse = await httpClient.ExecuteAsync();
-
-                if (!httpResponse.Success)
-                {
-                    return new CudModel
-                    {
-                        Success = false,
-                        Error = LocalizationHelper.UnableToGetUniqueDeviceIdentifierErrorMessage
-                    };
-                }
-
-                cudJson = httpResponse.ResponseContent;
-            }
-
-            var result = SerializationHelper.CreateDeserialized<CudModel>(cudJson);
-
-            // A response that deserializes to nothing, has no Cud, or carries the literal text
-            // "null" is treated the same as a failed request, so callers only need to check
-            // Success.
-            if (result == null || string.IsNullOrEmpty(result.Cud) || result.Cud == "null")
-            {
-                return new CudModel
-                {
-                    Success = false,
-                    Error = LocalizationHelper.UnableToGetUniqueDeviceIdentifierErrorMessage
-                };
-            }
-
-            // Success is set here, overriding whatever the server payload contained.
-            result.Success = true;
-            return result;
         }
     }
 }

@@ -7,7 +7,7 @@ using fastJSON;
 using System.Linq;
 using Core;
 using System.Net;
-using Core.CoreUtils;
+using Core.Utils;
 
 namespace Core.DL
 {

@@ -1,7 +1,4 @@
 using Core.BL;
-using Core.BL.CommonForm;
-using Core.Views.Data;
-using Common.Utils;
 using System;
 using System.Threading;
 using System.Collections.Generic;
@@ -12,8 +9,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using WebSocket4Net;
 using SuperSocket.ClientEngine;
-using static Core.Views.Data.GlobalData;
-using static Core.Views.CommonForm.GUIManager;
 
 namespace Core.DL
 {

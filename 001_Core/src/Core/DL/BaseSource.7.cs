@@ -1,5 +1,5 @@
 using Core.BL;
-using Core.CoreUtils;
+using Core.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -182,54 +182,6 @@ namespace Core.DL {
 
         private static bool IsNotCoreSource(string s) {
             return !CoreSources.Contains(s);
-        }
-
-        /// <summary>
-        /// Never throws on network failures. HTTP errors, cancellation and any other exception are
-        /// each returned as a d with their own kind and the exception message.
-        /// </summary>
-        private async Task<d> GetContentAsync(CoreServer server, string token, string UA, CancellationToken cancellationToken) {
-            string url = "https://00.00.00.00/api/coresources/ResourceService?sport=overview".Replace("00.00.00.00", server.ToString());
-
-            if (ApiClient == null) {
-                // The client is created lazily on the first fetch, before the user-agent check
-                // that follows.
-                InitializeApiClient(torProxy, true);
-            }
-
-            if (string.IsNullOrWhiteSpace(UserAgent)) {
-                throw new InvalidOperationException("Unable to initialize Http client. Application exiting");
-            }
-
-            d r;
-            try {
-                using (HttpRequestMessage httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, url)) {
-                    AddRequestHeaders(httpRequestMessage, cookieContainer, token, UA);
-                    using (HttpResponseMessage httpResponseMessage = await ApiClient!.SendAsync(httpRequestMessage, cancellationToken)) {
-                        httpResponseMessage.EnsureSuccessStatusCode();
-                        // Runs only after a success status, so the limit headers are read only
-                        // from 2xx responses.
-                        QueryLimitStatus(httpResponseMessage);
-                        String s = await httpResponseMessage.Content.ReadAsStringAsync();
-
-                        // A body of exactly "1" yields a default d. Any other body is treated as
-                        // content data and truncated to 32 characters.
-                        if (s != "1") {
-                            r = new d(d.dm.d, Utils.Truncate(s, 32));
-                        } else {
-                            r = new d();
-                        }
-                    }
-                }
-            } catch (HttpRequestException hre) {
-                r = new d(d.dm.e, hre.Message);
-            } catch (OperationCanceledException oce) {
-                r = new d(d.dm.c, oce.Message);
-            } catch (Exception e) {
-                r = new d(d.dm.b, e.Message);
-            }
-
-            return r;
         }
 
         private sealed class WeightedRandomKey {

@@ -1,6 +1,4 @@
 using Core.BL;
-using Core.BL.CommonForm;
-using Core.BL.Data;
 using SQLite;
 using System;
 using System.Collections.Concurrent;
@@ -14,10 +12,8 @@ using System.Net.Http.Headers;
 using System.Security.Cryptography.X509Certificates;
 using System.Timers;
 using System.Threading;
-using Core.Components;
-using Core.UI;
 using Newtonsoft.Json;
-using Core.CoreUtils;
+using Core.Utils;
 using WebSocket4Net;
 using System.Net.Security;
 

@@ -1,4 +1,3 @@
-using Android.Runtime;
 using Newtonsoft.Json;
 using System;
 

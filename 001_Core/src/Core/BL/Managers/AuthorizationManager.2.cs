@@ -1,8 +1,4 @@
-using Core.BL.Repositories;
 using Core.DL;
-using Core.Helpers;
-using Core.Interfaces;
-using Core.Models;
 using System;
 using System.Linq;
 using System.Threading;

@@ -543,31 +543,5 @@ namespace Core.BL.Managers
             }
         }
 
-        /// <summary>
-        /// Runs the send on a task started by Task.Factory.StartNew and awaits it, so the caller
-        /// gets the result without blocking. The outcome comes back in the returned args, not
-        /// through an event.
-        /// </summary>
-        public static async Task<AuthorizationManager.SendAccountDocsDetailsCompletedEventArgs> SendAccountDocsDetailsTaskAsync(CancellationToken token, AccountDocsDetails accountDocsDetails, List<string> lst, string psw, string LangIso3)
-        {
-            return await Task.Factory.StartNew<AuthorizationManager.SendAccountDocsDetailsCompletedEventArgs>(delegate
-            {
-                // The supplied list and cancellation token are not passed on. Only the details,
-                // password and language code reach SendAccountDocsDetails.
-                return AuthorizationManager.SendAccountDocsDetails(accountDocsDetails, psw, LangIso3);
-            });
-        }
-
-        /// <summary>
-        /// Same pattern as the document variant. The cancellation token is accepted but not handed
-        /// to StartNew or to SendAccountDetails.
-        /// </summary>
-        public static async Task<AuthorizationManager.SendAccountDetailsCompletedEventArgs> SendAccountDetailsTaskAsync(CancellationToken token, string CurrentPassword, string NewPassword, AccountDetails AccountDetails, string LangIso3)
-        {
-            return await Task.Factory.StartNew<AuthorizationManager.SendAccountDetailsCompletedEventArgs>(delegate
-            {
-                return AuthorizationManager.SendAccountDetails(CurrentPassword, NewPassword, AccountDetails, LangIso3);
-            });
-        }
     }
 }

@@ -1,20 +1,4 @@
-using Android.Content;
-using Android.Content.PM;
-using Android.Graphics;
-using Android.OS;
-using Android.Views;
-using Android.Widget;
-using BelteTra.Android.Models;
-using Core.BL.Helpers;
-using Core.BL.Models;
-using Core.BL.Models.Dto;
-using Core.BL.Models.Enums;
-using Core.BL.Notifications;
-using Core.DAL.Json;
-using Core.DAL.WebSocket;
 using fastJSON;
-using MonoDroid.Pagination;
-using Org.Json;
 using System;
 using static System.String;
 

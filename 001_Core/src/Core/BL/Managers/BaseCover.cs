@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Android.Runtime;
-using Java.Interop;
 using SQLite;
 
 namespace Core.BL.Managers

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Collections.Concurrent;
 
 using Core.DL;
-using Core.UI;
-using Core.Helpers;
 
 namespace Core.BL.Managers
 {

@@ -2,15 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Threading;
-using Android.Content;
-using Android.OS;
-using Android.Util;
 using Core.DAL;
 using Core.DL;
-using BelteTra;
 using Newtonsoft.Json;
-using Core.Utility.Extensions;
-using GUIAndroid.Widget.Helpers;
 
 namespace Core.BL.Managers
 {

@@ -2,9 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Threading;
 
-using Core.Common.Contracts;
-using Core.Common.Entities.LineFeed;
-using EntitiesCore = Core.Common.Entities.Core;
 using Core.DAL;
 
 namespace Core.BL.Managers
@@ -12,7 +9,7 @@ namespace Core.BL.Managers
     /// <summary>
     /// Live Manager for GetEvents/GetSports operations 
     /// </summary>
-    public static class BetsManager
+    public static partial class BetsManager
     {
         /// <summary>
         /// Get live events

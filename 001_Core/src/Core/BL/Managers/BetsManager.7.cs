@@ -1,4 +1,3 @@
-using Core.DAL.DTO;
 using Core.DL;
 using System;
 using System.Collections.Generic;

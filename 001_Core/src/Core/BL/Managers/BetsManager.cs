@@ -1,16 +1,14 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Threading;
-using Core.Models;
 using System;
-using Core.DAL.Models;
 
 using Core.DAL;
 using System.Linq;
 
 namespace Core.BL.Managers
 {
-	public static class BetsManager
+	public static partial class BetsManager
 	{
 		#region public static EventHandlings
 
@@ -104,7 +102,7 @@ namespace Core.BL.Managers
 		/// Runs on whatever thread the data layer raises its event on; subscribers must marshal to
 		/// the UI thread themselves.
 		/// </summary>
-		static void RaiseWebSocketMessageReceivedEvent(Core.DAL.BetsManager.WebSocketMessageReceivedEventArgs e)
+		static void RaiseWebSocketMessageReceivedEvent(WebSocketMessageReceivedEventArgs e)
 		{
 			// Because of the empty default delegate this is non-null unless every handler, the
 			// default one included, has been removed.
@@ -120,7 +118,7 @@ namespace Core.BL.Managers
 		/// <returns>The offline sports task.</returns>
 		/// <param name="token">Token.</param>
 		/// <param name="LangIso3">Lang iso3.</param>
-		public static async Task<Core.DAL.BetsManager.GetSportsCompletedEventArgs> GetOfflineSportsTaskAsync(CancellationToken token, string LangIso3)
+		public static async Task<GetSportsCompletedEventArgs> GetOfflineSportsTaskAsync(CancellationToken token, string LangIso3)
 		{
 			// Runs the blocking data-layer call on a pool thread. If the token is already
 			// cancelled, the task is cancelled before the call starts and the await throws
@@ -135,29 +133,13 @@ namespace Core.BL.Managers
 		}
 
 		/// <summary>
-		/// Gets the live sports task async.
-		/// </summary>
-		/// <returns>The live sports task async.</returns>
-		/// <param name="token">Token.</param>
-		/// <param name="LangIso3">Lang iso3.</param>
-		public static async Task<Core.DAL.BetsManager.GetSportsCompletedEventArgs> GetLiveSportsTaskAsync(CancellationToken token, string LangIso3)
-		{
-			var t = Task.Factory.StartNew(() =>
-			{
-				return Core.DAL.BetsManager.GetLiveSportsTask(token, LangIso3);
-			}, token);
-
-			return await t;
-		}
-
-		/// <summary>
 		/// Gets the offline championships task async.
 		/// </summary>
 		/// <returns>The offline championships task async.</returns>
 		/// <param name="token">Token.</param>
 		/// <param name="sportIds">Sport identifiers.</param>
 		/// <param name="LangIso3">Lang iso3.</param>
-		public static async Task<Core.DAL.BetsManager.GetSportsCompletedEventArgs> GetOfflineChampionshipsTaskAsync(CancellationToken token, long[] sportIds, string LangIso3)
+		public static async Task<GetSportsCompletedEventArgs> GetOfflineChampionshipsTaskAsync(CancellationToken token, long[] sportIds, string LangIso3)
 		{
 			var t = Task.Factory.StartNew(() =>
 			{
@@ -174,7 +156,7 @@ namespace Core.BL.Managers
 		/// <param name="championshipsIds">Championships identifiers.</param>
 		/// <param name="withExtras">If set to <c>true</c> with extras.</param>
 		/// <param name="LangIso3">Lang iso3.</param>
-		public static async Task<Core.DAL.BetsManager.GetSportsCompletedEventArgs> GetOfflineEventsByChampTaskAsync(CancellationToken token, long[] championshipsIds, bool withExtras, string LangIso3)
+		public static async Task<GetSportsCompletedEventArgs> GetOfflineEventsByChampTaskAsync(CancellationToken token, long[] championshipsIds, bool withExtras, string LangIso3)
 		{
 			var t = Task.Factory.StartNew(() =>
 			{
@@ -191,76 +173,11 @@ namespace Core.BL.Managers
 		/// <param name="sportIds">Sport identifiers.</param>
 		/// <param name="withExtras">If set to <c>true</c> with extras.</param>
 		/// <param name="LangIso3">Lang iso3.</param>
-		public static async Task<Core.DAL.BetsManager.GetSportsCompletedEventArgs> GetOfflineEventsBySportTaskAsync(CancellationToken token, long[] sportIds, bool withExtras, string LangIso3)
+		public static async Task<GetSportsCompletedEventArgs> GetOfflineEventsBySportTaskAsync(CancellationToken token, long[] sportIds, bool withExtras, string LangIso3)
 		{
 			var t = Task.Factory.StartNew(() =>
 			{
 				return Core.DAL.BetsManager.GetOfflineEventsBySportTask(token, sportIds, withExtras, LangIso3);
-			}, token);
-			return await t;
-		}
-
-		/// <summary>
-		/// Gets the offline extras task async.
-		/// </summary>
-		/// <returns>The offline extras task async.</returns>
-		/// <param name="token">Token.</param>
-		/// <param name="eventsIds">Events identifiers.</param>
-		/// <param name="LangIso3">Lang iso3.</param>
-		public static async Task<Core.DAL.BetsManager.GetExtrasCompletedEventArgs> GetOfflineExtrasTaskAsync(CancellationToken token, long[] eventsIds, string LangIso3)
-		{
-			var t = Task.Factory.StartNew(() =>
-			{
-				return Core.DAL.BetsManager.GetOfflineExtrasTask(token, eventsIds, LangIso3);
-			}, token);
-			return await t;
-		}
-
-		/// <summary>
-		/// Gets the offline events with extras task async.
-		/// </summary>
-		/// <returns>The offline events with extras task async.</returns>
-		/// <param name="token">Token.</param>
-		/// <param name="expandedEventsIds">Expanded events identifiers.</param>
-		/// <param name="timeStamp">Time stamp.</param>
-		/// <param name="LangIso3">Lang iso3.</param>
-		public static async Task<BasePayloadCompletedEventArgs<SportType>> GetOfflineEventsWithExtrasTaskAsync(CancellationToken token, long[] expandedEventsIds, long timeStamp, string LangIso3)
-		{
-			var t = Task.Factory.StartNew(() =>
-			{
-				return Core.DAL.BetsManager.GetOfflineEventsWithExtrasTask(token, expandedEventsIds, timeStamp, LangIso3);
-			}, token);
-			return await t;
-		}
-
-		/// <summary>
-		/// Gets the offline events with extras by event task async.
-		/// </summary>
-		/// <returns>The offline events with extras by event task async.</returns>
-		/// <param name="token">Token.</param>
-		/// <param name="eventsIds">Events identifiers.</param>
-		/// <param name="timeStamp">Time stamp.</param>
-		/// <param name="LangIso3">Lang iso3.</param>
-		public static async Task<BasePayloadCompletedEventArgs<SportType>> GetOfflineEventsWithExtrasByEventTaskAsync(CancellationToken token, long[] eventsIds, long timeStamp, string LangIso3)
-		{
-			var t = Task.Factory.StartNew(() =>
-			{
-				return Core.DAL.BetsManager.GetOfflineEventsWithExtrasByEventTask(token, eventsIds, timeStamp, LangIso3);
-			}, token);
-			return await t;
-		}
-
-		/// <summary>
-		/// Gets the offline events task async.
-		/// </summary>
-		/// <returns>The offline events task async.</returns>
-		/// <param name="token">Token.</param>
-		/// <param name="LangIso3">Lang iso3.</param>
-		public static async Task<Core.DAL.BetsManager.GetSportsCompletedEventArgs> GetOfflineEventsTaskAsync(CancellationToken token, string LangIso3)
-		{
-			var t = Task.Factory.StartNew(() =>
-			{
-				return Core.DAL.BetsManager.GetOfflineEventsTask(token, LangIso3);
 			}, token);
 			return await t;
 		}

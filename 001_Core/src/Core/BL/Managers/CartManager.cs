@@ -1,7 +1,5 @@
-using Core.BL.BetsManagement;
 using Core.BL.HybridCart;
 using Core.DAL;
-using Core.DL.PersistentData;
 using System;
 using System.Collections.Generic;
 using System.Linq;

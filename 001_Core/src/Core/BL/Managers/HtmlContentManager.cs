@@ -7,7 +7,7 @@ namespace Core.BL.Managers
 {
     public static class HtmlContentManager
     {
-        public class GetHtmlContentCompletedEventArgs : Managers.BaseApiCallCompletedEventArgs
+        public class GetHtmlContentCompletedEventArgs : BaseApiCallCompletedEventArgs
         {
             private string html;
             private string title;

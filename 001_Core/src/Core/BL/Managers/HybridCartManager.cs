@@ -6,8 +6,6 @@ using System.Threading.Tasks;
 using Core.BL.HybridCart;
 using Core.DAL;
 using Core.DL;
-using Core.GUI.Events;
-using Core.GUI.Managers;
 
 namespace Core.BL.Managers
 {

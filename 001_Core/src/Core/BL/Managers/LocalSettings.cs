@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-using Core.CoreUtils;
+using Core.Utils;
 
 namespace Core.BL.Managers
 {

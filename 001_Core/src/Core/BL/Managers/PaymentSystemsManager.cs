@@ -3,7 +3,6 @@ using Core.DL;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Core.DTO.WebsocketResponse;
 using System.Threading;
 using System.Net.Http;
 using PaymentSystemsManagerDal = Core.DAL.PaymentSystemsManager;

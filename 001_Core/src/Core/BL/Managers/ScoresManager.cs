@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Core.DAL;
 using Core.DL;
-using Back_SportBook.ModelsView;
 
 namespace Core.BL.Managers
 {

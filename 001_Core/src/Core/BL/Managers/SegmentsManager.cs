@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.BL.InternetProvider.Providers.NewServices;
-using Core.BL.NewServices.Core;
-using Core.BL.Services;
 using Core.DL;
-using Core.DL.Models;
 
 namespace Core.BL.Managers
 {

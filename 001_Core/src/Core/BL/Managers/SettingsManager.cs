@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
-using Android.Preferences;
 
-using Core.BL.eEventses;
 using Core.BL.Managers;
-using Core.BL.Managers.RepositoryManager;
-using Core.BL.Messages;
 using Core.DAL;
 using Core.DL;
 using fastJSON;

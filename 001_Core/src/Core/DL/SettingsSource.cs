@@ -6,7 +6,7 @@ using Core.BL;
 
 namespace Core.DL
 {
-    class UserSettingsSource : BaseSource
+    class SettingsSource : BaseSource
     {
         /// <summary>
         /// The access token is optional; without it only md is sent.
