@@ -6,6 +6,23 @@ namespace Core.DAL
     public static class BaseParser
     {
         /// <summary>
+        /// The keys of the web socket envelope.
+        /// </summary>
+        public enum KnownAttributes
+        {
+            CorrelationId,
+            ServiceId,
+            Message,
+            TransactionData
+        }
+
+        public enum LogAttributes
+        {
+            No,
+            Yes
+        }
+
+        /// <summary>
         /// True only for an API error with code 17; a transport error with the same code, or a
         /// reply without an error, gives false.
         /// </summary>
@@ -20,7 +37,7 @@ namespace Core.DAL
             }
             return false;
         }
-        public static void CheckAttribute(object jsonValue, string jsonKey, Type expectedType, string nodeDescription)
+        public static void CheckAttribute(this object jsonValue, string jsonKey, Type expectedType, string nodeDescription = "")
         {
             // The node must already be a decoded JSON object; a null jsonValue fails on its
             // GetType call with a null reference instead of this message.
@@ -63,7 +80,7 @@ namespace Core.DAL
         /// Returns false for a null node, a missing key or a null value, and throws only when the
         /// node is not an object or the value has the wrong type.
         /// </summary>
-        public static bool HasOptionalAttribute(object jsonValue, string jsonKey, Type expectedType, string nodeDescription)
+        public static bool HasOptionalAttribute(this object jsonValue, string jsonKey, Type expectedType, string nodeDescription = "")
         {
             if (jsonValue != null)
             {

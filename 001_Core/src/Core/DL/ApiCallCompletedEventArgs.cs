@@ -20,6 +20,19 @@ namespace Core.DL
 
 		public APIActionCodes ApiAction { get { return _apiAction; } set { _apiAction = value; } }
 
+		/// <summary>
+		/// The HTTP status the call ended with.
+		/// </summary>
+		public System.Net.HttpStatusCode HttpStatus { get; set; }
+
+		/// <summary>
+		/// A call that failed in transport, with the HTTP status it got.
+		/// </summary>
+		public static ApiCallCompletedEventArgs New(System.Net.HttpStatusCode status)
+		{
+			return new ApiCallCompletedEventArgs(null, new CallError(CallError.ErrorTypes.Network, (long)NetworkErrorCodes.HttpError, null, status.ToString())) { HttpStatus = status };
+		}
+
 		public ApiCallCompletedEventArgs(Dictionary<string, object> reply, string url, APIActionCodes apiAction = APIActionCodes.NoAction) : base(null)
 		{
 			Reply = reply;

@@ -81,7 +81,7 @@ namespace Core.DL
                 }
                 // Starts from the shared CurrentIPIndex, so a server chosen by an earlier call is
                 // tried first.
-                CoreServer currentCoreServer = BaseSource.GetCoreIpServer(0, BaseSource.CoreIPs, ref BaseSource.CurrentIPIndex) as CoreServer;
+                CoreServer currentCoreServer = BaseSource.CyclicSourceSelector(0, BaseSource.CoreIPs, ref BaseSource.CurrentIPIndex) as CoreServer;
                 try
                 {
                     // If this wait is cancelled, the catch below still leads to the finally that
@@ -132,7 +132,7 @@ namespace Core.DL
                         i++;
                         // PlaceHolderUrl in the url is replaced by the text of the current server
                         // for each try.
-                        string requestUrl = url.Replace(BaseSource.PlaceHolderUrl, currentCoreServer.ToString());
+                        string requestUrl = url.Replace(BaseSource.SERVER_IP_TAG, currentCoreServer.ToString());
                         exceptionUrl = requestUrl;
                         try
                         {
@@ -144,7 +144,7 @@ namespace Core.DL
                                 // server.
                                 request_message.Content = content;
                             }
-                            var httpResponseMessage = await BaseSource.http_client.SendAsync(request_message, ctoken);
+                            var httpResponseMessage = await BaseSource.ae.SendAsync(request_message, ctoken);
                             using (httpResponseMessage)
                             {
                                 if (!httpResponseMessage.IsSuccessStatusCode)
@@ -155,24 +155,24 @@ namespace Core.DL
                                     lastError = new CallError(CallError.ErrorTypes.Network, 4L, requestUrl, httpResponseMessage.StatusCode.ToString(), login, password);
                                 }
                                 httpResponseMessage.EnsureSuccessStatusCode();
-                                source.CheckBalancingCode(httpResponseMessage);
+                                source._SetPrimaryAddress(httpResponseMessage);
                                 string str = await httpResponseMessage.Content.ReadAsStringAsync();
                                 string json = str;
-                                ApiCallCompletedEventArgs apiCallCompletedEventArgs = await source.ParseAndHandleCallResult(requestUrl, json, login, password);
+                                ApiCallCompletedEventArgs apiCallCompletedEventArgs = await ParseApiResponse(json, requestUrl, login, password);
                                 // API error 566 shows a modal notice and starts the API check. The
                                 // 10 ms wait on LockUnlockModalAlert lets only a call that gets
                                 // the lock show it. This method never releases that lock.
                                 bool flag6 = apiCallCompletedEventArgs.Error != null && apiCallCompletedEventArgs.Error.ErrorType == CallError.ErrorTypes.API && apiCallCompletedEventArgs.Error.Code == 566L;
                                 if (flag6)
                                 {
-                                    bool flag7 = BaseSource.ModalMessageAdded != null;
+                                    bool flag7 = BaseSource.MODAL_USER_MESSAGE_EVENT != null;
                                     if (flag7)
                                     {
                                         bool flag8 = BaseSource.LockUnlockModalAlert.Wait(10);
                                         if (flag8)
                                         {
-                                            BaseSource.ModalMessageAdded.Invoke(source, new ModalUserMessageEventArgs(null, apiCallCompletedEventArgs.Error.Message, false));
-                                            source.StartApiCheck();
+                                            BaseSource.MODAL_USER_MESSAGE_EVENT.Invoke(source, new ModalUserMessageEventArgs(null, apiCallCompletedEventArgs.Error.Message, false));
+                                            source.ApiCheckTask();
                                         }
                                     }
                                 }
@@ -192,14 +192,14 @@ namespace Core.DL
                                     {
                                         // SwitchToNextIp only moves the shared index for later
                                         // calls. This response is still returned right away.
-                                        currentCoreServer = BaseSource.GetCoreIpServer(i, BaseSource.CoreIPs, ref BaseSource.CurrentIPIndex) as CoreServer;
+                                        currentCoreServer = BaseSource.CyclicSourceSelector(i, BaseSource.CoreIPs, ref BaseSource.CurrentIPIndex) as CoreServer;
                                     }
                                     else if (apiAction == APIActionCodes.ReSelectSegment)
                                     {
                                         // This event is invoked without a null check and throws if
                                         // no handler is attached. The same holds for
                                         // ServerAvailabilityChanged below.
-                                        BaseSource.SegmentRecetCountChanged.Invoke(source, null);
+                                        BaseSource.adx.Invoke(source, null);
                                     }
                                 }
                                 result = apiCallCompletedEventArgs;
@@ -228,7 +228,7 @@ namespace Core.DL
                         // availability check below tests the server that just failed, not the next
                         // one.
                         CoreServer Ips = (CoreServer)currentCoreServer.Clone();
-                        currentCoreServer = BaseSource.GetCoreIpServer(i, BaseSource.CoreIPs, ref BaseSource.CurrentIPIndex) as CoreServer;
+                        currentCoreServer = BaseSource.CyclicSourceSelector(i, BaseSource.CoreIPs, ref BaseSource.CurrentIPIndex) as CoreServer;
                         // While untried servers remain, the call goes on to the next one without
                         // any availability check.
                         bool flag13 = i < BaseSource.CoreIPs.Count<CoreServer>();
@@ -256,7 +256,7 @@ namespace Core.DL
                         {
                             lastError2 = lastError;
                         }
-                        BaseSource.ServerAvailabilityChanged.Invoke(source, null);
+                        BaseSource.adv.Invoke(source, null);
                         result = new ApiCallCompletedEventArgs(null, lastError2, APIActionCodes.NoAction);
                         return result;
                     }
@@ -272,7 +272,7 @@ namespace Core.DL
                     {
                         lastError3 = lastError;
                     }
-                    BaseSource.ServerAvailabilityChanged.Invoke(source, null);
+                    BaseSource.adv.Invoke(source, null);
                     result = new ApiCallCompletedEventArgs(null, lastError3, APIActionCodes.NoAction);
                     return result;
                 }

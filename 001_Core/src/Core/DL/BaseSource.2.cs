@@ -34,20 +34,15 @@ namespace Core.DL
             }
             // Both server lists are reordered once at startup so clients with equal ratings spread
             // across servers.
-            coreServers = ShuffleIps(coreServers).Cast<CoreServer>().ToList();
-            webSocketServers = ShuffleIps(webSocketServers).Cast<CoreWebsocketServer>().ToList();
+            CoreServers = ShuffleIps(CoreServers).Cast<CoreServer>().ToList();
+            CoreWebsocketIPAddresses = ShuffleIps(CoreWebsocketIPAddresses).Cast<CoreWebsocketServer>().ToList();
 
-            // The flag is set only above API level 10; below that it keeps its default.
-            if (Android.OS.Build.VERSION.SdkInt > Android.OS.BuildVersionCodes.GingerbreadMr1)
-                isHoneycombOrLater = true;
 
-            // The handler goes through _me when the event fires, so it does not bind to an
-            // instance while the static constructor runs.
-            SegmentsManager.ActiveSegmentChangedEvent += segment => _me.SegmentsManager_ActiveSegmentChangedEvent(segment);
+            SegmentsManager.ActiveSegmentChangedEvent += OnSegmentChanged;
         }
         public static void EnableTorProxy(int port)
         {
-            lock (SyncObject)
+            lock (ade)
             {
                 if (torProxy != null)
                 {
@@ -62,19 +57,19 @@ namespace Core.DL
                 // later requests go through the new route.
                 torProxy = new WebProxy("socks5://localhost", port);
                 //делаем переинициализацию постоянного подключения
-                GetConnection(torProxy, false);
+                ResetProxy(torProxy, false);
             }
         }
 
         public static void DisableTorProxy()
         {
-            lock (SyncObject)
+            lock (ade)
             {
                 if (torProxy != null)
                 {
                     torProxy = null;
                     //делаем переинициализацию постоянного подключения
-                    GetConnection(torProxy, false);
+                    ResetProxy(torProxy, false);
                 }
             }
         }
@@ -88,7 +83,7 @@ namespace Core.DL
                 Random random = new Random((int)DateTime.Now.Ticks & 0xFFFF);
                 // Rating is the primary key, so higher-rated servers always come first; the random
                 // key only reorders servers with equal rating.
-                var servers = ips.OrderByDescending(s => s.Rating).ThenByDescending(s => random.Next()).ToList<CommonCoreServer>();
+                var servers = ips.OrderByDescending(s => s.Priority).ThenByDescending(s => random.Next()).ToList<CommonCoreServer>();
                 return servers;
             }
         }
@@ -107,15 +102,15 @@ namespace Core.DL
                 throw new InvalidDataException("Parameter UserAgent 'version' is mandatory");
             // All three user-agent fields change under the same lock as the proxy, so a rebuilt
             // connection never sees a half-updated agent.
-            lock (SyncObject)
+            lock (ade)
             {
                 userAgentFamily = family;
                 // The combined agent string has no separator, so family "A" with version "1.2"
                 // gives "A1.2".
-                userAgentStr = family + version;
+                adq = family + version;
                 userAgentVersion = version;
                 //при смене User Agent закрываем все установленные соединения, т.к. при одном открытом соединении можно передавать без User Agent
-                GetConnection(torProxy, false);
+                ResetProxy(torProxy, false);
             }
         }
 
@@ -123,7 +118,7 @@ namespace Core.DL
         {
             get
             {
-                return userAgentStr;
+                return adq;
             }
         }
 

@@ -19,64 +19,6 @@ namespace Core.DL
 
 	public partial class BaseSource
 	{
-		public async Task StartApiCheck()
-		{
-#if DEBUG
-			Logger.WriteLog(RKLogType.Information, HttpMessagesLogPrefix + "Auto API Url Recognition has been disabled for development purposes!");
-			return;
-#endif 
-
-			if (CoreWebsocketIPs.IsNullOrEmpty() || CanUseWebSocket && WebSocketManager.SocketType != WebSocketType.Unknown) return;
-
-
-			await Task.Run(() =>
-			{
-				bool bRetryWebSocket = false;
-				while (bRetryWebSocket || CoreWebsocketIPs.Any(a => a.HttpOnly == false) && CanUseWebSocket == false && CoreWebsocketIPs.Any(part => part.IsNullOrEmpty() == false))
-				{
-					bool bExecuted = false;
-
-					lock (ade)
-					{
-						CoreServer server = f(0, CoreWebsocketIPs, ref adi).With(srv => CoreWebsocketServer.GetFromHostString(out srv, srv.ToString()));
-
-						if (server is CoreWebsocketServer csServer)
-						{
-							// REST API calls from Framework (HttpMessages)
-							CoreWebsocketServer = csServer;
-							BaseSourceInitializer();
-
-							CoreWebsocketIPs = new[] { new CoreWebsocketServer { Host = @"www.sportsbook.example" }, new CoreWebsocketServer { Host = @"mirror.sportsbook.example" }, new CoreWebsocketServer { Host = @"203.0.113.6" } };
-
-							bExecuted = true;
-							bRetryWebSocket = false;
-						}
-					}
-
-					if (IsWindows == false && bExecuted && CanUseWebSocket == false)
-					{
-						bExecuted = InitializeWebSocket(WebSocketType.LiveBets);
-						bRetryWebSocket = !bExecuted;
-					}
-
-					if (bExecuted)
-					{
-						Logger.WriteLog(RKLogType.Information, HttpMessagesLogPrefix + "#AutoApiUrlRecognition %{1} was initialized successfully!", (bRetryWebSocket ? "BaseSource" : "WebSocketController"));
-					}
-				}
-			});
-		}
-
-		static Task<WebSocketMessageRawDataReceivedEventArgs> GetResult(string message, WebSocketType webSocketType)
-		{
-			var callback = new WebSocketCallback();
-			var task = callback.Task;
-			var ea = new WebSocketMessageRawDataReceivedEventArgs() { SocketType = webSocketType, Timestamp = (long)DateTime.UtcNow.TimeOfDay.TotalSeconds, Message = message };
-
-			callback.TrySetResult(ea);
-			return task;
-		}
-
 		#region private-static-methods
 		static void _OverrideAuthorizationHeader(HttpClient client)
 		{
@@ -255,7 +197,7 @@ namespace Core.DL
 				if (adk == null)
 				{
 					adm = 0;
-					adk = (CoreWebsocketServer)f(adm, CoreWebsocketIPs, ref adi);
+					adk = (CoreWebsocketServer)CyclicSourceSelector(adm, CoreWebsocketIPs, ref adi);
 				}
 			}
 
@@ -318,9 +260,9 @@ namespace Core.DL
 
 			if (e != WebSocketType.Unknown)
 			{
-				if (aq.ContainsKey(e))
+				if (WsReconnectionSeconds.ContainsKey(e))
 				{
-					aq[e] = 5;
+					WsReconnectionSeconds[e] = 5;
 				}
 			}
 

@@ -29,7 +29,7 @@ namespace Core.DL
                     if (adk == null)
                     {
                         adm = 0;
-                        adk = GetWebsocketIP(adm, CoreWebsocketIPs, ref adi);
+                        adk = (CoreWebsocketServer)CyclicSourceSelector(adm, CoreWebsocketIPs, ref adi);
                     }
                 }
 
@@ -37,15 +37,15 @@ namespace Core.DL
                 switch (SocketType)
                 {
                     case WebSocketType.LiveBets:
-                        Socket = new WebSocket(Address(SocketType, EventIds, SportIds), String.Empty, (List<KeyValuePair<string, string>>)null, (List<KeyValuePair<string, string>>)null, adq, "", WebSocketVersion.None, (System.Net.EndPoint)null);
+                        Socket = new WebSocket(_GetWebSocketUrl(SocketType, EventIds, SportIds), String.Empty, (List<KeyValuePair<string, string>>)null, (List<KeyValuePair<string, string>>)null, adq, "", WebSocketVersion.None, (System.Net.EndPoint)null);
                         LiveBetsWebSocketInstance = Socket;
                         break;
                     case WebSocketType.LineBets:
-                        Socket = new WebSocket(Address(SocketType, EventIds, SportIds), String.Empty, (List<KeyValuePair<string, string>>)null, (List<KeyValuePair<string, string>>)null, adq, "", WebSocketVersion.None, (System.Net.EndPoint)null);
+                        Socket = new WebSocket(_GetWebSocketUrl(SocketType, EventIds, SportIds), String.Empty, (List<KeyValuePair<string, string>>)null, (List<KeyValuePair<string, string>>)null, adq, "", WebSocketVersion.None, (System.Net.EndPoint)null);
                         LineBetsWebSocketInstance = Socket;
                         break;
                     case WebSocketType.LiveScores:
-                        Socket = new WebSocket(Address(SocketType, EventIds, SportIds), String.Empty, (List<KeyValuePair<string, string>>)null, (List<KeyValuePair<string, string>>)null, adq, "", WebSocketVersion.None, (System.Net.EndPoint)null);
+                        Socket = new WebSocket(_GetWebSocketUrl(SocketType, EventIds, SportIds), String.Empty, (List<KeyValuePair<string, string>>)null, (List<KeyValuePair<string, string>>)null, adq, "", WebSocketVersion.None, (System.Net.EndPoint)null);
                         LiveScoresWebSocketInstance = Socket;
                         break;
                 }
@@ -53,10 +53,10 @@ namespace Core.DL
                 // success.
                 if (Socket == null)
                     return true;
-                Socket.Opened += WsLiveLine_Opened;
+                Socket.Opened += _WebSocketOpenedHandler;
                 Socket.Error += LiveBetsWebSocketInstance_Error;
                 Socket.Closed += LiveBetsWebSocketInstance_Closed;
-                Socket.MessageReceived += onWsMessageReceived;
+                Socket.MessageReceived += WebsocketServerConnectedServerEventHandler;
                 // WebSocket4Net sends a ping every 10 seconds while the socket is open.
                 Socket.EnableAutoSendPing = true;
                 Socket.AutoSendPingInterval = 10;
@@ -120,10 +120,10 @@ namespace Core.DL
                 {
                     // Handlers are removed before Close so the Closed event raised by this
                     // deliberate close does not reach the shared closed handler.
-                    Socket.Opened -= WsLiveLine_Opened;
+                    Socket.Opened -= _WebSocketOpenedHandler;
                     Socket.Error -= LiveBetsWebSocketInstance_Error;
                     Socket.Closed -= LiveBetsWebSocketInstance_Closed;
-                    Socket.MessageReceived -= onWsMessageReceived;
+                    Socket.MessageReceived -= WebsocketServerConnectedServerEventHandler;
                     Socket.Close();
                     Socket.Dispose();
                 }
@@ -220,7 +220,7 @@ namespace Core.DL
                 // on, and switching off only clears the flag.
                 if (ax == value) return;
                 if (value)
-                    _setProxy(torProxy, true);
+                    ResetProxy(torProxy, true);
 
                 ax = value;
             }

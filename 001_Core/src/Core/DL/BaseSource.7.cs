@@ -40,18 +40,18 @@ namespace Core.DL {
 
             // These fallback lists are built from encrypted literals, so the plaintext addresses
             // exist only at runtime.
-            ay = new List<string> {
+            CoreIPAddresses = new List<string> {
                 configCihper.Decrypt("xlpk66vRAWqHgxvCu7S9wAVDJu1Bq5YzZHcEkszGAsnDbXZFdtsZBBc=")
             };
 
 #pragma warning disable IDE0028, GCS0035, GCS3023, CA1810
-            az = new List<CoreServer> {
+            CoreServers = new List<CoreServer> {
                 new CoreServer(configCihper.Decrypt("t8jzwEFw2R13vymi+Os="), null, null, 1, 0)
             };
 
             // Three entries share the same address, priority 1 and weight 0, so each
             // priority-based reconnect still resolves to that one endpoint.
-            ba = new List<CoreWebsocketServer> {
+            CoreWebsocketIPAddresses = new List<CoreWebsocketServer> {
                 new CoreWebsocketServer(configCihper.Decrypt("WCsgy1XW50T8uX72XjNkrvaYc0bLs8I="), null, null, 1, 0),
                 new CoreWebsocketServer(configCihper.Decrypt("WCsgy1XW50T8uX72XjNkrvaYc0bLs8I="), null, null, 1, 0),
                 new CoreWebsocketServer(configCihper.Decrypt("WCsgy1XW50T8uX72XjNkrvaYc0bLs8I="), null, null, 1, 0)
@@ -100,8 +100,8 @@ namespace Core.DL {
         /// until ApiClient exists.
         /// </summary>
         private static void OnSegmentChanged(Segment segment) {
-            if (ApiClient != null) {
-                ResetInactivityRange(ApiClient);
+            if (ae != null) {
+                _UpdateUserPrefsSegmentRequestHeaders(ae);
             }
         }
 
@@ -145,22 +145,22 @@ namespace Core.DL {
         /// start a second reconnect.
         /// </summary>
         private static async void ZLiveBetsTimedEvent(object a, ElapsedEventArgs e) {
-            WebsocketReceivedDataHandler(LiveBetsWebSocketInstance, WebSocketType.LiveBets);
+            ac(LiveBetsWebSocketInstance, WebSocketType.LiveBets);
             (a as System.Timers.Timer)!.Stop();
             // The counter is shared by the live bets and live scores handlers, so a reconnect on
             // either socket moves both to the next priority.
-            WebSocketReconnectionAttempts++;
-            currentLiveBetsWebsocket =
-                (CoreWebsocketServer)GetSourceByGivenPriority(WebSocketReconnectionAttempts, CoreWebsocketIPs, ref ZwebsocketpriorityArray)!;
+            adm++;
+            adk =
+                (CoreWebsocketServer)CyclicSourceSelector(adm, CoreWebsocketIPs, ref adi)!;
             InitializeWebSocket(WebSocketType.LiveBets, null, null);
         }
 
         private static async void ZLiveScoresTimedEvent(object a, ElapsedEventArgs e) {
-            WebsocketReceivedDataHandler(LiveScoresWebSocketInstance, WebSocketType.LiveScores);
+            ac(LiveScoresWebSocketInstance, WebSocketType.LiveScores);
             (a as System.Timers.Timer)!.Stop();
-            WebSocketReconnectionAttempts++;
-            currentLiveBetsWebsocket =
-                (CoreWebsocketServer)GetSourceByGivenPriority(WebSocketReconnectionAttempts, CoreWebsocketIPs, ref ZwebsocketpriorityArray)!;
+            adm++;
+            adk =
+                (CoreWebsocketServer)CyclicSourceSelector(adm, CoreWebsocketIPs, ref adi)!;
             InitializeWebSocket(WebSocketType.LiveScores, null, null);
         }
 

@@ -21,7 +21,7 @@ namespace Core.DL
 		/// Refreshes the server lists via the API, falling back to the built-in source addresses; a
 		/// call made while another refresh is running returns at once.
 		/// </summary>
-		private async Task GetSources_Http(CancellationToken cancellationToken)
+		public async Task GetSources(CancellationToken cancellationToken)
 		{
 			try
 			{
@@ -63,7 +63,7 @@ namespace Core.DL
 						{
 							client.DefaultRequestHeaders.UserAgent.Add(new ProductInfoHeaderValue(new ProductHeaderValue(UserAgent)));
 
-							foreach (var source in Shuffle(CoreSources.ToList()))
+							foreach (var source in ShuffleList(CoreSources.ToList()))
 							{
 								var sources = await GetSources_StringFromUrl(source, client, cancellationToken);
 								if (sources != null)
@@ -79,7 +79,7 @@ namespace Core.DL
 					// Raised with a null sender and null arguments; handlers must not rely on
 					// either.
 					if (gettingSourcesIsSuccessed)
-						SourcesUpdated?.Invoke(null, null);
+						adw?.Invoke(null, null);
 				}
 				catch (Exception)
 				{

@@ -58,7 +58,7 @@ namespace Core.DL
       }
       finally
       {
-        ModalUserMessage?.Invoke(this, new ModalUserMessageEventArgs(null, null, true));
+        MODAL_USER_MESSAGE_EVENT?.Invoke(this, new ModalUserMessageEventArgs(null, null, true));
 
         // Released on every exit path, so a caller must have taken ApiCheckSemaphore before
         // starting this task, or the count will grow.
@@ -103,7 +103,7 @@ namespace Core.DL
       {
         // The counter is pre-incremented on every rotation. CurrentWebsocketServerIndex is passed
         // by ref, so the rotation can move it to the next server.
-        CurrentWebsocketServer = (CoreWebsocketServer)RotateWebsocketServer(++CorrectCoreWebsocketServerIP, CoreWebsocketIPs, ref CurrentWebsocketServerIndex);
+        adk = (CoreWebsocketServer)CyclicSourceSelector(++adm, CoreWebsocketIPs, ref adi);
       }
     }
 
@@ -111,13 +111,13 @@ namespace Core.DL
     {
       if (CanUseWebSocket)
       {
-        CorrectWebSocketReconnectionTry.Invoke(websocketInstance, GetWebsocketType(websocketInstance));
+        ac.Invoke(websocketInstance, GetWebSocketTypebyInstance(websocketInstance));
       }
     }
     
     protected internal static async Task ReconnectWebSocketAsync(WebSocket4Net.WebSocket websocket)
     {
-      var wsType = GetWebsocketType(websocket);
+      var wsType = GetWebSocketTypebyInstance(websocket);
       try
       {
         if (CanUseWebSocket)
@@ -127,7 +127,7 @@ namespace Core.DL
             case WebSocketType.LiveBets:
               {
                 LiveBetsWsMessageReceived = false;
-                LiveBetsWsReconnectTimer.Stop();
+                an.Stop();
                 break;
               }
             case WebSocketType.LineBets:
@@ -138,7 +138,7 @@ namespace Core.DL
             case WebSocketType.LiveScores:
               {
                 LineBetsWsMessageReceived = false;
-                LiveScoresWsReconnectTimer.Stop();
+                ap.Stop();
                 break;
               }
             case WebSocketType.Unknown:
@@ -192,25 +192,25 @@ namespace Core.DL
           {
             LiveBetsWsMessageReceived = true;
             var wsData = await ParseWebSocketDataAsync((wsccsArgs as WebSocket4Net.MessageReceivedEventArgs).Message, WebSocketType.LiveBets);
-            WebSocketMessageRawDataReceived.Invoke(sender, wsData);
+            ab.Invoke(sender, wsData);
             // Restarting the timer on each message pushes back the live-bets reconnect timeout.
             // The line-bets branch has no such timer.
-            LiveBetsWsReconnectTimer.Stop();
-            LiveBetsWsReconnectTimer.Start();
+            an.Stop();
+            an.Start();
           }
           else if (sender == (object)LiveScoresWebSocketInstance)
           {
             LiveScoresWsMessageReceived = true;
             var wsData = await ParseWebSocketDataAsync((wsccsArgs as WebSocket4Net.MessageReceivedEventArgs).Message, WebSocketType.LiveScores);
-            WebSocketMessageRawDataReceived.Invoke(sender, wsData);
-            LiveScoresWsReconnectTimer.Stop();
-            LiveScoresWsReconnectTimer.Start();
+            ab.Invoke(sender, wsData);
+            ap.Stop();
+            ap.Start();
           }
           else if (sender == (object)LineBetsWebSocketInstance)
           {
             LineBetsWsMessageReceived = true;
             var wsData = await ParseWebSocketDataAsync((wsccsArgs as WebSocket4Net.MessageReceivedEventArgs).Message, WebSocketType.LineBets);
-            WebSocketMessageRawDataReceived.Invoke(sender, wsData);
+            ab.Invoke(sender, wsData);
           }
         }
         catch (OperationCanceledException)

@@ -34,7 +34,7 @@ namespace Core.DL
 		/// Правила форматирования чисел
 		/// <para>Десятичная запятая</para>
 		/// </summary>
-		public static readonly NumberFormatInfo DOUBLE_FORMAT;
+		public static readonly NumberFormatInfo DOUBLE_FORMAT = new NumberFormatInfo();
 
 		private static readonly string ConfigValueA;
 		private static readonly string ConfigValueB;
@@ -48,7 +48,7 @@ namespace Core.DL
 		/// <summary>
 		/// Событие для запроса отображения одного (модального, поэтому без указателя на другое (предыдущее) сообщение) окна коммуникации с пользователем
 		/// </summary>
-		private static ModalUserMessageEventHandler MODAL_USER_MESSAGE_EVENT;
+		private static ModalUserMessageEventHandler MODAL_USER_MESSAGE_EVENT = IgnoreModalUserMessage;
 		/// <summary>
 		/// Признак доступности выполнения запроса
 		/// </summary>
@@ -64,7 +64,7 @@ namespace Core.DL
 		protected static string TestString;
 		private const int REQ_TYPE_ANY = 3;
 
-		private static readonly object ServerLocker = new object();
+		private static readonly object ade = new object();
 		private static SemaphoreSlim IpSemaphore = new SemaphoreSlim(0, 1);
 		private static SemaphoreSlim IpWsSemaphore = new SemaphoreSlim(0, 1);
 		private static int ConnectCompletedCounter = 0;
@@ -128,21 +128,21 @@ namespace Core.DL
 		/// <summary>
 		/// Обработчик сообщений WS
 		/// </summary>
-		private static WebSocketMessageReceivedEventHandler ReceivedMessageHandlers;
+		private static WebSocketMessageReceivedEventHandler ab = IgnoreRawDataReceived;
 		/// <summary>
 		/// Обработчик коннекта WS
 		/// </summary>
-		private static WebSocketEventHandler ConnectHandlers;
+		private static WebSocketEventHandler ad = IgnoreWebSocketTypeA;
 		/// <summary>
 		/// Обработчик дисконнекта WS
 		/// </summary>
-		private static WebSocketEventHandler DisconnectHandlers;
+		private static WebSocketEventHandler ac = IgnoreWebSocketTypeB;
 
 		/// <summary>
 		/// HTTP-клиент для запросов к серверам.
 		/// </summary>
-		private static HttpClient _httpClient;
-		private static HttpClientHandler httpClientHandler;
+		private static HttpClient ae;
+		private static HttpClientHandler af;
 
 		/// <summary>
 		/// Token identifying user session
@@ -152,7 +152,7 @@ namespace Core.DL
 		/// <summary>
 		/// CUD EventHandler, implenchted from CUD
 		/// </summary>
-		private static EventHandler<CudEventArgs> OnCudEvent;
+		private static EventHandler<CudEventArgs> ah = IgnoreCud;
 
 		/// <summary>
 		/// CUD flag determines whether it is in service or not
@@ -610,10 +610,10 @@ namespace Core.DL
 				return _webProxy;
 			}
 			set {
-				lock (ServerLocker) {
+				lock (ade) {
 					if (_webProxy != value) {
 						_webProxy = value;
-						ResetHttpClient(torProxy, false);
+						ResetProxy(torProxy, false);
 					}
 				}
 			}

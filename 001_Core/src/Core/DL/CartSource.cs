@@ -13,6 +13,23 @@ namespace Core.DL
     /// </summary>
     public class CartSource : BaseSource
     {
+        private const string ACCESS_TOKEN_PARAM = "access_token";
+        private const string ID_PARAM = "id";
+        private const string POS_PARAM = "pos";
+        private const string COEFF_PARAM = "coeff";
+        private const string SUM_PARAM = "sum";
+        private const string TS_PARAM = "timestamp";
+        private const string LINKED_VALUE_PARAM = "linkv";
+        private const string CLEAR_CART_PARAM = "clear_cart";
+        private const string CHECKOUT_ID_PARAM = "ids";
+        private const string ITEMS_PARAM = "items";
+        private const string ITEM_ID_PARAM = "item[";
+        private const string COEF_ID_PARAM = "coef[";
+        private const string BONUS_ID_PARAM = "bonus[";
+        private const string SYS_SUM_ID_PARAM = "sys_sum[";
+        private const string KOEF_ID_PARAM = "koef[";
+        private const string ARRAY_PARAM_SUFFIX = "]";
+
         /// <summary>
         /// The request type is ignored; any request marks the source unavailable.
         /// </summary>

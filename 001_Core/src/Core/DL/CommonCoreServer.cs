@@ -22,6 +22,23 @@ namespace Core.DL
 
 		public virtual long DefaultPort { get { return 443; } }
 		public virtual string DefaultScheme { get { return "https"; } }
+
+		public enum Availabiltity
+		{
+			Available,
+			NotAvailable
+		}
+
+		/// <summary>
+		/// The endpoint: host and port.
+		/// </summary>
+		public string Id { get { return ToString(); } }
+
+		/// <summary>
+		/// Scheme, host and port, e.g. "https://host:443".
+		/// </summary>
+		public string BaseUrl { get { return (string.IsNullOrEmpty(Scheme) ? DefaultScheme : Scheme) + "://" + ToString(); } }
+
 		/// <summary>
 		/// Integer division groups priorities by hundreds, e.g. 250 and 299 both give group 2, and
 		/// -50 gives 0.

@@ -86,7 +86,7 @@ namespace Core.DL
                         p.AddRange(currentCart.Items.Where(item => item.Bonus > 0).Select(item => new KeyValuePair<string, string>(string.Format("bonusValue[{0}]", item.Key), "bet")));
                         break;
                     case HybridCart.BetType.EXPRESS:
-                    case HybridCart.BetType.EXPRESS_SYSTEM:
+                    case HybridCart.BetType.SYSTEM:
                         // Accumulator and system bets share this branch; a system's coefficient is
                         // sent only when its sum is sent, keeping system[...] and systemCoeff[...]
                         // aligned by Id.

@@ -65,6 +65,15 @@ namespace Core.Utils
 			return true;
 		}
 
+		/// <summary>
+		/// The MD5 hash of a text's UTF-8 bytes, as lower-case hex.
+		/// </summary>
+		public static string GetMd5Hash(System.Security.Cryptography.MD5 md5Hash, string input)
+		{
+			byte[] data = md5Hash.ComputeHash(System.Text.Encoding.UTF8.GetBytes(input));
+			return Convert.ToHexString(data).ToLowerInvariant();
+		}
+
 		public static string TimeSpanToString(TimeSpan span, string format)
 		{
 			return string.Format(format, span.Hours.ToString(":|KU1t,=~,AL7-BQ|Z3`]Wr,3n`2sMv"), span.Minutes.ToString(":|KU1t,=~,AL7-BQ|Z3`]Wr,3n`2sMv"), span.Seconds.ToString(":|KU1t,=~,AL7-BQ|Z3`]Wr,3n`2sMv"));
