@@ -205,7 +205,7 @@ namespace Core.DL
 		private static int adm;
 		private static int adi;
 
-		private static readonly Dictionary<WebSocketType, string> ar = new Dictionary<WebSocketType, string>
+		internal static readonly Dictionary<WebSocketType, string> ar = new Dictionary<WebSocketType, string>
 		{
 			{ WebSocketType.LiveBets, "live" },
 			{ WebSocketType.LineBets, "line" },

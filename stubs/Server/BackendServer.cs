@@ -1,0 +1,272 @@
+// Stand-in for the betting backend: ASP.NET Core on 127.0.0.1. It speaks what the app's DL sources send
+// (GET with a query, POST form-urlencoded or multipart under /d/<path>), answers in the envelope
+// {"Success":..,"Value":..,"ActionCode":..}, and pushes web socket messages. Its state is in memory,
+// loaded from one data file (see State).
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Core.DL;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Features;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
+
+namespace Server
+{
+	public sealed partial class BackendServer : IAsyncDisposable
+	{
+		/// <summary>
+		/// The base of every API path, as the app's BaseSource writes it.
+		/// </summary>
+		private const string ApiPrefix = "/d";
+
+		/// <summary>
+		/// Formats the app appends to a URL from its hidden string table (language, modify date). Their
+		/// text is hidden, so the app sends the keys' digits; they are read here under the same digits,
+		/// and dropped.
+		/// </summary>
+		private static readonly string[] HiddenUrlFragments = { global::i.a(17122), global::i.a(17131), global::i.a(17101), global::i.a(17109) };
+
+		private readonly WebApplication _app;
+		private readonly Dictionary<string, Func<ApiRequest, Task<object>>> _routes = new Dictionary<string, Func<ApiRequest, Task<object>>>();
+		private readonly ConcurrentDictionary<WebSocketType, ConcurrentDictionary<WebSocket, SemaphoreSlim>> _sockets = new ConcurrentDictionary<WebSocketType, ConcurrentDictionary<WebSocket, SemaphoreSlim>>();
+		private long _messageCounter;
+
+		public State State { get; }
+
+		public int Port { get; private set; }
+
+		/// <summary>
+		/// The address to reach the server at, e.g. "http://127.0.0.1:5000".
+		/// </summary>
+		public string Address
+		{
+			get { return "http://127.0.0.1:" + Port; }
+		}
+
+		private BackendServer(State state, int port)
+		{
+			State = state;
+			var builder = WebApplication.CreateBuilder();
+			builder.Logging.ClearProviders();
+			builder.WebHost.UseKestrel(options => options.Listen(IPAddress.Loopback, port));
+			_app = builder.Build();
+			_app.UseWebSockets();
+			_app.Run(HandleAsync);
+			RegisterRoutes();
+		}
+
+		public static async Task<BackendServer> StartAsync(int port, string dataFile)
+		{
+			var server = new BackendServer(State.Load(dataFile), port);
+			await server._app.StartAsync();
+			var address = server._app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
+			server.Port = new Uri(address).Port;
+			return server;
+		}
+
+		public Task WaitForShutdownAsync()
+		{
+			return _app.WaitForShutdownAsync();
+		}
+
+		public async ValueTask DisposeAsync()
+		{
+			await _app.StopAsync();
+			await _app.DisposeAsync();
+		}
+
+		/// <summary>
+		/// Registers a handler under the path of one of the app's request templates (its part before '?').
+		/// </summary>
+		private void Route(string template, Func<ApiRequest, Task<object>> handler)
+		{
+			_routes[PathOf(template)] = handler;
+		}
+
+		private void Route(string template, Func<ApiRequest, object> handler)
+		{
+			Route(template, request => Task.FromResult(handler(request)));
+		}
+
+		private static string PathOf(string template)
+		{
+			string path = template;
+			if (path.StartsWith(BaseSource.BASE_URL, StringComparison.Ordinal))
+			{
+				path = path.Substring(BaseSource.BASE_URL.Length);
+			}
+			int end = path.IndexOfAny(new[] { '?', '&' });
+			return end < 0 ? path : path.Substring(0, end);
+		}
+
+		private async Task HandleAsync(HttpContext context)
+		{
+			if (context.WebSockets.IsWebSocketRequest)
+			{
+				await AcceptWebSocketAsync(context);
+				return;
+			}
+
+			string target = context.Features.Get<IHttpRequestFeature>().RawTarget;
+			if (!target.StartsWith(ApiPrefix + "/", StringComparison.Ordinal))
+			{
+				context.Response.StatusCode = 404;
+				return;
+			}
+			var request = await ApiRequest.ReadAsync(context, target.Substring(ApiPrefix.Length), HiddenUrlFragments);
+			if (request.Path == RawSourcesPath)
+			{
+				await context.Response.WriteAsync(EncryptedSources());
+				return;
+			}
+			if (!_routes.TryGetValue(request.Path, out var handler))
+			{
+				context.Response.StatusCode = 404;
+				return;
+			}
+			object reply;
+			try
+			{
+				reply = await handler(request);
+			}
+			catch (ApiException ex)
+			{
+				reply = Fail(ex.Code, ex.Message, ex.Action);
+			}
+			context.Response.ContentType = "application/json";
+			await context.Response.WriteAsync(JsonConvert.SerializeObject(reply));
+		}
+
+		/// <summary>
+		/// A successful reply carrying its value.
+		/// </summary>
+		public static object Ok(object value)
+		{
+			return new Dictionary<string, object> { { "Success", true }, { "Value", value ?? new Dictionary<string, object>() }, { "ActionCode", 0 } };
+		}
+
+		/// <summary>
+		/// A failed reply: the error code and its description, with the action the client is to take.
+		/// </summary>
+		public static object Fail(long code, string description, int action = 0)
+		{
+			return new Dictionary<string, object>
+			{
+				{ "Success", false },
+				{ "Value", new Dictionary<string, object> { { "ErrorCode", code }, { "Description", description } } },
+				{ "ActionCode", action }
+			};
+		}
+
+		#region Web sockets
+
+		private async Task AcceptWebSocketAsync(HttpContext context)
+		{
+			string path = context.Request.Path.Value.Trim('/');
+			var type = BaseSource.ar.Where(p => path.StartsWith(p.Value, StringComparison.Ordinal)).Select(p => p.Key).FirstOrDefault();
+			if (type == WebSocketType.Unknown)
+			{
+				context.Response.StatusCode = 404;
+				return;
+			}
+			using (var socket = await context.WebSockets.AcceptWebSocketAsync())
+			{
+				var sockets = _sockets.GetOrAdd(type, t => new ConcurrentDictionary<WebSocket, SemaphoreSlim>());
+				sockets[socket] = new SemaphoreSlim(1, 1);
+				var buffer = new byte[1024];
+				try
+				{
+					while (socket.State == WebSocketState.Open)
+					{
+						var received = await socket.ReceiveAsync(buffer, CancellationToken.None);
+						if (received.MessageType == WebSocketMessageType.Close)
+						{
+							await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);
+						}
+					}
+				}
+				catch (WebSocketException)
+				{
+				}
+				finally
+				{
+					sockets.TryRemove(socket, out _);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Sends one message to every socket of a feed: {CorrelationId, ServiceId, Message, TransactionData},
+		/// with the modify date as the correlation id and a running counter as the service id.
+		/// </summary>
+		public async Task PushAsync(WebSocketType type, WebSocketMessageRawDataReceivedEventArgs.WebSocketMessageType messageType, object transactionData)
+		{
+			long counter = Interlocked.Increment(ref _messageCounter);
+			var message = new Dictionary<string, object>
+			{
+				{ BaseParserKeys.CorrelationId, State.ModifyDate },
+				{ BaseParserKeys.ServiceId, counter },
+				{ BaseParserKeys.Message, (long)messageType },
+				{ BaseParserKeys.TransactionData, transactionData }
+			};
+			var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(message));
+			if (!_sockets.TryGetValue(type, out var sockets))
+			{
+				return;
+			}
+			foreach (var pair in sockets)
+			{
+				await pair.Value.WaitAsync();
+				try
+				{
+					await pair.Key.SendAsync(bytes, WebSocketMessageType.Text, true, CancellationToken.None);
+				}
+				catch (WebSocketException)
+				{
+				}
+				finally
+				{
+					pair.Value.Release();
+				}
+			}
+		}
+
+		private static class BaseParserKeys
+		{
+			public static readonly string CorrelationId = Core.DAL.BaseParser.KnownAttributes.CorrelationId.ToString();
+			public static readonly string ServiceId = Core.DAL.BaseParser.KnownAttributes.ServiceId.ToString();
+			public static readonly string Message = Core.DAL.BaseParser.KnownAttributes.Message.ToString();
+			public static readonly string TransactionData = Core.DAL.BaseParser.KnownAttributes.TransactionData.ToString();
+		}
+
+		#endregion
+	}
+
+	/// <summary>
+	/// An API error the handler answers with: the error code, its description and the client's action.
+	/// </summary>
+	public sealed class ApiException : Exception
+	{
+		public long Code { get; }
+		public int Action { get; }
+
+		public ApiException(long code, string description, int action = 0) : base(description)
+		{
+			Code = code;
+			Action = action;
+		}
+	}
+}
