@@ -225,6 +225,13 @@ namespace Core.BL
 			}
 		}
 
+		/// <summary>
+		/// Empty details for a signed-out manager: no countries and no document types.
+		/// </summary>
+		public AccountDetails() : this(null, null)
+		{
+		}
+
 		public string FullName {
 			// Empty parts leave double spaces, e.g. "Ann  Lee" when SecondName is null.
 			get { return string.Format("{0} {1} {2}", FirstName, SecondName, LastName); }

@@ -14,32 +14,13 @@ namespace Core.DAL
   public partial class AuthorizationManager
   {
     /// <summary>
-    /// Wraps the callback-based API call in a task. The completion source is set exactly once, from
-    /// the callback, so the task only finishes when the call reports back.
+    /// Sends the login through the authorization source and parses the reply; the task finishes
+    /// when the call reports back.
     /// </summary>
     public async static Task<GetTokenCompletedEventArgs> GetTokenTaskAsync(CancellationToken token, string sLogin, string sPassword, string sDeviceId, int lastShowAuthFrameCode = 0)
     {
-      GetTokenCompletedEventArgs args;
-      TaskCompletionSource<GetTokenCompletedEventArgs> tcs = new TaskCompletionSource<GetTokenCompletedEventArgs>();
-      Dictionary<string, string> dict = new Dictionary<string, string>();
-      dict.Add(@"login", sLogin);
-      dict.Add(@"password", sPassword);
-      dict.Add(@"device", sDeviceId);
-      dict.Add(@"curVersion", XamarinAppSettingsManager.CUR_VERSION);
-
-      // The frame code is sent only when positive; zero, the default, leaves it out of the
-      // request.
-      if (lastShowAuthFrameCode > 0)
-        dict.Add(@"lastShowAuthFrameCode", lastShowAuthFrameCode.ToString());
-
-      new ApiCallTask(token, @"RestAuthorization/Token/Get", dict, null, null, null,
-        null, false,
-        delegate (object sender, ApiCallCompletedEventArgs e)
-        {
-          tcs.SetResult(args = Instance.ParseGetToken(e));
-        }).Execute();
-
-      return await tcs.Task;
+      ApiCallCompletedEventArgs e = await _me._as.GetTokenTask(token, sLogin, sPassword, sDeviceId, lastShowAuthFrameCode);
+      return _me.ParseGetToken(e);
     }
 
     /// <summary>
@@ -183,7 +164,7 @@ namespace Core.DAL
 
           // General settings are refreshed on every successful token reply, even when no user
           // settings block came back.
-          SettingsManager.UpdateGeneralSettings(SettingsManager.ParseUserSettings(e.Reply));
+          Core.BL.Managers.SettingsManager.UpdateGeneralSettings(SettingsManager.ParseUserSettings(e.Reply));
         }
         else if (e.Reply != null)
         {
@@ -257,67 +238,20 @@ namespace Core.DAL
 
     public async static Task<RenewTokenCompletedEventArgs> RenewTokenTaskAsync(CancellationToken token, string sOldToken)
     {
-      RenewTokenCompletedEventArgs args;
-
-      TaskCompletionSource<RenewTokenCompletedEventArgs> tcs = new TaskCompletionSource<RenewTokenCompletedEventArgs>();
-
-      Dictionary<string, string> dict = new Dictionary<string, string>();
-      dict.Add(@"oldToken", sOldToken);
-
-      new ApiCallTask(token, @"RestAuthorization/Token/Renew", dict, null, null, null,
-        null, false,
-        delegate (object sender, ApiCallCompletedEventArgs e)
-        {
-          tcs.SetResult(args = Instance.ParseRenewToken(e));
-        }).Execute();
-
-      return await tcs.Task;
+      ApiCallCompletedEventArgs e = await _me._as.RenewTokenTask(token, sOldToken);
+      return _me.ParseRenewToken(e);
     }
 
     public async static Task<RenewTokenWithInfoCompletedEventArgs> RenewTokenWithInfoTaskAsync(CancellationToken token, string sOldToken, string LangIso3)
     {
-      RenewTokenWithInfoCompletedEventArgs args;
-
-      TaskCompletionSource<RenewTokenWithInfoCompletedEventArgs> tcs = new TaskCompletionSource<RenewTokenWithInfoCompletedEventArgs>();
-
-      Dictionary<string, string> dict = new Dictionary<string, string>();
-      dict.Add(@"oldToken", sOldToken);
-      dict.Add(@"lang", LangIso3);
-
-      new ApiCallTask(token, @"RestAuthorization/Token/RenewWithInfo", dict, null, null, null,
-        null, false,
-        delegate (object sender, ApiCallCompletedEventArgs e)
-        {
-          tcs.SetResult(args = Instance.ParseRenewTokenWithInfo(e));
-        }).Execute();
-
-      return await tcs.Task;
+      ApiCallCompletedEventArgs e = await _me._as.RenewTokenWithInfoTaskAsync(token, sOldToken, LangIso3);
+      return _me.ParseRenewTokenWithInfo(e);
     }
 
     public async static Task<GetAccountInfoCompletedEventArgs> GetAccountInfoTaskAsync(CancellationToken token, string sOldToken, string LangIso3, bool forced = false)
     {
-      GetAccountInfoCompletedEventArgs args;
-
-      TaskCompletionSource<GetAccountInfoCompletedEventArgs> tcs = new TaskCompletionSource<GetAccountInfoCompletedEventArgs>();
-
-      Dictionary<string, string> dict = new Dictionary<string, string>();
-      dict.Add(@"oldToken", sOldToken);
-      dict.Add(@"lang", LangIso3);
-
-      // The forced flag is sent only when set; when false it is omitted rather than sent as false.
-      if (forced == true)
-      {
-        dict.Add(@"forced", @"True");
-      }
-
-      new ApiCallTask(token, @"AccountInfo/Detailed/Get", dict, null, null, null,
-        null, false,
-        delegate (object sender, ApiCallCompletedEventArgs e)
-        {
-          tcs.SetResult(args = Instance.ParseGetAccountInfoDetailed(e));
-        }).Execute();
-
-      return await tcs.Task;
+      ApiCallCompletedEventArgs e = await _me._as.GetAccountInfoTask(token, sOldToken, LangIso3, forced);
+      return _me.ParseGetAccountInfoDetailed(e);
     }
 
     AuthToken ParseToken(object node)

@@ -202,7 +202,7 @@ namespace Core.DAL
 
             try
             {
-                apiRes = await ApiManager.GetInstance().CallCheckTranslationAvailableTaskAsync(token,
+                apiRes = await _me._as.CheckTranslationAvailable(token,
                     sOldToken, idTranslation, idEvent, LangIso3);
             }
             catch (Exception ex)
@@ -212,7 +212,7 @@ namespace Core.DAL
             }
 
             // Also runs after a caught exception, with apiRes still null.
-            Core.BL.Managers.AuthorizationManager.CheckTranslationAvailableCompletedEventArgs args = ParseCheckTranslationAvailableCompleted(apiRes);
+            Core.BL.Managers.AuthorizationManager.CheckTranslationAvailableCompletedEventArgs args = _me.ParseCheckTranslationAvailableCompleted(apiRes);
 
             return args;
         }
@@ -226,8 +226,8 @@ namespace Core.DAL
 
             try
             {
-                apiRes = await ApiManager.GetInstance().CallCheckTranslationProcessTaskAsync(token,
-                    sOldToken, idEvent, idTranslation, watchStatus, key, hash, LangIso3);
+                apiRes = await _me._as.CheckTranslationProcess(token,
+                    sOldToken, idEvent, idTranslation, (long)watchStatus, key, hash, LangIso3);
             }
             catch (Exception ex)
             {
@@ -237,7 +237,7 @@ namespace Core.DAL
                 apiRes = null;
             }
 
-            Core.BL.Managers.AuthorizationManager.CheckTranslationProcessCompletedEventArgs args = ParseCheckTranslationProcessCompletedCompleted(apiRes);
+            Core.BL.Managers.AuthorizationManager.CheckTranslationProcessCompletedEventArgs args = _me.ParseCheckTranslationProcessCompleted(apiRes);
 
             return args;
         }
@@ -249,7 +249,7 @@ namespace Core.DAL
 
             try
             {
-                apiRes = await ApiManager.GetInstance().CallGetAccountDocsDetailsTaskAsync(token, sOldToken, LangIso3);
+                apiRes = await _me._as.GetAccountDocsDetailsTask(token, sOldToken, LangIso3);
             }
             catch (Exception ex)
             {
@@ -270,11 +270,11 @@ namespace Core.DAL
                 AccountDetails accountDetails, string psw, string LangIso3)
         {
             // Unlike the methods above, exceptions from the call are not caught here and reach the
-            // caller; the cancellation token is not passed on.
-            ApiCallCompletedEventArgs apiRes = await ApiManager.GetInstance().CallSendAccountDetailsTaskAsync(sOldToken, 
+            // caller.
+            ApiCallCompletedEventArgs apiRes = await _me._as.SendAccountDetailsTask(token, sOldToken, 
                 accountDetails, psw, LangIso3);
 
-            Core.BL.Managers.AuthorizationManager.SendAccountDetailsCompletedEventArgs args = ParseSendAccountDetailsCompleted(apiRes);
+            Core.BL.Managers.AuthorizationManager.SendAccountDetailsCompletedEventArgs args = _me.ParseSendAccountDetailsCompleted(apiRes);
 
             return args;
         }
@@ -284,7 +284,7 @@ namespace Core.DAL
                 AccountDocsDetails accountDocsDetails, List<string> lst, string psw, string LangIso3)
         {
             // Exceptions from the call propagate to the caller instead of being logged.
-            ApiCallCompletedEventArgs apiRes = await ApiManager.GetInstance().CallSendAccountDocsDetailsTaskAsync(token, sOldToken, 
+            ApiCallCompletedEventArgs apiRes = await _me._as.SendAccountDocsDetailsTask(token, sOldToken, 
                 accountDocsDetails, lst, psw, LangIso3);
 
             Core.BL.Managers.AuthorizationManager.SendAccountDocsDetailsCompletedEventArgs args = new AuthorizationManager().ParseSendAccountDocsDetailsCompleted(apiRes);
@@ -300,10 +300,10 @@ namespace Core.DAL
             SendAccountDetailseTaskAsync(CancellationToken token, string sOldToken, string CurrentPassword,
                 string NewPassword, AccountDetails AccountDetails, string LangIso3)
         {
-            ApiCallCompletedEventArgs apiRes = await ApiManager.GetInstance().CallSendAccountDetailseTaskAsync(token, sOldToken,
+            ApiCallCompletedEventArgs apiRes = await _me._as.SendAccountDetailsTask(token, sOldToken,
                 CurrentPassword, NewPassword, AccountDetails, LangIso3);
 
-            Core.BL.Managers.AuthorizationManager.SendAccountDetailsCompletedEventArgs args = ParseSendAccountDetailsCompleted(apiRes);
+            Core.BL.Managers.AuthorizationManager.SendAccountDetailsCompletedEventArgs args = _me.ParseSendAccountDetailsCompleted(apiRes);
 
             return args;
         }

@@ -69,11 +69,10 @@ namespace Core.DAL
 				// result through e.Error, so callers check that field and not for exceptions.
 				taskResult.TrySetResult(_me.ResetPaypassInstance(e));
 			};
-			// The handler is attached only after the call object is returned; if the call can
-			// complete before this line runs, the task would never finish. TrySetResult lets a
-			// second completion pass without throwing.
-			var call = _me._as.AuthRestoreMoneyPasswordAsync(token, authToken, langIso3);
-			call.Completed += handler as ApiCallCompletedEventHandler;
+			// The source's task is awaited and its result handed to the handler, which completes
+			// the task at once. TrySetResult lets a second completion pass without throwing.
+			var call = await _me._as.ResetPaypassTask(token, authToken, langIso3);
+			handler(_me, call);
 			return await taskResult.Task;
 		}
 		
@@ -130,8 +129,8 @@ namespace Core.DAL
 			{
 				taskResult.TrySetResult(_me.GetPaypassInstance(e));
 			};
-			var call = _me._as.AuthPaypassGetAsync(token, authToken, langIso3);
-			call.Completed += handler as ApiCallCompletedEventHandler;
+			var call = await _me._as.GetPaypassTask(token, authToken, langIso3);
+			handler(_me, call);
 			return await taskResult.Task;
 		}
 		
@@ -179,8 +178,8 @@ namespace Core.DAL
 			{
 				taskResult.TrySetResult(_me.CheckPaypassStatusInstance(e));
 			};
-			var call = _me._as.AuthPaypassCheckAsync(token, authToken, langIso3);
-			call.Completed += handler as ApiCallCompletedEventHandler;
+			var call = await _me._as.CheckPaypassStatusTask(token, authToken, langIso3);
+			handler(_me, call);
 			return await taskResult.Task;
 		}
 		
@@ -287,8 +286,8 @@ namespace Core.DAL
 			{
 				taskResult.TrySetResult(_me.AdditionalMenuContentInstance(e));
 			};
-			var call = _me._as.AuthGetAdditionalMenuItemsAsync(token, langIso3);
-			call.Completed += handler as ApiCallCompletedEventHandler;
+			var call = await _me._as.GetAdditionalMenuContentTask(token, langIso3);
+			handler(_me, call);
 			return await taskResult.Task;
 		}
 		
@@ -342,8 +341,8 @@ namespace Core.DAL
 			{
 				taskResult.TrySetResult(_me.AdditionalMenuPageInstance(e));
 			};
-			var call = _me._as.AuthGetAdditionalMenuPageAsync(token, param, langIso3);
-			call.Completed += handler as ApiCallCompletedEventHandler;
+			var call = await _me._as.GetAdditionaMenuPageTask(token, param, langIso3);
+			handler(_me, call);
 			return await taskResult.Task;
 		}
 	}

@@ -297,7 +297,7 @@ namespace Core.DAL
         {
             // The request itself is done by the data layer of the single instance. Cancellation is
             // handled only through the token passed to that call.
-            var args = await SettingsManager._me.dl.UpdateUserSettingsAsync(token, accessToken, json);
+            var args = await SettingsManager._me.dl.UpdateUserSettings(token, accessToken, json);
             return _me.ParseUpdateSettingResponse(args);
         }
 
@@ -305,7 +305,7 @@ namespace Core.DAL
         {
             // md is passed straight to the data layer. The result is the shared settings object,
             // or null on failure.
-            var args = await SettingsManager._me.dl.GetUserSettingsAsync(token, md, accessToken);
+            var args = await SettingsManager._me.dl.GetUserSettings(token, md, accessToken);
             return _me.ParseGetSettings(args);
         }
     }

@@ -37,7 +37,7 @@ namespace Core.DAL
                     {
                         // Adds a fixed three hours with no daylight-saving adjustment; for
                         // example, a unixtime of 0 becomes 1970-01-01 03:00.
-                        serverTime = Utils.ConvertFromUnixTimestamp(long.Parse(args.Reply["current_unixtime"].ToString()))
+                        serverTime = Utils.Utils.ConvertFromUnixTimestamp(long.Parse(args.Reply["current_unixtime"].ToString()))
                             .AddHours(3);
                     }
                     catch (Exception e)

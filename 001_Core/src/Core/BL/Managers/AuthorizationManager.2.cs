@@ -144,24 +144,7 @@ namespace Core.BL.Managers
         /// <returns>Результат работы методы</returns>
         public static async Task<ResetPaypassCompletedEventArgs> ResetPaypassTaskAsync(CancellationToken token)
         {
-            var retVal = new ResetPaypassCompletedEventArgs();
-            await ResetPaypassRequest(token, retVal);
-            // Each step runs only if the previous result exists and succeeded. All results collect
-            // in one args object, so the caller can tell which step stopped the chain.
-            if (retVal.OperationResult == null || !retVal.OperationResult.Success)
-            {
-                return retVal;
-            }
-
-            await GetPaypassRequest(token, retVal);
-            if (retVal.OperationResultGetPass == null || !retVal.OperationResultGetPass.Success)
-            {
-                return retVal;
-            }
-            // Uses the current token value and the UI culture's three-letter language name, so a
-            // sign-out during the awaits sends an empty token.
-            await CheckPaypassStatusRequest(token, authToken.Value, System.Globalization.CultureInfo.CurrentCulture.ThreeLetterISOLanguageName, retVal);
-            return retVal;
+            return await ResetPaypassTask(token);
         }
 
         /// <summary>
@@ -171,9 +154,7 @@ namespace Core.BL.Managers
         /// <returns>Результат работы методы</returns>
         public static async Task<GetPaypassCompletedEventArgs> GetPaypassTaskAsync(CancellationToken token)
         {
-            var retVal = new GetPaypassCompletedEventArgs();
-            await GetPaypassRequest(token, retVal);
-            return retVal;
+            return await GetPaypassTask(token);
         }
 
         /// <summary>
@@ -186,9 +167,7 @@ namespace Core.BL.Managers
         public static async Task<CheckPaypassStatusCompletedEventArgs> CheckPaypassStatusTaskAsync(
             CancellationToken token, string authToken, string langIso3)
         {
-            var retVal = new CheckPaypassStatusCompletedEventArgs();
-            await CheckPaypassStatusRequest(token, authToken, langIso3, retVal);
-            return retVal;
+            return await Core.DAL.AuthorizationManager.CheckPaypassStatusTaskAsync(token, authToken, langIso3);
         }
     }
 }

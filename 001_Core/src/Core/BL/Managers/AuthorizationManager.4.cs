@@ -460,7 +460,7 @@ namespace Core.BL.Managers
             /// Fail is the first member and so the default value, as in
             /// SendAccountDetailsCompletedEventArgs.
             /// </summary>
-            public enum StatusEnum { Fail, Ok };
+            public enum StatusEnum { Fail, Ok, Unknown = -1 };
 
             private Dictionary<string, string> errors;
             private StatusEnum status;

@@ -120,11 +120,11 @@ namespace Core.BL.Managers
                 accountInfo = t_retVal.Info;
 
                 if (!t_isAuthorized)
-                    authorizationChanged.Invoke(true);
+                    AuthorizationChanged.Invoke(true);
 
                 // Raised after every successful renewal, since accountInfo is always replaced by
                 // the returned instance.
-                accountInfoChanged.Invoke(accountInfo);
+                AccountInfoChanged.Invoke(accountInfo);
             }
             t_e = t_retVal;
 

@@ -20,11 +20,11 @@ namespace Core.BL.Managers
                 AuthorizationManager.accountInfo = result.Info;
                 if (!wasAuthorized)
                 {
-                    AuthorizationManager.arv(true);
+                    AuthorizationManager.AuthorizationChanged(true);
                 }
                 // arw runs after every successful renewal, even when already signed in, because
                 // the renewal always replaces accountInfo.
-                AuthorizationManager.arw(AuthorizationManager.accountInfo);
+                AuthorizationManager.AccountInfoChanged(AuthorizationManager.accountInfo);
             }
             return result;
         }
@@ -37,9 +37,9 @@ namespace Core.BL.Managers
                 AuthorizationManager.authToken = result.Reply;
                 // arv(true) is raised on every successful token request, even if already signed
                 // in.
-                AuthorizationManager.arv(true);
+                AuthorizationManager.AuthorizationChanged(true);
             }
-            else if (!AuthorizationManager.ary)
+            else if (!AuthorizationManager.TokenRenewRequestSent)
             {
                 AuthorizationManager.Logout();
             }
@@ -58,7 +58,7 @@ namespace Core.BL.Managers
             if (result.Error == null)
             {
                 AuthorizationManager.accountInfo = result.Reply;
-                AuthorizationManager.arw(AuthorizationManager.accountInfo);
+                AuthorizationManager.AccountInfoChanged(AuthorizationManager.accountInfo);
             }
             else
             {
@@ -79,7 +79,7 @@ namespace Core.BL.Managers
             if (result.Error == null)
             {
                 AuthorizationManager.accountDetails = result.Reply;
-                AuthorizationManager.arx(AuthorizationManager.accountDetails);
+                AuthorizationManager.AccountDetailsChanged(AuthorizationManager.accountDetails);
             }
             else
             {

@@ -54,7 +54,7 @@ namespace Core.BL.Managers
 
 				if (!isAuthorized)
 				{
-					onTranlatesUpdated(true);
+					AuthorizationChanged(true);
 				}
 			}
 			return result;
@@ -82,7 +82,7 @@ namespace Core.BL.Managers
 
 				if (!isAuthorized)
 				{
-					onTranlatesUpdated(true);
+					AuthorizationChanged(true);
 				}
 
 				return value;

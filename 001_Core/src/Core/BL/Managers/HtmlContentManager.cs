@@ -44,7 +44,7 @@ namespace Core.BL.Managers
         {
             // The language is read when the call is made, so a language change affects only later
             // calls, not one already in flight.
-            return await Core.DAL.HtmlContentManager.GetHtmlContent(token, contentId, LanguageMapper.CurrentLanguage);
+            return await Core.DAL.HtmlContentManager.GetHtmlContentAsync(token, contentId, LanguageMapper.CurrentLanguage);
         }
     }
 }

@@ -103,7 +103,7 @@ namespace Core.BL.Managers
 		/// </summary>
 		public static async Task<GetUpdateInfoCompletedEventArgs> GetUpdateInfoTaskAsync(CancellationToken token, UpdateSource.AppType AppType, string LangIso3)
 		{
-			return await Core.DAL.UpdateManager.GetUpdateInfoTaskAsync(token, AppType, LangIso3);
+			return await Core.DAL.UpdateManager.UpdateTask(token, AppType, LangIso3);
 		}
 
 		/// <summary>

@@ -1,0 +1,18 @@
+namespace Core.BL.Managers
+{
+	/// <summary>
+	/// Members of the manager that the other parts use and no part of the first commit declares.
+	/// </summary>
+	public static partial class AuthorizationManager
+	{
+		/// <summary>
+		/// Subscribed in the static constructor: every change of the sign-in state (login, renewal
+		/// after expiry, logout) hands the token that now stands to AuthTokenChangedEvent, which no
+		/// other member raises. After a logout the value is empty.
+		/// </summary>
+		private static void OnAuthorizationChanged(bool isAuthorized)
+		{
+			AuthTokenChangedEvent(authToken.Value);
+		}
+	}
+}
