@@ -70,7 +70,7 @@ namespace Core.DAL
                     api_event_args.Segments = segments;
 
                     // Description is optional, so when it is absent it stays null.
-                    if (BaseParser.HasOptionalAttribute(res.Reply, CommonKeys.DESCRIPTION, typeof(List<object>), "SyncronizeSegmentsTaskAsync -> was excepting List"))
+                    if (BaseParser.HasOptionalAttribute(res.Reply, CommonKeys.DESCRIPTION, typeof(string), "SyncronizeSegmentsTaskAsync -> was excepting List"))
                         api_event_args.Description = Convert.ToString(res.Reply[CommonKeys.DESCRIPTION]);
                 }
             }
