@@ -315,7 +315,7 @@ namespace Core.DAL
                                         string championshipName= Convert.ToString((champ.Value as Dictionary<string, object>)[OldScoresParseHelper.BackendChampionshipNameAttribute]);
                                         
                                         Championship championship = new Championship(
-                                            championshipId: championshipId,
+                                            id: championshipId,
                                             name: championshipName,
                                             parent: sportType
                                         );
@@ -623,7 +623,7 @@ namespace Core.DAL
                                             // source replies. The new one gets no Popularity.
                                             aDic[sport.Id].Championships.Add(championship.Id,
                                                 new Championship(
-                                                    championshipId: championship.Id,
+                                                    id: championship.Id,
                                                     name: championship.Name,
                                                     parent: sport
                                                 )
