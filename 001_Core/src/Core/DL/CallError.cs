@@ -18,7 +18,26 @@ namespace Core.DL
 			BL,
 			Cardreader,
 			TerminalServer,
-			Translation
+			Translation,
+			ProgramLogic
+		}
+
+		/// <summary>
+		/// Codes of the errors the client finds in a reply.
+		/// </summary>
+		public enum SpecificErrorCode
+		{
+			RESPONSE_PARSING_ERROR = 2
+		}
+
+		public enum KnownApiErrors
+		{
+			ErrorInParsingResult = 2
+		}
+
+		public static class ErrorCategories
+		{
+			public const long ApplicationLogic = 0;
 		}
 
 		public long Code
@@ -73,6 +92,13 @@ namespace Core.DL
 				return;
 			}
 			ProcessNotification(Url, Message);
+		}
+
+		/// <summary>
+		/// An error of the client's own, with no URL or message.
+		/// </summary>
+		public CallError(ErrorTypes type, long code = 0) : this(type, code, null, null)
+		{
 		}
 
 		public static void ProcessNotification(string Url, string Message)

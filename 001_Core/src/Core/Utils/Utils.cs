@@ -66,6 +66,14 @@ namespace Core.Utils
 		}
 
 		/// <summary>
+		/// Whether a text has the form of an e-mail address: name@domain.zone.
+		/// </summary>
+		public static bool IsEmailValid(string email)
+		{
+			return !string.IsNullOrWhiteSpace(email) && System.Text.RegularExpressions.Regex.IsMatch(email.Trim(), @"^[^@\s]+@[^@\s]+\.[^@\s]+$");
+		}
+
+		/// <summary>
 		/// The MD5 hash of a text's UTF-8 bytes, as lower-case hex.
 		/// </summary>
 		public static string GetMd5Hash(System.Security.Cryptography.MD5 md5Hash, string input)
