@@ -112,7 +112,7 @@ namespace Core.BL.Managers
             RenewTokenWithInfoCompletedEventArgs t_retVal = await Core.DAL.AuthorizationManager.RenewTokenWithInfoTaskAsync(ct, authToken.Value, v_userId);
             if (t_retVal.Error == null)
             {
-                // Captured before authToken is overwritten, so authorizationChanged fires only on
+                // Captured before authToken is overwritten, so AuthorizationChanged fires only on
                 // the transition from unauthorized to authorized, not on every renewal.
                 bool t_isAuthorized = authToken.IsAuthorized;
 

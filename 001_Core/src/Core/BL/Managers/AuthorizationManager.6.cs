@@ -12,7 +12,7 @@ namespace Core.BL.Managers
             AuthorizationManager.RenewTokenWithInfoCompletedEventArgs result = await Core.DAL.AuthorizationManager.RenewTokenWithInfoTaskAsync(cancellationToken, token, language);
             if (result.Error == null)
             {
-                // The sign-in state is read before authToken is replaced, so arv(true) fires only
+                // The sign-in state is read before authToken is replaced, so AuthorizationChanged(true) fires only
                 // when a renewal moves the manager from signed-out to signed-in. An ordinary
                 // refresh while already signed in leaves it silent.
                 bool wasAuthorized = AuthorizationManager.authToken.IsAuthorized;
@@ -22,7 +22,7 @@ namespace Core.BL.Managers
                 {
                     AuthorizationManager.AuthorizationChanged(true);
                 }
-                // arw runs after every successful renewal, even when already signed in, because
+                // AccountInfoChanged runs after every successful renewal, even when already signed in, because
                 // the renewal always replaces accountInfo.
                 AuthorizationManager.AccountInfoChanged(AuthorizationManager.accountInfo);
             }
@@ -35,7 +35,7 @@ namespace Core.BL.Managers
             if (result.Error == null)
             {
                 AuthorizationManager.authToken = result.Reply;
-                // arv(true) is raised on every successful token request, even if already signed
+                // AuthorizationChanged(true) is raised on every successful token request, even if already signed
                 // in.
                 AuthorizationManager.AuthorizationChanged(true);
             }
@@ -83,7 +83,7 @@ namespace Core.BL.Managers
             }
             else
             {
-                // A failed request leaves accountDetails as it was, and arx is not raised.
+                // A failed request leaves accountDetails as it was, and AccountDetailsChanged is not raised.
                 AuthorizationManager.CheckAuthorizationError(result.Error);
             }
             return result;

@@ -74,8 +74,8 @@ namespace Core.BL.Managers
 
 			if (value.Error == null)
 			{
-				// Same transition check as the overload above: translations are reported as
-				// updated only when the state was not authorized before this reply.
+				// Same transition check as the overload above: AuthorizationChanged(true) is raised
+				// only when the state was not authorized before this reply.
 				bool isAuthorized = authToken.IsAuthorized;
 
 				authToken = value.Reply;
