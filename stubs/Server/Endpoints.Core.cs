@@ -1,6 +1,7 @@
 // Part of the backend stand-in: the request layer's own endpoints (server check, sources, server time).
 using System;
 using System.Collections.Generic;
+using Core.DAL;
 using Core.DL;
 using Newtonsoft.Json;
 
@@ -18,6 +19,7 @@ namespace Server
 			Route(BaseSource.BASE_IP_URL, request => Ok(null));
 			Route(BaseSource.API_METHOD_GET_SOURCES, request => Ok(new Dictionary<string, object> { { "src", EncryptedSources() } }));
 			Route(BaseSource.API_METHOD_GET_SERVER_TIME, request => Ok(new Dictionary<string, object> { { "current_unixtime", DateTimeOffset.UtcNow.ToUnixTimeSeconds() } }));
+			Route(BaseSource.API_METHOD_GET_SEGMENTS, request => Ok(new Dictionary<string, object> { { CommonKeys.SEGMENTS, State.Data["segments"] } }));
 		}
 
 		/// <summary>

@@ -125,9 +125,9 @@ namespace Core.BL.Managers
         {
             switch (error.ErrorType)
             {
-                case CallError.ErrorTypes.userpass:
-                    // Only the userpass error type is checked, and only codes 4, 1 and 700 sign
-                    // the user out. Other codes and error types leave the session untouched.
+                case CallError.ErrorTypes.API:
+                    // Only API errors are checked, and only codes 4, 1 and 700 sign the user
+                    // out. Other codes and error types leave the session untouched.
                     if (error.Code == 4 || error.Code == 1 || error.Code == 700)
                         Logout();
                     break;
