@@ -87,7 +87,7 @@ namespace Core.BL
                     // current odds of zero gives None.
                     CoefficientChange = OverallCoefficientValue != value 
                         ? OverallCoefficientValue != decimal.Zero 
-                            ? (FirstCoefficientValue > OverallCoefficientValue ? ChangeDirection.Backward : ChangeDirection.Forward) 
+                            ? (FirstCoefficientValue > OverallCoefficientValue ? ChangeDirection.Down : ChangeDirection.Up) 
                             : ChangeDirection.None 
                         : ChangeDirection.None;
 
@@ -240,7 +240,7 @@ namespace Core.BL
                     // The first limit received (old value zero) sets no direction; later values
                     // mark the maximum stake as lowered (Backward) or raised (Forward).
                     if (maximumBet != decimal.Zero)
-                        this.MaxChange = maximumBet > value ? ChangeDirection.Backward : ChangeDirection.Forward;
+                        this.MaxChange = maximumBet > value ? ChangeDirection.Down : ChangeDirection.Up;
                     maximumBet = value;
                     if (CommonCart.IsRaiseItemChangesEnabled)
                         RaisePropertyChanged("MaximumBet");
@@ -270,7 +270,7 @@ namespace Core.BL
                             // Direction is measured against the baseline odds, not the previous
                             // value: going from 2.0 to 1.8 and back to 2.0 with a baseline of 2.0
                             // ends as None.
-                            CoefficientChange = FirstCoefficientValue > value ? ChangeDirection.Backward : ChangeDirection.Forward;
+                            CoefficientChange = FirstCoefficientValue > value ? ChangeDirection.Down : ChangeDirection.Up;
                         }
                         else
                             CoefficientChange = ChangeDirection.None;

@@ -11,6 +11,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using static Core.BL.Managers.CartManager;
 using static Core.BL.Managers.CartManager.CommonCheckoutCompletedEventArgs;
+using static Core.DAL.CartParserMessages;
 
 namespace Core.DAL {
     /// <summary>
@@ -65,7 +66,7 @@ namespace Core.DAL {
                     liveItem.IdTemplate = hci.IdTemplate;
                     liveItem.ColName = hci.TemplateColumnKey;
                     liveItem.ModifyDate = hci.ModifyDate;
-                    if (SettingsManager.IsSettingEnabled ("ViewTemlate")) liveItem.LinkedValue = hci.LinkedValue;
+                    if (Core.BL.Managers.SettingsManager.IsSettingEnabled ("ViewTemlate")) liveItem.LinkedValue = hci.LinkedValue;
                     // The static live cart still holds the items shown before this reply. An item
                     // matches on EventId plus Position, not on Key, so it is found again even if
                     // the server issues a new key.
@@ -79,7 +80,7 @@ namespace Core.DAL {
                             liveItem.FirstCoefficientValue = cartItem.FirstCoefficientValue;
                             // A different linked value marks the selection as OnGoing. Equal
                             // values, including both null, give None.
-                            liveItem.SymbolChange = cartItem.LinkedValue == liveItem.LinkedValue ? ChangeDirection.None : ChangeDirection.OnGoing;
+                            liveItem.SymbolChange = cartItem.LinkedValue == liveItem.LinkedValue ? ChangeDirection.None : ChangeDirection.Up;
                         }
                     }
                     #endregion
@@ -193,7 +194,7 @@ namespace Core.DAL {
             #region Set prev coefficient value
             // This block must run before CurrentCart is replaced below, because the old cart is
             // the only source of the previous odds.
-            var lastHybridCart = HybridCartManager.CurrentCart;
+            var lastHybridCart = Core.BL.Managers.HybridCartManager.CurrentCart;
             // Cart already exists
             if (lastHybridCart != null) {
                 var lastHybridCartItems = lastHybridCart.Items;
@@ -201,7 +202,7 @@ namespace Core.DAL {
                     // New cart is success
                     if (hybridCart != null && hybridCart.Items != null) {
                         // For each line in previous cart
-                        foreach (var newItem in HybridCartManager.CurrentCart.Items) {
+                        foreach (var newItem in Core.BL.Managers.HybridCartManager.CurrentCart.Items) {
                             // Get same line in new cart
                             var sameOldItem = hybridCart.Items?.FirstOrDefault (x => x.Key == newItem.Key);
                             // Line is found in new cart and its coefficient change flag isn't set
@@ -216,7 +217,7 @@ namespace Core.DAL {
             #endregion
             // The new cart becomes current even when it is null, so the next request sends
             // whatever this reply produced.
-            HybridCartManager.CurrentCart = hybridCart;
+            Core.BL.Managers.HybridCartManager.CurrentCart = hybridCart;
             return hybridCart;
         }
 
@@ -399,7 +400,7 @@ namespace Core.DAL {
         public static async Task<LiveCartAddItemCompletedEventArgs> LiveCartAddItem (CancellationToken token, string accessToken, long id, long pos, decimal k, decimal? linkedValue, long isLive, string LangIso3) {
             // The current hybrid cart is sent with the add request. The reply then replaces it
             // through ParseHybridCart.
-            var apiCallArgs = await _me.hybridCartSource.HybridCartAdd (token, accessToken, HybridCartManager.CurrentCart, id, pos, k, linkedValue, isLive, LangIso3);
+            var apiCallArgs = await _me.hybridCartSource.HybridCartAdd (token, accessToken, Core.BL.Managers.HybridCartManager.CurrentCart, id, pos, k, linkedValue, isLive, LangIso3);
             var args = _me.ParseLiveCartAdd (apiCallArgs);
 
             return args;
@@ -408,10 +409,10 @@ namespace Core.DAL {
         public static async Task<LiveCartMakeQuickBetCompletedEventArgs> LiveCartMakeQuickBet (CancellationToken token, string accessToken, long id, long pos, decimal coeff, decimal? linkedValue, decimal sum, string LangIso3, long? CheckoutType = null) {
             // A quick bet always starts from an emptied cart holding exactly one live item. Any
             // selections already in the slip are dropped from the current cart.
-            HybridCartManager.ClearCart ();
-            HybridCartManager.CurrentCart.Items = new List<HybridCartItem> { new HybridCartItem { EventId = id, PosId = pos, IsLive = 1, Coefficient = coeff, LinkedValue = linkedValue, Sum = sum } };
+            Core.BL.Managers.HybridCartManager.ClearCart ();
+            Core.BL.Managers.HybridCartManager.CurrentCart.Items = new List<HybridCartItem> { new HybridCartItem { EventId = id, PosId = pos, IsLive = 1, Coefficient = coeff, LinkedValue = linkedValue, Sum = sum } };
             // The 1 passed here matches the single item placed in the cart above.
-            var apiCallArgs = await _me.hybridCartSource.HybridCartQuick (token, accessToken, HybridCartManager.CurrentCart, 1, LangIso3, CheckoutType);
+            var apiCallArgs = await _me.hybridCartSource.HybridCartQuick (token, accessToken, Core.BL.Managers.HybridCartManager.CurrentCart, 1, LangIso3, CheckoutType);
             var args = _me.ParseLiveCartMakeQuickBet (apiCallArgs);
 
             return args;
@@ -429,7 +430,7 @@ namespace Core.DAL {
         public static async Task<ListHybridCartItemsCompletedEventArgs> LiveCartListItems (CancellationToken token, string accessToken, string LangIso3) {
             // Listing also goes through ParseHybridCart, so it updates CurrentCart and the carried
             // previous odds just like an add.
-            var apiCallArgs = await _me.hybridCartSource.HybridCartList (token, accessToken, HybridCartManager.CurrentCart, LangIso3);
+            var apiCallArgs = await _me.hybridCartSource.HybridCartList (token, accessToken, Core.BL.Managers.HybridCartManager.CurrentCart, LangIso3);
             var args = ParseLiveCartListItemsCompleted (apiCallArgs);
 
             return args;

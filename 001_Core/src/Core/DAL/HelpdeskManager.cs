@@ -317,7 +317,7 @@ namespace Core.DAL {
         public static async Task<BL.Managers.HelpdeskManager.AddMessageCompletedEventArgs> AddMessageTaskAsync(CancellationToken token, long id, long accessToken,
                 string message, long timestamp, string deviceId, string LangIso3) {
             Core.DL.ApiCallCompletedEventArgs response = await self.source.AddMessageTask(token: token, id: id, accessToken: accessToken,
-                message: message, timestamp: timestamp, deviceId: deviceId, LangIso3: LangIso3);
+                message: message, timestamp: timestamp, deviceId: deviceId, langIso3: LangIso3);
             return self.HandleAddMessage(response);
         }
 
@@ -357,14 +357,14 @@ namespace Core.DAL {
         public static async Task<BL.Managers.HelpdeskManager.CloseDialogCompletedEventArgs> CloseDialogTaskAsync(CancellationToken token, long id,
                             long accessToken, string deviceId, string LangIso3) {
             Core.DL.ApiCallCompletedEventArgs response = await self.source.CloseDialogTask(token: token, id: id, accessToken: accessToken,
-                deviceId: deviceId, LangIso3: LangIso3);
+                deviceId: deviceId, langIso3: LangIso3);
             return self.HandleStopDialog(response);
         }
 
         public static async Task<BL.Managers.HelpdeskManager.HistoryRequestCompletedEventArgs> HistoryRequestTaskAsync(CancellationToken token, long id,
                             long accessToken, string email, string deviceId, string LangIso3) {
             Core.DL.ApiCallCompletedEventArgs response = await self.source.HistoryRequestTask(token: token, id: id, accessToken: accessToken,
-                email: email, deviceId: deviceId, LangIso3: LangIso3);
+                email: email, deviceId: deviceId, langIso3: LangIso3);
             return self.HandleHistoryRequest(response);
         }
 

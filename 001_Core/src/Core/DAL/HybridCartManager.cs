@@ -85,7 +85,7 @@ namespace Core.DAL
 					reply = JsonConvert.DeserializeObject<HybridCart > (JSON.ToJSON (args.Reply));
 					// Import carries local state from the cart sent with the request into the
 					// server's reply; without it that state would be lost on every call.
-					reply.Import(currentCart);
+					reply.Merge(currentCart);
 				} catch (Exception ex) {
 					reply = null;
 					args.Error = new CallError (CallError.ErrorTypes.Parse, 2L, args.Url, ex.Message, null, null);

@@ -115,7 +115,7 @@ namespace Core.BL.Managers
                         if (item.LinkedValue == LinkedValue)
                             item.FirstCoefficientValue = CoeffValue;
 
-                        item.SymbolChange = ((item.LinkedValue != LinkedValue) ? ChangeDirection.Down : ChangeDirection.Normal);
+                        item.SymbolChange = ((item.LinkedValue != LinkedValue) ? ChangeDirection.Down : ChangeDirection.None);
                     }
                 }
             }
@@ -137,7 +137,7 @@ namespace Core.BL.Managers
                     if (newCartItem != null)
                     {
                         newCartItem.FirstCoefficientValue = CoeffValue;
-                        newCartItem.SymbolChange = ((newCartItem.LinkedValue != LinkedValue) ? ChangeDirection.Up : ChangeDirection.Normal);
+                        newCartItem.SymbolChange = ((newCartItem.LinkedValue != LinkedValue) ? ChangeDirection.Up : ChangeDirection.None);
                     }
 
                     return;
@@ -146,12 +146,12 @@ namespace Core.BL.Managers
                 oldCartItem.CoefficientValue = newCartItem.CoefficientValue;
                 oldCartItem.FirstCoefficientValue = CoeffValue;
                 oldCartItem.Symbol = newCartItem.Symbol;
-                oldCartItem.SymbolChange = ((newCartItem.LinkedValue != LinkedValue) ? ChangeDirection.Up : ChangeDirection.Normal);
+                oldCartItem.SymbolChange = ((newCartItem.LinkedValue != LinkedValue) ? ChangeDirection.Up : ChangeDirection.None);
 
                 // With an unchanged line the first odds are reset to the server's current odds.
                 // This overrides CoeffValue set two lines above, so only a line change preserves
                 // the user-seen odds.
-                if (oldCartItem.SymbolChange == ChangeDirection.Normal)
+                if (oldCartItem.SymbolChange == ChangeDirection.None)
                     oldCartItem.FirstCoefficientValue = newCartItem.CoefficientValue;
 
                 oldCartItem.Group = newCartItem.Group;
@@ -314,7 +314,7 @@ namespace Core.BL.Managers
             }
 
             // Any non-Ok event status means suspended; IsActive is left unchanged in that case.
-            if (Event.BettingStatus != SportEvent.EventBettingStatus.Ok)
+            if (Event.BettingStatus != SportEvent.EventBettingStatus.Active)
             {
                 liveCartItem.BettingStatus = LiveCart.CartItem.EventBettingStatus.Suspended;
                 return;
@@ -990,7 +990,7 @@ namespace Core.BL.Managers
             if (Cart is LiveCart)
                 liveCart = Cart as LiveCart;
             else if (Cart is Cart)
-                cart = Cart as Core.BL.BetsManagement.Cart;
+                cart = Cart as Core.BL.Cart;
         }
 
         public static async Task<Core.DAL.HybridCartManager.HybridCartActionCompletedEventArgs> HybridCartAddItemTaskAsync(CancellationToken token, BetCoefficient coeff, long isLive, string LangIso3)
@@ -1214,7 +1214,7 @@ namespace Core.BL.Managers
         /// </summary>
         public static async Task<GetCheckoutStatusCompletedEventArgs> GetCheckoutStatus(CancellationToken token, string accessToken, bool isLiveCheckout, long[] idReq)
         {
-            if ((SegmentsManager.IsSectionAllowed(isLiveCheckout ? SegmentsManager.AllowedSections.LiveBets : SegmentsManager.AllowedSections.Bets) == false))
+            if ((SegmentsManager.IsSectionAllowed(isLiveCheckout ? SegmentsManager.AllowedSections.LiveCart : SegmentsManager.AllowedSections.Cart) == false))
                 return new GetCheckoutStatusCompletedEventArgs(null, new Core.DL.CallError(Core.DL.CallError.ErrorTypes.BL, (long)AppGlobalStateManager.ErrorTypes.Denied));
 
             if (AuthorizationManager.IsAuthorized == false)

@@ -70,7 +70,7 @@ namespace Core.BL.Managers
                 return new GetSmsOperationEventArgs(false, null, new CallError(CallError.ErrorTypes.BL));
             }
 
-            var res = await PaymentSystemsManagerDal.GetSMSCodeTaskAsync(token, currentLanguage, commonForm, AuthNeeded ? AuthorizationManager.AuthorizationToken : null);
+            var res = await PaymentSystemsManagerDal.TryGetSmsTask(token, currentLanguage, commonForm, AuthNeeded ? AuthorizationManager.AuthorizationToken : null);
             if (res.Error != null)
             {
                 AuthorizationManager.CheckAuthorizationError(res.Error);
