@@ -86,7 +86,8 @@ namespace Core.DAL {
             // for example "2019-03-05 14:07:09"; any other layout throws and the whole reply
             // becomes a parse error.
             var timestamp = DateTime.ParseExact(Convert.ToString(data["timestamp"]), TimestampFormat, System.Globalization.CultureInfo.InvariantCulture);
-            BL.HelpdeskMessage m = new BL.HelpdeskMessage((long)data["message_id"], status, Convert.ToString(data["message"]), timestamp, (long)data["timestamp"]);
+            // CreationTimestamp is the same time in Unix seconds; the text cannot be cast to a long.
+            BL.HelpdeskMessage m = new BL.HelpdeskMessage((long)data["message_id"], status, Convert.ToString(data["message"]), timestamp, (long)(timestamp - new DateTime(1970, 1, 1)).TotalSeconds);
             if (BaseParser.HasOptionalAttribute(data, "flags", typeof(string), context)) {
                 m.Username = Convert.ToString(data["flags"]);
             }
