@@ -86,7 +86,8 @@ namespace Core.DAL {
             // for example "2019-03-05 14:07:09"; any other layout throws and the whole reply
             // becomes a parse error.
             var timestamp = DateTime.ParseExact(Convert.ToString(data["timestamp"]), TimestampFormat, System.Globalization.CultureInfo.InvariantCulture);
-            BL.HelpdeskMessage m = new BL.HelpdeskMessage((long)data["message_id"], status, Convert.ToString(data["message"]), timestamp, (long)data["timestamp"]);
+            // CreationTimestamp is the same time in Unix seconds; the text cannot be cast to a long.
+            BL.HelpdeskMessage m = new BL.HelpdeskMessage((long)data["message_id"], status, Convert.ToString(data["message"]), timestamp, (long)(timestamp - new DateTime(1970, 1, 1)).TotalSeconds);
             if (BaseParser.HasOptionalAttribute(data, "flags", typeof(string), context)) {
                 m.Username = Convert.ToString(data["flags"]);
             }
@@ -317,7 +318,7 @@ namespace Core.DAL {
         public static async Task<BL.Managers.HelpdeskManager.AddMessageCompletedEventArgs> AddMessageTaskAsync(CancellationToken token, long id, long accessToken,
                 string message, long timestamp, string deviceId, string LangIso3) {
             Core.DL.ApiCallCompletedEventArgs response = await self.source.AddMessageTask(token: token, id: id, accessToken: accessToken,
-                message: message, timestamp: timestamp, deviceId: deviceId, LangIso3: LangIso3);
+                message: message, timestamp: timestamp, deviceId: deviceId, langIso3: LangIso3);
             return self.HandleAddMessage(response);
         }
 
@@ -357,14 +358,14 @@ namespace Core.DAL {
         public static async Task<BL.Managers.HelpdeskManager.CloseDialogCompletedEventArgs> CloseDialogTaskAsync(CancellationToken token, long id,
                             long accessToken, string deviceId, string LangIso3) {
             Core.DL.ApiCallCompletedEventArgs response = await self.source.CloseDialogTask(token: token, id: id, accessToken: accessToken,
-                deviceId: deviceId, LangIso3: LangIso3);
+                deviceId: deviceId, langIso3: LangIso3);
             return self.HandleStopDialog(response);
         }
 
         public static async Task<BL.Managers.HelpdeskManager.HistoryRequestCompletedEventArgs> HistoryRequestTaskAsync(CancellationToken token, long id,
                             long accessToken, string email, string deviceId, string LangIso3) {
             Core.DL.ApiCallCompletedEventArgs response = await self.source.HistoryRequestTask(token: token, id: id, accessToken: accessToken,
-                email: email, deviceId: deviceId, LangIso3: LangIso3);
+                email: email, deviceId: deviceId, langIso3: LangIso3);
             return self.HandleHistoryRequest(response);
         }
 
