@@ -20,7 +20,25 @@ namespace Server
 			Route(BaseSource.API_METHOD_GET_SOURCES, request => Ok(new Dictionary<string, object> { { "src", EncryptedSources() } }));
 			Route(BaseSource.API_METHOD_GET_SERVER_TIME, request => Ok(new Dictionary<string, object> { { "current_unixtime", DateTimeOffset.UtcNow.ToUnixTimeSeconds() } }));
 			Route(BaseSource.API_METHOD_GET_SEGMENTS, request => Ok(new Dictionary<string, object> { { CommonKeys.SEGMENTS, State.Data["segments"] } }));
+			RegisterAccountRoutes();
+			RegisterBetsRoutes();
+			RegisterCartRoutes();
 		}
+
+		/// <summary>
+		/// Sign-in, account and settings (Endpoints.Account.cs).
+		/// </summary>
+		partial void RegisterAccountRoutes();
+
+		/// <summary>
+		/// Line, live, scores, statistics and toto (Endpoints.Bets.cs).
+		/// </summary>
+		partial void RegisterBetsRoutes();
+
+		/// <summary>
+		/// Bet slip, checkout, account history, payments, cash desks, notifications and helpdesk (Endpoints.Cart.cs).
+		/// </summary>
+		partial void RegisterCartRoutes();
 
 		/// <summary>
 		/// The server lists the app takes from this server: itself as the core server and the web socket
