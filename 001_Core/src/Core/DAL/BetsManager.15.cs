@@ -311,7 +311,7 @@ namespace Core.DAL
                     }
                 }
             });
-            return new Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs(aia.Error, status, message);
+            return new Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs(status, message, aia.Error);
         }
 
         #endregion

@@ -101,16 +101,16 @@ namespace Core.DAL
 
         async Task<Core.BL.Managers.BetsManager.GetFutureLiveEventsCompletedEventArgs> CreateFutureLiveEventsResultAsync(ApiCallCompletedEventArgs args)
         {
-            return new Core.BL.Managers.BetsManager.GetFutureLiveEventsCompletedEventArgs(await h(args), args.Error);
+            return new Core.BL.Managers.BetsManager.GetFutureLiveEventsCompletedEventArgs((await ParseSportsTree(args)).Reply, args.Error);
         }
 
-        static async Task<Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs> GetOfflineSportsAsync(CancellationToken token, string language)
+        public static async Task<Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs> GetOfflineSportsTaskAsync(CancellationToken token, string language)
         {
             // The instance is captured before the await, and that same instance is used for the
             // call to e.
             var manager = _me;
             var result = await _me.src.GetOfflineSportsTask(token, language);
-            return await manager.e(result);
+            return await manager.GetLineSports(result);
         }
 
         #endregion

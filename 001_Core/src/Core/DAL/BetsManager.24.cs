@@ -27,7 +27,7 @@ namespace Core.DAL
             // converts the raw reply.
             var result = await this.src.GetTotoWinBets(cancellationToken, sportId, categoryId, tournamentId, seasonName);
             // q turns the raw reply into the completed-event result.
-            var resultGetBetResultsCompletedEventArgs = await this.q(result);
+            var resultGetBetResultsCompletedEventArgs = await GetTotoWinBetsCompletedAsync(result);
             return resultGetBetResultsCompletedEventArgs;
         }
         #endregion

@@ -105,8 +105,9 @@ namespace Core.DAL
 			string LangIso3
 		)
 		{
-			TaskCompletionSource<GetSportsCompletedEventArgs> task = new TaskCompletionSource<GetSportsCompletedEventArgs>();
-			return await task.Task;
+			ApiCallCompletedEventArgs e = await _me.src.GetOfflineEventsByChampTask(token, championshipsIds, withExtras, LangIso3);
+			await _me.UpdateTemplatesAsync(token, LangIso3, e);
+			return await _me.ParseSportsTree(e);
 		}
 		#endregion
 
@@ -118,70 +119,101 @@ namespace Core.DAL
 			string LangIso3
 		)
 		{
-			TaskCompletionSource<GetSportsCompletedEventArgs> task = new TaskCompletionSource<GetSportsCompletedEventArgs>();
-			return await task.Task;
+			ApiCallCompletedEventArgs e = await _me.src.GetOfflineEventsBySportTask(token, sportIds, withExtras, LangIso3);
+			await _me.UpdateTemplatesAsync(token, LangIso3, e);
+			return await _me.ParseSportsTree(e);
 		}
 		#endregion
 
 		#region GetOfflineEventsTaskAsync
 		public static async Task<GetSportsCompletedEventArgs> GetOfflineEventsTaskAsync(CancellationToken token, string LangIso3)
 		{
-			TaskCompletionSource<GetSportsCompletedEventArgs> task = new TaskCompletionSource<GetSportsCompletedEventArgs>();
-			return await task.Task;
+			ApiCallCompletedEventArgs e = await _me.src.GetOfflineEventsTask(token, LangIso3);
+			await _me.UpdateTemplatesAsync(token, LangIso3, e);
+			return await _me.ParseSportsTree(e);
 		}
 		#endregion
 
 		#region GetLiveEventsBySportTaskAsync
 		public static async Task<SportTypePayloadCompletedEventArgs> GetLiveEventsBySportTaskAsync(CancellationToken token, long[] sportIds, string LangIso3)
 		{
-			TaskCompletionSource<SportTypePayloadCompletedEventArgs> task = new TaskCompletionSource<SportTypePayloadCompletedEventArgs>();
-			return await task.Task;
+			ApiCallCompletedEventArgs e = await _me.src.GetLiveEventsBySportTask(token, sportIds, LangIso3);
+			await _me.UpdateTemplatesAsync(token, LangIso3, e);
+			return await _me.ParsePayloadLiveEventsDetailed(e, true);
 		}
 
 		public static async Task<SportTypePayloadCompletedEventArgs> GetLiveEventsBySportTaskAsync(CancellationToken token, long[] sportIds, long timeStamp, string LangIso3)
 		{
-			TaskCompletionSource<SportTypePayloadCompletedEventArgs> task = new TaskCompletionSource<SportTypePayloadCompletedEventArgs>();
-			return await task.Task;
+			ApiCallCompletedEventArgs e = await _me.src.GetLiveEventsBySportTask(token, sportIds, timeStamp, LangIso3);
+			// The server asks for a snapshot: the delta is dropped and the whole is fetched again.
+			if (BaseParser.IsSnapshotRequestNedded(e))
+			{
+				e = await _me.src.GetLiveEventsBySportTask(token, sportIds, 0, LangIso3);
+				await _me.UpdateTemplatesAsync(token, LangIso3, e);
+				return await _me.ParsePayloadLiveEventsDetailed(e, true);
+			}
+			await _me.UpdateTemplatesAsync(token, LangIso3, e);
+			return await _me.ParsePayloadLiveEventsDetailed(e, timeStamp == 0);
 		}
 		#endregion
 
 		#region GetLiveEventsTaskAsync
 		public static async Task<GetSportsCompletedEventArgs> GetLiveEventsTaskAsync(CancellationToken token, long[] eventIds, string LangIso3)
 		{
-			TaskCompletionSource<GetSportsCompletedEventArgs> task = new TaskCompletionSource<GetSportsCompletedEventArgs>();
-			return await task.Task;
+			ApiCallCompletedEventArgs e = await _me.src.GetLiveEventsTask(token, eventIds, LangIso3);
+			await _me.UpdateTemplatesAsync(token, LangIso3, e);
+			return await _me.ParseSportsTree(e);
 		}
 
 		public static async Task<GetSportsCompletedEventArgs> GetLiveEventsTaskAsync(CancellationToken token, string LangIso3)
 		{
-			TaskCompletionSource<GetSportsCompletedEventArgs> task = new TaskCompletionSource<GetSportsCompletedEventArgs>();
-			return await task.Task;
+			ApiCallCompletedEventArgs e = await _me.src.GetLiveEventsTask(token, LangIso3);
+			await _me.UpdateTemplatesAsync(token, LangIso3, e);
+			return await _me.ParseSportsTree(e);
 		}
 		#endregion
 
 		#region GetLiveEventsDetailedTaskAsync
 		public static async Task<GetSportsCompletedEventArgs> GetLiveEventsDetailedTaskAsync(CancellationToken token, long[] ids, string LangIso3)
 		{
-			TaskCompletionSource<GetSportsCompletedEventArgs> task = new TaskCompletionSource<GetSportsCompletedEventArgs>();
-			return await task.Task;
+			ApiCallCompletedEventArgs e = await _me.src.GetLiveEventsDetailedTask(token, ids, LangIso3);
+			await _me.UpdateTemplatesAsync(token, LangIso3, e);
+			return await _me.ParseSportsTree(e);
 		}
 
 		public static async Task<GetSportsCompletedEventArgs> GetLiveEventsDetailedTaskAsync(CancellationToken token, string LangIso3)
 		{
-			TaskCompletionSource<GetSportsCompletedEventArgs> task = new TaskCompletionSource<GetSportsCompletedEventArgs>();
-			return await task.Task;
+			ApiCallCompletedEventArgs e = await _me.src.GetLiveEventsDetailedTask(token, LangIso3);
+			await _me.UpdateTemplatesAsync(token, LangIso3, e);
+			return await _me.ParseSportsTree(e);
 		}
 
 		public static async Task<SportTypePayloadCompletedEventArgs> GetLiveEventsDetailedTaskAsync(CancellationToken token, long timeStamp, string LangIso3, bool forced = false)
 		{
-			TaskCompletionSource<SportTypePayloadCompletedEventArgs> task = new TaskCompletionSource<SportTypePayloadCompletedEventArgs>();
-			return await task.Task;
+			ApiCallCompletedEventArgs e = await _me.src.GetLiveEventsDetailedTask(token, timeStamp, LangIso3, forced);
+			// The server asks for a snapshot: the delta is dropped and the whole is fetched again.
+			if (BaseParser.IsSnapshotRequestNedded(e))
+			{
+				e = await _me.src.GetLiveEventsDetailedTask(token, 0, LangIso3, forced);
+				await _me.UpdateTemplatesAsync(token, LangIso3, e);
+				return await _me.ParsePayloadLiveEventsDetailed(e, true);
+			}
+			await _me.UpdateTemplatesAsync(token, LangIso3, e);
+			return await _me.ParsePayloadLiveEventsDetailed(e, timeStamp == 0);
 		}
 
 		public static async Task<SportTypePayloadCompletedEventArgs> GetLiveEventsDetailedTaskAsync(CancellationToken token, long timeStamp, long[] ids, string LangIso3)
 		{
-			TaskCompletionSource<SportTypePayloadCompletedEventArgs> task = new TaskCompletionSource<SportTypePayloadCompletedEventArgs>();
-			return await task.Task;
+			ApiCallCompletedEventArgs e = await _me.src.GetLiveEventsDetailedTask(token, timeStamp, ids, LangIso3);
+			// The server asks for a snapshot: the delta is dropped and the whole is fetched again.
+			if (BaseParser.IsSnapshotRequestNedded(e))
+			{
+				e = await _me.src.GetLiveEventsDetailedTask(token, 0, ids, LangIso3);
+				await _me.UpdateTemplatesAsync(token, LangIso3, e);
+				return await _me.ParsePayloadLiveEventsDetailed(e, true);
+			}
+			await _me.UpdateTemplatesAsync(token, LangIso3, e);
+			return await _me.ParsePayloadLiveEventsDetailed(e, timeStamp == 0);
 		}
 		#endregion
 	}

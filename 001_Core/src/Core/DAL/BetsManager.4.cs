@@ -22,7 +22,7 @@ namespace Core.DAL
 		{
 			// The token goes to GetOfflineExtrasTask only; StartNew gets no token, so cancellation
 			// is left entirely to the synchronous lookup.
-			return await Task.Factory.StartNew<Core.BL.Managers.BetsManager.GetExtrasCompletedEventArgs>(delegate
+			return await Task.Run(delegate
 			{
 				return BetsManager.GetOfflineExtrasTask(token, eventId, LangIso3);
 			});
@@ -31,7 +31,7 @@ namespace Core.DAL
 		#region GetOfflineEventsWithExtras
 		public static async Task<BasePayloadCompletedEventArgs<SportType>> GetOfflineEventsWithExtrasTaskAsync(CancellationToken token, long[] eventId, long timeStamp, string LangIso3)
 		{
-			return await Task.Factory.StartNew<BasePayloadCompletedEventArgs<SportType>>(delegate
+			return await Task.Run(delegate
 			{
 				return BetsManager.GetOfflineEventsWithExtrasTask(token, eventId, timeStamp, LangIso3);
 			});
@@ -40,7 +40,7 @@ namespace Core.DAL
 		#region GetOfflineEventsWithExtrasByEvent
 		public static async Task<BasePayloadCompletedEventArgs<SportType>> GetOfflineEventsWithExtrasByEventTaskAsync(CancellationToken token, long[] eventId, long timeStamp, string LangIso3)
 		{
-			return await Task.Factory.StartNew<BasePayloadCompletedEventArgs<SportType>>(delegate
+			return await Task.Run(delegate
 			{
 				return BetsManager.GetOfflineEventsWithExtrasByEventTask(token, eventId, timeStamp, LangIso3);
 			});
@@ -53,7 +53,7 @@ namespace Core.DAL
 		/// </summary>
 		public static async Task<Core.BL.Managers.BetsManager.GetFutureLiveEventsCompletedEventArgs> GetFutureLiveEventsTaskAsync(CancellationToken token, bool ShowEventsAfterDate, DateTime date, string LangIso3)
 		{
-			return await Task.Factory.StartNew<Core.BL.Managers.BetsManager.GetFutureLiveEventsCompletedEventArgs>(delegate
+			return await Task.Run(delegate
 			{
 				return BetsManager.GetFutureLiveEventsTask(token, ShowEventsAfterDate, date, LangIso3);
 			});
@@ -66,7 +66,7 @@ namespace Core.DAL
 		/// </summary>
 		internal static async Task<Core.BL.Managers.BetsManager.GetTotoListCompletedEventArgs> GetTotoListTaskAsync(CancellationToken token, bool ShowMainEvent, long StageId, long TotoId, string LangIso3)
 		{
-			return await Task.Factory.StartNew<Core.BL.Managers.BetsManager.GetTotoListCompletedEventArgs>(delegate
+			return await Task.Run(delegate
 			{
 				return BetsManager.GetTotoListTask(token, ShowMainEvent, StageId, TotoId, LangIso3);
 			});
@@ -75,7 +75,7 @@ namespace Core.DAL
 		#region GetTotoListDependencies
 		internal static async Task<Core.BL.Managers.BetsManager.GetTotoListCompletedEventArgs> GetTotoListDependenciesTaskAsync(CancellationToken token, long TotoId, string LangIso3, string GameId)
 		{
-			return await Task.Factory.StartNew<Core.BL.Managers.BetsManager.GetTotoListCompletedEventArgs>(delegate
+			return await Task.Run(delegate
 			{
 				return BetsManager.GetTotoListDependenciesTask(token, TotoId, LangIso3, GameId);
 			});
@@ -88,7 +88,7 @@ namespace Core.DAL
 		/// </summary>
 		internal static async Task<Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs> TotoCheckoutTaskAsync(CancellationToken token, long CustomerId, decimal Stake, long[] EventIds, long[] MarketIds, long[] SelectionIds, long[] TypeIds, string LangIso3, string clientorigin, string devicetype)
 		{
-			return await Task.Factory.StartNew<Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs>(delegate
+			return await Task.Run(delegate
 			{
 				return BetsManager.TotoCheckoutTask(token, CustomerId, Stake, EventIds, MarketIds, SelectionIds, TypeIds, LangIso3, clientorigin, devicetype);
 			});
@@ -100,7 +100,7 @@ namespace Core.DAL
 		/// </summary>
 		internal static async Task<Core.BL.Managers.BetsManager.GetTotoBetsCompletedEventArgs> GetTotoBetsTaskAsync(CancellationToken token, long CustomerId, long from, long to, long type, string LangIso3)
 		{
-			return await Task.Factory.StartNew<Core.BL.Managers.BetsManager.GetTotoBetsCompletedEventArgs>(delegate
+			return await Task.Run(delegate
 			{
 				return BetsManager.GetTotoBetsTask(token, CustomerId, from, to, type, LangIso3);
 			});
@@ -114,9 +114,9 @@ namespace Core.DAL
 			// StartNew runs the synchronous lookup on the default task scheduler; the token is
 			// only handed to the lookup, not to StartNew, so cancelling never stops the task from
 			// being scheduled.
-			Task<Core.BL.Managers.BetsManager.GetTotoWinBetsCompletedEventArgs> awaiter = Task.Factory.StartNew<Core.BL.Managers.BetsManager.GetTotoWinBetsCompletedEventArgs>(delegate
+			Task<Core.BL.Managers.BetsManager.GetTotoWinBetsCompletedEventArgs> awaiter = Task.Run(delegate
 			{
-				return BetsManager.GetTotoWinBetsTask(token, CustomerId, from, to, LangIso3);
+				return _me.GetTotoWinBetsAsync(token, CustomerId, from, to, LangIso3);
 			});
 			// Awaiting here rethrows any exception from the lookup to the caller, not wrapped in
 			// an AggregateException.

@@ -22,7 +22,7 @@ namespace Core.DAL
 			// A transport error is passed on with no sports and no raw data, so listeners must
 			// check the error first.
 			if (e.Error != null)
-				WebSocketMessageReceived(new Core.BL.Managers.BetsManager.WebSocketMessageReceivedEventArgs((Dictionary<long, SportType>)null, (Core.DL.WebSocketMessageRawDataReceivedEventArgs)null, e.Error));
+				WebSocketMessageReceivedEvent(new Core.BL.Managers.BetsManager.WebSocketMessageReceivedEventArgs((Dictionary<long, SportType>)null, (Core.DL.WebSocketMessageRawDataReceivedEventArgs)null, e.Error));
 			else
 			{
 				// A message type other than Events or Coeffs leaves this null, and listeners then
@@ -32,16 +32,16 @@ namespace Core.DAL
 				{
 					case Core.DL.WebSocketMessageRawDataReceivedEventArgs.WebSocketMessageType.Events:
 						{
-							args = await ProcessEvent(e);
+							args = await _me.ParseWS_GetSports(e);
 							break;
 						}
 					case Core.DL.WebSocketMessageRawDataReceivedEventArgs.WebSocketMessageType.Coeffs:
 						{
-							args = await ProcessCoefficient(e);
+							args = await _me.ParseEventsNew(e);
 							break;
 						}
 				}
-				WebSocketMessageReceived(args);
+				WebSocketMessageReceivedEvent(args);
 			}
 		}
 

@@ -278,7 +278,7 @@ namespace Core.DAL
 			}
 			catch (Exception ex)
 			{
-				var Failed = new Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs();
+				var Failed = new Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs(null, null);
 				Failed.Success = false;
 				Failed.Error = new CallError(CallError.ErrorTypes.ProgramLogic, CallError.ErrorCategories.ApplicationLogic, e.Url, ex.Message);
 				return Failed;
@@ -286,7 +286,7 @@ namespace Core.DAL
 			// _sportTypes is replaced even on a parse error, so it then becomes null rather than
 			// keeping the previous line.
 			_sportTypes = SportTypes;
-			var Result = new Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs();
+			var Result = new Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs(SportTypes, null);
 			if (e.Error != null)
 			{
 				Result.Success = false;

@@ -110,7 +110,7 @@ namespace Core.DAL
         internal static async Task<GetStatisticCompletedEventArgs> GetStatisticsAsync(CancellationToken cancellation, Dictionary<string, string> statIDs, string accessToken)
         {
             StatisticsManager manager = _me;
-            ApiCallCompletedEventArgs reply = await _me._source.a(cancellation, statIDs, _statisticsState.Revision, accessToken);
+            ApiCallCompletedEventArgs reply = await _me._source.GetEventStatisticsPage(cancellation, statIDs, _statisticsState.Revision, accessToken);
             return manager.ParseStatisticReply(reply, _statisticsState);
         }
 

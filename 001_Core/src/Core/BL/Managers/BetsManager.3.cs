@@ -563,6 +563,7 @@ namespace Core.BL.Managers
         public class GetSportsCompletedEventArgs : BaseApiCallCompletedEventArgs
         {
             public Dictionary<long, SportType> Reply;
+            public bool Success;
 
             public GetSportsCompletedEventArgs(Dictionary<long, SportType> reply, CallError error)
                 : base(error)

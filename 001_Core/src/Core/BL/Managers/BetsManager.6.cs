@@ -101,14 +101,6 @@ namespace Core.BL.Managers
         {
             return await Core.DAL.BetsManager.GetLiveEventsDetailedTaskAsync(cancellationToken, sportId, filter, hasEvents);
         }
-        /// <summary>
-        /// This overload takes a packageId instead of a filter and has no cancellable variant; the
-        /// request always runs with an uncancellable token.
-        /// </summary>
-        public static async Task<SportTypePayloadCompletedEventArgs> GetLiveEventsDetailedTaskAsync(long sportId, long packageId)
-        {
-            return await Core.DAL.BetsManager.GetLiveEventsDetailedTaskAsync(new CancellationToken(), sportId, packageId);
-        }
 
         /// <summary>
         /// Get live events for sport id and event ids
@@ -128,15 +120,6 @@ namespace Core.BL.Managers
         public static async Task<SportTypePayloadCompletedEventArgs> GetLiveEventsDetailedTaskAsync(CancellationToken cancellationToken, long sportId, long[] eventIds, string filter)
         {
             return await Core.DAL.BetsManager.GetLiveEventsDetailedTaskAsync(cancellationToken, sportId, eventIds, filter);
-        }
-
-        /// <summary>
-        /// Get live events for sport ids and event ids
-        /// </summary>
-        /// <returns></returns>
-        public static async Task<GetSportsCompletedEventArgs> GetLiveEventsDetailedTaskAsync(long[] sportIds, long[] eventIds, string filter, CancellationToken ct)
-        {
-            return await Core.DAL.BetsManager.GetLiveEventsDetailedTaskAsync(ct, sportIds, eventIds, filter);
         }
     }
   

@@ -37,7 +37,7 @@ namespace Core.BL.Managers
 
         }
 
-        public async static Task<GetTotoListCompletedEventArgs> GetTotoDetailsTaskAsync(CancellationToken cancellationToken, long id, string lang, string currency_id)
+        public async static Task<GetTotoListCompletedEventArgs> GetTotoBetsListTaskAsync(CancellationToken cancellationToken, long id, string lang, string currency_id)
         {
             if (!SegmentsManager.IsSectionAllowed(SegmentsManager.AllowedSections.Toto))
             {
@@ -46,11 +46,11 @@ namespace Core.BL.Managers
                 return new GetTotoListCompletedEventArgs((Dictionary<long, TotoItem>)null, 0, new CallError(CallError.ErrorTypes.BL, 6, null, null, null, null));
             }
 
-            return await DAL.BetsManager.GetTotoDetailsTaskAsync(cancellationToken, id, lang,currency_id);
+            return await DAL.BetsManager.GetTotoListDependenciesTaskAsync(cancellationToken, id, lang,currency_id);
 
         }
 
-        public async static Task<TotoCheckoutCompletedEventArgs> TotoCheckoutTaskAsync(CancellationToken cancellationToken, long code, decimal stake, long[] match_ids, long[] forecast_1_pos, long[] forecast_x_pos, 
+        public async static Task<TotoCheckoutCompletedEventArgs> CheckoutTotoTaskAsync(CancellationToken cancellationToken, long code, decimal stake, long[] match_ids, long[] forecast_1_pos, long[] forecast_x_pos, 
             long[] forecast_2_pos, string currency_id, string lang, string source)
         {
             if (!SegmentsManager.IsSectionAllowed(SegmentsManager.AllowedSections.Toto))
@@ -79,7 +79,7 @@ namespace Core.BL.Managers
         {
             if (!SegmentsManager.IsSectionAllowed(SegmentsManager.AllowedSections.Toto))
             {
-                return new GetTotoWinBetsCompletedEventArgs(0, 0, 0, null, new CallError(CallError.ErrorTypes.BL, 6, null, null, null, null));
+                return new GetTotoWinBetsCompletedEventArgs(0, null, new CallError(CallError.ErrorTypes.BL, 6, null, null, null, null));
             }
 
             return await Core.DAL.BetsManager.GetTotoWinBetsTaskAsync(cancellationToken, pageSize, pageNumber, id, lang);

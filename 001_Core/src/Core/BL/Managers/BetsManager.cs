@@ -60,11 +60,11 @@ namespace Core.BL.Managers
 
 				// The value coefficient is the closest earlier non-Normal entry in the group. If
 				// none precedes the chosen one, only names are added.
-				BetCoefficient valueCoefficient = parentCoefficients.Where(c => c.CoefficientType != BetCoefficient.ValueType.Normal).FirstOrDefault();
+				BetCoefficient valueCoefficient = parentCoefficients.Where(c => c.CoefficientType != BetCoefficient.ValueType.Common).FirstOrDefault();
 				if (valueCoefficient != null)
 				{
 					BetCoefficient.ValueType valueType = valueCoefficient.CoefficientType;
-					if (valueType == BetCoefficient.ValueType.Handicap)
+					if (valueType == BetCoefficient.ValueType.Fora)
 					{
 						// For a handicap the outcome's own name is replaced by the formatted
 						// handicap entry. If the name was blank nothing was added at line 39, so
@@ -124,9 +124,9 @@ namespace Core.BL.Managers
 			// cancelled, the task is cancelled before the call starts and the await throws
 			// OperationCanceledException. Once running, cancellation depends only on the callee
 			// observing the token. The other methods below follow the same pattern.
-			var t = Task.Factory.StartNew(() =>
+			var t = Task.Run(() =>
 			{
-				return Core.DAL.BetsManager.GetOfflineSportsTask(token, LangIso3);
+				return Core.DAL.BetsManager.GetOfflineSportsTaskAsync(token, LangIso3);
 			}, token);
 
 			return await t;
@@ -141,9 +141,9 @@ namespace Core.BL.Managers
 		/// <param name="LangIso3">Lang iso3.</param>
 		public static async Task<GetSportsCompletedEventArgs> GetOfflineChampionshipsTaskAsync(CancellationToken token, long[] sportIds, string LangIso3)
 		{
-			var t = Task.Factory.StartNew(() =>
+			var t = Task.Run(() =>
 			{
-				return Core.DAL.BetsManager.GetOfflineChampionshipsTask(token, sportIds, LangIso3);
+				return Core.DAL.BetsManager.GetOfflineChampionshipsTaskAsync(token, sportIds, LangIso3);
 			}, token);
 			return await t;
 		}
@@ -158,9 +158,9 @@ namespace Core.BL.Managers
 		/// <param name="LangIso3">Lang iso3.</param>
 		public static async Task<GetSportsCompletedEventArgs> GetOfflineEventsByChampTaskAsync(CancellationToken token, long[] championshipsIds, bool withExtras, string LangIso3)
 		{
-			var t = Task.Factory.StartNew(() =>
+			var t = Task.Run(() =>
 			{
-				return Core.DAL.BetsManager.GetOfflineEventsByChampTask(token, championshipsIds, withExtras, LangIso3);
+				return Core.DAL.BetsManager.GetOfflineEventsByChampTaskAsync(token, championshipsIds, withExtras, LangIso3);
 			}, token);
 			return await t;
 		}
@@ -175,9 +175,9 @@ namespace Core.BL.Managers
 		/// <param name="LangIso3">Lang iso3.</param>
 		public static async Task<GetSportsCompletedEventArgs> GetOfflineEventsBySportTaskAsync(CancellationToken token, long[] sportIds, bool withExtras, string LangIso3)
 		{
-			var t = Task.Factory.StartNew(() =>
+			var t = Task.Run(() =>
 			{
-				return Core.DAL.BetsManager.GetOfflineEventsBySportTask(token, sportIds, withExtras, LangIso3);
+				return Core.DAL.BetsManager.GetOfflineEventsBySportTaskAsync(token, sportIds, withExtras, LangIso3);
 			}, token);
 			return await t;
 		}

@@ -61,17 +61,17 @@ namespace Core.BL.Managers
         /// </summary>
         public async static Task<GetStatisticCompletedEventArgs> GetEventStatisticTaskAsync(CancellationToken token, string StatLink, string LangIso3)
         {
-            return await Core.DAL.StatisticsManager.GetEventStatisticTaskAsync(token, StatLink, LangIso3);
+            return await Core.DAL.StatisticsManager.GetEventStatisticAsync(token, StatLink, LangIso3);
         }
 
         public async static Task<GetStatisticCompletedEventArgs> GetPageStatisticTaskAsync(CancellationToken token, Dictionary<string,string> urlParams, string LangIso3)
         {
-            return await Core.DAL.StatisticsManager.GetPageStatisticTaskAsync(token, urlParams, LangIso3);
+            return await Core.DAL.StatisticsManager.GetStatisticsAsync(token, urlParams, LangIso3);
         }
 
         public async static Task<GetStatisticCompletedEventArgs> GetTournamentGridTaskAsync(CancellationToken token, string gridId, string LangIso3)
         {
-            return await Core.DAL.StatisticsManager.GetTournamentGridTaskAsync(token, gridId, LangIso3);
+            return await Core.DAL.StatisticsManager.GetTournamentGridAsync(token, gridId, LangIso3);
         }
     }
 }
