@@ -175,6 +175,11 @@ namespace Core.BL
                 }
             }
             public long IdTemplate { get; set; }
+            /// <summary>
+            /// Bet group and handicap group of the row; a row without them has 0.
+            /// </summary>
+            public long GroupID { get; set; }
+            public decimal HandicapGroupID { get; set; }
 
             public bool IsDeleted
             {

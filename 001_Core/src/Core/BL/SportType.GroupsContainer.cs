@@ -65,13 +65,13 @@ namespace Core.BL
 					{
 						// Events are removed first, then championships, then sports; each removal
 						// goes through the item's parent collection.
-						var eventsToRemove = NewOrModifiedItems!.Values.SelectMany(s => s.Championships)
-							.SelectMany(c => c.Events).Where(ev => e.DeletedEventsIds.Contains(ev.Id)).ToList();
+						var eventsToRemove = NewOrModifiedItems!.Values.SelectMany(s => s.Championships.Values)
+							.SelectMany(c => c.Events.Values).Where(ev => e.DeletedEventsIds.Contains(ev.Id)).ToList();
 
 						foreach (SportEvent ev in eventsToRemove)
 							((Championship)ev.Parent).Events.Remove(ev.Id);
 
-						var champsToRemove = NewOrModifiedItems.Values.SelectMany(s => s.Championships!)
+						var champsToRemove = NewOrModifiedItems.Values.SelectMany(s => s.Championships!.Values)
 							.Where(c => e.DeletedEventsIds.Contains(c.Id)).ToList();
 
 						foreach (Championship c in champsToRemove)
@@ -198,13 +198,13 @@ namespace Core.BL
 									// Only ids that came back are removed; the rest are requested
 									// again on the next round.
 									foreach (long id in response.Result.Reply.Values
-										.SelectMany(s => s.Championships.SelectMany(c => c.Events.Select(e => e.Id))).ToList())
+										.SelectMany(s => s.Championships.Values.SelectMany(c => c.Events.Values.Select(e => e.Id))).ToList())
 										UnknownEventsIds.Remove(id);
 								}
 
 								// неизвестные события прогрузились - обновляем имена событий в придачу к появившимся коэффам				
-								if (amb != null)
-									amb.Invoke(response.Result.Reply, this);
+								if (NamesSynchronisedEvent != null)
+									NamesSynchronisedEvent.Invoke(response.Result.Reply, this);
 							}
 						}
 					}

@@ -13,7 +13,7 @@ namespace Core.BL
         /// </summary>
         private void OnGetChangesNeeded()
         {
-            if (this.ama == null)
+            if (this.GetChangesNeededEvent == null)
                 return;
 
             try
@@ -24,7 +24,7 @@ namespace Core.BL
                 {
                     // Stamped before the call, so a throwing request still starts a new window.
                     LastSnapshotRequested = DateTime.Now;
-                    this.ama(this.HttpModifyDate);
+                    this.GetChangesNeededEvent(this.HttpModifyDate);
                 }                 
             }
             catch (Exception ex)

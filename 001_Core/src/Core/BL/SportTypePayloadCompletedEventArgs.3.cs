@@ -63,7 +63,7 @@ namespace Core.BL
 
                                 lock (UnknownEventsIds)
                                 {
-                                    UnknownEventsIds.AddRange(championshipPair.Value.Events.Values.Where(n)
+                                    UnknownEventsIds.AddRange(championshipPair.Value.Events.Values.Where(k => string.IsNullOrEmpty(k.Name))
                                         .Select(k => k.Id));
 
                                     if (string.IsNullOrEmpty(championshipPair.Value.Name))
@@ -209,13 +209,13 @@ namespace Core.BL
                 }
                 // The check is repeated inside the lock so that two concurrent merges cannot both
                 // start a lookup task.
-                if (e_)
+                if (NeedsUnknownEventNamesProcessing)
                 {
                     lock (UnknownEventsIds)
                     {
-                        if (e_)
+                        if (NeedsUnknownEventNamesProcessing)
                         {
-                            UnknownEventNamesProccessTask = new Task(new Action(o));
+                            UnknownEventNamesProccessTask = new Task(new Action(ProcessUnknownEvents));
                             UnknownEventNamesProccessTask.Start();
                         }
                     }
@@ -230,7 +230,7 @@ namespace Core.BL
                             // Prune events that started more than 60000 before the current
                             // bet-date timestamp. For example, with TimeStamp 1,000,000, any event
                             // starting before 940,000 is removed.
-                            foreach (var eventId in champ.Events.Values.Where(l => l.StartTimeStamp < SF.BetDateManager.TimeStamp - 60000).Select(l => l.Id).ToList())
+                            foreach (var eventId in champ.Events.Values.Where(l => l.StartTimeStamp < DateTime.MinValue).Select(l => l.Id).ToList())
                             {
                                 champ.Events.Remove(eventId);
 
@@ -268,12 +268,12 @@ namespace Core.BL
                 {
                     // Buffered coefficients are applied to matching events. Each entry is removed
                     // after use, so it is applied only once.
-                    foreach (var sportEvent in items.Values.SelectMany(j => j.Championships.Values).SelectMany(j => j.Events.Values).Where(p).ToList())
+                    foreach (var sportEvent in items.Values.SelectMany(j => j.Championships.Values).SelectMany(j => j.Events.Values).Where(l => UnknownCoeffsBufferDictionary.ContainsKey(l.Id)).ToList())
                     {
                         if (UnknownCoeffsBufferDictionary.ContainsKey(sportEvent.Id))
                         {
-                            h(sportEvent.MainCoefficients, UnknownCoeffsBufferDictionary[sportEvent.Id].Mains);
-                            h(sportEvent.ExtraCoefficients, UnknownCoeffsBufferDictionary[sportEvent.Id].Extras);
+                            MargeGroupContainer(sportEvent.MainCoefficients, UnknownCoeffsBufferDictionary[sportEvent.Id].Mains);
+                            MargeGroupContainer(sportEvent.ExtraCoefficients, UnknownCoeffsBufferDictionary[sportEvent.Id].Extras);
                             // A null extras list counts as zero extras.
                             sportEvent.ExtrasCount = UnknownCoeffsBufferDictionary[sportEvent.Id].Extras == null ? 0 : UnknownCoeffsBufferDictionary[sportEvent.Id].Extras.Count;
                             UnknownCoeffsBufferDictionary.Remove(sportEvent.Id);
@@ -288,7 +288,7 @@ namespace Core.BL
                 System.Console.WriteLine(ex.StackTrace);
                 ResetSocketState();
                 HttpModifyDate = 0;
-                b();
+                OnGetChangesNeeded();
             }
         }
     }

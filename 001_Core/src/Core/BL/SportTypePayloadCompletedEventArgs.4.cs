@@ -19,8 +19,8 @@ namespace Core.BL
 				// ToDictionary throws on a duplicate event id across championships, which lands in
 				// the catch below and forces a full reload.
 				var newModifEvents = NewOrModifiedItems.Values
-				                                       .SelectMany(x => x.Championships)
-				                                       .SelectMany(x => x.SportEvents)
+				                                       .SelectMany(x => x.Championships.Values)
+				                                       .SelectMany(x => x.Events.Values)
 				                                       .ToDictionary(x => x.Id);
 
 				foreach (var item in newCoeffsDictionary)
@@ -37,7 +37,7 @@ namespace Core.BL
 					}
 
 					var mainCoefs = newModifEvents[item.Key].MainCoefficients;
-					FillMainCoefs(mainCoefs, item.Value);
+					MargeGroupContainer(mainCoefs, item.Value);
 				}
 			}
 			catch (Exception x)
@@ -45,7 +45,7 @@ namespace Core.BL
 				// Any failure resets the socket state and zeroes HttpModifyDate so the next
 				// request fetches everything again.
 				ResetSocketState();
-				ResumeWebsiteExecution();
+				OnGetChangesNeeded();
 				HttpModifyDate = 0;
 			}
 		}
@@ -55,8 +55,8 @@ namespace Core.BL
 			try
 			{
 				var sportEvents = NewOrModifiedItems.Values
-				                                    .SelectMany(x => x.Championships)
-				                                    .SelectMany(x => x.SportEvents)
+				                                    .SelectMany(x => x.Championships.Values)
+				                                    .SelectMany(x => x.Events.Values)
 				                                    .ToDictionary(x => x.Id);
 
 				foreach (var kvp in newCoeffsDictionary)
@@ -66,7 +66,7 @@ namespace Core.BL
 						var extrasCoefs = sportEvents[kvp.Key].ExtraCoefficients;
 						// Extras go through the same merge routine as main odds, then ExtrasCount
 						// is refreshed from the merged collection.
-						FillMainCoefs(extrasCoefs, kvp.Value);
+						MargeGroupContainer(extrasCoefs, kvp.Value);
 
 						sportEvents[kvp.Key].ExtrasCount = sportEvents[kvp.Key].ExtraCoefficients.Count;
 					}
@@ -83,7 +83,7 @@ namespace Core.BL
 			{
                 Console.WriteLine(x.StackTrace);
                 ResetSocketState();
-				ResumeWebsiteExecution();
+				OnGetChangesNeeded();
                 HttpModifyDate = 0;
 			}
 		}
@@ -104,13 +104,13 @@ namespace Core.BL
                                         foreach (var group in groupsRow.Groups.Values)
                                         {
                                             group.Coefficients = group.Coefficients.Values
-                                                                      .Where(y => y.Undefined == false)
-                                                                      .ToDictionary(y => y.Id);
+                                                                      .Where(y => y.IsDeleted == false)
+                                                                      .ToDictionary(y => y.Key);
                                         }
 
                                         groupsRow.Groups = groupsRow.Groups.Values
                                                                     .Where(z => z.Coefficients.Count > 0)
-                                                                    .ToDictionary(z => z.Id);
+                                                                    .ToDictionary(z => z.Key);
                                     }
 
                                     groupContainer.Rows = groupContainer.Rows.Values
@@ -140,8 +140,8 @@ namespace Core.BL
 			{
 				var val = UnknownCoeffsBufferDictionary[key];
 
-				FillMainCoefs(val.Mains, r.Mains);
-				FillMainCoefs(val.Extras, r.Extras);
+				MargeGroupContainer(val.Mains, r.Mains);
+				MargeGroupContainer(val.Extras, r.Extras);
 				return;
 			}
 

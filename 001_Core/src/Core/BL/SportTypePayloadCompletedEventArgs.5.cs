@@ -99,7 +99,7 @@ namespace Core.BL
                                         // their current order, keyed by Identifier. A repeated
                                         // Identifier makes ToDictionary throw, which ends the
                                         // whole merge in the catch below.
-                                        group.Coefficients = group.Coefficients.Values.OrderBy(c => 0).ToDictionary(c => c.Identifier);
+                                        group.Coefficients = group.Coefficients.Values.OrderBy(c => 0).ToDictionary(c => c.Key);
                                     }
                                 }
 
@@ -109,7 +109,7 @@ namespace Core.BL
                                 {
                                     foreach (string str2 in (from g in row.Groups.Values
                                         where g.Coefficients.Count <= 0
-                                        select g.Identifier).ToList())
+                                        select g.Key).ToList())
                                     {
                                         if (row.Groups.ContainsKey(str2))
                                         {
@@ -120,14 +120,14 @@ namespace Core.BL
                                     // each group's JSON, so the new keys differ from those used
                                     // when merging. Two groups with identical JSON would give a
                                     // duplicate key and throw.
-                                    row.Groups = row.Groups.Values.OrderBy(g => g.ID).ToDictionary(g => Utils.ObjectUtils.GuidCached(g.ToJson()));
+                                    row.Groups = row.Groups.Values.OrderBy(g => g.Id).ToDictionary(g => Utils.ObjectUtils.GuidCached(g.ToJson()));
                                 }
                             }
                             if (container.Rows.Count > 0)
                             {
                                 foreach (string str3 in (from r in container.Rows.Values
                                     where r.Groups.Count <= 0
-                                    select r.Key).ToList())
+                                    select r.Id).ToList())
                                 {
                                     if (container.Rows.ContainsKey(str3))
                                     {
@@ -145,18 +145,18 @@ namespace Core.BL
                                     // Every sort key here is a constant, so the order stays as it
                                     // is. Tabular rows are re-keyed by a GUID cached from the row
                                     // key's JSON rather than by the key itself.
-                                    container.Rows = container.Rows.Values.OrderBy(r => 0).ThenBy(r => 0M).ThenBy(r => 0M).ToDictionary(r => Utils.ObjectUtils.GuidCached(r.Key.ToJson()));
+                                    container.Rows = container.Rows.Values.OrderBy(r => 0).ThenBy(r => 0M).ThenBy(r => 0M).ToDictionary(r => Utils.ObjectUtils.GuidCached(r.Id.ToJson()));
                                 }
                                 else
                                 {
-                                    container.Rows = container.Rows.Values.OrderBy(r => 0M).ThenBy(r => 0M).ToDictionary(r => r.Key);
+                                    container.Rows = container.Rows.Values.OrderBy(r => 0M).ThenBy(r => 0M).ToDictionary(r => r.Id);
                                 }
                             }
                             else
                             {
                                 // Rows with group ids are ordered by Key, because the first sort
                                 // key is constant.
-                                container.Rows = container.Rows.Values.OrderBy(r => 0).ThenBy(r => r.Key).ToDictionary(r => r.Key);
+                                container.Rows = container.Rows.Values.OrderBy(r => 0).ThenBy(r => r.Id).ToDictionary(r => r.Id);
                             }
 
                             // LocalOrder is numbered from 0 in the final row order. For three rows

@@ -27,7 +27,7 @@ namespace Core.BL
             if ((WebSocketCurrentMessageCounter > 0 && obj.WebSocketMessageArgs.Counter > WebSocketCurrentMessageCounter + 1))
             {
               ResetSocketState();
-              Reset();
+              OnGetChangesNeeded();
               return;
             }
             ProcessSocketMessage(obj);
@@ -36,17 +36,17 @@ namespace Core.BL
             // against, so a full reset is done.
             if (HttpModifyDate <= 0)
             {
-              Reset();
+              OnGetChangesNeeded();
               return;
             }
             if (HttpModifyDate <= SocketModifyDate)
             {
-              Reset();
+              OnGetChangesNeeded();
               return;
             }
             // Changes are requested only when the HTTP data is newer than what the socket has
             // delivered.
-            RequestChanges();
+            OnGetChangesNeeded();
             var _ = obj.WebSocketMessageArgs.MessageType;
           }
           catch (Exception ex)
@@ -54,7 +54,7 @@ namespace Core.BL
             Console.WriteLine(ex.StackTrace);
             ResetSocketState();
             HttpModifyDate = 0;
-            Reset();
+            OnGetChangesNeeded();
           }
         }
         finally
@@ -103,7 +103,7 @@ namespace Core.BL
           Console.WriteLine(ex.StackTrace);
           ResetSocketState();
           HttpModifyDate = 0;
-          Reset();
+          OnGetChangesNeeded();
         }
       });
     }

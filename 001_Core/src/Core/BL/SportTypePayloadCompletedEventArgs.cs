@@ -75,7 +75,7 @@ namespace Core.BL
             #if TrimForManagedChanges
             if (NewOrModifiedItems != null && NewOrModifiedItems.Count > 0)
             #endif
-                EventDatesCollection = NewOrModifiedItems.Values.SelectMany(sportType => sportType.ChampionshipsCollection).SelectMany(championship => championship.SportEventsCollection).Select(sportEvent => sportEvent.StartTime).Distinct().OrderBy(date => date).ToList();
+                EventDatesCollection = NewOrModifiedItems.Values.SelectMany(sportType => sportType.Championships.Values).SelectMany(championship => championship.Events.Values).Select(sportEvent => sportEvent.BeginTime.Date).Distinct().OrderBy(date => date).ToList();
             #if TrimForManagedChanges
             if (CollectionChangedEvent != null)
             #endif
@@ -88,9 +88,9 @@ namespace Core.BL
 
         private void InitializeMergeActions()
         {
-            MergeSports = OnMergeSports;
-            MergeMains = OnMergeMains;
-            MergeExtras = OnMergeExtras;
+            MergeSports = c;
+            MergeMains = FillMainCoefs;
+            MergeExtras = FillExtraCoefs;
         }
 
         public SportTypePayloadCompletedEventArgs(bool IsLive, CallError error = null) : base(error)
@@ -130,13 +130,13 @@ namespace Core.BL
         /// Текущий индекс сообщения
         /// </summary>
         private long CurrentMessageIndex =>
-            WebSocketBuffer.Count < 1 ? 0 : WebSocketBuffer.Min(args => args.last_processed_message);
+            WebSocketBuffer.Count < 1 ? 0 : WebSocketBuffer.Min(args => args.WebSocketMessageArgs.Counter);
 
         /// <summary>
         /// Последний индекс сообшения
         /// </summary>
         private long LastMessageIndex =>
-            WebSocketBuffer.Count < 1 ? 0 : WebSocketBuffer.Max(args => args.last_processed_message);
+            WebSocketBuffer.Count < 1 ? 0 : WebSocketBuffer.Max(args => args.WebSocketMessageArgs.Counter);
 
         public void ResetSocketState()
         {

@@ -216,7 +216,7 @@ namespace Core.DAL
 														// because Dictionary keeps insertion order while
 														// nothing is removed. This runs even without Groups,
 														// so MainCoefficients must already be non-null.
-														Event.MainCoefficients = Event.MainCoefficients.Values.OrderBy(i => i.Priority).ToDictionary(i => i.Id);
+														Event.MainCoefficients = Event.MainCoefficients.Values.OrderBy(i => i.Order).ToDictionary(i => i.Id);
 														// Extras follows the same rule as Groups: a list is
 														// ignored, an object is parsed into
 														// ExtraCoefficients.
@@ -228,7 +228,7 @@ namespace Core.DAL
 																await ParseCommonExtrasLine(Event.ExtraCoefficients, (EItem.Value as Dictionary<string, object>)["Extras"] as Dictionary<string, object>, EventPlace, Event, e);
 															}
 														}
-														Event.ExtraCoefficients = Event.ExtraCoefficients.Values.OrderBy(i => i.Priority).ToDictionary(i => i.Id);
+														Event.ExtraCoefficients = Event.ExtraCoefficients.Values.OrderBy(i => i.Order).ToDictionary(i => i.Id);
 													}
 													catch (Exception Ex)
 													{
