@@ -38,7 +38,7 @@ namespace Core.BL
 		/// <param name="e">received payload args</param>
 		/// <param name="Cart">cart to apply the changes to</param>
 		/// <param name="cleanWebSocketMessage">release the payload when done</param>
-		public async Task SocketReceived(BasePayloadCompletedEventArgs<SportType>? e, CommonCart? Cart, bool cleanWebSocketMessage)
+		public override async Task ApplyChanges(BasePayloadCompletedEventArgs<SportType>? e, CommonCart? Cart, bool cleanWebSocketMessage)
 		{
 			try
 			{

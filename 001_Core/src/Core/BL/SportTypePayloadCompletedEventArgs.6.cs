@@ -10,7 +10,7 @@ namespace Core.BL
     /// Messages are handled one at a time under _sl, so the counter check, the apply step and the
     /// counter update never interleave between two messages.
     /// </summary>
-    public async Task ManageSocketMessage(BetsManager.WebSocketMessageReceivedEventArgs obj)
+    public override async Task ApplyWebSocketChanges(BetsManager.WebSocketMessageReceivedEventArgs obj)
     {
       // StartNew with an async lambda returns a Task of Task; the double await waits for the inner
       // work, not just for its start.

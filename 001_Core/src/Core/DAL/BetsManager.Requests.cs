@@ -147,7 +147,7 @@ namespace Core.DAL
 			await _semaphore.WaitAsync(token);
 			try
 			{
-				ApiCallCompletedEventArgs t = await src.GetApiRequestTask(BaseSource.BaseUrl + HELPDESK_URI + src.GetLangUrlParam(LangIso3, true), token);
+				ApiCallCompletedEventArgs t = await src.GetApiRequestTask(BaseSource.BASE_URL + HELPDESK_URI + src.GetLangUrlParam(LangIso3, true), token);
 				if (t.Error != null)
 					return;
 				var templates = new Dictionary<long, Template>();
