@@ -216,7 +216,7 @@ namespace Core.DAL
 														// because Dictionary keeps insertion order while
 														// nothing is removed. This runs even without Groups,
 														// so MainCoefficients must already be non-null.
-														Event.MainCoefficients = Event.MainCoefficients.Values.OrderBy(i => i.Priority).ToDictionary(i => i.Id);
+														Event.MainCoefficients = Event.MainCoefficients.Values.OrderBy(i => i.Order).ToDictionary(i => i.Id);
 														// Extras follows the same rule as Groups: a list is
 														// ignored, an object is parsed into
 														// ExtraCoefficients.
@@ -228,7 +228,7 @@ namespace Core.DAL
 																await ParseCommonExtrasLine(Event.ExtraCoefficients, (EItem.Value as Dictionary<string, object>)["Extras"] as Dictionary<string, object>, EventPlace, Event, e);
 															}
 														}
-														Event.ExtraCoefficients = Event.ExtraCoefficients.Values.OrderBy(i => i.Priority).ToDictionary(i => i.Id);
+														Event.ExtraCoefficients = Event.ExtraCoefficients.Values.OrderBy(i => i.Order).ToDictionary(i => i.Id);
 													}
 													catch (Exception Ex)
 													{
@@ -278,7 +278,7 @@ namespace Core.DAL
 			}
 			catch (Exception ex)
 			{
-				var Failed = new Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs();
+				var Failed = new Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs(null, null);
 				Failed.Success = false;
 				Failed.Error = new CallError(CallError.ErrorTypes.ProgramLogic, CallError.ErrorCategories.ApplicationLogic, e.Url, ex.Message);
 				return Failed;
@@ -286,7 +286,7 @@ namespace Core.DAL
 			// _sportTypes is replaced even on a parse error, so it then becomes null rather than
 			// keeping the previous line.
 			_sportTypes = SportTypes;
-			var Result = new Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs();
+			var Result = new Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs(SportTypes, null);
 			if (e.Error != null)
 			{
 				Result.Success = false;
