@@ -21,6 +21,14 @@ namespace Core.DL
 		public APIActionCodes ApiAction { get { return _apiAction; } set { _apiAction = value; } }
 
 		/// <summary>
+		/// Whether the call was cancelled by its token (BL error 5).
+		/// </summary>
+		public bool IsCanceled
+		{
+			get { return Error != null && Error.ErrorType == CallError.ErrorTypes.BL && Error.Code == (long)BLErrorCodes.OperationCancelledByUser; }
+		}
+
+		/// <summary>
 		/// The HTTP status the call ended with.
 		/// </summary>
 		public System.Net.HttpStatusCode HttpStatus { get; set; }
