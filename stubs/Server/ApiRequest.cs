@@ -44,7 +44,7 @@ namespace Server
 		{
 			var request = new ApiRequest { Method = context.Request.Method };
 			int start = target.IndexOfAny(new[] { '?', '&' });
-			request.Path = start < 0 ? target : target.Substring(0, start);
+			request.Path = StripHidden(start < 0 ? target : target.Substring(0, start), hiddenFragments);
 			if (start >= 0)
 			{
 				foreach (var part in target.Substring(start).Split('?', '&'))
@@ -73,24 +73,32 @@ namespace Server
 			int equals = part.IndexOf('=');
 			string name = WebUtility.UrlDecode(equals < 0 ? part : part.Substring(0, equals));
 			string value = equals < 0 ? "" : WebUtility.UrlDecode(part.Substring(equals + 1));
+			if (!hiddenFragments.Contains(name))
+			{
+				Parameters[name] = StripHidden(value, hiddenFragments);
+			}
+		}
+
+		/// <summary>
+		/// A text without the hidden fragments the app appended to it.
+		/// </summary>
+		private static string StripHidden(string text, string[] hiddenFragments)
+		{
 			bool stripped;
 			do
 			{
 				stripped = false;
 				foreach (var fragment in hiddenFragments)
 				{
-					if (value.EndsWith(fragment, StringComparison.Ordinal))
+					if (text.EndsWith(fragment, StringComparison.Ordinal))
 					{
-						value = value.Substring(0, value.Length - fragment.Length);
+						text = text.Substring(0, text.Length - fragment.Length);
 						stripped = true;
 					}
 				}
 			}
 			while (stripped);
-			if (!hiddenFragments.Contains(name))
-			{
-				Parameters[name] = value;
-			}
+			return text;
 		}
 	}
 }
