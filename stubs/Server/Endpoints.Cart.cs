@@ -91,6 +91,14 @@ namespace Server
 			return DateTime.Now.ToString(CartDateFormat, CultureInfo.InvariantCulture);
 		}
 
+		/// <summary>
+		/// A date of the data as the lists write it (the data file's dates are read as dates).
+		/// </summary>
+		private static string DateOf(JToken date)
+		{
+			return date.Type == JTokenType.Date ? ((DateTime)date).ToString(CartDateFormat, CultureInfo.InvariantCulture) : (string)date;
+		}
+
 		#endregion
 
 		#region Bet slip
@@ -310,7 +318,7 @@ namespace Server
 				return Ok(Page(request, rows, "Operations", PageOf(request, rows).Select(r => new Dictionary<string, object>
 				{
 					{ "Id", (long)r["id"] }, { "OperationType", (long)r["type"] }, { "Name", (string)r["name"] }, { "Balance", (double)r["amount"] },
-					{ "Comment", (string)r["comment"] }, { "Status", (long)r["status"] }, { "Date", (string)r["date"] }
+					{ "Comment", (string)r["comment"] }, { "Status", (long)r["status"] }, { "Date", DateOf(r["date"]) }
 				}).ToList()));
 			}
 		}
@@ -323,7 +331,7 @@ namespace Server
 				return Ok(Page(request, rows, "Operations", PageOf(request, rows).Select(r => new Dictionary<string, object>
 				{
 					{ "Id", (long)r["id"] }, { "Comment", (string)r["system"] }, { "Balance", (double)r["amount"] }, { global::i.a(32501), (double)r["amount"] },
-					{ global::i.a(19387), (string)r["details"] }, { "Status", (long)r["status"] }, { "Date", (string)r["date"] },
+					{ global::i.a(19387), (string)r["details"] }, { "Status", (long)r["status"] }, { "Date", DateOf(r["date"]) },
 					{ global::i.a(29949), (long)r["status"] == (long)Withdrawal.WithdrawalStatus.Pending ? 2L : 0L }
 				}).ToList()));
 			}
@@ -339,7 +347,7 @@ namespace Server
 				string day = request["date"];
 				var rows = Rows("bets", CartAccount(request))
 					.Where(b => ((long)b["status"] == (long)CommonBet.BetStatus.Current) == current)
-					.Where(b => current || string.IsNullOrEmpty(day) || ((string)b["date"]).StartsWith(day, StringComparison.Ordinal))
+					.Where(b => current || string.IsNullOrEmpty(day) || (DateOf(b["date"])).StartsWith(day, StringComparison.Ordinal))
 					.OrderByDescending(b => (long)b["id"]).ToList();
 				var bets = new Dictionary<string, object>();
 				foreach (var b in PageOf(request, rows))
@@ -349,14 +357,14 @@ namespace Server
 					{
 						{ global::i.a(32374), (long)b["id"] }, { "Status", (long)b["status"] }, { global::i.a(30141), (long)b["id"] },
 						{ global::i.a(32337), (double)b["sum"] }, { global::i.a(18838), (double)b["coefficient"] }, { global::i.a(32313), (long)b["id"] },
-						{ global::i.a(32308), (string)b["date"] }, { global::i.a(29949), (long)b["type"] },
+						{ global::i.a(32308), DateOf(b["date"]) }, { global::i.a(29949), (long)b["type"] },
 						{ global::i.a(32175), Math.Round((double)b["sum"] * (double)b["coefficient"], 2) },
 						{ global::i.a(18994), b["events"].Any(e => (long)e["live"] != 0) ? "live" : LineBetMark },
 						{ global::i.a(28959), b["events"].ToDictionary(e => (++order).ToString(), e => (object)new Dictionary<string, object>
 							{
 								{ global::i.a(28935), (long)e["id"] }, { global::i.a(31181), ((long)e["position"]).ToString() }, { global::i.a(18838), (double)e["coefficient"] },
 								{ "Status", (long)b["status"] }, { global::i.a(29093), (string)e["championship"] ?? "" }, { global::i.a(32212), (string)e["name"] ?? ((long)e["id"]).ToString() },
-								{ global::i.a(31140), (string)b["date"] }, { global::i.a(30141), order }
+								{ global::i.a(31140), DateOf(b["date"]) }, { global::i.a(30141), order }
 							}) }
 					};
 				}

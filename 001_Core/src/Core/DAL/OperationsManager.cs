@@ -259,7 +259,7 @@ namespace Core.DAL
 							{
 								// If the boxed value cannot be cast to the enum, the operation
 								// becomes Unknown instead of failing the whole page.
-								type = (Operation.OperationTypeEnum)(obj as Dictionary<string, object>)["OperationType"];
+								type = (Operation.OperationTypeEnum)(int)(long)(obj as Dictionary<string, object>)["OperationType"];
 							}
 							catch (Exception)
 							{

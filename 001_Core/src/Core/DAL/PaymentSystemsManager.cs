@@ -170,7 +170,7 @@ namespace Core.DAL {
                         "")) {
                         foreach (KeyValuePair<string, object> keyValuePair in (Dictionary<string, object>) args.Reply[
                             "validationParams"]) {
-                            validationParams.Add(keyValuePair.Key, Convert.ToString(keyValuePair.Value));
+                            validationParams[keyValuePair.Key] = Convert.ToString(keyValuePair.Value);
                         }
                     }
                 }
