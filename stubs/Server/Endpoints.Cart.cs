@@ -1,5 +1,6 @@
 // Part of the backend stand-in: the bet slip and its checkout, the account history (operations,
-// withdrawals, placed bets), payment systems and their forms, cash desks and notifications.
+// withdrawals, placed bets), payment systems and their forms, cash desks, notifications and the
+// helpdesk chat.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -44,6 +45,17 @@ namespace Server
 			Route(BaseSource.API_METHOD_GET_CASSES_LIST, CashDesks);
 			Route(BaseSource.API_METHOD_GET_NOTIFICATIONS, Notifications);
 			Route(BaseSource.API_METHOD_MARK_NOTIFICATION_READED, NotificationRead);
+			Route(HelpdeskBase + BaseSource.API_METHOD_CALL_OPERATOR, HelpdeskGroups);
+			Route(HelpdeskBase + BaseSource.API_METHOD_AUTH, HelpdeskAuthorize);
+			Route(HelpdeskBase + BaseSource.API_METHOD_ADD_MESSAGE, HelpdeskAddMessage);
+			Route(HelpdeskBase + BaseSource.API_METHOD_LIST_MESSAGES, HelpdeskMessages);
+			Route(HelpdeskBase + BaseSource.API_METHOD_HISTORY, request =>
+			{
+				HelpdeskSession(request);
+				return HelpdeskResult("The history is sent to " + request["Email"]);
+			});
+			Route(HelpdeskBase + BaseSource.API_METHOD_SEND_MAIL, request => HelpdeskResult("The mail is sent"));
+			Route(HelpdeskBase + BaseSource.API_METHOD_CLOSE_SESSION, HelpdeskClose);
 		}
 
 		#region Account
@@ -516,6 +528,126 @@ namespace Server
 					throw new ApiException(3, "No notification " + request["NotifyID"]);
 				}
 				notification["read"] = true;
+				State.Changed();
+				return Ok(null);
+			}
+		}
+
+		#endregion
+
+		#region Helpdesk
+
+		/// <summary>
+		/// The helpdesk's API base under the helpdesk host (HelpdeskSource).
+		/// </summary>
+		private const string HelpdeskBase = "/api/v1";
+
+		private const string HelpdeskTimeFormat = "yyyy-MM-dd HH:mm:ss";
+
+		private JObject Helpdesk
+		{
+			get { return (JObject)State.Data["helpdesk"]; }
+		}
+
+		private static object HelpdeskResult(string message)
+		{
+			return Ok(new Dictionary<string, object> { { "result", true }, { "message", message } });
+		}
+
+		/// <summary>
+		/// The groups the user can write to.
+		/// </summary>
+		private object HelpdeskGroups(ApiRequest request)
+		{
+			return Ok(new Dictionary<string, object>
+			{
+				{ "result", true }, { "message", "" },
+				{ "list", Helpdesk["groups"].Select(g => new Dictionary<string, object> { { "id", (long)g["id"] }, { "order", (long)g["order"] }, { "name", (string)g["name"] } }).ToList() }
+			});
+		}
+
+		/// <summary>
+		/// The chat session of the request's id and access code.
+		/// </summary>
+		private JObject HelpdeskSession(ApiRequest request)
+		{
+			var session = Helpdesk["sessions"].Cast<JObject>().FirstOrDefault(s => (long)s["uid"] == request.Long("id") && ((long)s["code"]).ToString() == request["access_token"]);
+			if (session == null)
+			{
+				throw new ApiException(3, "No helpdesk session " + request["id"]);
+			}
+			return session;
+		}
+
+		/// <summary>
+		/// Adds the user's message to the session and the operator's answer to it.
+		/// </summary>
+		private List<JToken> HelpdeskPost(JObject session, string text)
+		{
+			var messages = (JArray)session["messages"];
+			string now = DateTime.Now.ToString(HelpdeskTimeFormat, CultureInfo.InvariantCulture);
+			string operatorName = (string)Helpdesk["operators"][(int)(session["uid"].Value<long>() % Helpdesk["operators"].Count())];
+			var posted = new List<JToken>
+			{
+				new JObject { { "message_id", messages.Count + 1L }, { "status", (long)HelpdeskMessage.StatusEnum.UserMessage }, { "message", text }, { "timestamp", now }, { "source", (string)session["login"] } },
+				new JObject { { "message_id", messages.Count + 2L }, { "status", (long)HelpdeskMessage.StatusEnum.OperatorMessage }, { "message", operatorName + ": we have your message \"" + text + "\" and are looking into it" }, { "timestamp", now }, { "source", operatorName }, { "flags", operatorName } }
+			};
+			foreach (var message in posted)
+			{
+				messages.Add(message);
+			}
+			State.Changed();
+			return posted;
+		}
+
+		private static Dictionary<string, object> HelpdeskMessageMap(IEnumerable<JToken> messages)
+		{
+			return messages.ToDictionary(m => ((long)m["message_id"]).ToString(), m => (object)m);
+		}
+
+		/// <summary>
+		/// Opens a chat session for a login (the user's phone) in a group, with the first message if any.
+		/// </summary>
+		private object HelpdeskAuthorize(ApiRequest request)
+		{
+			lock (State.Lock)
+			{
+				if (string.IsNullOrEmpty(request["login"]) || !Helpdesk["groups"].Any(g => (long)g["id"] == request.Long("group", -1)))
+				{
+					return Ok(new Dictionary<string, object> { { "result", false }, { "uid", -1L }, { "user_group", request.Long("group", -1) }, { "code", -1L }, { "message", "Unknown group" } });
+				}
+				var sessions = (JArray)Helpdesk["sessions"];
+				long uid = sessions.Select(x => (long)x["uid"]).DefaultIfEmpty(0).Max() + 1;
+				var session = new JObject { { "uid", uid }, { "code", Math.Abs((long)Guid.NewGuid().GetHashCode()) }, { "login", request["login"] }, { "group", request.Long("group") }, { "device", request["device_id"] }, { "messages", new JArray() } };
+				sessions.Add(session);
+				var posted = string.IsNullOrEmpty(request["Message"]) ? new List<JToken>() : HelpdeskPost(session, request["Message"]);
+				return Ok(new Dictionary<string, object> { { "result", true }, { "uid", uid }, { "user_group", (long)session["group"] }, { "code", (long)session["code"] }, { "message", "" }, { "messages", HelpdeskMessageMap(posted) } });
+			}
+		}
+
+		private object HelpdeskAddMessage(ApiRequest request)
+		{
+			lock (State.Lock)
+			{
+				var posted = HelpdeskPost(HelpdeskSession(request), request["Message"] ?? "");
+				return Ok(new Dictionary<string, object> { { "result", true }, { "message", "" }, { "messages", HelpdeskMessageMap(posted) } });
+			}
+		}
+
+		private object HelpdeskMessages(ApiRequest request)
+		{
+			lock (State.Lock)
+			{
+				var session = HelpdeskSession(request);
+				return Ok(new Dictionary<string, object> { { "result", true }, { "message", "" }, { "uid", (long)session["uid"] }, { "user_uname", (string)session["login"] }, { "messages", HelpdeskMessageMap(session["messages"]) } });
+			}
+		}
+
+		private object HelpdeskClose(ApiRequest request)
+		{
+			lock (State.Lock)
+			{
+				HelpdeskSession(request).Remove();
 				State.Changed();
 				return Ok(null);
 			}
