@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Core.BL;
 using Core.BL.Managers;
+using Core.DL;
 using Xunit;
 using static Tests.Cart.SignedIn;
 
@@ -27,6 +28,21 @@ namespace Tests.Cart
 				Assert.Equal(Operation.OperationTypeEnum.Deposit, operation.OperationType);
 				Assert.Equal(100m, operation.Sum);
 				Assert.Equal(1, result.PagesCount);
+			}
+		}
+
+		[Fact]
+		public async Task SessionTheServerDoesNotKnowSignsTheAppOut()
+		{
+			await using (var session = await SignedIn.StartAsync())
+			{
+				session.StandIn.Server.State.Sessions.Clear();
+
+				var result = await OperationsManager.GetOperationsTaskAsync(CancellationToken.None, 1, 20, 0, Lang);
+
+				Assert.Equal(CallError.ErrorTypes.API, result.Error.ErrorType);
+				Assert.Equal(4, result.Error.Code);
+				Assert.False(AuthorizationManager.IsAuthorized);
 			}
 		}
 

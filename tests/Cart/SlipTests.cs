@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Core.BL;
 using Core.BL.HybridCart;
 using Core.BL.Managers;
+using Core.DL;
 using Xunit;
 using static Tests.Cart.SignedIn;
 
@@ -91,6 +92,21 @@ namespace Tests.Cart
 				Assert.Equal((long)status, checkout.Reply.Status);
 				Assert.Equal(100m, session.Balance);
 				Assert.Single(HybridCartManager.CurrentCart.Items);
+			}
+		}
+
+		[Fact]
+		public async Task SignedOutAddIsRefusedWithoutACall()
+		{
+			await using (var session = await SignedIn.StartAsync())
+			{
+				AuthorizationManager.Logout();
+
+				var added = await CartManager.HybridCartAddItemTaskAsync(CancellationToken.None, Coefficient(700, 1, 2.0m), 0, Lang);
+
+				Assert.Equal(CallError.ErrorTypes.BL, added.Error.ErrorType);
+				Assert.Equal((long)BLErrorCodes.AuthorizationRequired, added.Error.Code);
+				Assert.Null(session.Data["cart"]["player1"]);
 			}
 		}
 
