@@ -49,12 +49,6 @@ namespace Server
 			Route(HelpdeskBase + BaseSource.API_METHOD_AUTH, HelpdeskAuthorize);
 			Route(HelpdeskBase + BaseSource.API_METHOD_ADD_MESSAGE, HelpdeskAddMessage);
 			Route(HelpdeskBase + BaseSource.API_METHOD_LIST_MESSAGES, HelpdeskMessages);
-			Route(HelpdeskBase + BaseSource.API_METHOD_HISTORY, request =>
-			{
-				HelpdeskSession(request);
-				return HelpdeskResult("The history is sent to " + request["Email"]);
-			});
-			Route(HelpdeskBase + BaseSource.API_METHOD_SEND_MAIL, request => HelpdeskResult("The mail is sent"));
 			Route(HelpdeskBase + BaseSource.API_METHOD_CLOSE_SESSION, HelpdeskClose);
 		}
 
@@ -547,11 +541,6 @@ namespace Server
 		private JObject Helpdesk
 		{
 			get { return (JObject)State.Data["helpdesk"]; }
-		}
-
-		private static object HelpdeskResult(string message)
-		{
-			return Ok(new Dictionary<string, object> { { "result", true }, { "message", message } });
 		}
 
 		/// <summary>
