@@ -15,7 +15,7 @@ namespace Core.BL.Managers
         /// <summary>
         /// API path for sending error reports
         /// </summary>
-        private const string API_Path_SendErrorReport = "/live/report";
+        internal const string API_Path_SendErrorReport = "/live/report";
 
         #endregion
 
