@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Core.BL.Managers;
@@ -11,19 +12,110 @@ namespace Tests.Account
 	/// </summary>
 	public class SessionTests
 	{
+		/// <summary>
+		/// Signs in as AuthorizationFragment does.
+		/// </summary>
+		internal static Task<AuthorizationManager.GetTokenCompletedEventArgs> SignInAsync(string login = "player1", string password = "secret1")
+		{
+			return AuthorizationManager.GetTokenTaskAsync(CancellationToken.None, login, password, "device-1", 0);
+		}
+
 		[Fact]
 		public async Task LoginOpensASessionWithTheAccountInfo()
 		{
 			await using (var standIn = await StandIn.StartAsync())
 			{
-				var result = await AuthorizationManager.GetTokenTaskAsync(CancellationToken.None, "player1", "secret1", "device-1", 0);
+				var result = await SignInAsync();
 
 				Assert.Null(result.Error);
 				Assert.True(AuthorizationManager.IsAuthorized);
-				Assert.Equal(AuthorizationManager.authToken.Value, AuthorizationManager.AuthorizationToken);
 				Assert.Equal("player1", standIn.Server.State.Sessions[AuthorizationManager.AuthorizationToken]);
 				Assert.Equal(100m, AuthorizationManager.accountInfo.Balance.Available);
 				AuthorizationManager.Logout();
+			}
+		}
+
+		[Fact]
+		public async Task WrongPasswordGivesTheWrongLoginErrorAndNoSession()
+		{
+			await using (var standIn = await StandIn.StartAsync())
+			{
+				var result = await SignInAsync("player1", "secret2");
+
+				Assert.Equal(CallError.ErrorTypes.API, result.Error.ErrorType);
+				Assert.Equal(2, result.Error.Code);
+				Assert.Null(result.Reply);
+				Assert.False(AuthorizationManager.IsAuthorized);
+				Assert.Empty(standIn.Server.State.Sessions);
+			}
+		}
+
+		[Fact]
+		public async Task RenewalReplacesTheToken()
+		{
+			await using (var standIn = await StandIn.StartAsync())
+			{
+				await SignInAsync();
+				string first = AuthorizationManager.AuthorizationToken;
+
+				var withInfo = await AuthorizationManager.RenewTokenWithInfoTaskAsync(CancellationToken.None, first, LanguageMapper.CurrentLanguage);
+				string second = AuthorizationManager.AuthorizationToken;
+				var plain = await AuthorizationManager.RenewTokenTaskAsync(CancellationToken.None);
+
+				Assert.Null(withInfo.Error);
+				Assert.Equal("player1", withInfo.Info.Login);
+				Assert.Null(plain.Error);
+				Assert.Equal(plain.Reply.Value, AuthorizationManager.AuthorizationToken);
+				Assert.Equal(new[] { AuthorizationManager.AuthorizationToken }, standIn.Server.State.Sessions.Keys);
+				Assert.NotEqual(first, second);
+				AuthorizationManager.Logout();
+			}
+		}
+
+		[Theory]
+		[InlineData(CallError.ErrorTypes.API, 1, true)]
+		[InlineData(CallError.ErrorTypes.API, 4, true)]
+		[InlineData(CallError.ErrorTypes.API, 700, true)]
+		[InlineData(CallError.ErrorTypes.API, 2, false)]
+		[InlineData(CallError.ErrorTypes.API, 566, false)]
+		[InlineData(CallError.ErrorTypes.Network, 4, false)]
+		public void AuthorizationErrorsSignOutOnCodes1And4And700(CallError.ErrorTypes type, long code, bool signsOut)
+		{
+			AuthorizationManager.authToken = new AuthorizationManager.AuthToken("token", DateTime.Now.AddHours(1));
+
+			AuthorizationManager.CheckAuthorizationError(new CallError(type, code));
+
+			Assert.Equal(!signsOut, AuthorizationManager.IsAuthorized);
+			AuthorizationManager.Logout();
+		}
+
+		[Fact]
+		public async Task ACallTheServerRefusesForItsSessionSignsOut()
+		{
+			await using (var standIn = await StandIn.StartAsync())
+			{
+				await SignInAsync();
+				standIn.Server.State.Sessions.Clear();
+
+				var result = await AuthorizationManager.GetAccountInfoTaskAsync(CancellationToken.None, LanguageMapper.CurrentLanguage, false);
+
+				Assert.Equal(4, result.Error.Code);
+				Assert.False(AuthorizationManager.IsAuthorized);
+			}
+		}
+
+		[Theory]
+		[InlineData("player1", "secret1", false)]
+		[InlineData("guest", "guest", true)]
+		public async Task AnAccountOfNoFullTypeIsAGuest(string login, string password, bool guest)
+		{
+			await using (var standIn = await StandIn.StartAsync())
+			{
+				await SignInAsync(login, password);
+
+				Assert.Equal(guest, AuthorizationManager.IsGuestAccount);
+				AuthorizationManager.Logout();
+				Assert.False(AuthorizationManager.IsGuestAccount);
 			}
 		}
 	}

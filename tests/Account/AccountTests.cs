@@ -1,0 +1,107 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Core.BL;
+using Core.BL.Managers;
+using Core.DL;
+using Xunit;
+using static Tests.Account.SessionTests;
+
+namespace Tests.Account
+{
+	/// <summary>
+	/// The account: its info (balance), details, documents, password and payment password.
+	/// </summary>
+	public class AccountTests
+	{
+		[Fact]
+		public async Task AccountInfoShowsTheBalance()
+		{
+			await using (var standIn = await StandIn.StartAsync())
+			{
+				await SignInAsync();
+				standIn.Server.State.Data["accounts"][0]["balance"] = 80.5;
+				AccountInfo changed = null;
+				AuthorizationManager.AccountInfoChangedHandler handler = info => changed = info;
+				AuthorizationManager.AccountInfoChanged += handler;
+
+				var result = await AuthorizationManager.GetAccountInfoTaskAsync(CancellationToken.None, LanguageMapper.CurrentLanguage, false);
+				AuthorizationManager.AccountInfoChanged -= handler;
+
+				Assert.Null(result.Error);
+				Assert.Equal(80.5m, AuthorizationManager.accountInfo.Balance.Available);
+				Assert.Equal("EUR", AuthorizationManager.accountInfo.Balance.Currency);
+				Assert.Same(AuthorizationManager.accountInfo, changed);
+				AuthorizationManager.Logout();
+			}
+		}
+
+		[Fact]
+		public async Task AccountDetailsAndDocumentsComeWithTheirLists()
+		{
+			await using (var standIn = await StandIn.StartAsync())
+			{
+				await SignInAsync();
+
+				var details = await AuthorizationManager.GetAccountDetailsTaskAsync(CancellationToken.None, LanguageMapper.CurrentLanguage);
+				var documents = await AuthorizationManager.GetAccountDocsDetailsTaskAsync(CancellationToken.None, LanguageMapper.CurrentLanguage);
+
+				Assert.Null(details.Error);
+				Assert.Equal("player1@example.com", AuthorizationManager.accountDetails.Email);
+				Assert.Equal("Belarus", AuthorizationManager.accountDetails.Country);
+				Assert.Equal("Passport", AuthorizationManager.accountDetails.SecondDocTitle);
+				Assert.True(AuthorizationManager.accountDetails.SubscribedToNews);
+				Assert.Null(documents.Error);
+				Assert.Equal(1001, documents.Reply.uid);
+				Assert.Equal("Residence permit", documents.Reply.DocTypes[2]);
+				AuthorizationManager.Logout();
+			}
+		}
+
+		[Theory]
+		[InlineData("secret1", true)]
+		[InlineData("wrong", false)]
+		public async Task PasswordChangeNeedsTheCurrentPassword(string current, bool changed)
+		{
+			await using (var standIn = await StandIn.StartAsync())
+			{
+				await SignInAsync();
+				await AuthorizationManager.GetAccountDetailsTaskAsync(CancellationToken.None, LanguageMapper.CurrentLanguage);
+				AuthorizationManager.accountDetails.City = "Brest";
+
+				var result = await AuthorizationManager.SendAccountDetailseTaskAsync(CancellationToken.None, current, "secret2", AuthorizationManager.accountDetails, LanguageMapper.CurrentLanguage);
+				AuthorizationManager.Logout();
+				var signIn = await SignInAsync("player1", "secret2");
+
+				Assert.Null(result.Error);
+				Assert.Equal(changed, result.Status == AuthorizationManager.SendAccountDetailsCompletedEventArgs.StatusEnum.Ok);
+				Assert.Equal(changed, result.Errors == null);
+				Assert.Equal(changed, signIn.Error == null);
+				Assert.Equal(changed ? "Brest" : "Minsk", (string)standIn.Server.State.Data["accounts"][0]["details"]["city"]);
+				AuthorizationManager.Logout();
+			}
+		}
+
+		[Fact]
+		public async Task PaypassIsCreatedThenResetPending()
+		{
+			await using (var standIn = await StandIn.StartAsync())
+			{
+				await SignInAsync();
+
+				var created = await AuthorizationManager.GetPaypassTaskAsync(CancellationToken.None);
+				var reset = await AuthorizationManager.ResetPaypassTaskAsync(CancellationToken.None);
+				var status = await AuthorizationManager.CheckPaypassStatusTask(CancellationToken.None);
+
+				Assert.Null(created.Error);
+				Assert.Contains("+375291234567", created.Message);
+				Assert.Null(reset.Error);
+				Assert.Equal(reset.Message, AuthorizationManager.accountInfo.Paypass.Message);
+				Assert.Null(status.Error);
+				Assert.Equal(AuthorizationManager.PaypassStatus.ResetPending, AuthorizationManager.accountInfo.Paypass.Status);
+				Assert.InRange(AuthorizationManager.accountInfo.Paypass.ResetDate, DateTime.Now.AddHours(23), DateTime.Now.AddHours(25));
+				AuthorizationManager.Logout();
+			}
+		}
+	}
+}
