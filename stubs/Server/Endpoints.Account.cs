@@ -54,6 +54,7 @@ namespace Server
 			Route(BaseSource.API_METHOD_GET_ACCOUNT_DETAILS, AccountDetails);
 			Route(BaseSource.API_METHOD_SET_ACCOUNT_DETAILS, SetAccountDetails);
 			Route(BaseSource.API_METHOD_GET_ACCOUNT_DOC_DETAILS, AccountDocuments);
+			Route(BaseSource.API_METHOD_SET_ACCOUNT_DOCS_DETAILS, SetAccountDocuments);
 			Route(BaseSource.API_METHOD_GET_PAYPASS, request => Paypass(request, AuthorizationManager.PaypassStatus.NA, AuthorizationManager.PaypassStatus.PasswordNotSet, AuthorizationManager.PaypassStatus.ResetCompleted));
 			Route(BaseSource.API_METHOD_RESET_PAYPASS, request => Paypass(request, AuthorizationManager.PaypassStatus.ResetPending, AuthorizationManager.PaypassStatus.CreateNeeded, AuthorizationManager.PaypassStatus.NA));
 			Route(BaseSource.API_METHOD_CHECK_PAYPASS_STATUS, CheckPaypass);
@@ -253,6 +254,35 @@ namespace Server
 					{ R.String.jsonAttributeCommentsValues, State.Data["countries"] },
 					{ R.String.jsonAttributeDocTypesValues, State.Data["documentTypes"] }
 				});
+			}
+		}
+
+		/// <summary>
+		/// Takes the documents the form sends: the names and document fields, and the images' names;
+		/// the password must match.
+		/// </summary>
+		private object SetAccountDocuments(ApiRequest request)
+		{
+			lock (State.Lock)
+			{
+				var account = SessionAccount(request);
+				if (request["upl"] != (string)account["upl"] || request[Constants.CONTROLLER_API_METHOD_PARAM_ACCOUNT_DOCS_DETAIL_UID] != (string)account["id"])
+				{
+					throw new ApiException(404, "No such documents form");
+				}
+				if (request[Constants.CONTROLLER_API_METHOD_PARAM_OLD_PASSWORD] != (string)account["password"])
+				{
+					return Ok(new Dictionary<string, object>
+					{
+						{ R.String.jsonAttributeStatus, (long)AuthorizationManager.SendAccountDocsDetailsCompletedEventArgs.StatusEnum.Fail },
+						{ R.String.jsonAttributeErrors, new Dictionary<string, object> { { Constants.CONTROLLER_API_METHOD_PARAM_OLD_PASSWORD, "Wrong password" } } }
+					});
+				}
+				var documents = new JObject(request.Parameters.Where(p => p.Key != Constants.CONTROLLER_API_METHOD_PARAM_OLD_PASSWORD).Select(p => new JProperty(p.Key, p.Value)));
+				documents["images"] = new JArray(request.Files.Select(f => f.FileName));
+				account["documents"] = documents;
+				State.Changed();
+				return Ok(new Dictionary<string, object> { { R.String.jsonAttributeStatus, (long)AuthorizationManager.SendAccountDocsDetailsCompletedEventArgs.StatusEnum.Ok } });
 			}
 		}
 

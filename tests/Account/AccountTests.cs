@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using Core;
 using System.Threading;
 using System.Threading.Tasks;
 using Core.BL;
@@ -56,6 +59,37 @@ namespace Tests.Account
 				Assert.Equal("Residence permit", documents.Reply.DocTypes[2]);
 				AuthorizationManager.Logout();
 			}
+		}
+
+		[Fact]
+		public async Task DocumentsAreSentWithTheirImages()
+		{
+			string image = Path.GetTempFileName();
+			await using (var standIn = await StandIn.StartAsync())
+			{
+				File.WriteAllBytes(image, new byte[] { 1, 2, 3 });
+				await SignInAsync();
+				var documents = (await AuthorizationManager.GetAccountDocsDetailsTaskAsync(CancellationToken.None, LanguageMapper.CurrentLanguage)).Reply;
+				documents.FirstName = "Ivan";
+				documents.SecondName = "Petrovich";
+				documents.LastName = "Sidorov";
+				documents.BirthDate = new DateTime(1990, 3, 5);
+				documents.PassportSeries = "MP";
+				documents.PassportNumber = "1234567";
+				documents.PassportIssued = "Minsk";
+				documents.PassportDate = new DateTime(2015, 6, 1);
+
+				var result = await AuthorizationManager.SendAccountDocsDetailsTaskAsync(CancellationToken.None, documents, new List<string> { image }, "secret1", LanguageMapper.CurrentLanguage);
+
+				Assert.Null(result.Error);
+				Assert.Equal(AuthorizationManager.SendAccountDocsDetailsCompletedEventArgs.StatusEnum.Ok, result.Status);
+				var sent = standIn.Server.State.Data["accounts"][0]["documents"];
+				Assert.Equal("Sidorov", (string)sent[Constants.CONTROLLER_API_METHOD_PARAM_ACCOUNT_DOCS_DETAIL_LAST_NAME]);
+				Assert.Equal("3", (string)sent[Constants.CONTROLLER_API_METHOD_PARAM_ACCOUNT_DOCS_DETAIL_BIRTH_DATE_MONTH]);
+				Assert.Single(sent["images"]);
+				AuthorizationManager.Logout();
+			}
+			File.Delete(image);
 		}
 
 		[Theory]

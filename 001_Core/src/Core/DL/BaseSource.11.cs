@@ -478,10 +478,10 @@ namespace Core.DL
 			public HttpClientWrap(CookieContainer cookies)
 			{
 				_cookies = cookies;
-				DefaultRequestHeaders = new HttpRequestMessage().Headers;
+				DefaultRequestHeaders = new Dictionary<string, string>();
 			}
 
-			public HttpRequestHeaders DefaultRequestHeaders { get; private set; }
+			public Dictionary<string, string> DefaultRequestHeaders { get; private set; }
 
 			public Task<HttpResponseMessage> __GetAsync(string url, CancellationToken token)
 			{
