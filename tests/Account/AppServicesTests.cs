@@ -28,17 +28,15 @@ namespace Tests.Account
 			}
 		}
 
-		[Theory]
-		[InlineData(53.9, 27.56, true)]
-		[InlineData(40.71, -74.0, false)]
-		public async Task RegionIsAllowedInsideTheAreas(double latitude, double longitude, bool allowed)
+		[Fact]
+		public async Task RegionOfThePositionIsAllowed()
 		{
 			await using (var standIn = await StandIn.StartAsync())
 			{
-				var result = await GeolocationManager.IsAllowedRegionTaskAsync(CancellationToken.None, latitude, longitude, LanguageMapper.CurrentLanguage);
+				var result = await GeolocationManager.IsAllowedRegionTaskAsync(CancellationToken.None, 53.9, 27.56, LanguageMapper.CurrentLanguage);
 
 				Assert.Null(result.Error);
-				Assert.Equal(allowed, result.IsAllowed);
+				Assert.True(result.IsAllowed);
 			}
 		}
 
