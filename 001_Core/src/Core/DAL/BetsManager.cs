@@ -12,7 +12,7 @@ namespace Core.DAL
 {
     public partial class BetsManager
     {
-        const string HELPDESK_URI = "/off/tmpl";
+        internal const string HELPDESK_URI = "/off/tmpl";
 
         /// <summary>
         /// TimeShift is static, so one offset is shared by every caller.
