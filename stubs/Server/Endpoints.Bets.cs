@@ -293,7 +293,7 @@ namespace Server
 							{ OldScoresParseHelper.BackendSportEventT1Attribute, (string)e["team1"] },
 							{ OldScoresParseHelper.BackendSportEventT2Attribute, (string)e["team2"] },
 							{ OldScoresParseHelper.BackendSportEventScoreAttribute, (string)e["score"] },
-							{ OldScoresParseHelper.BackendSportEventBeginTimeAttribute, (string)e["begin"] }
+							{ OldScoresParseHelper.BackendSportEventBeginTimeAttribute, DateTimeOffset.FromUnixTimeSeconds((long)e["begin"]).ToString("yyyy-MM-dd'T'HH:mm:sszzz", CultureInfo.InvariantCulture) }
 						}) }
 				});
 				sports[(string)sport["id"]] = new Dictionary<string, object>

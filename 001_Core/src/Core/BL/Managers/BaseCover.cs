@@ -18,7 +18,7 @@ namespace Core.BL.Managers
         /// runs, so GetCover on a cover built with the parameterless constructor has nothing to
         /// unpack.
         /// </summary>
-        public byte[] PackedBinaryData { get; protected set; }
+        public byte[] PackedBinaryData { get; set; }
 
         /// <summary>
         /// The type to unpack is chosen per call by T1 and is not tied to T, so it must match the
@@ -65,8 +65,8 @@ namespace Core.BL.Managers
     [Serializable]
     public class GetScoresCompletedEventArgsCover : BasePayloadCompletedEventArgsCover
     {
-        public DateTime Date { get; protected set; }
-        public string LangIso3 { get; protected set; }
+        public DateTime Date { get; set; }
+        public string LangIso3 { get; set; }
 
         /// <summary>
         /// The parameterless constructors leave Date, LangIso3, Section and Timestamp at their
@@ -84,8 +84,8 @@ namespace Core.BL.Managers
     [Serializable]
     public class SectionCompletedEventArgsCover : BasePayloadCompletedEventArgsCover
     {
-        public DateTime Timestamp { get; protected set; }
-        public string Section { get; protected set; }
+        public DateTime Timestamp { get; set; }
+        public string Section { get; set; }
 
         public SectionCompletedEventArgsCover() : base() { }
         public SectionCompletedEventArgsCover(BasePayloadCompletedEventArgs<SportType> Args, string Section, DateTime Timestamp)
@@ -99,8 +99,8 @@ namespace Core.BL.Managers
     [Serializable]
     public class SectionCover<T> : BaseCover<T>
     {
-        public DateTime Timestamp { get; protected set; }
-        public string Section { get; protected set; }
+        public DateTime Timestamp { get; set; }
+        public string Section { get; set; }
 
         public SectionCover() : base() { }
         public SectionCover(T Args, string Section, DateTime Timestamp)

@@ -1,0 +1,78 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Core.BL.Managers;
+using Core.DL;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Bets
+{
+	public class ScoresTests
+	{
+		private static readonly DateTime Date = new DateTime(2026, 12, 13);
+
+		[Fact]
+		public async Task TheScoresOfADateAreListed()
+		{
+			await using (var standIn = await StandIn.StartAsync())
+			{
+				var scores = await ScoresManager.GetScoresTask(CancellationToken.None, Date, 0, LanguageMapper.CurrentLanguage);
+
+				var sportEvent = scores.NewOrModifiedItems[1].Championships[101].Events[9001];
+				Assert.Equal("2:1", sportEvent.Score);
+				Assert.Equal(2, scores.NewOrModifiedItems[1].Championships[101].Events.Count);
+			}
+		}
+
+		/// <summary>
+		/// The scores of a date fetched with caching are kept by date and language: the cache gives them
+		/// back once the server no longer has them. The score is new to each run, as the cache outlives it.
+		/// </summary>
+		[Fact]
+		public async Task TheScoresOfADateAreServedFromTheCache()
+		{
+			string language = LanguageMapper.CurrentLanguage;
+			string score = DateTime.Now.Ticks % 1000 + ":0";
+			LanguageMapper.CurrentLanguage = "eng";
+			try
+			{
+				await using (var standIn = await StandIn.StartAsync())
+				{
+					standIn.Server.State.Data.SelectToken("scores.2026-12-13[0].championships[0].events[0]")["score"] = score;
+					await ScoresManager.GetScoresTask(CancellationToken.None, Date, 0, 0, "eng");
+					((JObject)standIn.Server.State.Data["scores"]).RemoveAll();
+
+					// The manager writes the cache in the background.
+					string cached = null;
+					for (int wait = 0; wait < 50 && cached != score; wait++)
+					{
+						await Task.Delay(100);
+						cached = (await CachingManager.GetScoresByDate(Date, "eng"))?.NewOrModifiedItems[1].Championships[101].Events[9001].Score;
+					}
+
+					Assert.Equal(score, cached);
+				}
+			}
+			finally
+			{
+				LanguageMapper.CurrentLanguage = language;
+			}
+		}
+
+		[Fact]
+		public async Task AnEventsStatisticsPageComesWithItsHeader()
+		{
+			await using (var standIn = await StandIn.StartAsync())
+			{
+				var statistics = await StatisticsManager.GetEventStatisticTaskAsync(CancellationToken.None, "s1001", LanguageMapper.CurrentLanguage);
+
+				Assert.Null(statistics.Error);
+				Assert.Equal("Arsenal - Chelsea", statistics.EventName);
+				Assert.Contains("Premier League", statistics.Html);
+				Assert.Contains("Arsenal won 3 of the last 5 matches.", statistics.Html);
+			}
+		}
+	}
+}
