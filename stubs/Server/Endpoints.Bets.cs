@@ -486,8 +486,9 @@ namespace Server
 			string[] symbols = { "", "1", "X", "2" };
 			lock (State.Lock)
 			{
-				var bets = toto["bets"].Where(b => RightCount(toto, b) == request.Long("win_count"))
-					.Skip((int)(Math.Max(request.Long("page") - 1, 0) * request.Long("per_page", 10))).Take((int)request.Long("per_page", 10))
+				var won = toto["bets"].Where(b => RightCount(toto, b) == request.Long("win_count")).ToList();
+				long perPage = Math.Max(request.Long("per_page", 10), 1);
+				var bets = won.Skip((int)(Math.Max(request.Long("page") - 1, 0) * perPage)).Take((int)perPage)
 					.Select(b => (object)new Dictionary<string, object>
 					{
 						{ "IdCurrency", (long)toto["currency"] },
@@ -497,9 +498,11 @@ namespace Server
 						{ "BetItems", b["choices"].Select(c => c.Select(x => symbols[(long)x]).ToList()).ToList() }
 					}).ToList();
 				var results = toto["events"].Select((e, n) => (object)new Dictionary<string, object> { { "Id", (long)n }, { "Symbol", symbols[(long?)e["result"] ?? 0] } }).ToList();
+				// The client reads the count of bets from "IdCustomer" and the count of pages from "IdCurrency".
 				return Ok(new Dictionary<string, object>
 				{
-					{ "IdCurrency", (long)toto["currency"] },
+					{ "IdCustomer", (long)won.Count },
+					{ "IdCurrency", (won.Count + perPage - 1) / perPage },
 					{ "AvailableCurrencies", new Dictionary<string, object> { { "CurrencyList", results } } },
 					{ "BetsList", bets }
 				});
@@ -534,7 +537,8 @@ namespace Server
 					rule["ToPay"] = winners == 0 ? 0.0 : mark.Where(b => RightCount(toto, b) == events).Sum(b => (double)b["sum"]) / winners * (double)toto["pool"];
 					rules[mark.Key] = rule;
 				}
-				return Ok(new Dictionary<string, object> { { "IdCurrency", (long)toto["currency"] }, { "Rules", rules } });
+				// The client reads the count of rules from "IdCurrency".
+				return Ok(new Dictionary<string, object> { { "IdCurrency", (long)rules.Count }, { "Rules", rules } });
 			}
 		}
 
