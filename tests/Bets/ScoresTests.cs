@@ -44,13 +44,15 @@ namespace Tests.Bets
 					await ScoresManager.GetScoresTask(CancellationToken.None, Date, 0, 0, "eng");
 					((JObject)standIn.Server.State.Data["scores"]).RemoveAll();
 
-					// The manager writes the cache in the background.
+					// The manager writes the cache in the background; the scores are read once it holds them.
 					string cached = null;
 					for (int wait = 0; wait < 50 && cached != score; wait++)
 					{
 						await Task.Delay(100);
-						cached = (await CachingManager.GetScoresByDate(Date, "eng"))?.NewOrModifiedItems[1].Championships[101].Events[9001].Score;
+						var cover = await CachingManager.GetScoresCoverByDate(Date, "eng");
+						cached = cover == null ? null : (await cover.GetCover<ScoresManager.GetScoresCompletedEventArgs>()).NewOrModifiedItems[1].Championships[101].Events[9001].Score;
 					}
+					cached = (await CachingManager.GetScoresByDate(Date, "eng")).NewOrModifiedItems[1].Championships[101].Events[9001].Score;
 
 					Assert.Equal(score, cached);
 				}
