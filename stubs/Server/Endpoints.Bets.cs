@@ -34,7 +34,7 @@ namespace Server
 			Route(BaseSource.API_METHOD_LIVE_SPORT_TYPES, request => Ok(SportList(true)));
 			Route(BaseSource.API_METHOD_OFFLINE_CHAMPIONSHIPS, request => Ok(Championships(Ids(request["sportIds"]))));
 			Route(BaseSource.API_METHOD_OFFLINE_EVENTS_DETAILED, OfflineEvents);
-			Route(BaseSource.API_METHOD_OFFLINE_EXTRAS, request => Ok(EventsTree((c, e) => !Live(e) && Ids(request["eventIds"]).Contains((long)e["id"]), true)));
+			Route(BaseSource.API_METHOD_OFFLINE_EXTRAS, request => Ok(EventsTree((s, c, e) => !Live(e) && Ids(request["eventIds"]).Contains((long)e["id"]), true)));
 			Route(BaseSource.API_METHOD_LIVE_EVENTS, LiveEvents);
 			Route(BaseSource.API_METHOD_LIVE_EVENTS_DETAILED, LiveEventsDetailed);
 			Route(BaseSource.API_METHOD_LIVE_FUTURE_EVENTS_LIST, FutureLiveEvents);
@@ -118,9 +118,9 @@ namespace Server
 			long[] sports = Ids(request["sportIds"]);
 			bool byEvent = request["champOnly"] == "0";
 			bool withExtras = request["withExtras"] == "1" || request["champOnly"] != null;
-			return Ok(EventsTree((c, e) => !Live(e)
+			return Ok(EventsTree((s, c, e) => !Live(e)
 				&& (championships.Length == 0 || championships.Contains((long)c["id"]))
-				&& (sports.Length == 0 || sports.Contains((long)State.Data["sports"].First(s => s["championships"].Contains(c))["id"]))
+				&& (sports.Length == 0 || sports.Contains((long)s["id"]))
 				&& (!byEvent || ids.Contains((long)e["id"])), withExtras));
 		}
 
@@ -131,8 +131,8 @@ namespace Server
 		{
 			long[] sports = Ids(request["sportIds"]);
 			long[] ids = Ids(request["eventIds"]);
-			return Ok(EventsTree((c, e) => Live(e)
-				&& (sports.Length == 0 || sports.Contains((long)State.Data["sports"].First(s => s["championships"].Contains(c))["id"]))
+			return Ok(EventsTree((s, c, e) => Live(e)
+				&& (sports.Length == 0 || sports.Contains((long)s["id"]))
 				&& (ids.Length == 0 || ids.Contains((long)e["id"])), false));
 		}
 
@@ -155,7 +155,7 @@ namespace Server
 				_liveAnswered[key] = State.ModifyDate;
 			}
 			long[] ids = Ids(request["ids"]);
-			return Ok(EventsTree((c, e) => Live(e) && (ids.Length == 0 || ids.Contains((long)e["id"])), true));
+			return Ok(EventsTree((s, c, e) => Live(e) && (ids.Length == 0 || ids.Contains((long)e["id"])), true));
 		}
 
 		/// <summary>
@@ -165,7 +165,7 @@ namespace Server
 		{
 			DateTime date = DateTime.ParseExact(request["date"], "yyyy-MM-dd", CultureInfo.InvariantCulture);
 			bool after = request["mode"] == "1";
-			return Ok(EventsTree((c, e) => !Live(e) && ((bool?)e["liveLater"] ?? false)
+			return Ok(EventsTree((s, c, e) => !Live(e) && ((bool?)e["liveLater"] ?? false)
 				&& (after ? Start((long)e["start"]).Date >= date : Start((long)e["start"]).Date == date), false));
 		}
 
@@ -178,12 +178,12 @@ namespace Server
 		/// The events tree: sports, championships and the events the filter takes, with their main
 		/// coefficient groups (and extras), the modify date and the template time.
 		/// </summary>
-		private Dictionary<string, object> EventsTree(Func<JObject, JObject, bool> filter, bool withExtras)
+		private Dictionary<string, object> EventsTree(Func<JObject, JObject, JObject, bool> filter, bool withExtras)
 		{
 			var sports = new Dictionary<string, object>();
 			lock (State.Lock)
 			{
-				foreach (var sport in Events().Where(e => filter(e.Championship, e.Event)).GroupBy(e => e.Sport))
+				foreach (var sport in Events().Where(e => filter(e.Sport, e.Championship, e.Event)).GroupBy(e => e.Sport))
 				{
 					var championships = sport.GroupBy(e => e.Championship).ToDictionary(c => (string)c.Key["id"], c => (object)new Dictionary<string, object>
 					{
