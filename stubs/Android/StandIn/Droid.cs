@@ -1,0 +1,919 @@
+// Stand-in for the Android system around the app (ActivityManager, the activity stack, services, broadcasts,
+// system services, package info) and the API a device driver uses: start the [Application] and the launcher
+// activity, find the current screen and its views, tap, type, pick list items, press back, read toasts/dialogs.
+// Everything here runs on the stand-in's UI thread (see UiThread); call it there (UiThread.Invoke from elsewhere).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Xml.Linq;
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.Content.Res;
+using Android.Views;
+using Android.Widget;
+
+namespace Android.StandIn
+{
+	public static class Droid
+	{
+		static readonly List<Activity> stack = new List<Activity>();
+		static readonly Dictionary<Type, Service> services = new Dictionary<Type, Service>();
+		static readonly List<(BroadcastReceiver receiver, IntentFilter filter)> receivers = new List<(BroadcastReceiver, IntentFilter)>();
+		static readonly Resources resources = new Resources();
+		static SystemContext systemContext;
+		static string dataDirectory;
+		static Java.Util.Locale locale;
+		static int startedActivities;
+		static bool manifestRead;
+		static string packageName;
+		static string versionName = "1.0";
+		static int versionCode = 1;
+
+		/// <summary>The app assembly (the one holding the [Application] and the activities).</summary>
+		public static Assembly AppAssembly { get; set; }
+
+		public static Application Application { get; private set; }
+
+		/// <summary>Where files, shared preferences and "external storage" go; default: a folder per process under temp.</summary>
+		public static string DataDirectory
+		{
+			get
+			{
+				if (dataDirectory == null)
+					dataDirectory = Path.Combine(Path.GetTempPath(), "android-standin-" + System.Environment.ProcessId);
+				Directory.CreateDirectory(dataDirectory);
+				return dataDirectory;
+			}
+			set => dataDirectory = value;
+		}
+
+		/// <summary>Set to keep shared preferences in DataDirectory/shared_prefs between runs; default in memory only.</summary>
+		public static bool PersistSharedPreferences { get; set; }
+
+		public static Java.Util.Locale CurrentLocale
+		{
+			get => locale ?? Java.Util.Locale.Default;
+			set => locale = value;
+		}
+
+		internal static Context CurrentContextForViews { get; set; }
+
+		public static View FocusedView { get; internal set; }
+
+		internal static Context SystemContext => systemContext ?? (systemContext = new SystemContext());
+
+		internal static Resources Resources => resources;
+
+		// ---- manifest ---------------------------------------------------------------------------------------
+
+		static void ReadManifest()
+		{
+			if (manifestRead)
+				return;
+			manifestRead = true;
+			var dir = Path.GetDirectoryName(ResourceTable.ResourceDirectory);
+			var file = Path.Combine(dir ?? "", "AndroidManifest.xml");
+			if (File.Exists(file))
+			{
+				var root = XDocument.Load(file).Root;
+				packageName = (string)root.Attribute("package");
+				versionName = (string)root.Attribute(ResourceTable.AndroidNs + "versionName") ?? versionName;
+				int.TryParse((string)root.Attribute(ResourceTable.AndroidNs + "versionCode"), out versionCode);
+			}
+			if (string.IsNullOrEmpty(packageName))
+				packageName = (AppAssembly ?? ResourceTable.AppResourceType?.Assembly)?.GetName().Name?.ToLowerInvariant() ?? "app";
+		}
+
+		public static string PackageName
+		{
+			get
+			{
+				ReadManifest();
+				return packageName;
+			}
+		}
+
+		public static string VersionName
+		{
+			get
+			{
+				ReadManifest();
+				return versionName;
+			}
+		}
+
+		public static int VersionCode
+		{
+			get
+			{
+				ReadManifest();
+				return versionCode;
+			}
+		}
+
+		// ---- start ------------------------------------------------------------------------------------------
+
+		/// <summary>
+		/// Creates the app's [Application] class (or a plain Application) and calls its OnCreate, on the UI thread.
+		/// When no UI thread exists yet, the calling thread becomes it (pump it with UiThread.RunUntilIdle).
+		/// </summary>
+		public static Application StartApplication(Assembly appAssembly)
+		{
+			if (UiThread.Thread == null)
+				UiThread.Attach();
+			return UiThread.Invoke(() =>
+			{
+				AppAssembly = appAssembly;
+				var type = appAssembly?.GetTypes().FirstOrDefault(t => typeof(Application).IsAssignableFrom(t) && t.GetCustomAttribute<ApplicationAttribute>() != null)
+					?? typeof(Application);
+				var ctor = type.GetConstructor(new[] { typeof(IntPtr), typeof(Android.Runtime.JniHandleOwnership) });
+				var app = ctor != null
+					? (Application)ctor.Invoke(new object[] { IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer })
+					: (Application)Activator.CreateInstance(type, true);
+				app.Attach(SystemContext);
+				Application = app;
+				app.OnCreate();
+				return app;
+			});
+		}
+
+		/// <summary>The activity marked [Activity(MainLauncher = true)] in the app assembly.</summary>
+		public static Type FindLauncherActivity()
+		{
+			return AppTypes().FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+		}
+
+		/// <summary>Starts the launcher activity as the home screen would (the start itself runs on the UI queue).</summary>
+		public static void StartLauncher()
+		{
+			var type = FindLauncherActivity() ?? throw new InvalidOperationException("No [Activity(MainLauncher = true)] in " + AppAssembly);
+			var intent = new Intent(Intent.ActionMain);
+			intent.AddCategory(Intent.CategoryLauncher);
+			intent.Component = new ComponentName(Application ?? SystemContext, type);
+			intent.AddFlags(ActivityFlags.NewTask);
+			UiThread.Invoke(() => StartActivity(Application ?? SystemContext, intent, -1, null));
+		}
+
+		static IEnumerable<Type> AppTypes()
+		{
+			var asm = AppAssembly ?? ResourceTable.AppResourceType?.Assembly;
+			if (asm == null)
+				return Enumerable.Empty<Type>();
+			try
+			{
+				return asm.GetTypes();
+			}
+			catch (ReflectionTypeLoadException e)
+			{
+				return e.Types.Where(t => t != null);
+			}
+		}
+
+		internal static Type FindComponentType(string className)
+		{
+			if (className == null)
+				return null;
+			foreach (var t in AppTypes())
+				if (t.FullName == className || t.Name == className)
+					return t;
+			return null;
+		}
+
+		// ---- activities -------------------------------------------------------------------------------------
+
+		/// <summary>The activity stack, bottom first (activities not yet destroyed).</summary>
+		public static IReadOnlyList<Activity> Activities => stack.ToList();
+
+		public static Activity CurrentActivity => stack.Count == 0 ? null : stack[stack.Count - 1];
+
+		/// <summary>Set once the last activity has finished (the app left the screen).</summary>
+		public static bool AllActivitiesFinished { get; private set; }
+
+		/// <summary>Intents no activity of the app handles (browser, mail, installer...): recorded, not run.</summary>
+		public static readonly List<Intent> ExternalIntents = new List<Intent>();
+
+		public static event Action<Activity> ActivityResumed;
+
+		internal static void StartActivity(Context from, Intent intent, int requestCode, Activity resultTo)
+		{
+			if (intent == null)
+				throw new ArgumentNullException(nameof(intent));
+			var type = ResolveActivity(intent);
+			if (type == null)
+			{
+				ExternalIntents.Add(intent);
+				Console.Error.WriteLine("[android] external intent: " + intent + (intent.Data != null ? " " + intent.Data : ""));
+				return;
+			}
+			if (from is Activity == false && (intent.Flags & ActivityFlags.NewTask) == 0 && from != SystemContext)
+			{
+				// Android requires NEW_TASK outside an activity; it throws AndroidRuntimeException.
+				throw new Android.Util.AndroidRuntimeException("Calling startActivity() from outside of an Activity context requires the FLAG_ACTIVITY_NEW_TASK flag.");
+			}
+			var copy = new Intent(intent);
+			UiThread.Post(() => Launch(copy, type, requestCode, resultTo));
+		}
+
+		static Type ResolveActivity(Intent intent)
+		{
+			var t = intent.Component?.Type;
+			if (t != null)
+				return typeof(Activity).IsAssignableFrom(t) ? t : null;
+			if (intent.Action == null)
+				return null;
+			foreach (var c in AppTypes().Where(x => typeof(Activity).IsAssignableFrom(x) && !x.IsAbstract))
+			{
+				foreach (var f in c.GetCustomAttributes<IntentFilterAttribute>())
+				{
+					if (f.Actions == null || !f.Actions.Contains(intent.Action))
+						continue;
+					if (f.DataScheme != null && intent.Data?.Scheme != f.DataScheme)
+						continue;
+					if (f.DataHost != null && intent.Data?.Host != f.DataHost)
+						continue;
+					if (f.DataPath != null && intent.Data?.Path != f.DataPath)
+						continue;
+					return c;
+				}
+			}
+			return null;
+		}
+
+		static void Launch(Intent intent, Type type, int requestCode, Activity resultTo)
+		{
+			var flags = intent.Flags;
+			var attr = type.GetCustomAttribute<ActivityAttribute>();
+			var launchMode = attr?.LaunchMode ?? LaunchMode.Multiple;
+			var existing = stack.LastOrDefault(a => a.GetType() == type && !a.IsFinishing);
+			var top = CurrentActivity;
+
+			if ((flags & ActivityFlags.ClearTask) != 0 && (flags & ActivityFlags.NewTask) != 0)
+			{
+				foreach (var a in stack.ToList())
+					a.finishing = true;
+				if (top != null && top.State == ActivityState.Resumed)
+					top.PerformPause();
+				foreach (var a in stack.ToList())
+					DestroyActivity(a);
+				top = null;
+				existing = null;
+			}
+			else if (existing != null && ((flags & ActivityFlags.ClearTop) != 0 || launchMode == LaunchMode.SingleTask))
+			{
+				var above = stack.Skip(stack.IndexOf(existing) + 1).ToList();
+				var reuse = (flags & ActivityFlags.SingleTop) != 0 || launchMode == LaunchMode.SingleTask || launchMode == LaunchMode.SingleTop;
+				if (top != null && top.State == ActivityState.Resumed && (above.Count > 0 || !reuse))
+					top.PerformPause();
+				foreach (var a in above)
+				{
+					a.finishing = true;
+					DestroyActivity(a);
+				}
+				if (reuse)
+				{
+					existing.PerformNewIntent(intent);
+					BringUp(existing);
+					return;
+				}
+				existing.finishing = true;
+				DestroyActivity(existing);
+				top = CurrentActivity;
+			}
+			else if (existing != null && (flags & ActivityFlags.ReorderToFront) != 0)
+			{
+				if (existing != top)
+				{
+					if (top != null && top.State == ActivityState.Resumed)
+						top.PerformPause();
+					stack.Remove(existing);
+					stack.Add(existing);
+					existing.PerformNewIntent(intent);
+					BringUp(existing);
+					if (top != null && !top.IsFinishing)
+						StopActivity(top);
+				}
+				else
+					existing.PerformNewIntent(intent);
+				return;
+			}
+			else if (top != null && top.GetType() == type && ((flags & ActivityFlags.SingleTop) != 0 || launchMode == LaunchMode.SingleTop))
+			{
+				top.PerformNewIntent(intent);
+				return;
+			}
+
+			if (top != null && top.State == ActivityState.Resumed)
+				top.PerformPause();
+			var activity = (Activity)Activator.CreateInstance(type, true);
+			activity.AttachActivity(Application ?? SystemContext, intent, requestCode, resultTo);
+			stack.Add(activity);
+			AllActivitiesFinished = false;
+			activity.PerformCreate(null);
+			if (activity.IsFinishing)
+			{
+				DestroyActivity(activity);
+				var below = CurrentActivity;
+				if (below != null)
+					BringUp(below);
+				return;
+			}
+			activity.PerformStart();
+			activity.PerformPostCreate(null);
+			activity.PerformResume();
+			ActivityResumed?.Invoke(activity);
+			if (top != null && top != activity && !top.IsFinishing && top.State != ActivityState.Destroyed)
+				StopActivity(top);
+		}
+
+		static void BringUp(Activity a)
+		{
+			if (a.State == ActivityState.Stopped)
+			{
+				a.PerformRestart();
+				a.PerformStart();
+			}
+			if (a.State == ActivityState.Started || a.State == ActivityState.Paused)
+			{
+				a.PerformResume();
+				ActivityResumed?.Invoke(a);
+			}
+		}
+
+		static void StopActivity(Activity a)
+		{
+			if (a.State == ActivityState.Resumed)
+				a.PerformPause();
+			if (a.State == ActivityState.Paused || a.State == ActivityState.Started)
+			{
+				a.PerformSaveInstanceState();
+				a.PerformStop();
+			}
+		}
+
+		static void DestroyActivity(Activity a)
+		{
+			if (a.State == ActivityState.Resumed)
+				a.PerformPause();
+			if (a.State == ActivityState.Paused || a.State == ActivityState.Started)
+				a.PerformStop();
+			stack.Remove(a);
+			if (a.State != ActivityState.Destroyed)
+				a.PerformDestroy();
+			foreach (var d in dialogs.Where(d => d.Context == a).ToList())
+				d.Dismiss();
+			if (stack.Count == 0)
+				AllActivitiesFinished = true;
+		}
+
+		/// <summary>Activity.Finish: done on the UI queue, as Android schedules it.</summary>
+		internal static void Finish(Activity a)
+		{
+			UiThread.Post(() =>
+			{
+				if (a.State == ActivityState.Destroyed || !stack.Contains(a))
+					return;
+				var wasTop = CurrentActivity == a;
+				if (wasTop && a.State == ActivityState.Resumed)
+					a.PerformPause();
+				stack.Remove(a);
+				if (a.ResultTo != null && a.RequestCode >= 0 && a.ResultTo.State != ActivityState.Destroyed)
+					a.ResultTo.PerformActivityResult(a.RequestCode, a.ResultCode, a.ResultData);
+				if (wasTop && CurrentActivity != null)
+					BringUp(CurrentActivity);
+				stack.Add(a);
+				DestroyActivity(a);
+			});
+		}
+
+		internal static void ActivityStarted()
+		{
+			if (startedActivities++ == 0)
+				Android.Arch.Lifecycle.ProcessLifecycleOwner.Instance.Dispatch(true);
+		}
+
+		internal static void ActivityStopped()
+		{
+			if (--startedActivities == 0)
+				Android.Arch.Lifecycle.ProcessLifecycleOwner.Instance.Dispatch(false);
+		}
+
+		// ---- driver -----------------------------------------------------------------------------------------
+
+		/// <summary>The top dialog if one shows, else the current activity's content view.</summary>
+		public static View CurrentRootView
+		{
+			get
+			{
+				var d = dialogs.LastOrDefault(x => x.IsShowing);
+				if (d != null)
+					return d.ContentRoot;
+				return CurrentActivity?.ContentRoot;
+			}
+		}
+
+		public static View FindView(int id) => CurrentRootView?.FindViewById(id);
+
+		/// <summary>Finds a view of the current screen by its id name (Resource.Id.name).</summary>
+		public static View FindView(string idName)
+		{
+			var id = ResourceTable.GetId("id", idName);
+			return id == 0 ? null : FindView(id);
+		}
+
+		/// <summary>Walks a view tree (depth first), including the views of shown dialogs when root is null.</summary>
+		public static IEnumerable<View> Walk(View root)
+		{
+			if (root == null)
+				yield break;
+			yield return root;
+			if (root is ViewGroup g)
+				foreach (var c in g.Children.ToList())
+					foreach (var v in Walk(c))
+						yield return v;
+		}
+
+		/// <summary>A tap as the user makes it: only on a shown, enabled view; false when nothing handled it.</summary>
+		public static bool Tap(View view)
+		{
+			if (view == null || !view.IsShown || !view.Enabled)
+				return false;
+			var handled = view.PerformClick();
+			if (!handled)
+			{
+				// A tap on a list row goes to its list.
+				for (View child = view, parent = view.ParentGroup; parent != null; child = parent, parent = parent.ParentGroup)
+				{
+					if (parent is AdapterView av)
+						return av.PerformItemClick(child, av.IndexOfChild(child), av.ItemIdAt(av.IndexOfChild(child)));
+					if (parent is Android.Support.V7.Widget.RecyclerView)
+						return false;
+				}
+			}
+			return handled;
+		}
+
+		/// <summary>Types text into a text field (replacing its text, firing its text watchers).</summary>
+		public static bool Type(View view, string text)
+		{
+			if (!(view is TextView tv) || !view.IsShown || !view.Enabled)
+				return false;
+			tv.RequestFocus();
+			tv.Text = text;
+			return true;
+		}
+
+		/// <summary>Picks the item at a position of a list, spinner, grid, expandable list or recycler view.</summary>
+		public static bool PickItem(View list, int position)
+		{
+			switch (list)
+			{
+				case Spinner spinner:
+					spinner.SetSelection(position);
+					return true;
+				case AdapterView av:
+					var row = av.GetChildAt(position);
+					return av.PerformItemClick(row, position, av.ItemIdAt(position));
+				case Android.Support.V7.Widget.RecyclerView rv:
+					var holderView = rv.GetChildAt(position);
+					return holderView != null && Tap(holderView);
+				case Android.Support.V4.View.ViewPager pager:
+					pager.CurrentItem = position;
+					return true;
+			}
+			return false;
+		}
+
+		/// <summary>The back key: cancels the top dialog, else goes to the activity's OnBackPressed.</summary>
+		public static void Back()
+		{
+			var d = dialogs.LastOrDefault(x => x.IsShowing);
+			if (d != null)
+			{
+				if (d.IsCancelable)
+					d.Cancel();
+				return;
+			}
+			CurrentActivity?.OnBackPressed();
+		}
+
+		/// <summary>Selects an options-menu item (or the home/up button, Android.Resource.Id.Home) of the current activity.</summary>
+		public static bool SelectMenuItem(int id)
+		{
+			var a = CurrentActivity;
+			if (a == null)
+				return false;
+			var item = a.OptionsMenu?.FindItem(id) as Android.Views.MenuItem;
+			if (item == null && id == Android.Resource.Id.Home)
+				item = new Android.Views.MenuItem(a, id);
+			if (item == null || !item.IsVisible || !item.IsEnabled)
+				return false;
+			return a.DispatchOptionsItemSelected(item);
+		}
+
+		// ---- toasts, dialogs, notifications -----------------------------------------------------------------
+
+		public static readonly List<string> Toasts = new List<string>();
+
+		public static event Action<string> ToastShown;
+
+		internal static void ShowToast(string text)
+		{
+			Toasts.Add(text);
+			ToastShown?.Invoke(text);
+		}
+
+		static readonly List<Dialog> dialogs = new List<Dialog>();
+
+		/// <summary>The dialogs showing now, oldest first.</summary>
+		public static IReadOnlyList<Dialog> Dialogs => dialogs.Where(d => d.IsShowing).ToList();
+
+		public static event Action<Dialog> DialogShown;
+
+		internal static void DialogVisibility(Dialog d, bool showing)
+		{
+			dialogs.Remove(d);
+			if (showing)
+			{
+				dialogs.Add(d);
+				DialogShown?.Invoke(d);
+			}
+		}
+
+		/// <summary>Notifications posted by id (NotificationManager.Notify), until cancelled.</summary>
+		public static readonly Dictionary<int, Notification> Notifications = new Dictionary<int, Notification>();
+
+		// ---- services ---------------------------------------------------------------------------------------
+
+		/// <summary>Running services by class.</summary>
+		public static IReadOnlyDictionary<Type, Service> Services => services;
+
+		internal static ComponentName StartService(Context from, Intent intent)
+		{
+			var type = ResolveService(intent);
+			if (type == null)
+				return null;
+			var copy = new Intent(intent);
+			UiThread.Post(() =>
+			{
+				if (!services.TryGetValue(type, out var service))
+				{
+					service = (Service)Activator.CreateInstance(type, true);
+					service.Attach(Application ?? SystemContext);
+					services[type] = service;
+					service.OnCreate();
+				}
+				service.DeliverStart(copy);
+			});
+			return new ComponentName(from, type);
+		}
+
+		static Type ResolveService(Intent intent)
+		{
+			var t = intent.Component?.Type;
+			if (t != null)
+				return typeof(Service).IsAssignableFrom(t) ? t : null;
+			if (intent.Action == null)
+				return null;
+			return AppTypes().FirstOrDefault(c => typeof(Service).IsAssignableFrom(c) && !c.IsAbstract
+				&& c.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions != null && f.Actions.Contains(intent.Action)));
+		}
+
+		internal static bool StopService(Intent intent)
+		{
+			var type = ResolveService(intent);
+			if (type == null || !services.ContainsKey(type))
+				return false;
+			UiThread.Post(() => StopService(type));
+			return true;
+		}
+
+		internal static void StopService(Type type)
+		{
+			if (services.TryGetValue(type, out var s))
+			{
+				services.Remove(type);
+				s.OnDestroy();
+			}
+		}
+
+		// ---- broadcasts -------------------------------------------------------------------------------------
+
+		internal static Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
+		{
+			lock (receivers)
+				receivers.Add((receiver, filter));
+			return null;
+		}
+
+		internal static void UnregisterReceiver(BroadcastReceiver receiver)
+		{
+			lock (receivers)
+			{
+				if (receivers.RemoveAll(r => r.receiver == receiver) == 0)
+					throw new Java.Lang.IllegalArgumentException("Receiver not registered: " + receiver);
+			}
+		}
+
+		/// <summary>Context.SendBroadcast: to registered receivers and to the app's [BroadcastReceiver] classes whose filter matches (on the UI queue).</summary>
+		internal static void SendBroadcast(Context from, Intent intent)
+		{
+			var copy = new Intent(intent);
+			UiThread.Post(() =>
+			{
+				var target = copy.Component?.Type;
+				if (target != null)
+				{
+					if (typeof(BroadcastReceiver).IsAssignableFrom(target))
+						((BroadcastReceiver)Activator.CreateInstance(target, true)).OnReceive(Application ?? SystemContext, copy);
+					return;
+				}
+				List<BroadcastReceiver> matched;
+				lock (receivers)
+					matched = receivers.Where(r => r.filter.Matches(copy)).OrderByDescending(r => r.filter.Priority).Select(r => r.receiver).ToList();
+				foreach (var r in matched)
+					r.OnReceive(from, copy);
+				foreach (var c in AppTypes().Where(x => typeof(BroadcastReceiver).IsAssignableFrom(x) && !x.IsAbstract && x.GetCustomAttribute<BroadcastReceiverAttribute>() != null))
+				{
+					if (c.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions != null && f.Actions.Contains(copy.Action)))
+						((BroadcastReceiver)Activator.CreateInstance(c, true)).OnReceive(Application ?? SystemContext, copy);
+				}
+			});
+		}
+
+		// ---- system services --------------------------------------------------------------------------------
+
+		static readonly Dictionary<string, Java.Lang.Object> systemServices = new Dictionary<string, Java.Lang.Object>();
+
+		internal static Java.Lang.Object GetSystemService(Context context, string name)
+		{
+			switch (name)
+			{
+				case Context.LayoutInflaterService:
+					return new LayoutInflater(context);
+				case Context.InputMethodService:
+					return Shared(name, () => new Android.Views.InputMethods.InputMethodManager());
+				case Context.AlarmService:
+					return Shared(name, () => new AlarmManager());
+				case Context.NotificationService:
+					return Shared(name, () => new NotificationManager());
+				case Context.ConnectivityService:
+					return Shared(name, () => new Android.Net.ConnectivityManager());
+				case Context.TelephonyService:
+					return Shared(name, () => new Android.Telephony.TelephonyManager());
+			}
+			return null;
+		}
+
+		static Java.Lang.Object Shared(string name, Func<Java.Lang.Object> create)
+		{
+			lock (systemServices)
+			{
+				if (!systemServices.TryGetValue(name, out var s))
+					systemServices[name] = s = create();
+				return s;
+			}
+		}
+
+		// ---- shared preferences -----------------------------------------------------------------------------
+
+		static readonly Dictionary<string, SharedPreferences> preferences = new Dictionary<string, SharedPreferences>();
+
+		internal static ISharedPreferences GetSharedPreferences(string name)
+		{
+			lock (preferences)
+			{
+				if (!preferences.TryGetValue(name, out var p))
+					preferences[name] = p = new SharedPreferences(PersistSharedPreferences ? Path.Combine(DataDirectory, "shared_prefs", name + ".json") : null);
+				return p;
+			}
+		}
+
+		// ---- helpers for views ------------------------------------------------------------------------------
+
+		/// <summary>android:onClick="Name": calls the public method Name(View) of the activity the view belongs to.</summary>
+		internal static void InvokeOnClickMethod(View view, string methodName)
+		{
+			var target = view.Context;
+			var m = target?.GetType().GetMethod(methodName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(View) }, null);
+			if (m == null)
+				throw new Java.Lang.IllegalStateException("Could not find method " + methodName + "(View) in " + target?.GetType());
+			m.Invoke(target, new object[] { view });
+		}
+
+		/// <summary>A &lt;fragment android:name=".."&gt; in a layout: created and added to the activity's fragment manager.</summary>
+		internal static void AddLayoutFragment(Context context, string className, ViewGroup holder, string tag)
+		{
+			if (!(context is Android.Support.V4.App.FragmentActivity host))
+				throw new InflateException("<fragment> needs a FragmentActivity, not " + context?.GetType());
+			var type = FindComponentType(className) ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(className, false)).FirstOrDefault(t => t != null);
+			if (type == null)
+				throw new InflateException("<fragment>: no class " + className);
+			var fragment = (Android.Support.V4.App.Fragment)Activator.CreateInstance(type, true);
+			host.SupportFragmentManager.AddInLayout(fragment, holder, tag);
+		}
+	}
+
+	/// <summary>The root context under the application: resources, package, files, preferences.</summary>
+	sealed class SystemContext : Context
+	{
+		public override Context ApplicationContext => (Context)Droid.Application ?? this;
+		public override Resources Resources => Droid.Resources;
+		public override string PackageName => Droid.PackageName;
+		public override PackageManager PackageManager { get; } = new PackageManager();
+		public override ContentResolver ContentResolver { get; } = new ContentResolver();
+		public override Java.Lang.Object GetSystemService(string name) => Droid.GetSystemService(this, name);
+		public override ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => Droid.GetSharedPreferences(name);
+		public override void StartActivity(Intent intent) => Droid.StartActivity(this, intent, -1, null);
+		public override ComponentName StartService(Intent service) => Droid.StartService(this, service);
+		public override bool StopService(Intent service) => Droid.StopService(service);
+		public override void SendBroadcast(Intent intent) => Droid.SendBroadcast(this, intent);
+		public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => Droid.RegisterReceiver(receiver, filter);
+		public override void UnregisterReceiver(BroadcastReceiver receiver) => Droid.UnregisterReceiver(receiver);
+
+		public override Java.IO.File FilesDir
+		{
+			get
+			{
+				var dir = Path.Combine(Droid.DataDirectory, "files");
+				Directory.CreateDirectory(dir);
+				return new Java.IO.File(dir);
+			}
+		}
+
+		public override Java.IO.File CacheDir
+		{
+			get
+			{
+				var dir = Path.Combine(Droid.DataDirectory, "cache");
+				Directory.CreateDirectory(dir);
+				return new Java.IO.File(dir);
+			}
+		}
+	}
+
+	/// <summary>SharedPreferences: a map in memory, written to a small JSON file when a path is given.</summary>
+	sealed class SharedPreferences : Java.Lang.Object, ISharedPreferences
+	{
+		readonly string path;
+		readonly Dictionary<string, object> map = new Dictionary<string, object>();
+
+		public SharedPreferences(string path)
+		{
+			this.path = path;
+			if (path != null && File.Exists(path))
+			{
+				var doc = System.Text.Json.JsonDocument.Parse(File.ReadAllText(path));
+				foreach (var p in doc.RootElement.EnumerateObject())
+				{
+					var kind = p.Value[0].GetString();
+					var v = p.Value[1];
+					map[p.Name] = kind switch
+					{
+						"s" => v.GetString(),
+						"b" => v.GetBoolean(),
+						"i" => v.GetInt32(),
+						"l" => v.GetInt64(),
+						"f" => (object)v.GetSingle(),
+						_ => v.EnumerateArray().Select(x => x.GetString()).ToList(),
+					};
+				}
+			}
+		}
+
+		void Save()
+		{
+			if (path == null)
+				return;
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			var o = new Dictionary<string, object[]>();
+			lock (map)
+				foreach (var kv in map)
+					o[kv.Key] = new object[] { kv.Value switch { string _ => "s", bool _ => "b", int _ => "i", long _ => "l", float _ => "f", _ => "set" }, kv.Value };
+			File.WriteAllText(path, System.Text.Json.JsonSerializer.Serialize(o));
+		}
+
+		T Get<T>(string key, T def)
+		{
+			lock (map)
+			{
+				if (!map.TryGetValue(key, out var v))
+					return def;
+				if (v is T t)
+					return t;
+				throw new Java.Lang.ClassCastException(v.GetType().Name + " cannot be cast to " + typeof(T).Name);
+			}
+		}
+
+		public IDictionary<string, object> All
+		{
+			get
+			{
+				lock (map)
+					return new Dictionary<string, object>(map);
+			}
+		}
+
+		public bool Contains(string key)
+		{
+			lock (map)
+				return map.ContainsKey(key);
+		}
+
+		public ISharedPreferencesEditor Edit() => new Editor(this);
+		public bool GetBoolean(string key, bool defValue) => Get(key, defValue);
+		public float GetFloat(string key, float defValue) => Get(key, defValue);
+		public int GetInt(string key, int defValue) => Get(key, defValue);
+		public long GetLong(string key, long defValue) => Get(key, defValue);
+		public string GetString(string key, string defValue) => Get(key, defValue);
+		public ICollection<string> GetStringSet(string key, ICollection<string> defValues) => Get(key, defValues);
+
+		sealed class Editor : Java.Lang.Object, ISharedPreferencesEditor
+		{
+			readonly SharedPreferences owner;
+			readonly Dictionary<string, object> changes = new Dictionary<string, object>();
+			readonly HashSet<string> removed = new HashSet<string>();
+			bool clear;
+
+			public Editor(SharedPreferences owner)
+			{
+				this.owner = owner;
+			}
+
+			public void Apply() => Commit();
+
+			public bool Commit()
+			{
+				lock (owner.map)
+				{
+					if (clear)
+						owner.map.Clear();
+					foreach (var k in removed)
+						owner.map.Remove(k);
+					foreach (var kv in changes)
+						owner.map[kv.Key] = kv.Value;
+				}
+				owner.Save();
+				return true;
+			}
+
+			ISharedPreferencesEditor Put(string key, object value)
+			{
+				if (value == null)
+				{
+					removed.Add(key);
+					changes.Remove(key);
+				}
+				else
+				{
+					changes[key] = value;
+					removed.Remove(key);
+				}
+				return this;
+			}
+
+			public ISharedPreferencesEditor Clear()
+			{
+				clear = true;
+				return this;
+			}
+
+			public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value);
+			public ISharedPreferencesEditor PutFloat(string key, float value) => Put(key, value);
+			public ISharedPreferencesEditor PutInt(string key, int value) => Put(key, value);
+			public ISharedPreferencesEditor PutLong(string key, long value) => Put(key, value);
+			public ISharedPreferencesEditor PutString(string key, string value) => Put(key, value);
+			public ISharedPreferencesEditor PutStringSet(string key, ICollection<string> values) => Put(key, values?.ToList());
+
+			public ISharedPreferencesEditor Remove(string key)
+			{
+				removed.Add(key);
+				changes.Remove(key);
+				return this;
+			}
+		}
+	}
+}
+
+namespace Java.Lang
+{
+	public class ClassCastException : Exception
+	{
+		public ClassCastException(string message) : base(message)
+		{
+		}
+	}
+}
+
+namespace Android.Util
+{
+	public class AndroidRuntimeException : Java.Lang.Exception
+	{
+		public AndroidRuntimeException(string message) : base(message)
+		{
+		}
+	}
+}
