@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
-using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
@@ -68,10 +67,6 @@ namespace MonoDroid.Pagination
 			foreach (var b in pageButtons)
 				b.Click += (s, e) => OnPage(((Java.Lang.Integer)((Button)s).Tag).IntValue());
 			Init(0, 0);
-		}
-
-		protected PaginationView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
 		}
 
 		/// <summary>Raised with the 1-based page the user picked (also when it is the current page).</summary>

@@ -61,8 +61,6 @@ namespace Android
 		{
 			public const string ReadPhoneState = "android.permission.READ_PHONE_STATE";
 			public const string WriteExternalStorage = "android.permission.WRITE_EXTERNAL_STORAGE";
-			public const string ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE";
-			public const string Internet = "android.permission.INTERNET";
 		}
 	}
 }

@@ -41,28 +41,16 @@ namespace Android.App
 	{
 		public string Label { get; set; }
 		public bool MainLauncher { get; set; }
-		public string Icon { get; set; }
-		public string Theme { get; set; }
-		public string Name { get; set; }
-		public bool NoHistory { get; set; }
-		public bool Exported { get; set; }
 		public ConfigChanges ConfigurationChanges { get; set; }
 		public LaunchMode LaunchMode { get; set; }
 		public ScreenOrientation ScreenOrientation { get; set; }
 		public Android.Views.SoftInput WindowSoftInputMode { get; set; }
-		public Type ParentActivity { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly)]
 	public sealed class ApplicationAttribute : Attribute
 	{
 		public string Label { get; set; }
-		public string Icon { get; set; }
-		public string Theme { get; set; }
-		public string Name { get; set; }
-		public bool AllowBackup { get; set; }
-		public bool Debuggable { get; set; }
-		public bool LargeHeap { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]
@@ -70,9 +58,7 @@ namespace Android.App
 	{
 		public bool Exported { get; set; }
 		public bool Enabled { get; set; } = true;
-		public string Name { get; set; }
 		public string Label { get; set; }
-		public string Process { get; set; }
 	}
 
 	public class Application : ContextWrapper
@@ -84,7 +70,7 @@ namespace Android.App
 			current = this;
 		}
 
-		public Application(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+		public Application(IntPtr javaReference, JniHandleOwnership transfer)
 		{
 			current = this;
 		}
@@ -95,14 +81,6 @@ namespace Android.App
 		public override Context ApplicationContext => this;
 
 		public virtual void OnCreate()
-		{
-		}
-
-		public virtual void OnTerminate()
-		{
-		}
-
-		public virtual void OnLowMemory()
 		{
 		}
 	}
@@ -119,10 +97,6 @@ namespace Android.App
 		internal bool finishing;
 
 		public Activity()
-		{
-		}
-
-		protected Activity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 

@@ -93,10 +93,6 @@ namespace Android.App
 
 		public void SetCancelable(bool flag) => IsCancelable = flag;
 
-		public void SetCanceledOnTouchOutside(bool cancel)
-		{
-		}
-
 		public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => dismissListener = listener;
 
 		public void SetOnCancelListener(IDialogInterfaceOnCancelListener listener) => cancelListener = listener;

@@ -35,10 +35,6 @@ namespace Android.App
 		{
 		}
 
-		protected Service(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public Application Application => Droid.Application;
 
 		public virtual void OnCreate()
@@ -54,8 +50,6 @@ namespace Android.App
 		public abstract IBinder OnBind(Intent intent);
 
 		internal virtual void DeliverStart(Intent intent) => OnStartCommand(intent, 0, ++lastStartId);
-
-		public void StopSelf() => UiThread.Post(() => Droid.StopService(GetType()));
 	}
 
 	/// <summary>Queues the intents it is started with and handles them one by one on its worker thread.</summary>
@@ -74,11 +68,6 @@ namespace Android.App
 		protected IntentService(string name)
 		{
 			this.name = name;
-		}
-
-		protected IntentService(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-			name = GetType().Name;
 		}
 
 		public override IBinder OnBind(Intent intent) => null;
@@ -201,8 +190,6 @@ namespace Android.App
 		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(Kind.Activity, context, requestCode, intent, flags);
 
 		public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(Kind.Service, context, requestCode, intent, flags);
-
-		public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(Kind.Broadcast, context, requestCode, intent, flags);
 
 		public void Cancel()
 		{
@@ -328,12 +315,6 @@ namespace Android.App
 		{
 			lock (Droid.Notifications)
 				Droid.Notifications.Remove(id);
-		}
-
-		public void CancelAll()
-		{
-			lock (Droid.Notifications)
-				Droid.Notifications.Clear();
 		}
 	}
 }

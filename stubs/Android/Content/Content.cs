@@ -14,20 +14,14 @@ namespace Android.Content
 {
 	public abstract class Context : Java.Lang.Object
 	{
-		public const string ActivityService = "activity";
 		public const string AlarmService = "alarm";
 		public const string ConnectivityService = "connectivity";
 		public const string InputMethodService = "input_method";
 		public const string LayoutInflaterService = "layout_inflater";
 		public const string NotificationService = "notification";
 		public const string TelephonyService = "phone";
-		public const string WindowService = "window";
 
 		protected Context()
-		{
-		}
-
-		protected Context(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer)
 		{
 		}
 
@@ -52,20 +46,6 @@ namespace Android.Content
 		public string GetString(int resId) => Resources.GetString(resId);
 
 		public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
-
-		public Java.IO.File GetExternalFilesDir(string type)
-		{
-			var dir = System.IO.Path.Combine(FilesDir.Path, "external", type ?? "");
-			System.IO.Directory.CreateDirectory(dir);
-			return new Java.IO.File(dir);
-		}
-
-		public Java.IO.File GetDir(string name, FileCreationMode mode)
-		{
-			var dir = System.IO.Path.Combine(FilesDir.Path, "..", "app_" + name);
-			System.IO.Directory.CreateDirectory(dir);
-			return new Java.IO.File(System.IO.Path.GetFullPath(dir));
-		}
 	}
 
 	/// <summary>Hands everything to its base context; the application and the stand-in's system context are the roots.</summary>
@@ -80,10 +60,6 @@ namespace Android.Content
 		public ContextWrapper(Context baseContext)
 		{
 			this.baseContext = baseContext;
-		}
-
-		protected ContextWrapper(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer)
-		{
 		}
 
 		public Context BaseContext => baseContext ?? Droid.SystemContext;
@@ -176,16 +152,12 @@ namespace Android.Content
 		public const string ActionMain = "android.intent.action.MAIN";
 		public const string ActionView = "android.intent.action.VIEW";
 		public const string ActionDelete = "android.intent.action.DELETE";
-		public const string ActionSend = "android.intent.action.SEND";
-		public const string ActionSendto = "android.intent.action.SENDTO";
-		public const string ActionInstallPackage = "android.intent.action.INSTALL_PACKAGE";
 		public const string CategoryDefault = "android.intent.category.DEFAULT";
 		public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
 		public const string CategoryLauncher = "android.intent.category.LAUNCHER";
 		public const string ExtraEmail = "android.intent.extra.EMAIL";
 		public const string ExtraSubject = "android.intent.extra.SUBJECT";
 		public const string ExtraText = "android.intent.extra.TEXT";
-		public const string ExtraStream = "android.intent.extra.STREAM";
 
 		Bundle extras;
 		readonly List<string> categories = new List<string>();
@@ -224,7 +196,6 @@ namespace Android.Content
 
 		public string Action { get; set; }
 		public Android.Net.Uri Data { get; set; }
-		public string DataString => Data?.ToString();
 		public string Type { get; set; }
 		public ActivityFlags Flags { get; set; }
 		public ComponentName Component { get; set; }
@@ -279,26 +250,6 @@ namespace Android.Content
 			return this;
 		}
 
-		public bool HasCategory(string category) => categories.Contains(category);
-
-		public Intent SetClass(Context packageContext, Type type)
-		{
-			Component = new ComponentName(packageContext, type);
-			return this;
-		}
-
-		public Intent SetClassName(Context packageContext, string className)
-		{
-			Component = new ComponentName(packageContext?.PackageName, className);
-			return this;
-		}
-
-		public Intent SetComponent(ComponentName component)
-		{
-			Component = component;
-			return this;
-		}
-
 		public Intent PutExtra(string name, string value) => Put(name, value);
 		public Intent PutExtra(string name, int value) => Put(name, value);
 		public Intent PutExtra(string name, long value) => Put(name, value);
@@ -312,29 +263,19 @@ namespace Android.Content
 		public Intent PutExtra(string name, Bundle value) => Put(name, value);
 		public Intent PutExtra(string name, IParcelable value) => Put(name, value);
 
-		public Intent PutExtras(Bundle extras)
-		{
-			Map.PutAll(extras);
-			return this;
-		}
-
 		Intent Put(string name, object value)
 		{
 			Map.PutObject(name, value);
 			return this;
 		}
 
-		public bool HasExtra(string name) => extras != null && extras.ContainsKey(name);
 		public string GetStringExtra(string name) => extras?.GetString(name);
 		public int GetIntExtra(string name, int defaultValue) => extras == null ? defaultValue : extras.GetInt(name, defaultValue);
 		public long GetLongExtra(string name, long defaultValue) => extras == null ? defaultValue : extras.GetLong(name, defaultValue);
 		public bool GetBooleanExtra(string name, bool defaultValue) => extras == null ? defaultValue : extras.GetBoolean(name, defaultValue);
 		public double GetDoubleExtra(string name, double defaultValue) => extras == null ? defaultValue : extras.GetDouble(name, defaultValue);
 		public byte[] GetByteArrayExtra(string name) => extras?.GetByteArray(name);
-		public int[] GetIntArrayExtra(string name) => extras?.GetIntArray(name);
 		public long[] GetLongArrayExtra(string name) => extras?.GetLongArray(name);
-		public string[] GetStringArrayExtra(string name) => extras?.GetStringArray(name);
-		public Bundle GetBundleExtra(string name) => extras?.GetBundle(name);
 
 		/// <summary>Same action, data, type, class and categories (the rule PendingIntent matches by).</summary>
 		public bool FilterEquals(Intent other)
@@ -343,8 +284,6 @@ namespace Android.Content
 				&& Component?.ClassName == other.Component?.ClassName
 				&& categories.OrderBy(c => c).SequenceEqual(other.categories.OrderBy(c => c));
 		}
-
-		public static Intent CreateChooser(Intent target, string title) => target;
 
 		public override string ToString() => "Intent { act=" + Action + " dat=" + Data + " cmp=" + Component?.ClassName + " }";
 	}
@@ -373,8 +312,6 @@ namespace Android.Content
 
 		public void AddCategory(string category) => categories.Add(category);
 
-		public bool HasAction(string action) => actions.Contains(action);
-
 		public IEnumerable<string> Actions => actions;
 
 		/// <summary>Matches an intent by action and (when the intent has some) categories.</summary>
@@ -392,13 +329,7 @@ namespace Android.Content
 		{
 		}
 
-		protected BroadcastReceiver(IntPtr handle, Android.Runtime.JniHandleOwnership transfer) : base(handle, transfer)
-		{
-		}
-
 		public abstract void OnReceive(Context context, Intent intent);
-
-		public bool AbortBroadcast() => false;
 	}
 
 	public interface ISharedPreferences : Android.Runtime.IJavaObject
@@ -481,8 +412,6 @@ namespace Android.Content
 		public string DataScheme { get; set; }
 		public string DataHost { get; set; }
 		public string DataPath { get; set; }
-		public string DataPathPrefix { get; set; }
-		public string DataMimeType { get; set; }
 		public int Priority { get; set; }
 		public string Label { get; set; }
 	}
@@ -575,7 +504,5 @@ namespace Android.Content.PM
 		}
 
 		public PackageInfo GetPackageInfo(string packageName, int flags) => GetPackageInfo(packageName, (PackageInfoFlags)flags);
-
-		public Permission CheckPermission(string permission, string packageName) => Permission.Granted;
 	}
 }

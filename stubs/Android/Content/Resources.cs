@@ -11,8 +11,6 @@ namespace Android.Content.Res
 	public class Configuration : Java.Lang.Object
 	{
 		public Java.Util.Locale Locale { get; set; }
-
-		public void SetLocale(Java.Util.Locale locale) => Locale = locale;
 	}
 
 	public class Resources : Java.Lang.Object
@@ -77,22 +75,12 @@ namespace Android.Content.Res
 			return JavaFormat.Format(GetString(id), formatArgs?.Select(Java.Lang.Object.Unbox).ToArray() ?? new object[0]);
 		}
 
-		public Java.Lang.ICharSequence GetText(int id) => new Java.Lang.String(GetString(id));
-
 		public string[] GetStringArray(int id)
 		{
 			var name = NameOf("array", id);
 			if (!ResourceTable.TryGetValue(v => v.Arrays, name, out var list))
 				throw new NotFoundException("Array resource ID #0x" + id.ToString("x") + " (" + name + ") is not in values/");
 			return list.Select(ResourceTable.ResolveText).ToArray();
-		}
-
-		public int[] GetIntArray(int id)
-		{
-			var name = NameOf("array", id);
-			if (!ResourceTable.TryGetValue(v => v.Arrays, name, out var list))
-				throw new NotFoundException("Array resource ID #0x" + id.ToString("x") + " (" + name + ") is not in values/");
-			return list.Select(x => int.Parse(x.Trim(), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
 		}
 
 		internal static int ColorValue(int id)
@@ -141,22 +129,6 @@ namespace Android.Content.Res
 
 		public int GetDimensionPixelSize(int id) => (int)Math.Round(GetDimension(id));
 
-		public int GetInteger(int id)
-		{
-			var name = NameOf("integer", id);
-			if (!ResourceTable.TryGetValue(v => v.Integers, name, out var s))
-				throw new NotFoundException("Integer resource ID #0x" + id.ToString("x") + " (" + name + ") is not in values/");
-			return int.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
-		}
-
-		public bool GetBoolean(int id)
-		{
-			var name = NameOf("bool", id);
-			if (!ResourceTable.TryGetValue(v => v.Bools, name, out var s))
-				throw new NotFoundException("Bool resource ID #0x" + id.ToString("x") + " (" + name + ") is not in values/");
-			return bool.Parse(s);
-		}
-
 		public Android.Graphics.Drawables.Drawable GetDrawable(int id)
 		{
 			if (!ResourceTable.DrawableExists(id))
@@ -182,13 +154,6 @@ namespace Android.Content.Res
 			if (type == null)
 				return 0;
 			return ResourceTable.GetId(type, name);
-		}
-
-		public string GetResourceEntryName(int id)
-		{
-			if (!ResourceTable.TryGetTypeAndName(id, out _, out var name))
-				throw new NotFoundException("Resource ID #0x" + id.ToString("x"));
-			return name;
 		}
 	}
 }

@@ -28,8 +28,6 @@ namespace Java.Lang
 
 		public IntPtr Handle => disposed ? IntPtr.Zero : (IntPtr)1;
 
-		public bool IsDisposed => disposed;
-
 		public void Dispose()
 		{
 			if (disposed)
@@ -213,8 +211,6 @@ namespace Java.Util
 			set => current = value ?? current;
 		}
 
-		public static void SetDefault(Locale locale) => Default = locale;
-
 		public string Language { get; }
 		public string Country { get; }
 
@@ -232,8 +228,6 @@ namespace Java.Util
 				}
 			}
 		}
-
-		public string DisplayName => Country.Length > 0 ? Language + " (" + Country + ")" : Language;
 
 		public override string ToString() => Country.Length > 0 ? Language + "_" + Country : Language;
 
@@ -262,8 +256,6 @@ namespace Java.Util
 			this.guid = guid;
 		}
 
-		public static UUID RandomUUID() => new UUID(Guid.NewGuid());
-
 		public override string ToString() => guid.ToString("D");
 	}
 }
@@ -290,14 +282,7 @@ namespace Java.IO
 		public string AbsolutePath => System.IO.Path.GetFullPath(Path);
 		public string Name => System.IO.Path.GetFileName(Path);
 		public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
-		public bool IsDirectory => System.IO.Directory.Exists(Path);
 		public long Length() => System.IO.File.Exists(Path) ? new System.IO.FileInfo(Path).Length : 0;
-
-		public bool Mkdirs()
-		{
-			System.IO.Directory.CreateDirectory(Path);
-			return true;
-		}
 
 		public bool Delete()
 		{

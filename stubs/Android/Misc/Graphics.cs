@@ -27,16 +27,9 @@ namespace Android.Graphics
 			argb = (a & 0xff) << 24 | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff);
 		}
 
-		public byte A => (byte)(argb >> 24);
-		public byte R => (byte)(argb >> 16);
-		public byte G => (byte)(argb >> 8);
-		public byte B => (byte)argb;
-
 		public int ToArgb() => argb;
 
 		public static Color Argb(int alpha, int red, int green, int blue) => new Color(red, green, blue, alpha);
-
-		public static Color Rgb(int red, int green, int blue) => new Color(red, green, blue, 255);
 
 		public static Color ParseColor(string colorString)
 		{
@@ -66,13 +59,11 @@ namespace Android.Graphics
 		public static Color Blue => new Color(unchecked((int)0xff0000ff));
 		public static Color DarkGray => new Color(unchecked((int)0xffa9a9a9));
 		public static Color DarkOrange => new Color(unchecked((int)0xffff8c00));
-		public static Color Gray => new Color(unchecked((int)0xff808080));
 		public static Color Green => new Color(unchecked((int)0xff008000));
 		public static Color Orange => new Color(unchecked((int)0xffffa500));
 		public static Color Red => new Color(unchecked((int)0xffff0000));
 		public static Color Transparent => new Color(0);
 		public static Color White => new Color(-1);
-		public static Color Yellow => new Color(unchecked((int)0xffffff00));
 	}
 
 	public enum TypefaceStyle
@@ -92,7 +83,6 @@ namespace Android.Graphics
 
 		public TypefaceStyle Style { get; }
 		public static Typeface Default { get; } = new Typeface(TypefaceStyle.Normal);
-		public static Typeface DefaultBold { get; } = new Typeface(TypefaceStyle.Bold);
 
 		public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(style);
 	}
@@ -107,20 +97,12 @@ namespace Android.Graphics
 		public byte[] Data { get; }
 		public int Width => 0;
 		public int Height => 0;
-
-		public void Recycle()
-		{
-		}
 	}
 
 	public class BitmapFactory : Java.Lang.Object
 	{
 		public class Options : Java.Lang.Object
 		{
-			public bool InJustDecodeBounds;
-			public int InSampleSize;
-			public int OutWidth;
-			public int OutHeight;
 		}
 
 		public static Bitmap DecodeByteArray(byte[] data, int offset, int length) => DecodeByteArray(data, offset, length, null);
@@ -211,8 +193,6 @@ namespace Android.Animation
 		protected readonly List<IAnimatorListener> listeners = new List<IAnimatorListener>();
 
 		public void AddListener(IAnimatorListener listener) => listeners.Add(listener);
-
-		public void RemoveAllListeners() => listeners.Clear();
 
 		public abstract void Start();
 
@@ -493,7 +473,5 @@ namespace Android.Views.InputMethods
 		}
 
 		public bool HideSoftInputFromWindow(Android.OS.IBinder windowToken, HideSoftInputFlags flags) => true;
-
-		public bool ShowSoftInput(Android.Views.View view, ShowFlags flags) => true;
 	}
 }

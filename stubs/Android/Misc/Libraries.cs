@@ -53,8 +53,6 @@ namespace Android.Arch.Lifecycle
 		}
 
 		public void AddObserver(ILifecycleObserver observer) => observers.Add(observer);
-
-		public void RemoveObserver(ILifecycleObserver observer) => observers.Remove(observer);
 	}
 
 	public sealed class ProcessLifecycleOwner : Java.Lang.Object, ILifecycleOwner
@@ -94,7 +92,6 @@ namespace Android.Gms.Common
 	public static class ConnectionResult
 	{
 		public const int Success = 0;
-		public const int ServiceMissing = 1;
 	}
 
 	public class GoogleApiAvailability : Java.Lang.Object
@@ -446,28 +443,10 @@ namespace XamDroid.ExpandableRecyclerView
 			NotifyDataSetChanged();
 		}
 
-		public void ExpandParent(int parentIndex)
-		{
-			if (parentIndex >= 0 && parentIndex < _parentItemList.Count && expanded.Add(_parentItemList[parentIndex]))
-				NotifyDataSetChanged();
-		}
-
-		public void CollapseParent(int parentIndex)
-		{
-			if (parentIndex >= 0 && parentIndex < _parentItemList.Count && expanded.Remove(_parentItemList[parentIndex]))
-				NotifyDataSetChanged();
-		}
-
 		public void ExpandAllParents()
 		{
 			foreach (var p in _parentItemList)
 				expanded.Add(p);
-			NotifyDataSetChanged();
-		}
-
-		public void CollapseAllParents()
-		{
-			expanded.Clear();
 			NotifyDataSetChanged();
 		}
 

@@ -50,10 +50,6 @@ namespace Android.Preferences
 		{
 		}
 
-		public int PreferenceCount => children.Count;
-
-		public Preference GetPreference(int index) => children[index];
-
 		public bool AddPreference(Preference preference)
 		{
 			preference.Parent = this;
@@ -151,8 +147,6 @@ namespace Android.Preferences
 		public void SetEntryValues(string[] value) => entryValues = value ?? new string[0];
 
 		public string[] GetEntries() => entries;
-
-		public string[] GetEntryValues() => entryValues;
 
 		public string Value
 		{

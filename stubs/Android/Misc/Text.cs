@@ -244,12 +244,9 @@ namespace Android.Net
 
 		public static Uri Parse(string uriString) => new Uri(uriString ?? "");
 
-		public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
-
 		public string Scheme => uri?.Scheme ?? (text.Contains(":") ? text.Substring(0, text.IndexOf(':')) : null);
 		public string Host => uri?.Host;
 		public string Path => uri != null ? System.Uri.UnescapeDataString(uri.AbsolutePath) : null;
-		public string Query => uri?.Query.TrimStart('?');
 
 		public string GetQueryParameter(string key)
 		{
@@ -282,9 +279,7 @@ namespace Android.Net
 
 		public bool IsConnected => true;
 		public bool IsConnectedOrConnecting => true;
-		public bool IsAvailable => true;
 		public ConnectivityType Type => ConnectivityType.Wifi;
-		public string TypeName => "WIFI";
 	}
 
 	/// <summary>One network, always connected (the stand-in runs on the host's network).</summary>
@@ -313,7 +308,6 @@ namespace Android.Telephony
 
 		public string DeviceId => "000000000000000";
 		public string SimSerialNumber => "89000000000000000000";
-		public string NetworkOperatorName => "StandIn";
 	}
 }
 
@@ -349,8 +343,6 @@ namespace Android.Webkit
 		/// <summary>The page as plain text.</summary>
 		public string Text => Data == null ? null : Android.Text.Html.FromHtml(Data).ToString();
 
-		public WebSettings Settings { get; } = new WebSettings();
-
 		public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
 		{
 			Url = baseUrl;
@@ -359,19 +351,11 @@ namespace Android.Webkit
 
 		public void LoadData(string data, string mimeType, string encoding) => Data = data;
 
-		public void LoadUrl(string url) => Url = url;
-
-		public void SetWebViewClient(WebViewClient client)
-		{
-		}
-
 		public override string ToString() => base.ToString() + (Text != null ? " \"" + (Text.Length > 60 ? Text.Substring(0, 60) + "..." : Text) + "\"" : Url != null ? " <" + Url + ">" : "");
 	}
 
 	public class WebSettings : Java.Lang.Object
 	{
-		public bool JavaScriptEnabled { get; set; }
-		public bool BuiltInZoomControls { get; set; }
 	}
 
 	public class WebViewClient : Java.Lang.Object

@@ -24,7 +24,6 @@ namespace Android.OS
 
 		public int Size() => map.Count;
 		public bool IsEmpty => map.Count == 0;
-		public ICollection<string> KeySet() => map.Keys;
 		public bool ContainsKey(string key) => map.ContainsKey(key);
 		public void Remove(string key) => map.Remove(key);
 		public void Clear() => map.Clear();
@@ -56,9 +55,6 @@ namespace Android.OS
 		public void PutIntArray(string key, int[] value) => map[key] = value;
 		public void PutLongArray(string key, long[] value) => map[key] = value;
 		public void PutStringArray(string key, string[] value) => map[key] = value;
-		public void PutBundle(string key, Bundle value) => map[key] = value;
-		public void PutParcelable(string key, IParcelable value) => map[key] = value;
-		public void PutStringArrayList(string key, IList<string> value) => map[key] = value;
 
 		public string GetString(string key) => GetValue<string>(key, null);
 		public string GetString(string key, string defaultValue) => GetValue(key, defaultValue);
@@ -76,8 +72,6 @@ namespace Android.OS
 		public long[] GetLongArray(string key) => GetValue<long[]>(key, null);
 		public string[] GetStringArray(string key) => GetValue<string[]>(key, null);
 		public Bundle GetBundle(string key) => GetValue<Bundle>(key, null);
-		public IList<string> GetStringArrayList(string key) => GetValue<IList<string>>(key, null);
-		public Java.Lang.Object GetParcelable(string key) => GetValue<object>(key, null) as Java.Lang.Object;
 
 		public override string ToString() => "Bundle[" + string.Join(", ", map.Keys) + "]";
 	}
@@ -103,13 +97,6 @@ namespace Android.OS
 		}
 
 		public static Looper MainLooper => main;
-
-		/// <summary>The main looper on the UI thread; no looper (null) on other threads, as on Android.</summary>
-		public static Looper MyLooper() => UiThread.IsUiThread ? main : null;
-
-		public static void Prepare()
-		{
-		}
 
 		public Java.Lang.Thread Thread => null;
 	}
@@ -160,11 +147,7 @@ namespace Android.OS
 
 		public void RemoveCallbacks(Action action) => UiThread.Remove((token, a) => token == this && a == action);
 
-		public void RemoveCallbacksAndMessages(Java.Lang.Object token) => UiThread.Remove((t, a) => t == this);
-
 		public virtual void HandleMessage(Message msg) => handler?.Invoke(msg);
-
-		public bool SendEmptyMessage(int what) => SendMessage(new Message { What = what });
 
 		public bool SendMessage(Message msg)
 		{
@@ -204,11 +187,7 @@ namespace Android.OS
 	{
 		public static string Manufacturer => "StandIn";
 		public static string Model => "StandIn Device";
-		public static string Brand => "standin";
-		public static string Device => "standin";
-		public static string Product => "standin";
 		public static string CpuAbi => "x86_64";
-		public static string Serial => "STANDIN0001";
 
 		public static class VERSION
 		{
@@ -219,8 +198,6 @@ namespace Android.OS
 
 	public static class Environment
 	{
-		public const string DirectoryDownloads = "Download";
-
 		/// <summary>A folder of the stand-in's own under the temp folder.</summary>
 		public static Java.IO.File ExternalStorageDirectory
 		{
@@ -231,22 +208,11 @@ namespace Android.OS
 				return new Java.IO.File(dir);
 			}
 		}
-
-		public static Java.IO.File GetExternalStoragePublicDirectory(string type)
-		{
-			var dir = System.IO.Path.Combine(ExternalStorageDirectory.Path, type ?? "");
-			System.IO.Directory.CreateDirectory(dir);
-			return new Java.IO.File(dir);
-		}
-
-		public static string ExternalStorageState => "mounted";
-		public const string MediaMounted = "mounted";
 	}
 
 	public static class SystemClock
 	{
 		public static long ElapsedRealtime() => UiThread.Now;
-		public static long UptimeMillis() => UiThread.Now;
 	}
 
 }

@@ -34,7 +34,6 @@ namespace Android.Runtime
 		public string Name { get; }
 		public string Signature { get; set; }
 		public string Connector { get; set; }
-		public bool DoNotGenerateAcw { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
@@ -45,7 +44,6 @@ namespace Android.Runtime
 	[AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class)]
 	public sealed class PreserveAttribute : Attribute
 	{
-		public bool AllMembers { get; set; }
 	}
 
 	/// <summary>In Xamarin this rewrites library resource ids to the app's; here the ids stay as they are.</summary>

@@ -441,19 +441,18 @@ namespace Android.StandIn
 		{
 			if (view == null || !view.IsShown || !view.Enabled)
 				return false;
-			var handled = view.PerformClick();
-			if (!handled)
+			// The touch goes to the innermost clickable view; a row of a list goes to its list.
+			for (View child = view, v = view; v != null; child = v, v = v.ParentGroup)
 			{
-				// A tap on a list row goes to its list.
-				for (View child = view, parent = view.ParentGroup; parent != null; child = parent, parent = parent.ParentGroup)
+				if (v is AdapterView av && v != view)
 				{
-					if (parent is AdapterView av)
-						return av.PerformItemClick(child, av.IndexOfChild(child), av.ItemIdAt(av.IndexOfChild(child)));
-					if (parent is Android.Support.V7.Widget.RecyclerView)
-						return false;
+					var position = av.IndexOfChild(child);
+					return av.PerformItemClick(child, position, av.ItemIdAt(position));
 				}
+				if (v.Clickable || v is CompoundButton)
+					return v.Enabled && v.PerformClick();
 			}
-			return handled;
+			return view.PerformClick();
 		}
 
 		/// <summary>Types text into a text field (replacing its text, firing its text watchers).</summary>

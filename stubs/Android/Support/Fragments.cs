@@ -38,10 +38,6 @@ namespace Android.Support.V4.App
 		{
 		}
 
-		protected Fragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public FragmentActivity Activity => manager?.HostActivity;
 		public Context Context => Activity;
 		public Bundle Arguments { get; set; }
@@ -53,13 +49,9 @@ namespace Android.Support.V4.App
 		public bool IsDetached { get; internal set; }
 		public bool IsHidden => hidden;
 		public bool IsVisible => IsAdded && !hidden && View != null && View.IsShown;
-		public bool IsResumed => state >= Resumed;
 		public bool RetainInstance { get; set; }
-		public bool UserVisibleHint { get; set; } = true;
 		public FragmentManager FragmentManager => manager;
 		public Fragment ParentFragment => manager?.ParentFragment;
-		public Fragment TargetFragment { get; private set; }
-		public int TargetRequestCode { get; private set; }
 
 		public FragmentManager ChildFragmentManager
 		{
@@ -89,12 +81,6 @@ namespace Android.Support.V4.App
 			hasOptionsMenu = value;
 			if (IsAdded && !hidden)
 				Activity?.InvalidateOptionsMenu();
-		}
-
-		public void SetTargetFragment(Fragment fragment, int requestCode)
-		{
-			TargetFragment = fragment;
-			TargetRequestCode = requestCode;
 		}
 
 		public Android.Content.Res.Resources Resources
@@ -229,10 +215,6 @@ namespace Android.Support.V4.App
 		readonly Dictionary<int, Fragment> resultFragments = new Dictionary<int, Fragment>();
 
 		public FragmentActivity()
-		{
-		}
-
-		protected FragmentActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -537,7 +519,7 @@ namespace Android.Support.V4.App
 				switch (f.state)
 				{
 					case Fragment.Initializing:
-						f.OnAttach(HostActivity);
+						f.OnAttach((Context)HostActivity);
 						f.OnCreate(saved);
 						f.state = Fragment.Created;
 						break;
@@ -699,8 +681,6 @@ namespace Android.Support.V4.App
 
 		public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit) => this;
 
-		public FragmentTransaction SetTransition(int transit) => this;
-
 		void Check()
 		{
 			if (committed)
@@ -717,8 +697,6 @@ namespace Android.Support.V4.App
 			return addToBackStack ? manager.BackStackEntryCount : -1;
 		}
 
-		public int CommitAllowingStateLoss() => Commit();
-
 		public void CommitNow()
 		{
 			Check();
@@ -734,10 +712,6 @@ namespace Android.Support.V4.App
 		bool dismissed;
 
 		public DialogFragment()
-		{
-		}
-
-		protected DialogFragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -761,8 +735,6 @@ namespace Android.Support.V4.App
 		}
 
 		public virtual void Dismiss() => DismissInternal();
-
-		public void DismissAllowingStateLoss() => DismissInternal();
 
 		void DismissInternal()
 		{
@@ -938,27 +910,6 @@ namespace Android.Support.V4.App
 				return this;
 			}
 
-			public Builder SetProgress(int max, int progress, bool indeterminate)
-			{
-				notification.ProgressMax = max;
-				notification.Progress = progress;
-				return this;
-			}
-
-			public Builder SetOngoing(bool ongoing) => this;
-
-			public Builder SetPriority(int priority) => this;
-
-			public Builder SetWhen(long when) => this;
-
-			public Builder SetDefaults(int defaults) => this;
-
-			public Builder SetStyle(Style style) => this;
-
-			public Builder AddAction(int icon, string title, PendingIntent intent) => this;
-
-			public Builder SetDeleteIntent(PendingIntent intent) => this;
-
 			public Notification Build() => notification;
 		}
 
@@ -968,7 +919,6 @@ namespace Android.Support.V4.App
 
 		public class BigTextStyle : Style
 		{
-			public BigTextStyle BigText(string text) => this;
 		}
 	}
 }

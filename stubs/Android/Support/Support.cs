@@ -35,38 +35,9 @@ namespace Android.Support.V7.App
 			set => activity.Title = value;
 		}
 
-		public string Subtitle { get; set; }
-		public bool IsShowing { get; private set; } = true;
 		public bool DisplayHomeAsUpEnabled { get; private set; }
-		public View CustomView { get; private set; }
 
 		public void SetDisplayHomeAsUpEnabled(bool value) => DisplayHomeAsUpEnabled = value;
-
-		public void SetHomeButtonEnabled(bool value)
-		{
-		}
-
-		public void SetDisplayShowTitleEnabled(bool value)
-		{
-		}
-
-		public void SetDisplayShowHomeEnabled(bool value)
-		{
-		}
-
-		public void SetDisplayShowCustomEnabled(bool value)
-		{
-		}
-
-		public void SetIcon(int resId)
-		{
-		}
-
-		public void SetCustomView(View view) => CustomView = view;
-
-		public void Hide() => IsShowing = false;
-
-		public void Show() => IsShowing = true;
 	}
 
 	public class AppCompatActivity : FragmentActivity
@@ -74,10 +45,6 @@ namespace Android.Support.V7.App
 		ActionBar actionBar;
 
 		public AppCompatActivity()
-		{
-		}
-
-		protected AppCompatActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -92,8 +59,6 @@ namespace Android.Support.V7.App
 				toolbar.Title = Title;
 		}
 
-		public void SupportInvalidateOptionsMenu() => InvalidateOptionsMenu();
-
 		public void SetSupportProgressBarVisibility(bool visible)
 		{
 		}
@@ -105,8 +70,6 @@ namespace Android.Support.V7.App
 		public void SetSupportProgressBarIndeterminateVisibility(bool visible)
 		{
 		}
-
-		public bool SupportRequestWindowFeature(int featureId) => true;
 	}
 
 	/// <summary>The appcompat AlertDialog; here it is the framework AlertDialog with its own Builder.</summary>
@@ -137,12 +100,12 @@ namespace Android.Support.V7.App
 				return d;
 			}
 
+			public new Builder SetIcon(int iconId) => (Builder)base.SetIcon(iconId);
 			public new Builder SetTitle(string value) => (Builder)base.SetTitle(value);
 			public new Builder SetTitle(int resId) => (Builder)base.SetTitle(resId);
 			public new Builder SetMessage(string value) => (Builder)base.SetMessage(value);
 			public new Builder SetMessage(int resId) => (Builder)base.SetMessage(resId);
 			public new Builder SetMessage(Java.Lang.ICharSequence value) => (Builder)base.SetMessage(value);
-			public new Builder SetIcon(int iconId) => (Builder)base.SetIcon(iconId);
 			public new Builder SetView(View value) => (Builder)base.SetView(value);
 			public new Builder SetView(int layoutResId) => (Builder)base.SetView(layoutResId);
 			public new Builder SetCancelable(bool value) => (Builder)base.SetCancelable(value);
@@ -234,13 +197,8 @@ namespace Android.Support.V7.Widget
 		}
 
 		public string Title { get; set; }
-		public string Subtitle { get; set; }
 
 		public event EventHandler<NavigationClickEventArgs> NavigationClick;
-
-		public void SetNavigationIcon(int resId)
-		{
-		}
 
 		/// <summary>A tap on the navigation (home) button.</summary>
 		public void PerformNavigationClick() => NavigationClick?.Invoke(this, new NavigationClickEventArgs());
@@ -253,10 +211,6 @@ namespace Android.Support.V7.Widget
 			internal readonly List<RecyclerView> views = new List<RecyclerView>();
 
 			protected Adapter()
-			{
-			}
-
-			protected Adapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 			{
 			}
 
@@ -286,10 +240,6 @@ namespace Android.Support.V7.Widget
 			public void NotifyItemChanged(int position) => Changed();
 			public void NotifyItemInserted(int position) => Changed();
 			public void NotifyItemRemoved(int position) => Changed();
-			public void NotifyItemMoved(int fromPosition, int toPosition) => Changed();
-			public void NotifyItemRangeChanged(int positionStart, int itemCount) => Changed();
-			public void NotifyItemRangeInserted(int positionStart, int itemCount) => Changed();
-			public void NotifyItemRangeRemoved(int positionStart, int itemCount) => Changed();
 		}
 
 		public abstract class ViewHolder : Java.Lang.Object
@@ -301,7 +251,6 @@ namespace Android.Support.V7.Widget
 
 			public View ItemView { get; }
 			public int AdapterPosition { get; internal set; } = -1;
-			public int LayoutPosition => AdapterPosition;
 			[Obsolete]
 			public int Position => AdapterPosition;
 			public int ItemViewType { get; internal set; }
@@ -329,10 +278,6 @@ namespace Android.Support.V7.Widget
 		{
 		}
 
-		public RecyclerView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle)
-		{
-		}
-
 		public Adapter GetAdapter() => adapter;
 
 		public void SetAdapter(Adapter value)
@@ -351,19 +296,6 @@ namespace Android.Support.V7.Widget
 		{
 			layoutManager = value;
 			RequestLayoutPass();
-		}
-
-		public bool HasFixedSize { get; set; }
-		public bool NestedScrollingEnabled { get; set; } = true;
-
-		public void SetHasFixedSize(bool value) => HasFixedSize = value;
-
-		public void AddItemDecoration(ItemDecoration decor)
-		{
-		}
-
-		public void ScrollToPosition(int position)
-		{
 		}
 
 		public void SmoothScrollToPosition(int position)
@@ -419,11 +351,7 @@ namespace Android.Support.V7.Widget
 			}
 		}
 
-		public ViewHolder FindViewHolderForAdapterPosition(int position) => holders.FirstOrDefault(h => h.AdapterPosition == position);
-
 		public ViewHolder GetChildViewHolder(View child) => holders.FirstOrDefault(h => h.ItemView == child);
-
-		public int GetChildAdapterPosition(View child) => GetChildViewHolder(child)?.AdapterPosition ?? -1;
 	}
 
 	public class LinearLayoutManager : RecyclerView.LayoutManager
@@ -441,12 +369,6 @@ namespace Android.Support.V7.Widget
 		}
 
 		public int Orientation { get; set; } = Vertical;
-
-		public int FindFirstVisibleItemPosition() => 0;
-
-		public void ScrollToPositionWithOffset(int position, int offset)
-		{
-		}
 	}
 }
 
@@ -455,7 +377,6 @@ namespace Android.Support.V4.View
 	public abstract class PagerAdapter : Java.Lang.Object
 	{
 		public const int PositionUnchanged = -1;
-		public const int PositionNone = -2;
 
 		internal ViewPager pager;
 
@@ -526,8 +447,6 @@ namespace Android.Support.V4.View
 				AdapterChanged?.Invoke();
 			}
 		}
-
-		public int OffscreenPageLimit { get; set; } = 1;
 
 		public int CurrentItem
 		{
@@ -616,13 +535,7 @@ namespace Android.Support.V4.Widget
 				listeners.Add(listener);
 		}
 
-		public void AddDrawerListener(IDrawerListener listener) => listeners.Add(listener);
-
 		public void SetDrawerShadow(int resId, int gravity)
-		{
-		}
-
-		public void SetDrawerLockMode(int lockMode)
 		{
 		}
 
@@ -646,8 +559,6 @@ namespace Android.Support.V4.Widget
 		}
 
 		public bool IsDrawerOpen(Android.Views.View drawer) => open.Contains(drawer);
-
-		public bool IsDrawerVisible(Android.Views.View drawer) => open.Contains(drawer);
 
 		public void OpenDrawer(int gravity) => OpenDrawer(DrawerFor(gravity));
 
@@ -674,12 +585,6 @@ namespace Android.Support.V4.Widget
 				l.OnDrawerClosed(drawer);
 			}
 		}
-
-		public void CloseDrawers()
-		{
-			foreach (var d in open.ToList())
-				CloseDrawer(d);
-		}
 	}
 
 	public class NestedScrollView : FrameLayout
@@ -693,10 +598,6 @@ namespace Android.Support.V4.Widget
 		}
 
 		public bool RequestChildRectangleOnScreen(Android.Views.View child, Android.Graphics.Rect rectangle, bool immediate) => false;
-
-		public void SmoothScrollTo(int x, int y)
-		{
-		}
 	}
 
 	public class SwipeRefreshLayout : ViewGroup
@@ -714,10 +615,6 @@ namespace Android.Support.V4.Widget
 		public event EventHandler Refresh;
 
 		public void SetColorSchemeResources(params int[] colorResIds)
-		{
-		}
-
-		public void SetColorSchemeColors(params int[] colors)
 		{
 		}
 
@@ -803,12 +700,6 @@ namespace Android.Support.V4.Content
 			});
 			return true;
 		}
-
-		public void SendBroadcastSync(Intent intent)
-		{
-			foreach (var r in Matching(intent))
-				r.OnReceive(Droid.Application ?? Android.App.Application.Context, intent);
-		}
 	}
 }
 
@@ -851,16 +742,11 @@ namespace Android.Support.Design.Widget
 		public FloatingActionButton(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
-
-		public void Show() => Visibility = ViewStates.Visible;
-
-		public void Hide() => Visibility = ViewStates.Gone;
 	}
 
 	/// <summary>Shown snackbars are recorded with the toasts (Droid.Toasts); the last one's action can be performed.</summary>
 	public class Snackbar : Java.Lang.Object
 	{
-		public const int LengthIndefinite = -2;
 		public const int LengthShort = -1;
 		public const int LengthLong = 0;
 
@@ -890,13 +776,13 @@ namespace Android.Support.Design.Widget
 			return this;
 		}
 
-		public Snackbar SetAction(int resId, Action<Android.Views.View> listener) => SetAction(view.Context.GetString(resId), listener);
-
 		public void Show()
 		{
 			Current = this;
 			Droid.ShowToast(text + (ActionText != null ? " [" + ActionText + "]" : ""));
 		}
+
+		public Snackbar SetAction(int resId, Action<Android.Views.View> listener) => SetAction(view.Context.GetString(resId), listener);
 
 		public void Dismiss()
 		{
@@ -945,8 +831,6 @@ namespace Android.Support.Design.Widget
 		}
 
 		public int SelectedTabPosition { get; private set; } = -1;
-
-		public int TabCount => tabs.Count;
 
 		public Tab GetTabAt(int index) => index >= 0 && index < tabs.Count ? tabs[index] : null;
 

@@ -116,15 +116,6 @@ namespace Android.Views
 			ApplyAttributeSet(attrs);
 		}
 
-		public View(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs)
-		{
-		}
-
-		protected View(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-			context = Droid.CurrentContextForViews;
-		}
-
 		internal void ApplyAttributeSet(IAttributeSet attrs)
 		{
 			if (attrs is XmlAttributeSet set && !attributesApplied)
@@ -180,10 +171,6 @@ namespace Android.Views
 
 		public Java.Lang.Object Tag { get; set; }
 
-		public void SetTag(int key, Java.Lang.Object tag) => (keyedTags ?? (keyedTags = new Dictionary<int, Java.Lang.Object>()))[key] = tag;
-
-		public Java.Lang.Object GetTag(int key) => keyedTags != null && keyedTags.TryGetValue(key, out var t) ? t : null;
-
 		public virtual ViewStates Visibility
 		{
 			get => visibility;
@@ -197,24 +184,12 @@ namespace Android.Views
 		}
 
 		public bool Clickable { get; set; }
-		public bool LongClickable { get; set; }
 		public bool Focusable { get; set; }
-		public bool FocusableInTouchMode { get; set; }
 		public bool Selected { get; set; }
-		public bool Activated { get; set; }
-		public bool Pressed { get; set; }
 		public float Alpha { get; set; } = 1f;
-		public float TranslationX { get; set; }
 		public float TranslationY { get; set; }
-		public float Rotation { get; set; }
-		public float ScaleX { get; set; } = 1f;
-		public float ScaleY { get; set; } = 1f;
 		public int Top => 0;
-		public int Left => 0;
 		public int Height => 0;
-		public int Width => 0;
-		public int MeasuredHeight => 0;
-		public int MeasuredWidth => 0;
 		public int MinimumHeight { get; private set; }
 
 		public ViewGroup.LayoutParams LayoutParameters { get; set; }
@@ -269,21 +244,7 @@ namespace Android.Views
 			BackgroundColor = null;
 		}
 
-		public void SetBackgroundDrawable(Drawable d) => Background = d;
-
 		public void SetMinimumHeight(int minHeight) => MinimumHeight = minHeight;
-
-		public void SetPadding(int left, int top, int right, int bottom)
-		{
-		}
-
-		public void Invalidate()
-		{
-		}
-
-		public void RequestLayout()
-		{
-		}
 
 		// ---- finding --------------------------------------------------------------------------------------
 
@@ -292,10 +253,6 @@ namespace Android.Views
 		public T FindViewById<T>(int id) where T : View => (T)FindViewTraversal(id);
 
 		internal virtual View FindViewTraversal(int id) => id == Id ? this : null;
-
-		public View FindViewWithTag(Java.Lang.Object tag) => FindWithTag(tag);
-
-		internal virtual View FindWithTag(Java.Lang.Object tag) => tag != null && tag.Equals(Tag) ? this : null;
 
 		// ---- clicks ---------------------------------------------------------------------------------------
 
@@ -311,8 +268,6 @@ namespace Android.Views
 			remove => click -= value;
 		}
 
-		public event EventHandler<LongClickEventArgs> LongClick;
-
 		public event EventHandler<FocusChangeEventArgs> FocusChange;
 
 		public void SetOnClickListener(IOnClickListener l)
@@ -321,8 +276,6 @@ namespace Android.Views
 			if (l != null)
 				Clickable = true;
 		}
-
-		public bool HasOnClickListeners => click != null || clickListener != null;
 
 		/// <summary>Calls the click listeners, as Android's performClick does; true when there was one.</summary>
 		public virtual bool PerformClick()
@@ -341,20 +294,7 @@ namespace Android.Views
 			return handled;
 		}
 
-		public bool CallOnClick() => PerformClick();
-
-		public bool PerformLongClick()
-		{
-			if (LongClick == null)
-				return false;
-			var e = new LongClickEventArgs(true);
-			LongClick(this, e);
-			return e.Handled;
-		}
-
 		// ---- focus ----------------------------------------------------------------------------------------
-
-		public bool IsFocused => focused;
 
 		public virtual bool HasFocus => focused;
 
@@ -368,14 +308,6 @@ namespace Android.Views
 				previous.SetFocused(false);
 			SetFocused(true);
 			return true;
-		}
-
-		public void ClearFocus()
-		{
-			if (!focused)
-				return;
-			Droid.FocusedView = null;
-			SetFocused(false);
 		}
 
 		void SetFocused(bool value)
@@ -410,12 +342,6 @@ namespace Android.Views
 			animation?.StartOn(this);
 		}
 
-		public void ClearAnimation()
-		{
-			Animation?.Cancel();
-			Animation = null;
-		}
-
 		public ViewPropertyAnimator Animate() => animator ?? (animator = new ViewPropertyAnimator(this));
 
 		protected virtual void OnFinishInflate()
@@ -437,7 +363,6 @@ namespace Android.Views
 		public class LayoutParams : Java.Lang.Object
 		{
 			public const int MatchParent = -1;
-			public const int FillParent = -1;
 			public const int WrapContent = -2;
 
 			public LayoutParams(int width, int height)
@@ -468,14 +393,6 @@ namespace Android.Views
 			public int TopMargin { get; set; }
 			public int RightMargin { get; set; }
 			public int BottomMargin { get; set; }
-
-			public void SetMargins(int left, int top, int right, int bottom)
-			{
-				LeftMargin = left;
-				TopMargin = top;
-				RightMargin = right;
-				BottomMargin = bottom;
-			}
 		}
 
 		readonly List<View> children = new List<View>();
@@ -485,14 +402,6 @@ namespace Android.Views
 		}
 
 		public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		public ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		protected ViewGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -531,16 +440,12 @@ namespace Android.Views
 				view.ParentGroup = null;
 		}
 
-		public void RemoveViewAt(int index) => RemoveView(GetChildAt(index));
-
 		public virtual void RemoveAllViews()
 		{
 			foreach (var c in children)
 				c.ParentGroup = null;
 			children.Clear();
 		}
-
-		public void RemoveAllViewsInLayout() => RemoveAllViews();
 
 		public DescendantFocusability DescendantFocusability { get; set; }
 
@@ -554,20 +459,6 @@ namespace Android.Views
 			foreach (var c in children)
 			{
 				var v = c.FindViewTraversal(id);
-				if (v != null)
-					return v;
-			}
-			return null;
-		}
-
-		internal override View FindWithTag(Java.Lang.Object tag)
-		{
-			var self = base.FindWithTag(tag);
-			if (self != null)
-				return self;
-			foreach (var c in children)
-			{
-				var v = c.FindWithTag(tag);
 				if (v != null)
 					return v;
 			}
@@ -600,7 +491,6 @@ namespace Android.Views
 		readonly View view;
 		float? alpha;
 		float? translationY;
-		float? translationX;
 		long duration = 300;
 
 		internal ViewPropertyAnimator(View view)
@@ -620,12 +510,6 @@ namespace Android.Views
 			return this;
 		}
 
-		public ViewPropertyAnimator TranslationX(float value)
-		{
-			translationX = value;
-			return this;
-		}
-
 		public ViewPropertyAnimator SetDuration(long value)
 		{
 			duration = value;
@@ -639,14 +523,12 @@ namespace Android.Views
 				view.Alpha = alpha.Value;
 			if (translationY.HasValue)
 				view.TranslationY = translationY.Value;
-			if (translationX.HasValue)
-				view.TranslationX = translationX.Value;
-			alpha = translationX = translationY = null;
+			alpha = translationY = null;
 		}
 
 		public void Cancel()
 		{
-			alpha = translationX = translationY = null;
+			alpha = translationY = null;
 		}
 	}
 

@@ -20,10 +20,6 @@ namespace Android.Views
 		public ContextThemeWrapper(Context baseContext, int themeResId) : base(baseContext)
 		{
 		}
-
-		protected ContextThemeWrapper(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
-		{
-		}
 	}
 
 	public class LayoutInflater : Java.Lang.Object
@@ -59,8 +55,6 @@ namespace Android.Views
 				Droid.CurrentContextForViews = previous;
 			}
 		}
-
-		public LayoutInflater CloneInContext(Context newContext) => new LayoutInflater(newContext);
 	}
 
 	public interface IMenu : IJavaObject

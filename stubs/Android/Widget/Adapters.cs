@@ -66,10 +66,6 @@ namespace Android.Widget
 		{
 		}
 
-		protected BaseAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public abstract int Count { get; }
 		public abstract Java.Lang.Object GetItem(int position);
 		public abstract long GetItemId(int position);
@@ -185,23 +181,9 @@ namespace Android.Widget
 
 		public new T GetItem(int position) => items[position];
 
-		public int GetPosition(T item) => items.IndexOf(item);
-
 		public void Add(T item)
 		{
 			items.Add(item);
-			NotifyDataSetChanged();
-		}
-
-		public void AddAll(ICollection<T> collection)
-		{
-			items.AddRange(collection);
-			NotifyDataSetChanged();
-		}
-
-		public void Insert(T item, int index)
-		{
-			items.Insert(index, item);
 			NotifyDataSetChanged();
 		}
 
@@ -246,10 +228,6 @@ namespace Android.Widget
 		{
 		}
 
-		protected BaseExpandableListAdapter(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public abstract int GroupCount { get; }
 		public abstract bool HasStableIds { get; }
 		public abstract Java.Lang.Object GetChild(int groupPosition, int childPosition);
@@ -262,10 +240,6 @@ namespace Android.Widget
 		public abstract bool IsChildSelectable(int groupPosition, int childPosition);
 		public virtual bool IsEmpty => GroupCount == 0;
 		public virtual bool AreAllItemsEnabled() => true;
-		public virtual int GroupTypeCount => 1;
-		public virtual int ChildTypeCount => 1;
-		public virtual int GetGroupType(int groupPosition) => 0;
-		public virtual int GetChildType(int groupPosition, int childPosition) => 0;
 
 		public virtual void OnGroupCollapsed(int groupPosition)
 		{
@@ -401,16 +375,7 @@ namespace Android.Widget
 		{
 		}
 
-		protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public event EventHandler<ItemClickEventArgs> ItemClick;
-		public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
 		public event EventHandler<ItemSelectedEventArgs> ItemSelected;
 		public event EventHandler<NothingSelectedEventArgs> NothingSelected;
 
@@ -452,8 +417,6 @@ namespace Android.Widget
 
 		public Java.Lang.Object GetItemAtPosition(int position) => RawAdapterValue?.GetItem(position);
 
-		public long GetItemIdAtPosition(int position) => ItemIdAt(position);
-
 		internal virtual long ItemIdAt(int position)
 		{
 			var a = RawAdapterValue;
@@ -461,7 +424,6 @@ namespace Android.Widget
 		}
 
 		public int FirstVisiblePosition => 0;
-		public int LastVisiblePosition => Count - 1;
 
 		public View EmptyView { get; set; }
 
@@ -478,20 +440,7 @@ namespace Android.Widget
 
 		internal void FireNothingSelected() => NothingSelected?.Invoke(this, new NothingSelectedEventArgs(this));
 
-		internal bool FireItemLongClick(View view, int position, long id)
-		{
-			if (ItemLongClick == null)
-				return false;
-			var e = new ItemLongClickEventArgs(true, this, view, position, id);
-			ItemLongClick(this, e);
-			return e.Handled;
-		}
-
 		public virtual int SelectedItemPosition => -1;
-
-		public long SelectedItemId => ItemIdAt(SelectedItemPosition);
-
-		public Java.Lang.Object SelectedItem => SelectedItemPosition >= 0 ? GetItemAtPosition(SelectedItemPosition) : null;
 
 		public abstract void SetSelection(int position);
 	}
@@ -503,10 +452,6 @@ namespace Android.Widget
 		}
 
 		protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		protected AdapterView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 
@@ -542,10 +487,6 @@ namespace Android.Widget
 		{
 		}
 
-		protected AbsListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public override IListAdapter Adapter
 		{
 			get => adapter;
@@ -558,8 +499,6 @@ namespace Android.Widget
 		}
 
 		public ChoiceMode ChoiceMode { get; set; }
-
-		public int CheckedItemPosition => checkedPositions.Count == 0 ? -1 : checkedPositions.Min();
 
 		public void SetItemChecked(int position, bool value)
 		{
@@ -586,9 +525,6 @@ namespace Android.Widget
 		public override void SetSelection(int position)
 		{
 		}
-
-		public bool TextFilterEnabled { get; set; }
-		public bool FastScrollEnabled { get; set; }
 
 		public void InvalidateViews() => RequestLayoutPass();
 
@@ -666,45 +602,11 @@ namespace Android.Widget
 		{
 		}
 
-		protected ListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public bool ItemsCanFocus { get; set; }
-
-		public int HeaderViewsCount => headers.Count;
-
-		public int FooterViewsCount => footers.Count;
 
 		internal override IEnumerable<View> Headers => headers;
 
 		internal override IEnumerable<View> Footers => footers;
-
-		public void AddHeaderView(View v)
-		{
-			headers.Add(v);
-			RequestLayoutPass();
-		}
-
-		public void AddFooterView(View v)
-		{
-			footers.Add(v);
-			RequestLayoutPass();
-		}
-
-		public bool RemoveFooterView(View v)
-		{
-			var removed = footers.Remove(v);
-			RequestLayoutPass();
-			return removed;
-		}
-
-		public bool RemoveHeaderView(View v)
-		{
-			var removed = headers.Remove(v);
-			RequestLayoutPass();
-			return removed;
-		}
 
 		public void SetSelectionFromTop(int position, int y)
 		{
@@ -728,8 +630,6 @@ namespace Android.Widget
 		public GridView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
-
-		public int NumColumns { get; set; }
 	}
 
 	/// <summary>Shows the selected item's view; a pick (SetSelection) reports ItemSelected on the next layout pass.</summary>
@@ -748,10 +648,6 @@ namespace Android.Widget
 		{
 		}
 
-		protected Spinner(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		public override ISpinnerAdapter Adapter
 		{
 			get => adapter;
@@ -766,8 +662,6 @@ namespace Android.Widget
 
 		public override int SelectedItemPosition => selected;
 
-		public View SelectedView => selectedView;
-
 		public override void SetSelection(int position)
 		{
 			selected = position;
@@ -775,8 +669,6 @@ namespace Android.Widget
 		}
 
 		public void SetSelection(int position, bool animate) => SetSelection(position);
-
-		public string Prompt { get; set; }
 
 		internal override void Populate()
 		{
@@ -804,16 +696,6 @@ namespace Android.Widget
 				else
 					FireNothingSelected();
 			}
-		}
-
-		/// <summary>The rows the open drop-down would show (GetDropDownView for each item).</summary>
-		public IList<View> DropDownViews()
-		{
-			var list = new List<View>();
-			var a = adapter;
-			for (var i = 0; a != null && i < a.Count; i++)
-				list.Add(a.GetDropDownView(i, null, this));
-			return list;
 		}
 	}
 
@@ -886,10 +768,6 @@ namespace Android.Widget
 		}
 
 		public ExpandableListView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		protected ExpandableListView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 

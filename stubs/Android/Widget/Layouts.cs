@@ -44,14 +44,6 @@ namespace Android.Widget
 		{
 		}
 
-		public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		internal override void OnApplyAttributes(XmlAttributeSet a)
 		{
 			base.OnApplyAttributes(a);
@@ -61,7 +53,6 @@ namespace Android.Widget
 
 		public Orientation Orientation { get; set; }
 		public GravityFlags Gravity { get; set; }
-		public int WeightSum { get; set; }
 	}
 
 	public class FrameLayout : ViewGroup
@@ -73,14 +64,6 @@ namespace Android.Widget
 		public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
-
-		public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
 	}
 
 	public class RelativeLayout : ViewGroup
@@ -90,14 +73,6 @@ namespace Android.Widget
 		}
 
 		public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		protected RelativeLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 	}
@@ -133,12 +108,6 @@ namespace Android.Widget
 		public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
-
-		public void ScrollTo(int x, int y)
-		{
-		}
-
-		public bool FullScroll(FocusSearchDirection direction) => true;
 	}
 
 	public enum FocusSearchDirection

@@ -51,14 +51,6 @@ namespace Android.Widget
 		{
 		}
 
-		public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		internal override void OnApplyAttributes(XmlAttributeSet a)
 		{
 			base.OnApplyAttributes(a);
@@ -110,8 +102,6 @@ namespace Android.Widget
 
 		public void SetText(int resid) => Text = Context.GetString(resid);
 
-		public void Append(string value) => Text = text + value;
-
 		public string Hint { get; set; }
 		public InputTypes InputType { get; set; }
 		public GravityFlags Gravity { get; set; }
@@ -119,19 +109,14 @@ namespace Android.Widget
 		public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
 		public TextAlignment TextAlignment { get; set; }
 		public int MaxLines { get; private set; }
-		public float TextSize { get; set; }
 		public Color? TextColor { get; private set; }
 		public Typeface Typeface { get; private set; }
-		public string Error { get; set; }
-		public ImeAction ImeOptions { get; set; }
 
 		public void SetMaxLines(int maxLines) => MaxLines = maxLines;
 
 		public void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : 0;
 
 		public void SetFilters(IInputFilter[] value) => filters = value ?? new IInputFilter[0];
-
-		public IInputFilter[] GetFilters() => filters;
 
 		public void SetTextColor(Color color) => TextColor = color;
 
@@ -146,12 +131,6 @@ namespace Android.Widget
 		public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = tf;
 
 		public void SetTypeface(Typeface tf) => Typeface = tf;
-
-		public void SetTextSize(ComplexUnitType unit, float size) => TextSize = size;
-
-		public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom)
-		{
-		}
 
 		/// <summary>The IME action key (Done, Go, ...) pressed on this field.</summary>
 		public bool OnEditorAction(ImeAction actionCode)
@@ -211,22 +190,7 @@ namespace Android.Widget
 			Focusable = true;
 		}
 
-		public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-			Focusable = true;
-		}
-
-		protected EditText(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
-		public IEditable EditableText => new Editable(Text);
-
 		public void SetSelection(int index)
-		{
-		}
-
-		public void SelectAll()
 		{
 		}
 	}
@@ -244,8 +208,6 @@ namespace Android.Widget
 		public IListAdapter Adapter { get; set; }
 
 		public void SetAdapter(IListAdapter adapter) => Adapter = adapter;
-
-		public int Threshold { get; set; } = 2;
 	}
 
 	public class Button : TextView
@@ -255,14 +217,6 @@ namespace Android.Widget
 		}
 
 		public Button(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		protected Button(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
 		{
 		}
 	}
@@ -292,10 +246,6 @@ namespace Android.Widget
 		}
 
 		protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
 		{
 		}
 
@@ -338,10 +288,6 @@ namespace Android.Widget
 		}
 
 		public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
 		{
 		}
 	}
@@ -404,14 +350,6 @@ namespace Android.Widget
 		{
 		}
 
-		public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-		}
-
-		protected ImageView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
-
 		internal override void OnApplyAttributes(XmlAttributeSet a)
 		{
 			base.OnApplyAttributes(a);
@@ -430,8 +368,6 @@ namespace Android.Widget
 
 		public Bitmap ImageBitmap { get; private set; }
 
-		public Drawable Drawable { get; private set; }
-
 		public void SetImageResource(int resId)
 		{
 			if (!ResourceTable.DrawableExists(resId))
@@ -444,16 +380,6 @@ namespace Android.Widget
 		{
 			ImageBitmap = bm;
 			ImageResource = 0;
-		}
-
-		public void SetImageDrawable(Drawable drawable)
-		{
-			Drawable = drawable;
-			ImageResource = drawable?.ResourceId ?? 0;
-		}
-
-		public void SetColorFilter(Color color)
-		{
 		}
 	}
 
@@ -468,15 +394,6 @@ namespace Android.Widget
 		{
 			Clickable = true;
 		}
-
-		public ImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-		{
-			Clickable = true;
-		}
-
-		protected ImageButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
-		{
-		}
 	}
 
 	public class ProgressBar : View
@@ -486,10 +403,6 @@ namespace Android.Widget
 		}
 
 		public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
 		{
 		}
 
@@ -537,7 +450,6 @@ namespace Android.Widget
 
 		public int MinValue { get; set; }
 		public int MaxValue { get; set; }
-		public bool WrapSelectorWheel { get; set; }
 
 		/// <summary>Setting it from code fires no event (as Android); PickValue is the user's pick.</summary>
 		public int Value
@@ -547,8 +459,6 @@ namespace Android.Widget
 		}
 
 		public void SetDisplayedValues(string[] values) => displayed = values;
-
-		public string[] GetDisplayedValues() => displayed;
 
 		/// <summary>The user turning the wheel to a value: sets it and fires ValueChanged.</summary>
 		public void PickValue(int newValue)
@@ -592,10 +502,6 @@ namespace Android.Widget
 
 		public static Toast MakeText(Context context, Java.Lang.ICharSequence text, ToastLength duration) => new Toast(text?.ToString()) { Duration = duration };
 
-		public void SetGravity(GravityFlags gravity, int xOffset, int yOffset)
-		{
-		}
-
 		public void Show()
 		{
 			if (UiThread.IsUiThread || UiThread.Thread == null)
@@ -632,7 +538,6 @@ namespace Android.Util
 		public int DensityDpi { get; set; } = 160;
 		public int HeightPixels { get; set; } = 1920;
 		public int WidthPixels { get; set; } = 1080;
-		public float ScaledDensity { get; set; } = 1f;
 	}
 
 	public static class Log
@@ -648,9 +553,6 @@ namespace Android.Util
 		}
 
 		public static int Debug(string tag, string msg) => Write("D", tag, msg);
-		public static int Error(string tag, string msg) => Write("E", tag, msg);
 		public static int Info(string tag, string msg) => Write("I", tag, msg);
-		public static int Warn(string tag, string msg) => Write("W", tag, msg);
-		public static int Verbose(string tag, string msg) => Write("V", tag, msg);
 	}
 }
