@@ -43,7 +43,6 @@ namespace Android.App
 		public bool MainLauncher { get; set; }
 		public ConfigChanges ConfigurationChanges { get; set; }
 		public LaunchMode LaunchMode { get; set; }
-		public ScreenOrientation ScreenOrientation { get; set; }
 		public Android.Views.SoftInput WindowSoftInputMode { get; set; }
 	}
 
@@ -64,7 +63,6 @@ namespace Android.App
 	public class Application : ContextWrapper
 	{
 		static Context current;
-
 		public Application()
 		{
 			current = this;
@@ -77,15 +75,13 @@ namespace Android.App
 
 		/// <summary>The application object as a Context (Application.Context of Xamarin).</summary>
 		public static Context Context => current ?? Droid.SystemContext;
-
 		public override Context ApplicationContext => this;
-
 		public virtual void OnCreate()
 		{
 		}
 	}
 
-	public class Activity : ContextThemeWrapper
+	public class Activity() : ContextThemeWrapper
 	{
 		Intent intent;
 		FrameLayout decor;
@@ -96,9 +92,6 @@ namespace Android.App
 		bool menuPending;
 		internal bool finishing;
 
-		public Activity()
-		{
-		}
 
 		// ---- system side -------------------------------------------------------------------------------------
 
@@ -110,10 +103,8 @@ namespace Android.App
 
 		/// <summary>The view tree of the window (content frame with the view set by SetContentView).</summary>
 		public ViewGroup ContentRoot => EnsureDecor();
-
 		/// <summary>The options menu as last built (OnCreateOptionsMenu + fragments'), or null.</summary>
 		public Menu OptionsMenu => optionsMenu;
-
 		internal void AttachActivity(Context app, Intent launchIntent, int requestCode, Activity resultTo)
 		{
 			Attach(app);
@@ -163,9 +154,7 @@ namespace Android.App
 		}
 
 		internal void PerformPostCreate(Bundle saved) => OnPostCreate(saved);
-
 		internal void PerformRestart() => OnRestart();
-
 		internal void PerformResume()
 		{
 			OnResume();
@@ -204,29 +193,22 @@ namespace Android.App
 		}
 
 		internal void PerformNewIntent(Intent newIntent) => OnNewIntent(newIntent);
-
 		internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
-
 		internal virtual void OnHostCreated()
 		{
 		}
-
 		internal virtual void OnHostStarting()
 		{
 		}
-
 		internal virtual void OnHostResumed()
 		{
 		}
-
 		internal virtual void OnHostPausing()
 		{
 		}
-
 		internal virtual void OnHostStopping()
 		{
 		}
-
 		internal virtual void OnHostDestroying()
 		{
 		}
@@ -236,64 +218,49 @@ namespace Android.App
 		protected virtual void OnCreate(Bundle savedInstanceState)
 		{
 		}
-
 		protected virtual void OnStart()
 		{
 		}
-
 		protected virtual void OnRestart()
 		{
 		}
-
 		protected virtual void OnPostCreate(Bundle savedInstanceState)
 		{
 		}
-
 		protected virtual void OnResume()
 		{
 		}
-
 		protected virtual void OnPostResume()
 		{
 		}
-
 		protected virtual void OnPause()
 		{
 		}
-
 		protected virtual void OnStop()
 		{
 		}
-
 		protected virtual void OnDestroy()
 		{
 		}
-
 		protected virtual void OnSaveInstanceState(Bundle outState)
 		{
 		}
-
 		protected virtual void OnNewIntent(Intent intent)
 		{
 		}
-
 		protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
 		{
 		}
-
 		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
 		{
 		}
-
 		public virtual void OnBackPressed()
 		{
 			Finish();
 		}
 
 		public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
-
 		public virtual bool OnPrepareOptionsMenu(IMenu menu) => true;
-
 		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
 
 		// ---- state and navigation ----------------------------------------------------------------------------
@@ -305,11 +272,8 @@ namespace Android.App
 		}
 
 		public bool IsFinishing => finishing;
-
 		public bool IsDestroyed => State == ActivityState.Destroyed;
-
 		public Application Application => Droid.Application;
-
 		public virtual void Finish()
 		{
 			if (finishing)
@@ -331,11 +295,8 @@ namespace Android.App
 		}
 
 		public override void StartActivity(Intent intent) => Droid.StartActivity(this, intent, -1, null);
-
 		public virtual void StartActivityForResult(Intent intent, int requestCode) => Droid.StartActivity(this, intent, requestCode, this);
-
 		public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);
-
 		public void OverridePendingTransition(int enterAnim, int exitAnim)
 		{
 		}
@@ -359,11 +320,8 @@ namespace Android.App
 		// ---- window and views --------------------------------------------------------------------------------
 
 		public Window Window => window ?? (window = new Window(EnsureDecor()));
-
 		public LayoutInflater LayoutInflater => new LayoutInflater(this);
-
 		public virtual MenuInflater MenuInflater => new MenuInflater(this);
-
 		public virtual void SetContentView(int layoutResID)
 		{
 			var root = EnsureDecor();
@@ -386,11 +344,8 @@ namespace Android.App
 		}
 
 		public View FindViewById(int id) => EnsureDecor().FindViewById(id);
-
 		public T FindViewById<T>(int id) where T : View => EnsureDecor().FindViewById<T>(id);
-
 		public View CurrentFocus => Droid.FocusedView != null && Droid.FocusedView.RootView == decor ? Droid.FocusedView : null;
-
 		public string Title
 		{
 			get => title;

@@ -28,7 +28,6 @@ namespace Android.App
 		public Dialog(Context context, int themeResId) : this(context)
 		{
 		}
-
 		public Context Context => context;
 		public bool IsShowing { get; private set; }
 		public bool IsCancelable { get; private set; } = true;
@@ -63,13 +62,10 @@ namespace Android.App
 		internal virtual void BuildContent(ViewGroup root)
 		{
 		}
-
 		protected virtual void OnCreate(Bundle savedInstanceState)
 		{
 		}
-
 		public Window Window => new Window(ContentRoot);
-
 		public void SetContentView(View view)
 		{
 			contentView = view;
@@ -82,21 +78,13 @@ namespace Android.App
 		}
 
 		public void SetContentView(int layoutResID) => SetContentView(LayoutInflater.From(context).Inflate(layoutResID, null));
-
 		public View FindViewById(int id) => ContentRoot.FindViewById(id);
-
 		public T FindViewById<T>(int id) where T : View => ContentRoot.FindViewById<T>(id);
-
 		public virtual void SetTitle(string title) => Title = title;
-
 		public virtual void SetTitle(int titleId) => SetTitle(context.GetString(titleId));
-
 		public void SetCancelable(bool flag) => IsCancelable = flag;
-
 		public void SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => dismissListener = listener;
-
 		public void SetOnCancelListener(IDialogInterfaceOnCancelListener listener) => cancelListener = listener;
-
 		public virtual void Show()
 		{
 			if (IsShowing)
@@ -160,9 +148,7 @@ namespace Android.App
 		protected internal AlertDialog(Context context) : base(context)
 		{
 		}
-
 		public string Message => message;
-
 		public void SetMessage(string text)
 		{
 			message = text;
@@ -171,11 +157,8 @@ namespace Android.App
 		}
 
 		public void SetView(View view) => customView = view;
-
 		public void SetIcon(int iconId) => icon = iconId;
-
 		public void SetButton(int whichButton, string text, EventHandler<DialogClickEventArgs> handler) => buttons[whichButton] = new ButtonSpec { Text = text, Handler = handler };
-
 		public void SetButton(string text, EventHandler<DialogClickEventArgs> handler) => SetButton((int)DialogButtonType.Positive, text, handler);
 
 		/// <summary>The button of a dialog that is showing (DialogButtonType: -1 positive, -2 negative, -3 neutral).</summary>
@@ -248,7 +231,6 @@ namespace Android.App
 			bool singleChoice;
 			EventHandler dismissHandler;
 			readonly Dictionary<int, ButtonSpec> buttons = new Dictionary<int, ButtonSpec>();
-
 			public Builder(Context context)
 			{
 				this.context = context;
@@ -257,9 +239,7 @@ namespace Android.App
 			public Builder(Context context, int themeResId) : this(context)
 			{
 			}
-
 			public Context Context => context;
-
 			public Builder SetTitle(string value)
 			{
 				title = value;
@@ -267,7 +247,6 @@ namespace Android.App
 			}
 
 			public Builder SetTitle(int resId) => SetTitle(context.GetString(resId));
-
 			public Builder SetMessage(string value)
 			{
 				message = value;
@@ -275,9 +254,7 @@ namespace Android.App
 			}
 
 			public Builder SetMessage(int resId) => SetMessage(context.GetString(resId));
-
 			public Builder SetMessage(Java.Lang.ICharSequence value) => SetMessage(value?.ToString());
-
 			public Builder SetIcon(int iconId)
 			{
 				icon = iconId;
@@ -291,7 +268,6 @@ namespace Android.App
 			}
 
 			public Builder SetView(int layoutResId) => SetView(LayoutInflater.From(context).Inflate(layoutResId, null));
-
 			public Builder SetCancelable(bool value)
 			{
 				cancelable = value;
@@ -312,7 +288,6 @@ namespace Android.App
 			public Builder SetNegativeButton(string text, IDialogInterfaceOnClickListener listener) => Button(-2, text, null, listener);
 			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(-3, text, handler, null);
 			public Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => Button(-3, context.GetString(textId), handler, null);
-
 			public Builder SetAdapter(IListAdapter listAdapter, EventHandler<DialogClickEventArgs> handler)
 			{
 				adapter = listAdapter;
@@ -343,7 +318,6 @@ namespace Android.App
 			}
 
 			protected virtual AlertDialog NewDialog(Context c) => new AlertDialog(c);
-
 			public AlertDialog Create()
 			{
 				var d = NewDialog(context);
@@ -389,22 +363,18 @@ namespace Android.App
 		public ProgressDialog(Context context) : base(context)
 		{
 		}
-
 		public ProgressDialog(Context context, int theme) : base(context)
 		{
 		}
-
 		public int Max { get; set; } = 100;
 		public int Progress { get; set; }
 		public bool Indeterminate { get; set; }
 		public ProgressDialogStyle Style { get; private set; }
 
 		public void SetProgressStyle(ProgressDialogStyle style) => Style = style;
-
 		public void SetProgressNumberFormat(string format)
 		{
 		}
-
 		public static ProgressDialog Show(Context context, string title, string message)
 		{
 			var d = new ProgressDialog(context);

@@ -27,28 +27,20 @@ namespace Android.App
 		Retry = 2,
 	}
 
-	public abstract class Service : ContextWrapper
+	public abstract class Service() : ContextWrapper
 	{
 		int lastStartId;
 
-		protected Service()
-		{
-		}
 
 		public Application Application => Droid.Application;
-
 		public virtual void OnCreate()
 		{
 		}
-
 		public virtual StartCommandResult OnStartCommand(Intent intent, [GeneratedEnum] StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
-
 		public virtual void OnDestroy()
 		{
 		}
-
 		public abstract IBinder OnBind(Intent intent);
-
 		internal virtual void DeliverStart(Intent intent) => OnStartCommand(intent, 0, ++lastStartId);
 	}
 
@@ -71,9 +63,7 @@ namespace Android.App
 		}
 
 		public override IBinder OnBind(Intent intent) => null;
-
 		protected abstract void OnHandleIntent(Intent intent);
-
 		public override void OnCreate()
 		{
 			base.OnCreate();
@@ -188,9 +178,7 @@ namespace Android.App
 		}
 
 		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(Kind.Activity, context, requestCode, intent, flags);
-
 		public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(Kind.Service, context, requestCode, intent, flags);
-
 		public void Cancel()
 		{
 			lock (live)
@@ -226,16 +214,12 @@ namespace Android.App
 	}
 
 	/// <summary>Alarms become timers on the UI queue that send their PendingIntent.</summary>
-	public class AlarmManager : Java.Lang.Object
+	public class AlarmManager() : Java.Lang.Object
 	{
 		readonly Dictionary<PendingIntent, object> alarms = new Dictionary<PendingIntent, object>();
 
-		internal AlarmManager()
-		{
-		}
 
 		public static AlarmManager FromContext(Context context) => (AlarmManager)context.GetSystemService(Context.AlarmService);
-
 		public void Set([GeneratedEnum] AlarmType type, long triggerAtMillis, PendingIntent operation)
 		{
 			Cancel(operation);
@@ -291,18 +275,12 @@ namespace Android.App
 		public int SmallIcon { get; internal set; }
 		public PendingIntent ContentIntent { get; internal set; }
 		public bool AutoCancel { get; internal set; }
-		public int ProgressMax { get; internal set; }
-		public int Progress { get; internal set; }
 
 		public override string ToString() => "Notification \"" + ContentTitle + "\": " + ContentText;
 	}
 
-	public class NotificationManager : Java.Lang.Object
+	public class NotificationManager() : Java.Lang.Object
 	{
-		internal NotificationManager()
-		{
-		}
-
 		public void Notify(int id, Notification notification)
 		{
 			lock (Droid.Notifications)
@@ -310,7 +288,6 @@ namespace Android.App
 		}
 
 		public void Notify(string tag, int id, Notification notification) => Notify(id, notification);
-
 		public void Cancel(int id)
 		{
 			lock (Droid.Notifications)

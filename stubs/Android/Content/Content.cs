@@ -12,7 +12,7 @@ using Android.StandIn;
 
 namespace Android.Content
 {
-	public abstract class Context : Java.Lang.Object
+	public abstract class Context() : Java.Lang.Object
 	{
 		public const string AlarmService = "alarm";
 		public const string ConnectivityService = "connectivity";
@@ -20,11 +20,6 @@ namespace Android.Content
 		public const string LayoutInflaterService = "layout_inflater";
 		public const string NotificationService = "notification";
 		public const string TelephonyService = "phone";
-
-		protected Context()
-		{
-		}
-
 		public abstract Context ApplicationContext { get; }
 		public abstract Resources Resources { get; }
 		public abstract string PackageName { get; }
@@ -42,9 +37,7 @@ namespace Android.Content
 		public abstract Java.IO.File CacheDir { get; }
 
 		public void StartActivity(Type type) => StartActivity(new Intent(this, type));
-
 		public string GetString(int resId) => Resources.GetString(resId);
-
 		public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
 	}
 
@@ -56,21 +49,18 @@ namespace Android.Content
 		public ContextWrapper()
 		{
 		}
-
 		public ContextWrapper(Context baseContext)
 		{
 			this.baseContext = baseContext;
 		}
 
 		public Context BaseContext => baseContext ?? Droid.SystemContext;
-
 		protected virtual void AttachBaseContext(Context @base)
 		{
 			baseContext = @base;
 		}
 
 		internal void Attach(Context @base) => AttachBaseContext(@base);
-
 		public override Context ApplicationContext => BaseContext.ApplicationContext;
 		public override Resources Resources => BaseContext.Resources;
 		public override string PackageName => BaseContext.PackageName;
@@ -161,11 +151,9 @@ namespace Android.Content
 
 		Bundle extras;
 		readonly List<string> categories = new List<string>();
-
 		public Intent()
 		{
 		}
-
 		public Intent(string action)
 		{
 			Action = action;
@@ -203,7 +191,6 @@ namespace Android.Content
 		public Bundle Extras => extras == null ? null : new Bundle(extras);
 
 		Bundle Map => extras ?? (extras = new Bundle());
-
 		public Intent SetAction(string action)
 		{
 			Action = action;
@@ -292,11 +279,9 @@ namespace Android.Content
 	{
 		readonly List<string> actions = new List<string>();
 		readonly List<string> categories = new List<string>();
-
 		public IntentFilter()
 		{
 		}
-
 		public IntentFilter(string action)
 		{
 			AddAction(action);
@@ -311,7 +296,6 @@ namespace Android.Content
 		}
 
 		public void AddCategory(string category) => categories.Add(category);
-
 		public IEnumerable<string> Actions => actions;
 
 		/// <summary>Matches an intent by action and (when the intent has some) categories.</summary>
@@ -323,12 +307,8 @@ namespace Android.Content
 		}
 	}
 
-	public abstract class BroadcastReceiver : Java.Lang.Object
+	public abstract class BroadcastReceiver() : Java.Lang.Object
 	{
-		protected BroadcastReceiver()
-		{
-		}
-
 		public abstract void OnReceive(Context context, Intent intent);
 	}
 
@@ -387,27 +367,17 @@ namespace Android.Content
 		Positive = -1,
 	}
 
-	public class DialogClickEventArgs : EventArgs
+	public class DialogClickEventArgs(int which) : EventArgs
 	{
-		public DialogClickEventArgs(int which)
-		{
-			Which = which;
-		}
-
-		public int Which { get; }
+		public int Which { get; } = which;
 	}
 
 	// ---- manifest attributes (a label each; the stand-in reads them to find and start components) ----------
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class IntentFilterAttribute : Attribute
+	public sealed class IntentFilterAttribute(string[] actions) : Attribute
 	{
-		public IntentFilterAttribute(string[] actions)
-		{
-			Actions = actions;
-		}
-
-		public string[] Actions { get; }
+		public string[] Actions { get; } = actions;
 		public string[] Categories { get; set; }
 		public string DataScheme { get; set; }
 		public string DataHost { get; set; }
@@ -455,17 +425,6 @@ namespace Android.Content.PM
 		SingleInstance = 3,
 	}
 
-	public enum ScreenOrientation
-	{
-		Unspecified = -1,
-		Landscape = 0,
-		Portrait = 1,
-		User = 2,
-		Behind = 3,
-		Sensor = 4,
-		Nosensor = 5,
-	}
-
 	[Flags]
 	public enum PackageInfoFlags
 	{
@@ -489,13 +448,7 @@ namespace Android.Content.PM
 	/// <summary>Knows one package, the app's (name and version from the AndroidManifest.xml beside the app).</summary>
 	public class PackageManager : Java.Lang.Object
 	{
-		public class NameNotFoundException : Java.Lang.Exception
-		{
-			public NameNotFoundException(string name) : base(name)
-			{
-			}
-		}
-
+		public class NameNotFoundException(string name) : Java.Lang.Exception(name);
 		public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
 		{
 			if (packageName != Droid.PackageName)

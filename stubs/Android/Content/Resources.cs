@@ -13,14 +13,13 @@ namespace Android.Content.Res
 		public Java.Util.Locale Locale { get; set; }
 	}
 
-	public class Resources : Java.Lang.Object
+	public class Resources() : Java.Lang.Object
 	{
 		public class NotFoundException : Java.Lang.Exception
 		{
 			public NotFoundException()
 			{
 			}
-
 			public NotFoundException(string message) : base(message)
 			{
 			}
@@ -29,9 +28,6 @@ namespace Android.Content.Res
 		readonly Configuration configuration = new Configuration();
 		readonly DisplayMetrics metrics = new DisplayMetrics();
 
-		internal Resources()
-		{
-		}
 
 		public Configuration Configuration
 		{
@@ -43,7 +39,6 @@ namespace Android.Content.Res
 		}
 
 		public DisplayMetrics DisplayMetrics => metrics;
-
 		/// <summary>Changes the locale the values are looked up in (values-&lt;lang&gt;/ before values/).</summary>
 		public void UpdateConfiguration(Configuration config, DisplayMetrics displayMetrics)
 		{
@@ -118,7 +113,6 @@ namespace Android.Content.Res
 		}
 
 		public Color GetColor(int id) => new Color(ColorValue(id));
-
 		public float GetDimension(int id)
 		{
 			var name = NameOf("dimen", id);
@@ -128,7 +122,6 @@ namespace Android.Content.Res
 		}
 
 		public int GetDimensionPixelSize(int id) => (int)Math.Round(GetDimension(id));
-
 		public Android.Graphics.Drawables.Drawable GetDrawable(int id)
 		{
 			if (!ResourceTable.DrawableExists(id))
@@ -164,7 +157,6 @@ namespace Android.StandIn
 	public static class JavaFormat
 	{
 		static readonly System.Text.RegularExpressions.Regex spec = new System.Text.RegularExpressions.Regex(@"%(?:(\d+)\$)?([-#+ 0,(]*)(\d+)?(?:\.(\d+))?([a-zA-Z%])");
-
 		public static string Format(string format, params object[] args)
 		{
 			var next = 0;

@@ -16,18 +16,15 @@ namespace Java.Lang
 		public Object()
 		{
 		}
-
 		public Object(IntPtr handle, JniHandleOwnership transfer)
 		{
 		}
-
 		internal Object(object value)
 		{
 			boxed = value;
 		}
 
 		public IntPtr Handle => disposed ? IntPtr.Zero : (IntPtr)1;
-
 		public void Dispose()
 		{
 			if (disposed)
@@ -40,7 +37,6 @@ namespace Java.Lang
 		protected virtual void Dispose(bool disposing)
 		{
 		}
-
 		public override string ToString()
 		{
 			if (boxed != null)
@@ -94,7 +90,6 @@ namespace Java.Lang
 		public static implicit operator Object(double value) => new Object(value);
 		public static implicit operator Object(float value) => new Object(value);
 		public static implicit operator Object(Object[] value) => new Object(value);
-
 		public static explicit operator string(Object value) => value?.ToString();
 		public static explicit operator int(Object value) => Convert.ToInt32(value.boxed);
 		public static explicit operator long(Object value) => Convert.ToInt64(value.boxed);
@@ -112,7 +107,6 @@ namespace Java.Lang
 	public sealed class String : Object, ICharSequence
 	{
 		readonly string value;
-
 		public String(string value) : base((object)value)
 		{
 			this.value = value ?? "";
@@ -130,19 +124,10 @@ namespace Java.Lang
 		public Exception()
 		{
 		}
-
 		public Exception(string message) : base(message)
 		{
 		}
-
 		public Exception(string message, System.Exception cause) : base(message, cause)
-		{
-		}
-	}
-
-	public class Throwable : Exception
-	{
-		public Throwable(string message) : base(message)
 		{
 		}
 	}
@@ -155,29 +140,11 @@ namespace Java.Lang
 		public static float Max(float a, float b) => System.Math.Max(a, b);
 	}
 
-	public interface IRunnable : IJavaObject
-	{
-		void Run();
-	}
-
-	public class Runnable : Object, IRunnable
-	{
-		readonly Action action;
-
-		public Runnable(Action action)
-		{
-			this.action = action;
-		}
-
-		public void Run() => action?.Invoke();
-	}
-
 	public class Integer : Object
 	{
 		public Integer(int value) : base((object)value)
 		{
 		}
-
 		public int IntValue() => (int)boxed;
 	}
 }
@@ -187,11 +154,9 @@ namespace Java.Util
 	public class Locale : Java.Lang.Object
 	{
 		static Locale current = FromCulture(System.Globalization.CultureInfo.CurrentCulture);
-
 		public Locale(string language) : this(language, "")
 		{
 		}
-
 		public Locale(string language, string country)
 		{
 			Language = (language ?? "").ToLowerInvariant();
@@ -230,16 +195,13 @@ namespace Java.Util
 		}
 
 		public override string ToString() => Country.Length > 0 ? Language + "_" + Country : Language;
-
 		public override bool Equals(object obj) => obj is Locale l && l.Language == Language && l.Country == Country;
-
 		public override int GetHashCode() => ToString().GetHashCode();
 	}
 
 	public sealed class UUID : Java.Lang.Object
 	{
 		readonly Guid guid;
-
 		public UUID(long mostSigBits, long leastSigBits)
 		{
 			var bytes = new byte[16];
@@ -277,13 +239,11 @@ namespace Java.IO
 		public File(File parent, string child) : this(parent?.Path, child)
 		{
 		}
-
 		public string Path { get; }
 		public string AbsolutePath => System.IO.Path.GetFullPath(Path);
 		public string Name => System.IO.Path.GetFileName(Path);
 		public bool Exists() => System.IO.File.Exists(Path) || System.IO.Directory.Exists(Path);
 		public long Length() => System.IO.File.Exists(Path) ? new System.IO.FileInfo(Path).Length : 0;
-
 		public bool Delete()
 		{
 			if (System.IO.File.Exists(Path))
@@ -306,7 +266,6 @@ namespace Java.Interop
 		public ExportAttribute()
 		{
 		}
-
 		public ExportAttribute(string name)
 		{
 			Name = name;

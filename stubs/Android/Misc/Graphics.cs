@@ -12,7 +12,6 @@ namespace Android.Graphics
 	public struct Color
 	{
 		readonly int argb;
-
 		public Color(int argb)
 		{
 			this.argb = argb;
@@ -21,16 +20,13 @@ namespace Android.Graphics
 		public Color(int r, int g, int b) : this(255, r, g, b)
 		{
 		}
-
 		public Color(int r, int g, int b, int a)
 		{
 			argb = (a & 0xff) << 24 | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff);
 		}
 
 		public int ToArgb() => argb;
-
 		public static Color Argb(int alpha, int red, int green, int blue) => new Color(red, green, blue, alpha);
-
 		public static Color ParseColor(string colorString)
 		{
 			try
@@ -44,17 +40,11 @@ namespace Android.Graphics
 		}
 
 		public static implicit operator int(Color c) => c.argb;
-
 		public static bool operator ==(Color a, Color b) => a.argb == b.argb;
-
 		public static bool operator !=(Color a, Color b) => a.argb != b.argb;
-
 		public override bool Equals(object obj) => obj is Color c && c.argb == argb;
-
 		public override int GetHashCode() => argb;
-
 		public override string ToString() => "#" + argb.ToString("X8");
-
 		public static Color Black => new Color(unchecked((int)0xff000000));
 		public static Color Blue => new Color(unchecked((int)0xff0000ff));
 		public static Color DarkGray => new Color(unchecked((int)0xffa9a9a9));
@@ -83,18 +73,12 @@ namespace Android.Graphics
 
 		public TypefaceStyle Style { get; }
 		public static Typeface Default { get; } = new Typeface(TypefaceStyle.Normal);
-
 		public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(style);
 	}
 
-	public class Bitmap : Java.Lang.Object
+	public class Bitmap(byte[] data) : Java.Lang.Object
 	{
-		internal Bitmap(byte[] data)
-		{
-			Data = data;
-		}
-
-		public byte[] Data { get; }
+		public byte[] Data { get; } = data;
 		public int Width => 0;
 		public int Height => 0;
 	}
@@ -104,7 +88,6 @@ namespace Android.Graphics
 		public class Options : Java.Lang.Object
 		{
 		}
-
 		public static Bitmap DecodeByteArray(byte[] data, int offset, int length) => DecodeByteArray(data, offset, length, null);
 
 		/// <summary>Keeps the bytes; returns null for no data, as Android does for undecodable input.</summary>
@@ -122,11 +105,9 @@ namespace Android.Graphics
 		public int Top;
 		public int Right;
 		public int Bottom;
-
 		public Rect()
 		{
 		}
-
 		public Rect(int left, int top, int right, int bottom)
 		{
 			Left = left;
@@ -144,7 +125,6 @@ namespace Android.Graphics.Drawables
 		public Drawable()
 		{
 		}
-
 		internal Drawable(int resourceId)
 		{
 			ResourceId = resourceId;
@@ -154,15 +134,6 @@ namespace Android.Graphics.Drawables
 		public int ResourceId { get; }
 	}
 
-	public class ColorDrawable : Drawable
-	{
-		public ColorDrawable(Color color)
-		{
-			Color = color;
-		}
-
-		public Color Color { get; }
-	}
 }
 
 namespace Android.Animation
@@ -175,11 +146,9 @@ namespace Android.Animation
 	public interface ITypeEvaluator : Android.Runtime.IJavaObject
 	{
 	}
-
 	public class ArgbEvaluator : Java.Lang.Object, ITypeEvaluator
 	{
 	}
-
 	public abstract class Animator : Java.Lang.Object
 	{
 		public interface IAnimatorListener : Android.Runtime.IJavaObject
@@ -191,11 +160,8 @@ namespace Android.Animation
 		}
 
 		protected readonly List<IAnimatorListener> listeners = new List<IAnimatorListener>();
-
 		public void AddListener(IAnimatorListener listener) => listeners.Add(listener);
-
 		public abstract void Start();
-
 		public abstract void Cancel();
 	}
 
@@ -204,15 +170,12 @@ namespace Android.Animation
 		public virtual void OnAnimationCancel(Animator animation)
 		{
 		}
-
 		public virtual void OnAnimationEnd(Animator animation)
 		{
 		}
-
 		public virtual void OnAnimationRepeat(Animator animation)
 		{
 		}
-
 		public virtual void OnAnimationStart(Animator animation)
 		{
 		}
@@ -246,9 +209,7 @@ namespace Android.Animation
 		}
 
 		public void SetEvaluator(ITypeEvaluator value) => Evaluator = value;
-
 		public void SetInterpolator(ITimeInterpolator value) => Interpolator = value;
-
 		internal virtual void ApplyEnd()
 		{
 		}
@@ -336,26 +297,18 @@ namespace Android.Views.Animations
 	public interface IInterpolator : Android.Animation.ITimeInterpolator
 	{
 	}
-
 	public class AccelerateInterpolator : Java.Lang.Object, IInterpolator
 	{
 		public AccelerateInterpolator()
 		{
 		}
-
 		public AccelerateInterpolator(float factor)
 		{
 		}
-
 		public float GetInterpolation(float input) => input * input;
 	}
 
-	public class DecelerateInterpolator : Java.Lang.Object, IInterpolator
-	{
-		public float GetInterpolation(float input) => 1 - (1 - input) * (1 - input);
-	}
-
-	public class Animation : Java.Lang.Object
+	public class Animation() : Java.Lang.Object
 	{
 		public class AnimationEndEventArgs : EventArgs
 		{
@@ -367,32 +320,16 @@ namespace Android.Views.Animations
 			public Animation Animation { get; }
 		}
 
-		public class AnimationStartEventArgs : EventArgs
-		{
-			public AnimationStartEventArgs(Animation animation)
-			{
-				Animation = animation;
-			}
-
-			public Animation Animation { get; }
-		}
-
 		object token;
 
-		public Animation()
-		{
-		}
 
 		public long Duration { get; set; } = 300;
 		public bool Infinite { get; set; }
 
 		public event EventHandler<AnimationEndEventArgs> AnimationEnd;
-		public event EventHandler<AnimationStartEventArgs> AnimationStart;
-
 		internal void StartOn(Android.Views.View view)
 		{
 			Cancel();
-			AnimationStart?.Invoke(this, new AnimationStartEventArgs(this));
 			if (Infinite)
 				return;
 			var t = token = new object();
@@ -459,19 +396,8 @@ namespace Android.Views.InputMethods
 		NotAlways = 2,
 	}
 
-	[Flags]
-	public enum ShowFlags
+	public class InputMethodManager() : Java.Lang.Object
 	{
-		Implicit = 1,
-		Forced = 2,
-	}
-
-	public class InputMethodManager : Java.Lang.Object
-	{
-		internal InputMethodManager()
-		{
-		}
-
 		public bool HideSoftInputFromWindow(Android.OS.IBinder windowToken, HideSoftInputFlags flags) => true;
 	}
 }

@@ -21,13 +21,12 @@ namespace Android.Arch.Lifecycle
 	public interface ILifecycleObserver : Android.Runtime.IJavaObject
 	{
 	}
-
 	public interface ILifecycleOwner : Android.Runtime.IJavaObject
 	{
 		Lifecycle Lifecycle { get; }
 	}
 
-	public class Lifecycle : Java.Lang.Object
+	public class Lifecycle() : Java.Lang.Object
 	{
 		public sealed class Event : Java.Lang.Object
 		{
@@ -48,9 +47,6 @@ namespace Android.Arch.Lifecycle
 
 		internal readonly List<ILifecycleObserver> observers = new List<ILifecycleObserver>();
 
-		internal Lifecycle()
-		{
-		}
 
 		public void AddObserver(ILifecycleObserver observer) => observers.Add(observer);
 	}
@@ -63,13 +59,9 @@ namespace Android.Arch.Lifecycle
 		ProcessLifecycleOwner()
 		{
 		}
-
 		public static ILifecycleOwner Get() => instance;
-
 		public Lifecycle Lifecycle => lifecycle;
-
 		internal static ProcessLifecycleOwner Instance => instance;
-
 		internal void Dispatch(bool started)
 		{
 			var attr = started ? typeof(Lifecycle.Event.OnStartAttribute) : typeof(Lifecycle.Event.OnStopAttribute);
@@ -97,11 +89,8 @@ namespace Android.Gms.Common
 	public class GoogleApiAvailability : Java.Lang.Object
 	{
 		public static GoogleApiAvailability Instance { get; } = new GoogleApiAvailability();
-
 		public int IsGooglePlayServicesAvailable(Context context) => ConnectionResult.Success;
-
 		public bool IsUserResolvableError(int errorCode) => false;
-
 		public Dialog GetErrorDialog(Activity activity, int errorCode, int requestCode) => new Dialog(activity);
 	}
 }
@@ -112,30 +101,20 @@ namespace Android.Gms.Analytics
 	public class GoogleAnalytics : Java.Lang.Object
 	{
 		static GoogleAnalytics instance;
-
 		public static readonly List<IDictionary<string, string>> Hits = new List<IDictionary<string, string>>();
-
 		public static GoogleAnalytics GetInstance(Context context) => instance ?? (instance = new GoogleAnalytics());
-
 		public Tracker NewTracker(string trackingId) => new Tracker();
-
 		public Tracker NewTracker(int configResId) => new Tracker();
-
 		public void SetLocalDispatchPeriod(int dispatchPeriodInSeconds)
 		{
 		}
 	}
 
-	public class Tracker : Java.Lang.Object
+	public class Tracker() : Java.Lang.Object
 	{
-		internal Tracker()
-		{
-		}
-
 		public string ScreenName { get; private set; }
 
 		public void SetScreenName(string screenName) => ScreenName = screenName;
-
 		public void Send(IDictionary<string, string> @params)
 		{
 			var hit = new Dictionary<string, string>(@params);
@@ -152,7 +131,6 @@ namespace Android.Gms.Analytics.HitBuilders
 	public class HitBuilder : Java.Lang.Object
 	{
 		protected readonly Dictionary<string, string> values = new Dictionary<string, string>();
-
 		public IDictionary<string, string> Build() => new Dictionary<string, string>(values);
 	}
 
@@ -229,20 +207,15 @@ namespace HockeyApp.Android
 
 namespace MonoDroid.TimesSquare
 {
-	public class DateSelectedEventArgs : EventArgs
+	public class DateSelectedEventArgs(DateTime selectedDate) : EventArgs
 	{
-		public DateSelectedEventArgs(DateTime selectedDate)
-		{
-			SelectedDate = selectedDate;
-		}
-
-		public DateTime SelectedDate { get; }
+		public DateTime SelectedDate { get; } = selectedDate;
 	}
 
 	public delegate bool DateSelectableHandler(DateTime date);
 
 	/// <summary>A month calendar: Init sets the range; a driver picks a day (SelectDate), turns the month, or taps the title.</summary>
-	public class CalendarPickerView : LinearLayout
+	public class CalendarPickerView(Context context) : LinearLayout(context)
 	{
 		public enum ChangeDirectionEnum
 		{
@@ -255,7 +228,6 @@ namespace MonoDroid.TimesSquare
 		public sealed class FluentInitializer : Java.Lang.Object
 		{
 			readonly CalendarPickerView view;
-
 			internal FluentInitializer(CalendarPickerView view)
 			{
 				this.view = view;
@@ -269,27 +241,17 @@ namespace MonoDroid.TimesSquare
 			}
 		}
 
-		public CalendarPickerView(Context context) : base(context)
-		{
-		}
-
-		public CalendarPickerView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		public event EventHandler<DateSelectedEventArgs> OnDateSelected;
 		public event EventHandler<DateSelectedEventArgs> OnInvalidDateSelected;
 		public event DateSelectableHandler OnDateSelectable;
 		public event EventHandler<ChangeDirectionEnum> OnMonthChanged;
 		public event EventHandler OnTitleClicked;
-
 		public DateTime MinDate { get; private set; }
 		public DateTime MaxDate { get; private set; }
 		public DateTime ActiveMonth { get; private set; }
 		public DateTime? SelectedDate { get; private set; }
 
 		public FluentInitializer Init(DateTime minDate, DateTime maxDate) => Init(minDate, maxDate, (IDictionary<DateTime, long>)null);
-
 		public FluentInitializer Init(DateTime minDate, DateTime maxDate, IDictionary<DateTime, long> itemsCount)
 		{
 			MinDate = minDate.Date;
@@ -328,7 +290,6 @@ namespace MonoDroid.TimesSquare
 		}
 
 		public void ClickTitle() => OnTitleClicked?.Invoke(this, EventArgs.Empty);
-
 		public override string ToString() => base.ToString() + " " + ActiveMonth.ToString("yyyy-MM") + (SelectedDate.HasValue ? " selected " + SelectedDate.Value.ToString("yyyy-MM-dd") : "");
 	}
 }
@@ -345,7 +306,6 @@ namespace XamDroid.ExpandableRecyclerView
 		public ParentViewHolder(View itemView) : base(itemView)
 		{
 		}
-
 		public bool IsExpanded { get; internal set; }
 
 		internal bool clickHooked;
@@ -367,12 +327,10 @@ namespace XamDroid.ExpandableRecyclerView
 		const int TypeParent = 0;
 		const int TypeChild = 1;
 		const string ExpandedStateKey = "ExpandableRecyclerAdapter.ExpandedState";
-
 		protected readonly Context _context;
 		protected readonly List<IParentObject> _parentItemList;
 		protected readonly List<object> _itemList = new List<object>();
 		readonly HashSet<IParentObject> expanded = new HashSet<IParentObject>();
-
 		protected ExpandableRecyclerAdapter(Context context, List<IParentObject> parentItemList)
 		{
 			_context = context;
@@ -400,7 +358,6 @@ namespace XamDroid.ExpandableRecyclerView
 		}
 
 		internal override void BeforeLayout() => Rebuild();
-
 		public override int ItemCount
 		{
 			get
@@ -411,7 +368,6 @@ namespace XamDroid.ExpandableRecyclerView
 		}
 
 		public override int GetItemViewType(int position) => _itemList[position] is IParentObject ? TypeParent : TypeChild;
-
 		public override global::Android.Support.V7.Widget.RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType) =>
 			viewType == TypeParent ? (global::Android.Support.V7.Widget.RecyclerView.ViewHolder)OnCreateParentViewHolder(parent) : OnCreateChildViewHolder(parent);
 

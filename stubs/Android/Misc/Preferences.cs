@@ -20,35 +20,24 @@ namespace Android.Preferences
 			context.GetSharedPreferences(context.PackageName + "_preferences", FileCreationMode.Private);
 	}
 
-	public class Preference : Java.Lang.Object
+	public class Preference(Context context) : Java.Lang.Object
 	{
-		public Preference(Context context)
-		{
-			Context = context;
-		}
-
-		public Context Context { get; }
+		public Context Context { get; } = context;
 		public string Key { get; set; }
 		public string Title { get; set; }
 		public string Summary { get; set; }
 		public bool Enabled { get; set; } = true;
 		internal object DefaultValue;
 		internal PreferenceGroup Parent;
-
 		public void SetDefaultValue(Java.Lang.Object defaultValue) => DefaultValue = Java.Lang.Object.Unbox(defaultValue);
-
 		internal ISharedPreferences Store => PreferenceManager.GetDefaultSharedPreferences(Context);
-
 		public override string ToString() => GetType().Name + " " + Key + " \"" + Title + "\"";
 	}
 
-	public class PreferenceGroup : Preference
+	public class PreferenceGroup(Context context) : Preference(context)
 	{
 		readonly List<Preference> children = new List<Preference>();
 
-		public PreferenceGroup(Context context) : base(context)
-		{
-		}
 
 		public bool AddPreference(Preference preference)
 		{
@@ -79,26 +68,10 @@ namespace Android.Preferences
 		internal IEnumerable<Preference> Children => children;
 	}
 
-	public class PreferenceScreen : PreferenceGroup
+	public class PreferenceScreen(Context context) : PreferenceGroup(context);
+	public class PreferenceCategory(Context context) : PreferenceGroup(context);
+	public abstract class TwoStatePreference(Context context) : Preference(context)
 	{
-		public PreferenceScreen(Context context) : base(context)
-		{
-		}
-	}
-
-	public class PreferenceCategory : PreferenceGroup
-	{
-		public PreferenceCategory(Context context) : base(context)
-		{
-		}
-	}
-
-	public abstract class TwoStatePreference : Preference
-	{
-		protected TwoStatePreference(Context context) : base(context)
-		{
-		}
-
 		public bool Checked
 		{
 			get => Store.GetBoolean(Key, DefaultValue is bool b ? b : DefaultValue is string s && s == "true");
@@ -106,26 +79,10 @@ namespace Android.Preferences
 		}
 	}
 
-	public class CheckBoxPreference : TwoStatePreference
+	public class CheckBoxPreference(Context context) : TwoStatePreference(context);
+	public abstract class DialogPreference(Context context) : Preference(context);
+	public class EditTextPreference(Context context) : DialogPreference(context)
 	{
-		public CheckBoxPreference(Context context) : base(context)
-		{
-		}
-	}
-
-	public abstract class DialogPreference : Preference
-	{
-		protected DialogPreference(Context context) : base(context)
-		{
-		}
-	}
-
-	public class EditTextPreference : DialogPreference
-	{
-		public EditTextPreference(Context context) : base(context)
-		{
-		}
-
 		public string Text
 		{
 			get => Store.GetString(Key, DefaultValue as string);
@@ -133,21 +90,14 @@ namespace Android.Preferences
 		}
 	}
 
-	public class ListPreference : DialogPreference
+	public class ListPreference(Context context) : DialogPreference(context)
 	{
 		string[] entries = new string[0];
 		string[] entryValues = new string[0];
 
-		public ListPreference(Context context) : base(context)
-		{
-		}
 
 		public void SetEntries(string[] value) => entries = value ?? new string[0];
-
 		public void SetEntryValues(string[] value) => entryValues = value ?? new string[0];
-
-		public string[] GetEntries() => entries;
-
 		public string Value
 		{
 			get => Store.GetString(Key, DefaultValue as string);
@@ -155,9 +105,7 @@ namespace Android.Preferences
 		}
 
 		public void SetValueIndex(int index) => Value = entryValues[index];
-
 		public int FindIndexOfValue(string value) => Array.IndexOf(entryValues, value);
-
 		public string Entry
 		{
 			get
@@ -229,7 +177,23 @@ namespace Android.Preferences
 
 		public Preference FindPreference(string key) => PreferenceScreen.FindPreference(key);
 
-		internal void Refresh() => ListAdapter = new PreferencesAdapter(this, Flatten(PreferenceScreen).ToList());
+		/// <summary>Shows the preferences as rows: a check box per CheckBoxPreference (bound to its value), a text row otherwise.</summary>
+		internal void Refresh()
+		{
+			ListView.RemoveAllViews();
+			foreach (var p in Flatten(PreferenceScreen))
+			{
+				if (p is CheckBoxPreference cb)
+				{
+					var box = new CheckBox(this) { Text = p.Title, Enabled = p.Enabled };
+					box.Checked = cb.Checked;
+					box.CheckedChange += (s, e) => cb.Checked = e.IsChecked;
+					ListView.AddView(box);
+				}
+				else
+					ListView.AddView(new TextView(this) { Text = p.Title + (p is ListPreference lp && lp.Entry != null ? ": " + lp.Entry : "") });
+			}
+		}
 
 		static IEnumerable<Preference> Flatten(PreferenceGroup g)
 		{
@@ -239,49 +203,6 @@ namespace Android.Preferences
 				if (c is PreferenceGroup sub)
 					foreach (var x in Flatten(sub))
 						yield return x;
-			}
-		}
-
-		sealed class PreferencesAdapter : BaseAdapter
-		{
-			readonly Context context;
-			readonly List<Preference> items;
-
-			public PreferencesAdapter(Context context, List<Preference> items)
-			{
-				this.context = context;
-				this.items = items;
-			}
-
-			public override int Count => items.Count;
-			public override Java.Lang.Object GetItem(int position) => items[position];
-			public override long GetItemId(int position) => position;
-
-			public override View GetView(int position, View convertView, ViewGroup parent)
-			{
-				var p = items[position];
-				switch (p)
-				{
-					case CheckBoxPreference cb:
-						var box = new CheckBox(context) { Text = p.Title, Enabled = p.Enabled };
-						box.Checked = cb.Checked;
-						box.CheckedChange += (s, e) => cb.Checked = e.IsChecked;
-						return box;
-					case ListPreference lp:
-						var row = new TextView(context) { Text = p.Title + ": " + (lp.Entry ?? p.Summary) };
-						row.Click += (s, e) => new AlertDialog.Builder(context)
-							.SetTitle(p.Title)
-							.SetSingleChoiceItems(lp.GetEntries(), lp.FindIndexOfValue(lp.Value), (d, a) =>
-							{
-								lp.SetValueIndex(a.Which);
-								row.Text = p.Title + ": " + lp.Entry;
-								((IDialogInterface)d).Dismiss();
-							})
-							.Show();
-						return row;
-					default:
-						return new TextView(context) { Text = p.Title };
-				}
 			}
 		}
 	}

@@ -40,7 +40,6 @@ namespace Android.Text
 	public interface ISpanned : Java.Lang.ICharSequence
 	{
 	}
-
 	public interface ISpannable : ISpanned
 	{
 		void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags);
@@ -49,11 +48,9 @@ namespace Android.Text
 	public interface IEditable : Java.Lang.ICharSequence
 	{
 	}
-
 	public interface IInputFilter : IJavaObject
 	{
 	}
-
 	public class InputFilterLengthFilter : Java.Lang.Object, IInputFilter
 	{
 		public InputFilterLengthFilter(int max)
@@ -68,7 +65,6 @@ namespace Android.Text
 	public class SpannableString : Java.Lang.Object, ISpannable
 	{
 		readonly string text;
-
 		public SpannableString(string source)
 		{
 			text = source ?? "";
@@ -77,11 +73,8 @@ namespace Android.Text
 		public SpannableString(Java.Lang.ICharSequence source) : this(source?.ToString())
 		{
 		}
-
 		public List<(Java.Lang.Object what, int start, int end)> Spans { get; } = new List<(Java.Lang.Object, int, int)>();
-
 		public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) => Spans.Add((what, start, end));
-
 		public int Length() => text.Length;
 		public char CharAt(int index) => text[index];
 		public IEnumerator<char> GetEnumerator() => text.GetEnumerator();
@@ -92,7 +85,6 @@ namespace Android.Text
 	sealed class SpannedString : Java.Lang.Object, ISpanned
 	{
 		readonly string text;
-
 		public SpannedString(string text)
 		{
 			this.text = text;
@@ -108,7 +100,6 @@ namespace Android.Text
 	sealed class Editable : Java.Lang.Object, IEditable
 	{
 		readonly string text;
-
 		public Editable(string text)
 		{
 			this.text = text ?? "";
@@ -143,30 +134,17 @@ namespace Android.Text
 		public static ISpanned FromHtml(string source, FromHtmlOptions flags) => FromHtml(source);
 	}
 
-	public class TextChangedEventArgs : EventArgs
+	public class TextChangedEventArgs(IEnumerable<char> text, int start, int before, int after) : EventArgs
 	{
-		public TextChangedEventArgs(IEnumerable<char> text, int start, int before, int after)
-		{
-			Text = text;
-			Start = start;
-			BeforeCount = before;
-			AfterCount = after;
-		}
-
-		public IEnumerable<char> Text { get; }
-		public int Start { get; }
-		public int BeforeCount { get; }
-		public int AfterCount { get; }
+		public IEnumerable<char> Text { get; } = text;
+		public int Start { get; } = start;
+		public int BeforeCount { get; } = before;
+		public int AfterCount { get; } = after;
 	}
 
-	public class AfterTextChangedEventArgs : EventArgs
+	public class AfterTextChangedEventArgs(IEditable editable) : EventArgs
 	{
-		public AfterTextChangedEventArgs(IEditable editable)
-		{
-			Editable = editable;
-		}
-
-		public IEditable Editable { get; }
+		public IEditable Editable { get; } = editable;
 	}
 
 	public static class TextUtils
@@ -177,9 +155,7 @@ namespace Android.Text
 			TruncateAt()
 			{
 			}
-
 			public static TruncateAt Start { get; } = new TruncateAt();
-			public static TruncateAt Middle { get; } = new TruncateAt();
 			public static TruncateAt End { get; } = new TruncateAt();
 		}
 
@@ -192,11 +168,9 @@ namespace Android.Text.Method
 	public interface IMovementMethod : IJavaObject
 	{
 	}
-
 	public class LinkMovementMethod : Java.Lang.Object, IMovementMethod
 	{
 		static readonly LinkMovementMethod instance = new LinkMovementMethod();
-
 		public static IMovementMethod Instance => instance;
 	}
 }
@@ -218,14 +192,9 @@ namespace Android.Text.Style
 		public Android.Graphics.Color ForegroundColor { get; }
 	}
 
-	public class StyleSpan : Java.Lang.Object
+	public class StyleSpan(Android.Graphics.TypefaceStyle style) : Java.Lang.Object
 	{
-		public StyleSpan(Android.Graphics.TypefaceStyle style)
-		{
-			Style = style;
-		}
-
-		public Android.Graphics.TypefaceStyle Style { get; }
+		public Android.Graphics.TypefaceStyle Style { get; } = style;
 	}
 }
 
@@ -243,11 +212,9 @@ namespace Android.Net
 		}
 
 		public static Uri Parse(string uriString) => new Uri(uriString ?? "");
-
 		public string Scheme => uri?.Scheme ?? (text.Contains(":") ? text.Substring(0, text.IndexOf(':')) : null);
 		public string Host => uri?.Host;
 		public string Path => uri != null ? System.Uri.UnescapeDataString(uri.AbsolutePath) : null;
-
 		public string GetQueryParameter(string key)
 		{
 			if (uri == null || string.IsNullOrEmpty(uri.Query))
@@ -265,34 +232,19 @@ namespace Android.Net
 		public override string ToString() => text;
 	}
 
-	public enum ConnectivityType
+	public class NetworkInfo() : Java.Lang.Object
 	{
-		Mobile = 0,
-		Wifi = 1,
-	}
-
-	public class NetworkInfo : Java.Lang.Object
-	{
-		internal NetworkInfo()
-		{
-		}
-
 		public bool IsConnected => true;
 		public bool IsConnectedOrConnecting => true;
-		public ConnectivityType Type => ConnectivityType.Wifi;
 	}
 
 	/// <summary>One network, always connected (the stand-in runs on the host's network).</summary>
-	public class ConnectivityManager : Java.Lang.Object
+	public class ConnectivityManager() : Java.Lang.Object
 	{
 		readonly NetworkInfo network = new NetworkInfo();
 
-		internal ConnectivityManager()
-		{
-		}
 
 		public NetworkInfo ActiveNetworkInfo => network;
-
 		[Obsolete]
 		public NetworkInfo[] GetAllNetworkInfo() => new[] { network };
 	}
@@ -300,12 +252,8 @@ namespace Android.Net
 
 namespace Android.Telephony
 {
-	public class TelephonyManager : Java.Lang.Object
+	public class TelephonyManager() : Java.Lang.Object
 	{
-		internal TelephonyManager()
-		{
-		}
-
 		public string DeviceId => "000000000000000";
 		public string SimSerialNumber => "89000000000000000000";
 	}
@@ -318,7 +266,6 @@ namespace Android.Provider
 		public static class Secure
 		{
 			public const string AndroidId = "android_id";
-
 			public static string GetString(ContentResolver resolver, string name) => name == AndroidId ? "5374616e64496e30" : null;
 		}
 	}
@@ -327,22 +274,13 @@ namespace Android.Provider
 namespace Android.Webkit
 {
 	/// <summary>Keeps the page it is given (its text is what a driver reads); no browsing.</summary>
-	public class WebView : Android.Widget.AbsoluteLayout
+	public class WebView(Context context) : Android.Widget.AbsoluteLayout(context)
 	{
-		public WebView(Context context) : base(context)
-		{
-		}
-
-		public WebView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		public string Url { get; private set; }
 		public string Data { get; private set; }
 
 		/// <summary>The page as plain text.</summary>
 		public string Text => Data == null ? null : Android.Text.Html.FromHtml(Data).ToString();
-
 		public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl)
 		{
 			Url = baseUrl;
@@ -350,15 +288,7 @@ namespace Android.Webkit
 		}
 
 		public void LoadData(string data, string mimeType, string encoding) => Data = data;
-
 		public override string ToString() => base.ToString() + (Text != null ? " \"" + (Text.Length > 60 ? Text.Substring(0, 60) + "..." : Text) + "\"" : Url != null ? " <" + Url + ">" : "");
 	}
 
-	public class WebSettings : Java.Lang.Object
-	{
-	}
-
-	public class WebViewClient : Java.Lang.Object
-	{
-	}
 }

@@ -9,11 +9,9 @@ namespace Android.OS
 	public sealed class Bundle : Java.Lang.Object, IParcelable
 	{
 		readonly Dictionary<string, object> map = new Dictionary<string, object>();
-
 		public Bundle()
 		{
 		}
-
 		public Bundle(Bundle other)
 		{
 			if (other != null)
@@ -21,13 +19,11 @@ namespace Android.OS
 		}
 
 		public static readonly Bundle Empty = new Bundle();
-
 		public int Size() => map.Count;
 		public bool IsEmpty => map.Count == 0;
 		public bool ContainsKey(string key) => map.ContainsKey(key);
 		public void Remove(string key) => map.Remove(key);
 		public void Clear() => map.Clear();
-
 		public void PutAll(Bundle other)
 		{
 			foreach (var kv in other.map)
@@ -35,7 +31,6 @@ namespace Android.OS
 		}
 
 		internal void PutObject(string key, object value) => map[key] = value;
-
 		public object Get(string key) => map.TryGetValue(key, out var v) ? v : null;
 
 		T GetValue<T>(string key, T defaultValue)
@@ -55,7 +50,6 @@ namespace Android.OS
 		public void PutIntArray(string key, int[] value) => map[key] = value;
 		public void PutLongArray(string key, long[] value) => map[key] = value;
 		public void PutStringArray(string key, string[] value) => map[key] = value;
-
 		public string GetString(string key) => GetValue<string>(key, null);
 		public string GetString(string key, string defaultValue) => GetValue(key, defaultValue);
 		public int GetInt(string key) => GetValue(key, 0);
@@ -71,23 +65,18 @@ namespace Android.OS
 		public int[] GetIntArray(string key) => GetValue<int[]>(key, null);
 		public long[] GetLongArray(string key) => GetValue<long[]>(key, null);
 		public string[] GetStringArray(string key) => GetValue<string[]>(key, null);
-		public Bundle GetBundle(string key) => GetValue<Bundle>(key, null);
-
 		public override string ToString() => "Bundle[" + string.Join(", ", map.Keys) + "]";
 	}
 
 	public interface IParcelable : Android.Runtime.IJavaObject
 	{
 	}
-
 	public interface IBinder : Android.Runtime.IJavaObject
 	{
 	}
-
 	internal sealed class Binder : Java.Lang.Object, IBinder
 	{
 	}
-
 	public sealed class Looper : Java.Lang.Object
 	{
 		static readonly Looper main = new Looper();
@@ -95,18 +84,7 @@ namespace Android.OS
 		Looper()
 		{
 		}
-
 		public static Looper MainLooper => main;
-
-		public Java.Lang.Thread Thread => null;
-	}
-
-	public class Message : Java.Lang.Object
-	{
-		public int What;
-		public int Arg1;
-		public int Arg2;
-		public Java.Lang.Object Obj;
 	}
 
 	/// <summary>Posts to the stand-in's UI thread (the only looper there is).</summary>
@@ -115,27 +93,14 @@ namespace Android.OS
 		public Handler()
 		{
 		}
-
 		public Handler(Looper looper)
 		{
 		}
-
-		public Handler(Action<Message> handler)
-		{
-			this.handler = handler;
-		}
-
-		readonly Action<Message> handler;
-
-		public Looper Looper => Looper.MainLooper;
-
 		public bool Post(Action action)
 		{
 			UiThread.PostDelayed(action, 0, this);
 			return true;
 		}
-
-		public bool Post(Java.Lang.IRunnable runnable) => PostDelayed(runnable.Run, 0);
 
 		public bool PostDelayed(Action action, long delayMillis)
 		{
@@ -143,17 +108,7 @@ namespace Android.OS
 			return true;
 		}
 
-		public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis) => PostDelayed(runnable.Run, delayMillis);
-
 		public void RemoveCallbacks(Action action) => UiThread.Remove((token, a) => token == this && a == action);
-
-		public virtual void HandleMessage(Message msg) => handler?.Invoke(msg);
-
-		public bool SendMessage(Message msg)
-		{
-			UiThread.PostDelayed(() => HandleMessage(msg), 0, this);
-			return true;
-		}
 	}
 
 	public enum BuildVersionCodes
@@ -188,7 +143,6 @@ namespace Android.OS
 		public static string Manufacturer => "StandIn";
 		public static string Model => "StandIn Device";
 		public static string CpuAbi => "x86_64";
-
 		public static class VERSION
 		{
 			public static BuildVersionCodes SdkInt => BuildVersionCodes.P;

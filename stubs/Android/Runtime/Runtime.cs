@@ -41,11 +41,6 @@ namespace Android.Runtime
 	{
 	}
 
-	[AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Class)]
-	public sealed class PreserveAttribute : Attribute
-	{
-	}
-
 	/// <summary>In Xamarin this rewrites library resource ids to the app's; here the ids stay as they are.</summary>
 	public static class ResourceIdManager
 	{

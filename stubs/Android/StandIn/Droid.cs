@@ -51,9 +51,6 @@ namespace Android.StandIn
 			set => dataDirectory = value;
 		}
 
-		/// <summary>Set to keep shared preferences in DataDirectory/shared_prefs between runs; default in memory only.</summary>
-		public static bool PersistSharedPreferences { get; set; }
-
 		public static Java.Util.Locale CurrentLocale
 		{
 			get => locale ?? Java.Util.Locale.Default;
@@ -65,7 +62,6 @@ namespace Android.StandIn
 		public static View FocusedView { get; internal set; }
 
 		internal static Context SystemContext => systemContext ?? (systemContext = new SystemContext());
-
 		internal static Resources Resources => resources;
 
 		// ---- manifest ---------------------------------------------------------------------------------------
@@ -187,7 +183,6 @@ namespace Android.StandIn
 
 		/// <summary>The activity stack, bottom first (activities not yet destroyed).</summary>
 		public static IReadOnlyList<Activity> Activities => stack.ToList();
-
 		public static Activity CurrentActivity => stack.Count == 0 ? null : stack[stack.Count - 1];
 
 		/// <summary>Set once the last activity has finished (the app left the screen).</summary>
@@ -195,9 +190,7 @@ namespace Android.StandIn
 
 		/// <summary>Intents no activity of the app handles (browser, mail, installer...): recorded, not run.</summary>
 		public static readonly List<Intent> ExternalIntents = new List<Intent>();
-
 		public static event Action<Activity> ActivityResumed;
-
 		internal static void StartActivity(Context from, Intent intent, int requestCode, Activity resultTo)
 		{
 			if (intent == null)
@@ -516,9 +509,7 @@ namespace Android.StandIn
 		// ---- toasts, dialogs, notifications -----------------------------------------------------------------
 
 		public static readonly List<string> Toasts = new List<string>();
-
 		public static event Action<string> ToastShown;
-
 		internal static void ShowToast(string text)
 		{
 			Toasts.Add(text);
@@ -529,9 +520,7 @@ namespace Android.StandIn
 
 		/// <summary>The dialogs showing now, oldest first.</summary>
 		public static IReadOnlyList<Dialog> Dialogs => dialogs.Where(d => d.IsShowing).ToList();
-
 		public static event Action<Dialog> DialogShown;
-
 		internal static void DialogVisibility(Dialog d, bool showing)
 		{
 			dialogs.Remove(d);
@@ -549,7 +538,6 @@ namespace Android.StandIn
 
 		/// <summary>Running services by class.</summary>
 		public static IReadOnlyDictionary<Type, Service> Services => services;
-
 		internal static ComponentName StartService(Context from, Intent intent)
 		{
 			var type = ResolveService(intent);
@@ -646,7 +634,6 @@ namespace Android.StandIn
 		// ---- system services --------------------------------------------------------------------------------
 
 		static readonly Dictionary<string, Java.Lang.Object> systemServices = new Dictionary<string, Java.Lang.Object>();
-
 		internal static Java.Lang.Object GetSystemService(Context context, string name)
 		{
 			switch (name)
@@ -680,13 +667,12 @@ namespace Android.StandIn
 		// ---- shared preferences -----------------------------------------------------------------------------
 
 		static readonly Dictionary<string, SharedPreferences> preferences = new Dictionary<string, SharedPreferences>();
-
 		internal static ISharedPreferences GetSharedPreferences(string name)
 		{
 			lock (preferences)
 			{
 				if (!preferences.TryGetValue(name, out var p))
-					preferences[name] = p = new SharedPreferences(PersistSharedPreferences ? Path.Combine(DataDirectory, "shared_prefs", name + ".json") : null);
+					preferences[name] = p = new SharedPreferences();
 				return p;
 			}
 		}
@@ -732,7 +718,6 @@ namespace Android.StandIn
 		public override void SendBroadcast(Intent intent) => Droid.SendBroadcast(this, intent);
 		public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => Droid.RegisterReceiver(receiver, filter);
 		public override void UnregisterReceiver(BroadcastReceiver receiver) => Droid.UnregisterReceiver(receiver);
-
 		public override Java.IO.File FilesDir
 		{
 			get
@@ -754,46 +739,10 @@ namespace Android.StandIn
 		}
 	}
 
-	/// <summary>SharedPreferences: a map in memory, written to a small JSON file when a path is given.</summary>
+	/// <summary>SharedPreferences: a map in memory for the life of the process; an editor's changes land on Commit/Apply.</summary>
 	sealed class SharedPreferences : Java.Lang.Object, ISharedPreferences
 	{
-		readonly string path;
 		readonly Dictionary<string, object> map = new Dictionary<string, object>();
-
-		public SharedPreferences(string path)
-		{
-			this.path = path;
-			if (path != null && File.Exists(path))
-			{
-				var doc = System.Text.Json.JsonDocument.Parse(File.ReadAllText(path));
-				foreach (var p in doc.RootElement.EnumerateObject())
-				{
-					var kind = p.Value[0].GetString();
-					var v = p.Value[1];
-					map[p.Name] = kind switch
-					{
-						"s" => v.GetString(),
-						"b" => v.GetBoolean(),
-						"i" => v.GetInt32(),
-						"l" => v.GetInt64(),
-						"f" => (object)v.GetSingle(),
-						_ => v.EnumerateArray().Select(x => x.GetString()).ToList(),
-					};
-				}
-			}
-		}
-
-		void Save()
-		{
-			if (path == null)
-				return;
-			Directory.CreateDirectory(Path.GetDirectoryName(path));
-			var o = new Dictionary<string, object[]>();
-			lock (map)
-				foreach (var kv in map)
-					o[kv.Key] = new object[] { kv.Value switch { string _ => "s", bool _ => "b", int _ => "i", long _ => "l", float _ => "f", _ => "set" }, kv.Value };
-			File.WriteAllText(path, System.Text.Json.JsonSerializer.Serialize(o));
-		}
 
 		T Get<T>(string key, T def)
 		{
@@ -830,53 +779,34 @@ namespace Android.StandIn
 		public string GetString(string key, string defValue) => Get(key, defValue);
 		public ICollection<string> GetStringSet(string key, ICollection<string> defValues) => Get(key, defValues);
 
-		sealed class Editor : Java.Lang.Object, ISharedPreferencesEditor
+		sealed class Editor(SharedPreferences owner) : Java.Lang.Object, ISharedPreferencesEditor
 		{
-			readonly SharedPreferences owner;
-			readonly Dictionary<string, object> changes = new Dictionary<string, object>();
-			readonly HashSet<string> removed = new HashSet<string>();
-			bool clear;
-
-			public Editor(SharedPreferences owner)
-			{
-				this.owner = owner;
-			}
-
+			readonly List<Action<Dictionary<string, object>>> changes = new List<Action<Dictionary<string, object>>>();
 			public void Apply() => Commit();
-
 			public bool Commit()
 			{
 				lock (owner.map)
-				{
-					if (clear)
-						owner.map.Clear();
-					foreach (var k in removed)
-						owner.map.Remove(k);
-					foreach (var kv in changes)
-						owner.map[kv.Key] = kv.Value;
-				}
-				owner.Save();
+					foreach (var change in changes)
+						change(owner.map);
+				changes.Clear();
 				return true;
 			}
 
 			ISharedPreferencesEditor Put(string key, object value)
 			{
-				if (value == null)
+				changes.Add(m =>
 				{
-					removed.Add(key);
-					changes.Remove(key);
-				}
-				else
-				{
-					changes[key] = value;
-					removed.Remove(key);
-				}
+					if (value == null)
+						m.Remove(key);
+					else
+						m[key] = value;
+				});
 				return this;
 			}
 
 			public ISharedPreferencesEditor Clear()
 			{
-				clear = true;
+				changes.Insert(0, m => m.Clear());
 				return this;
 			}
 
@@ -886,33 +816,17 @@ namespace Android.StandIn
 			public ISharedPreferencesEditor PutLong(string key, long value) => Put(key, value);
 			public ISharedPreferencesEditor PutString(string key, string value) => Put(key, value);
 			public ISharedPreferencesEditor PutStringSet(string key, ICollection<string> values) => Put(key, values?.ToList());
-
-			public ISharedPreferencesEditor Remove(string key)
-			{
-				removed.Add(key);
-				changes.Remove(key);
-				return this;
-			}
+			public ISharedPreferencesEditor Remove(string key) => Put(key, null);
 		}
 	}
 }
 
 namespace Java.Lang
 {
-	public class ClassCastException : Exception
-	{
-		public ClassCastException(string message) : base(message)
-		{
-		}
-	}
+	public class ClassCastException(string message) : Exception(message);
 }
 
 namespace Android.Util
 {
-	public class AndroidRuntimeException : Java.Lang.Exception
-	{
-		public AndroidRuntimeException(string message) : base(message)
-		{
-		}
-	}
+	public class AndroidRuntimeException(string message) : Java.Lang.Exception(message);
 }

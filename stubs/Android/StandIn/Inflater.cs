@@ -19,7 +19,6 @@ namespace Android.StandIn
 	public sealed class XmlAttributeSet : Java.Lang.Object, IAttributeSet
 	{
 		readonly XElement element;
-
 		public XmlAttributeSet(XElement element)
 		{
 			this.element = element;
@@ -37,7 +36,6 @@ namespace Android.StandIn
 
 		/// <summary>A text attribute with @string/ references resolved.</summary>
 		public string GetText(string localName) => ResourceTable.ResolveText(Get(localName));
-
 		public bool GetBool(string localName, bool defaultValue)
 		{
 			var v = Get(localName);
@@ -86,9 +84,6 @@ namespace Android.StandIn
 			}
 		}
 
-		public int AttributeCount => element.Attributes().Count();
-		public string GetAttributeName(int index) => element.Attributes().ElementAt(index).Name.LocalName;
-		public string GetAttributeValue(int index) => element.Attributes().ElementAt(index).Value;
 		public string GetAttributeValue(string ns, string name) => (ns == null ? element.Attribute(name) : element.Attribute(XName.Get(name, ns)))?.Value;
 	}
 

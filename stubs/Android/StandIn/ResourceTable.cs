@@ -13,7 +13,6 @@ namespace Android.StandIn
 	public static class ResourceTable
 	{
 		public static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
-
 		static readonly object gate = new object();
 		static Type appResourceType;
 		static string resourceDirectory;

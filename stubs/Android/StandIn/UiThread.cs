@@ -22,9 +22,7 @@ namespace Android.StandIn
 		sealed class Context : SynchronizationContext
 		{
 			public override void Post(SendOrPostCallback d, object state) => UiThread.Post(() => d(state));
-
 			public override void Send(SendOrPostCallback d, object state) => UiThread.Invoke(() => d(state));
-
 			public override SynchronizationContext CreateCopy() => this;
 		}
 
@@ -39,13 +37,9 @@ namespace Android.StandIn
 
 		/// <summary>Exceptions thrown by work run on the UI thread (Android would crash the app); also printed to stderr.</summary>
 		public static readonly List<System.Exception> Errors = new List<System.Exception>();
-
 		public static event Action<System.Exception> UnhandledException;
-
 		public static SynchronizationContext SynchronizationContext => context;
-
 		public static Thread Thread => thread;
-
 		public static bool IsUiThread => thread != null && Thread.CurrentThread == thread;
 
 		/// <summary>Milliseconds since the stand-in started (SystemClock.ElapsedRealtime).</summary>
@@ -86,9 +80,7 @@ namespace Android.StandIn
 		}
 
 		public static void Post(Action action) => PostAt(action, Now, null);
-
 		public static void PostDelayed(Action action, long delayMs, object token = null) => PostAt(action, Now + System.Math.Max(0, delayMs), token);
-
 		public static void PostAt(Action action, long due, object token)
 		{
 			lock (gate)

@@ -16,27 +16,21 @@ using Android.Widget;
 namespace Android.Support.V4.App
 {
 	using View = Android.Views.View;
-
-	public class Fragment : Java.Lang.Object
+	public class Fragment() : Java.Lang.Object
 	{
 		internal const int Initializing = 0;
 		internal const int Created = 1;
 		internal const int ActivityCreated = 2;
 		internal const int Started = 3;
 		internal const int Resumed = 4;
-
 		internal int state;
 		internal FragmentManager manager;
 		internal int containerId;
 		internal ViewGroup container;
 		internal bool hidden;
 		internal bool inLayout;
-		FragmentManager childManager;
 		bool hasOptionsMenu;
 
-		public Fragment()
-		{
-		}
 
 		public FragmentActivity Activity => manager?.HostActivity;
 		public Context Context => Activity;
@@ -52,22 +46,6 @@ namespace Android.Support.V4.App
 		public bool RetainInstance { get; set; }
 		public FragmentManager FragmentManager => manager;
 		public Fragment ParentFragment => manager?.ParentFragment;
-
-		public FragmentManager ChildFragmentManager
-		{
-			get
-			{
-				if (childManager == null)
-				{
-					childManager = new FragmentManager(null, this);
-					childManager.MoveAllTo(state);
-				}
-				return childManager;
-			}
-		}
-
-		internal FragmentManager ChildManagerIfAny => childManager;
-
 		public bool HasOptionsMenu
 		{
 			get => hasOptionsMenu;
@@ -94,9 +72,7 @@ namespace Android.Support.V4.App
 		}
 
 		public string GetString(int resId) => Resources.GetString(resId);
-
 		public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
-
 		public void StartActivity(Intent intent)
 		{
 			if (Activity == null)
@@ -116,112 +92,83 @@ namespace Android.Support.V4.App
 		// ---- callbacks -------------------------------------------------------------------------------------
 
 		public virtual void OnAttach(Context context) => OnAttach(context as Android.App.Activity);
-
 		[Obsolete]
 		public virtual void OnAttach(Android.App.Activity activity)
 		{
 		}
-
 		public virtual void OnCreate(Bundle savedInstanceState)
 		{
 		}
-
 		public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
-
 		public virtual void OnViewCreated(View view, Bundle savedInstanceState)
 		{
 		}
-
 		public virtual void OnActivityCreated(Bundle savedInstanceState)
 		{
 		}
-
 		public virtual void OnStart()
 		{
 		}
-
 		public virtual void OnResume()
 		{
 		}
-
 		public virtual void OnPause()
 		{
 		}
-
 		public virtual void OnStop()
 		{
 		}
-
 		public virtual void OnDestroyView()
 		{
 		}
-
 		public virtual void OnDestroy()
 		{
 		}
-
 		public virtual void OnDetach()
 		{
 		}
-
 		public virtual void OnSaveInstanceState(Bundle outState)
 		{
 		}
-
 		public virtual void OnHiddenChanged(bool hidden)
 		{
 		}
-
 		public virtual void OnActivityResult(int requestCode, [GeneratedEnum] Android.App.Result resultCode, Intent data)
 		{
 		}
-
 		public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
 		{
 		}
-
 		public virtual void OnPrepareOptionsMenu(IMenu menu)
 		{
 		}
-
 		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
-
 		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults)
 		{
 		}
-
 		internal virtual void AfterViewCreated(Bundle saved)
 		{
 		}
-
 		internal virtual void OnStartedInternal()
 		{
 		}
-
 		internal virtual void OnStoppingInternal()
 		{
 		}
-
 		internal virtual void OnDestroyingViewInternal()
 		{
 		}
-
 		public override string ToString() => GetType().Name + (Tag != null ? " [" + Tag + "]" : "");
 	}
 
-	public class FragmentActivity : Android.App.Activity
+	public class FragmentActivity() : Android.App.Activity
 	{
 		FragmentManager manager;
 		readonly Dictionary<int, Fragment> resultFragments = new Dictionary<int, Fragment>();
 
-		public FragmentActivity()
-		{
-		}
 
 		public FragmentManager SupportFragmentManager => manager ?? (manager = new FragmentManager(this, null));
-
 		internal override void OnHostCreated() => SupportFragmentManager.MoveAllTo(Fragment.Created);
-
 		internal override void OnHostStarting()
 		{
 			SupportFragmentManager.ExecutePendingTransactions();
@@ -229,13 +176,9 @@ namespace Android.Support.V4.App
 		}
 
 		internal override void OnHostResumed() => SupportFragmentManager.MoveAllTo(Fragment.Resumed);
-
 		internal override void OnHostPausing() => SupportFragmentManager.MoveAllTo(Fragment.Started);
-
 		internal override void OnHostStopping() => SupportFragmentManager.MoveAllTo(Fragment.ActivityCreated);
-
 		internal override void OnHostDestroying() => SupportFragmentManager.MoveAllTo(Fragment.Initializing);
-
 		internal void StartActivityForResultFrom(Fragment fragment, Intent intent, int requestCode)
 		{
 			var code = 0x10000 + requestCode;
@@ -317,32 +260,19 @@ namespace Android.Support.V4.App
 		}
 
 		internal FragmentActivity HostActivity => activity ?? parent?.Activity;
-
 		internal Fragment ParentFragment => parent;
-
 		public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
-
 		public IList<Fragment> Fragments => added.ToList();
-
 		public int BackStackEntryCount => backStack.Count;
-
 		public Fragment FindFragmentById(int id) => added.LastOrDefault(f => f.containerId == id || f.View?.Id == id);
-
 		public Fragment FindFragmentByTag(string tag) => tag == null ? null : added.LastOrDefault(f => f.Tag == tag);
-
 		public bool IsDestroyed => hostState == Fragment.Initializing && HostActivity?.IsDestroyed == true;
 
 		/// <summary>Every added fragment and the fragments of their child managers.</summary>
 		internal IEnumerable<Fragment> AllActive()
 		{
 			foreach (var f in added.ToList())
-			{
 				yield return f;
-				var child = f.ChildManagerIfAny;
-				if (child != null)
-					foreach (var c in child.AllActive())
-						yield return c;
-			}
 		}
 
 		internal void Enqueue(Record r)
@@ -543,18 +473,15 @@ namespace Android.Support.V4.App
 						f.AfterViewCreated(saved);
 						f.OnActivityCreated(saved);
 						f.state = Fragment.ActivityCreated;
-						f.ChildManagerIfAny?.MoveAllTo(Fragment.ActivityCreated);
 						break;
 					case Fragment.ActivityCreated:
 						f.OnStart();
 						f.state = Fragment.Started;
 						f.OnStartedInternal();
-						f.ChildManagerIfAny?.MoveAllTo(Fragment.Started);
 						break;
 					case Fragment.Started:
 						f.OnResume();
 						f.state = Fragment.Resumed;
-						f.ChildManagerIfAny?.MoveAllTo(Fragment.Resumed);
 						break;
 				}
 			}
@@ -563,12 +490,10 @@ namespace Android.Support.V4.App
 				switch (f.state)
 				{
 					case Fragment.Resumed:
-						f.ChildManagerIfAny?.MoveAllTo(Fragment.Started);
 						f.OnPause();
 						f.state = Fragment.Started;
 						break;
 					case Fragment.Started:
-						f.ChildManagerIfAny?.MoveAllTo(Fragment.ActivityCreated);
 						if (!f.IsRemoving && HostActivity?.IsFinishing == false)
 							f.OnSaveInstanceState(new Bundle());
 						f.OnStoppingInternal();
@@ -578,7 +503,6 @@ namespace Android.Support.V4.App
 					case Fragment.ActivityCreated:
 						if (target >= Fragment.ActivityCreated)
 							return;
-						f.ChildManagerIfAny?.MoveAllTo(Fragment.Created);
 						f.OnDestroyView();
 						f.OnDestroyingViewInternal();
 						if (f.View?.ParentGroup != null)
@@ -587,7 +511,6 @@ namespace Android.Support.V4.App
 						f.state = Fragment.Created;
 						break;
 					case Fragment.Created:
-						f.ChildManagerIfAny?.MoveAllTo(Fragment.Initializing);
 						f.OnDestroy();
 						f.OnDetach();
 						f.state = Fragment.Initializing;
@@ -599,9 +522,7 @@ namespace Android.Support.V4.App
 		}
 
 		public void PopBackStack() => UiThread.Post(() => PopBackStackImmediate());
-
 		public void PopBackStack(string name, int flags) => UiThread.Post(() => PopBackStackImmediate(name, flags));
-
 		public bool PopBackStackImmediate()
 		{
 			ExecutePendingTransactions();
@@ -616,7 +537,6 @@ namespace Android.Support.V4.App
 		}
 
 		public const int PopBackStackInclusive = 1;
-
 		public bool PopBackStackImmediate(string name, int flags)
 		{
 			ExecutePendingTransactions();
@@ -656,7 +576,6 @@ namespace Android.Support.V4.App
 		public FragmentTransaction Add(int containerViewId, Fragment fragment) => Op("add", fragment, containerViewId, null);
 		public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) => Op("add", fragment, containerViewId, tag);
 		public FragmentTransaction Add(Fragment fragment, string tag) => Op("add", fragment, 0, tag);
-
 		internal FragmentTransaction AddInto(ViewGroup container, Fragment fragment, string tag)
 		{
 			record.Ops.Add(new FragmentManager.Op { Cmd = "add", Fragment = fragment, ContainerId = container.Id, Container = container, Tag = tag });
@@ -669,7 +588,6 @@ namespace Android.Support.V4.App
 		public FragmentTransaction Show(Fragment fragment) => Op("show", fragment, 0, null);
 		public FragmentTransaction Detach(Fragment fragment) => Op("detach", fragment, 0, null);
 		public FragmentTransaction Attach(Fragment fragment) => Op("attach", fragment, 0, null);
-
 		public FragmentTransaction AddToBackStack(string name)
 		{
 			addToBackStack = true;
@@ -678,7 +596,6 @@ namespace Android.Support.V4.App
 		}
 
 		public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
-
 		public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit) => this;
 
 		void Check()
@@ -714,13 +631,10 @@ namespace Android.Support.V4.App
 		public DialogFragment()
 		{
 		}
-
 		public Dialog Dialog => dialog;
 		public bool Cancelable { get; set; } = true;
 		public bool ShowsDialog { get; set; } = true;
-
 		public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
-
 		public void Show(FragmentManager manager, string tag)
 		{
 			dismissed = false;
@@ -755,7 +669,6 @@ namespace Android.Support.V4.App
 		public virtual void OnCancel(IDialogInterface dialogInterface)
 		{
 		}
-
 		internal override void AfterViewCreated(Bundle saved)
 		{
 			if (!ShowsDialog)
@@ -769,7 +682,6 @@ namespace Android.Support.V4.App
 		}
 
 		internal override void OnStartedInternal() => dialog?.Show();
-
 		internal override void OnStoppingInternal()
 		{
 			if (dialog != null && dialog.IsShowing && !IsRemoving)
@@ -787,13 +699,10 @@ namespace Android.Support.V4.App
 		}
 	}
 
-	public class ListFragment : Fragment
+	public class ListFragment() : Fragment
 	{
 		ListView list;
 
-		public ListFragment()
-		{
-		}
 
 		public IListAdapter ListAdapter
 		{
@@ -806,7 +715,6 @@ namespace Android.Support.V4.App
 		}
 
 		public ListView ListView => list;
-
 		void EnsureList()
 		{
 			if (list == null)
@@ -828,18 +736,14 @@ namespace Android.Support.V4.App
 	public abstract class FragmentPagerAdapter : Android.Support.V4.View.PagerAdapter
 	{
 		readonly FragmentManager manager;
-
 		protected FragmentPagerAdapter(FragmentManager fm)
 		{
 			manager = fm;
 		}
 
 		public abstract Fragment GetItem(int position);
-
 		public virtual long GetItemId(int position) => position;
-
 		static string Name(int viewId, long id) => "android:switcher:" + viewId + ":" + id;
-
 		public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
 		{
 			var name = Name(container.Id, GetItemId(position));
@@ -870,7 +774,6 @@ namespace Android.Support.V4.App
 		{
 			readonly Context context;
 			readonly Notification notification = new Notification();
-
 			public Builder(Context context)
 			{
 				this.context = context;
@@ -879,7 +782,6 @@ namespace Android.Support.V4.App
 			public Builder(Context context, string channelId) : this(context)
 			{
 			}
-
 			public Builder SetContentTitle(string title)
 			{
 				notification.ContentTitle = title;
@@ -916,7 +818,6 @@ namespace Android.Support.V4.App
 		public abstract class Style : Java.Lang.Object
 		{
 		}
-
 		public class BigTextStyle : Style
 		{
 		}

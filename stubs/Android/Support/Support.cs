@@ -20,35 +20,9 @@ using Android.Widget;
 
 namespace Android.Support.V7.App
 {
-	public class ActionBar : Java.Lang.Object
+	public class AppCompatActivity() : FragmentActivity
 	{
-		readonly AppCompatActivity activity;
 
-		internal ActionBar(AppCompatActivity activity)
-		{
-			this.activity = activity;
-		}
-
-		public string Title
-		{
-			get => activity.Title;
-			set => activity.Title = value;
-		}
-
-		public bool DisplayHomeAsUpEnabled { get; private set; }
-
-		public void SetDisplayHomeAsUpEnabled(bool value) => DisplayHomeAsUpEnabled = value;
-	}
-
-	public class AppCompatActivity : FragmentActivity
-	{
-		ActionBar actionBar;
-
-		public AppCompatActivity()
-		{
-		}
-
-		public ActionBar SupportActionBar => actionBar ?? (actionBar = new ActionBar(this));
 
 		public Android.Support.V7.Widget.Toolbar SupportToolbar { get; private set; }
 
@@ -62,11 +36,9 @@ namespace Android.Support.V7.App
 		public void SetSupportProgressBarVisibility(bool visible)
 		{
 		}
-
 		public void SetSupportProgressBarIndeterminate(bool indeterminate)
 		{
 		}
-
 		public void SetSupportProgressBarIndeterminateVisibility(bool visible)
 		{
 		}
@@ -78,21 +50,16 @@ namespace Android.Support.V7.App
 		protected internal AlertDialog(Context context) : base(context)
 		{
 		}
-
 		public new class Builder : Android.App.AlertDialog.Builder
 		{
 			public Builder(Context context) : base(context)
 			{
 			}
-
 			public Builder(Context context, int themeResId) : base(context)
 			{
 			}
-
 			protected override Android.App.AlertDialog NewDialog(Context c) => new AlertDialog(c);
-
 			public new AlertDialog Create() => (AlertDialog)base.Create();
-
 			public new AlertDialog Show()
 			{
 				var d = Create();
@@ -125,7 +92,6 @@ namespace Android.Support.V7.App
 	public class ActionBarDrawerToggle : Java.Lang.Object, DrawerLayout.IDrawerListener
 	{
 		readonly DrawerLayout drawer;
-
 		public ActionBarDrawerToggle(Android.App.Activity activity, DrawerLayout drawerLayout, int openDrawerContentDescRes, int closeDrawerContentDescRes)
 		{
 			drawer = drawerLayout;
@@ -147,11 +113,9 @@ namespace Android.Support.V7.App
 		}
 
 		public bool DrawerIndicatorEnabled { get; set; } = true;
-
 		public void SyncState()
 		{
 		}
-
 		public bool OnOptionsItemSelected(IMenuItem item)
 		{
 			if (item != null && item.ItemId == Android.Resource.Id.Home && DrawerIndicatorEnabled)
@@ -165,15 +129,12 @@ namespace Android.Support.V7.App
 		public virtual void OnDrawerOpened(View drawerView)
 		{
 		}
-
 		public virtual void OnDrawerClosed(View drawerView)
 		{
 		}
-
 		public virtual void OnDrawerSlide(View drawerView, float slideOffset)
 		{
 		}
-
 		public virtual void OnDrawerStateChanged(int newState)
 		{
 		}
@@ -182,20 +143,11 @@ namespace Android.Support.V7.App
 
 namespace Android.Support.V7.Widget
 {
-	public class Toolbar : ViewGroup
+	public class Toolbar(Context context) : ViewGroup(context)
 	{
 		public class NavigationClickEventArgs : EventArgs
 		{
 		}
-
-		public Toolbar(Context context) : base(context)
-		{
-		}
-
-		public Toolbar(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		public string Title { get; set; }
 
 		public event EventHandler<NavigationClickEventArgs> NavigationClick;
@@ -204,16 +156,14 @@ namespace Android.Support.V7.Widget
 		public void PerformNavigationClick() => NavigationClick?.Invoke(this, new NavigationClickEventArgs());
 	}
 
-	public class RecyclerView : ViewGroup
+	public class RecyclerView(Context context) : ViewGroup(context)
 	{
 		public abstract class Adapter : Java.Lang.Object
 		{
 			internal readonly List<RecyclerView> views = new List<RecyclerView>();
-
 			protected Adapter()
 			{
 			}
-
 			public abstract int ItemCount { get; }
 			public abstract void OnBindViewHolder(ViewHolder holder, int position);
 			public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
@@ -237,9 +187,6 @@ namespace Android.Support.V7.Widget
 			}
 
 			public void NotifyDataSetChanged() => Changed();
-			public void NotifyItemChanged(int position) => Changed();
-			public void NotifyItemInserted(int position) => Changed();
-			public void NotifyItemRemoved(int position) => Changed();
 		}
 
 		public abstract class ViewHolder : Java.Lang.Object
@@ -261,24 +208,10 @@ namespace Android.Support.V7.Widget
 		{
 		}
 
-		public abstract class ItemDecoration : Java.Lang.Object
-		{
-		}
-
 		Adapter adapter;
 		LayoutManager layoutManager;
 		readonly List<ViewHolder> holders = new List<ViewHolder>();
 		bool layoutPending;
-
-		public RecyclerView(Context context) : base(context)
-		{
-		}
-
-		public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
-		public Adapter GetAdapter() => adapter;
 
 		public void SetAdapter(Adapter value)
 		{
@@ -291,7 +224,6 @@ namespace Android.Support.V7.Widget
 		}
 
 		public LayoutManager GetLayoutManager() => layoutManager;
-
 		public void SetLayoutManager(LayoutManager value)
 		{
 			layoutManager = value;
@@ -301,7 +233,6 @@ namespace Android.Support.V7.Widget
 		public void SmoothScrollToPosition(int position)
 		{
 		}
-
 		internal void RequestLayoutPass()
 		{
 			if (layoutPending)
@@ -350,19 +281,15 @@ namespace Android.Support.V7.Widget
 				adapter.OnViewRecycled(h);
 			}
 		}
-
-		public ViewHolder GetChildViewHolder(View child) => holders.FirstOrDefault(h => h.ItemView == child);
 	}
 
 	public class LinearLayoutManager : RecyclerView.LayoutManager
 	{
 		public const int Horizontal = 0;
 		public const int Vertical = 1;
-
 		public LinearLayoutManager(Context context)
 		{
 		}
-
 		public LinearLayoutManager(Context context, int orientation, bool reverseLayout)
 		{
 			Orientation = orientation;
@@ -377,28 +304,20 @@ namespace Android.Support.V4.View
 	public abstract class PagerAdapter : Java.Lang.Object
 	{
 		public const int PositionUnchanged = -1;
-
 		internal ViewPager pager;
-
 		public abstract int Count { get; }
 
 		public abstract bool IsViewFromObject(Android.Views.View view, Java.Lang.Object @object);
-
 		public virtual Java.Lang.Object InstantiateItem(ViewGroup container, int position) => throw new Java.Lang.IllegalStateException("Required method instantiateItem was not overridden");
-
 		public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object) => throw new Java.Lang.IllegalStateException("Required method destroyItem was not overridden");
-
 		public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
-
 		public string GetPageTitle(int position) => GetPageTitleFormatted(position)?.ToString();
-
 		public virtual int GetItemPosition(Java.Lang.Object @object) => PositionUnchanged;
-
 		public void NotifyDataSetChanged() => pager?.Refresh();
 	}
 
 	/// <summary>Shows one page, the current one (the adapter instantiates it; the old page is destroyed on a change).</summary>
-	public class ViewPager : ViewGroup
+	public class ViewPager(Context context) : ViewGroup(context)
 	{
 		public class PageSelectedEventArgs : EventArgs
 		{
@@ -414,19 +333,8 @@ namespace Android.Support.V4.View
 		int current;
 		Java.Lang.Object currentObject;
 		int currentObjectPosition = -1;
-
-		public ViewPager(Context context) : base(context)
-		{
-		}
-
-		public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		public event EventHandler<PageSelectedEventArgs> PageSelected;
-
 		internal event Action AdapterChanged;
-
 		public PagerAdapter Adapter
 		{
 			get => adapter;
@@ -507,7 +415,7 @@ namespace Android.Support.V4.View.Animation
 namespace Android.Support.V4.Widget
 {
 	/// <summary>Its drawer is the child with layout_gravity start/left/end/right; open/close call the drawer listener.</summary>
-	public class DrawerLayout : ViewGroup
+	public class DrawerLayout(Context context) : ViewGroup(context)
 	{
 		public interface IDrawerListener : IJavaObject
 		{
@@ -519,15 +427,6 @@ namespace Android.Support.V4.Widget
 
 		readonly List<IDrawerListener> listeners = new List<IDrawerListener>();
 		readonly HashSet<Android.Views.View> open = new HashSet<Android.Views.View>();
-
-		public DrawerLayout(Context context) : base(context)
-		{
-		}
-
-		public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		public void SetDrawerListener(IDrawerListener listener)
 		{
 			listeners.Clear();
@@ -559,9 +458,7 @@ namespace Android.Support.V4.Widget
 		}
 
 		public bool IsDrawerOpen(Android.Views.View drawer) => open.Contains(drawer);
-
 		public void OpenDrawer(int gravity) => OpenDrawer(DrawerFor(gravity));
-
 		public void OpenDrawer(Android.Views.View drawer)
 		{
 			if (drawer == null || !open.Add(drawer))
@@ -574,7 +471,6 @@ namespace Android.Support.V4.Widget
 		}
 
 		public void CloseDrawer(int gravity) => CloseDrawer(DrawerFor(gravity));
-
 		public void CloseDrawer(Android.Views.View drawer)
 		{
 			if (drawer == null || !open.Remove(drawer))
@@ -587,33 +483,16 @@ namespace Android.Support.V4.Widget
 		}
 	}
 
-	public class NestedScrollView : FrameLayout
+	public class NestedScrollView(Context context) : FrameLayout(context)
 	{
-		public NestedScrollView(Context context) : base(context)
-		{
-		}
-
-		public NestedScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		public bool RequestChildRectangleOnScreen(Android.Views.View child, Android.Graphics.Rect rectangle, bool immediate) => false;
 	}
 
-	public class SwipeRefreshLayout : ViewGroup
+	public class SwipeRefreshLayout(Context context) : ViewGroup(context)
 	{
-		public SwipeRefreshLayout(Context context) : base(context)
-		{
-		}
-
-		public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		public bool Refreshing { get; set; }
 
 		public event EventHandler Refresh;
-
 		public void SetColorSchemeResources(params int[] colorResIds)
 		{
 		}
@@ -635,9 +514,7 @@ namespace Android.Support.V4.Content
 	public static class ContextCompat
 	{
 		public static Android.Content.PM.Permission CheckSelfPermission(Context context, string permission) => Android.Content.PM.Permission.Granted;
-
 		public static int GetColor(Context context, int id) => Android.Content.Res.Resources.ColorValue(id);
-
 		public static Drawable GetDrawable(Context context, int id) => context.Resources.GetDrawable(id);
 	}
 
@@ -655,7 +532,6 @@ namespace Android.Support.V4.Content
 		LocalBroadcastManager()
 		{
 		}
-
 		public static LocalBroadcastManager GetInstance(Context context)
 		{
 			if (instance == null)
@@ -705,51 +581,30 @@ namespace Android.Support.V4.Content
 
 namespace Android.Support.Design.Widget
 {
-	public class CoordinatorLayout : ViewGroup
+	public class CoordinatorLayout(Context context) : ViewGroup(context)
 	{
 		public abstract class Behavior : Java.Lang.Object
 		{
 			protected Behavior()
 			{
 			}
-
 			protected Behavior(Context context, IAttributeSet attrs)
 			{
 			}
-
 			public virtual bool OnStartNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, Android.Views.View directTargetChild, Android.Views.View target, int nestedScrollAxes) => false;
-
 			public virtual void OnNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, Android.Views.View target, int dxConsumed, int dyConsumed, int dxUnconsumed, int dyUnconsumed)
 			{
 			}
 		}
-
-		public CoordinatorLayout(Context context) : base(context)
-		{
-		}
-
-		public CoordinatorLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
 	}
 
-	public class FloatingActionButton : ImageButton
-	{
-		public FloatingActionButton(Context context) : base(context)
-		{
-		}
-
-		public FloatingActionButton(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-	}
+	public class FloatingActionButton(Context context) : ImageButton(context);
 
 	/// <summary>Shown snackbars are recorded with the toasts (Droid.Toasts); the last one's action can be performed.</summary>
 	public class Snackbar : Java.Lang.Object
 	{
 		public const int LengthShort = -1;
 		public const int LengthLong = 0;
-
 		readonly string text;
 		Action<Android.Views.View> action;
 		readonly Android.Views.View view;
@@ -766,9 +621,7 @@ namespace Android.Support.Design.Widget
 		public string ActionText { get; private set; }
 
 		public static Snackbar Make(Android.Views.View view, string text, int duration) => new Snackbar(view, text);
-
 		public static Snackbar Make(Android.Views.View view, int resId, int duration) => new Snackbar(view, view.Context.GetString(resId));
-
 		public Snackbar SetAction(string text, Action<Android.Views.View> listener)
 		{
 			ActionText = text;
@@ -783,7 +636,6 @@ namespace Android.Support.Design.Widget
 		}
 
 		public Snackbar SetAction(int resId, Action<Android.Views.View> listener) => SetAction(view.Context.GetString(resId), listener);
-
 		public void Dismiss()
 		{
 			if (Current == this)
@@ -798,12 +650,11 @@ namespace Android.Support.Design.Widget
 		}
 	}
 
-	public class TabLayout : HorizontalScrollView
+	public class TabLayout(Context context) : HorizontalScrollView(context)
 	{
 		public sealed class Tab : Java.Lang.Object
 		{
 			readonly TabLayout owner;
-
 			internal Tab(TabLayout owner, int position, string text)
 			{
 				this.owner = owner;
@@ -814,7 +665,6 @@ namespace Android.Support.Design.Widget
 			public int Position { get; }
 			public string Text { get; }
 			public bool IsSelected => owner.SelectedTabPosition == Position;
-
 			public void Select() => owner.SelectTab(this);
 		}
 
@@ -822,22 +672,11 @@ namespace Android.Support.Design.Widget
 		ViewPager pager;
 		LinearLayout strip;
 
-		public TabLayout(Context context) : base(context)
-		{
-		}
-
-		public TabLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		public int SelectedTabPosition { get; private set; } = -1;
-
 		public Tab GetTabAt(int index) => index >= 0 && index < tabs.Count ? tabs[index] : null;
-
 		public void SetSelectedTabIndicatorColor(int color)
 		{
 		}
-
 		public void SetupWithViewPager(ViewPager viewPager)
 		{
 			pager = viewPager;
@@ -876,16 +715,8 @@ namespace Android.Support.Design.Widget
 		}
 	}
 
-	public class TextInputLayout : LinearLayout
+	public class TextInputLayout(Context context) : LinearLayout(context)
 	{
-		public TextInputLayout(Context context) : base(context)
-		{
-		}
-
-		public TextInputLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		public string Error { get; set; }
 		public bool ErrorEnabled { get; set; }
 		public string Hint { get; set; }

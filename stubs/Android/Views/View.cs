@@ -14,7 +14,6 @@ using Android.Views.Animations;
 namespace Android.Views
 {
 	using Animation = Android.Views.Animations.Animation;
-
 	public enum ViewStates
 	{
 		Visible = 0,
@@ -52,18 +51,11 @@ namespace Android.Views
 	{
 	}
 
-	public interface IViewManager : IJavaObject
-	{
-		void AddView(View view, ViewGroup.LayoutParams @params);
-		void RemoveView(View view);
-	}
-
 	public class InflateException : Java.Lang.Exception
 	{
 		public InflateException(string message) : base(message)
 		{
 		}
-
 		public InflateException(string message, System.Exception cause) : base(message, cause)
 		{
 		}
@@ -71,41 +63,24 @@ namespace Android.Views
 
 	public class View : Java.Lang.Object
 	{
-		public interface IOnClickListener : IJavaObject
+		public class FocusChangeEventArgs(bool hasFocus) : EventArgs
 		{
-			void OnClick(View v);
-		}
-
-		public class FocusChangeEventArgs : EventArgs
-		{
-			public FocusChangeEventArgs(bool hasFocus)
-			{
-				HasFocus = hasFocus;
-			}
-
-			public bool HasFocus { get; }
+			public bool HasFocus { get; } = hasFocus;
 			public bool Handled { get; set; }
 		}
 
-		public class LongClickEventArgs : EventArgs
+		public class LongClickEventArgs(bool handled) : EventArgs
 		{
-			public LongClickEventArgs(bool handled)
-			{
-				Handled = handled;
-			}
-
-			public bool Handled { get; set; }
+			public bool Handled { get; set; } = handled;
 		}
 
 		readonly Context context;
 		ViewStates visibility;
 		bool enabled = true;
 		bool focused;
-		IOnClickListener clickListener;
 		Dictionary<int, Java.Lang.Object> keyedTags;
 		ViewPropertyAnimator animator;
 		internal bool attributesApplied;
-
 		public View(Context context)
 		{
 			this.context = context;
@@ -166,9 +141,7 @@ namespace Android.Views
 		}
 
 		public Context Context => context;
-
 		public virtual int Id { get; set; } = -1;
-
 		public Java.Lang.Object Tag { get; set; }
 
 		public virtual ViewStates Visibility
@@ -195,7 +168,6 @@ namespace Android.Views
 		public ViewGroup.LayoutParams LayoutParameters { get; set; }
 
 		public IViewParent Parent => ParentGroup;
-
 		internal ViewGroup ParentGroup { get; set; }
 
 		public View RootView
@@ -249,15 +221,12 @@ namespace Android.Views
 		// ---- finding --------------------------------------------------------------------------------------
 
 		public View FindViewById(int id) => FindViewTraversal(id);
-
 		public T FindViewById<T>(int id) where T : View => (T)FindViewTraversal(id);
-
 		internal virtual View FindViewTraversal(int id) => id == Id ? this : null;
 
 		// ---- clicks ---------------------------------------------------------------------------------------
 
 		event EventHandler click;
-
 		public event EventHandler Click
 		{
 			add
@@ -270,22 +239,10 @@ namespace Android.Views
 
 		public event EventHandler<FocusChangeEventArgs> FocusChange;
 
-		public void SetOnClickListener(IOnClickListener l)
-		{
-			clickListener = l;
-			if (l != null)
-				Clickable = true;
-		}
-
 		/// <summary>Calls the click listeners, as Android's performClick does; true when there was one.</summary>
 		public virtual bool PerformClick()
 		{
 			var handled = false;
-			if (clickListener != null)
-			{
-				clickListener.OnClick(this);
-				handled = true;
-			}
 			if (click != null)
 			{
 				click(this, EventArgs.Empty);
@@ -297,7 +254,6 @@ namespace Android.Views
 		// ---- focus ----------------------------------------------------------------------------------------
 
 		public virtual bool HasFocus => focused;
-
 		public bool RequestFocus()
 		{
 			if (focused)
@@ -343,11 +299,9 @@ namespace Android.Views
 		}
 
 		public ViewPropertyAnimator Animate() => animator ?? (animator = new ViewPropertyAnimator(this));
-
 		protected virtual void OnFinishInflate()
 		{
 		}
-
 		internal void FinishInflate() => OnFinishInflate();
 
 		/// <summary>A one-line description for a driver's screen dump: class, id name, text.</summary>
@@ -358,13 +312,12 @@ namespace Android.Views
 		}
 	}
 
-	public class ViewGroup : View, IViewParent, IViewManager
+	public class ViewGroup : View, IViewParent
 	{
 		public class LayoutParams : Java.Lang.Object
 		{
 			public const int MatchParent = -1;
 			public const int WrapContent = -2;
-
 			public LayoutParams(int width, int height)
 			{
 				Width = width;
@@ -374,51 +327,24 @@ namespace Android.Views
 			public LayoutParams(LayoutParams source) : this(source.Width, source.Height)
 			{
 			}
-
 			public int Width { get; set; }
 			public int Height { get; set; }
 		}
 
-		public class MarginLayoutParams : LayoutParams
-		{
-			public MarginLayoutParams(int width, int height) : base(width, height)
-			{
-			}
-
-			public MarginLayoutParams(LayoutParams source) : base(source)
-			{
-			}
-
-			public int LeftMargin { get; set; }
-			public int TopMargin { get; set; }
-			public int RightMargin { get; set; }
-			public int BottomMargin { get; set; }
-		}
-
 		readonly List<View> children = new List<View>();
-
 		public ViewGroup(Context context) : base(context)
 		{
 		}
-
 		public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
-
 		public int ChildCount => children.Count;
-
 		public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
-
 		public int IndexOfChild(View child) => children.IndexOf(child);
-
 		public void AddView(View child) => AddView(child, -1, null);
-
 		public void AddView(View child, int index) => AddView(child, index, null);
-
 		public void AddView(View child, LayoutParams @params) => AddView(child, -1, @params);
-
 		public void AddView(View child, int width, int height) => AddView(child, -1, new LayoutParams(width, height));
-
 		public virtual void AddView(View child, int index, LayoutParams @params)
 		{
 			if (child == null)
@@ -447,11 +373,8 @@ namespace Android.Views
 			children.Clear();
 		}
 
-		public DescendantFocusability DescendantFocusability { get; set; }
-
 		/// <summary>The children, for a driver walking the tree.</summary>
 		public IReadOnlyList<View> Children => children;
-
 		internal override View FindViewTraversal(int id)
 		{
 			if (id == Id)
@@ -479,20 +402,12 @@ namespace Android.Views
 		}
 	}
 
-	public enum DescendantFocusability
-	{
-		BeforeDescendants = 0x20000,
-		AfterDescendants = 0x40000,
-		BlockDescendants = 0x60000,
-	}
-
 	public class ViewPropertyAnimator : Java.Lang.Object
 	{
 		readonly View view;
 		float? alpha;
 		float? translationY;
 		long duration = 300;
-
 		internal ViewPropertyAnimator(View view)
 		{
 			this.view = view;
@@ -535,24 +450,12 @@ namespace Android.Views
 	public sealed class ViewConfiguration : Java.Lang.Object
 	{
 		public static ViewConfiguration Get(Context context) => new ViewConfiguration();
-
 		public bool HasPermanentMenuKey => false;
 	}
 }
 
 namespace Java.Lang
 {
-	public class IllegalStateException : Exception
-	{
-		public IllegalStateException(string message) : base(message)
-		{
-		}
-	}
-
-	public class IllegalArgumentException : Exception
-	{
-		public IllegalArgumentException(string message) : base(message)
-		{
-		}
-	}
+	public class IllegalStateException(string message) : Exception(message);
+	public class IllegalArgumentException(string message) : Exception(message);
 }

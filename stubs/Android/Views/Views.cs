@@ -16,7 +16,6 @@ namespace Android.Views
 		public ContextThemeWrapper()
 		{
 		}
-
 		public ContextThemeWrapper(Context baseContext, int themeResId) : base(baseContext)
 		{
 		}
@@ -25,14 +24,12 @@ namespace Android.Views
 	public class LayoutInflater : Java.Lang.Object
 	{
 		readonly Context context;
-
 		internal LayoutInflater(Context context)
 		{
 			this.context = context;
 		}
 
 		public Context Context => context;
-
 		public static LayoutInflater From(Context context)
 		{
 			if (context == null)
@@ -41,7 +38,6 @@ namespace Android.Views
 		}
 
 		public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
-
 		public View Inflate(int resource, ViewGroup root, bool attachToRoot)
 		{
 			var previous = Droid.CurrentContextForViews;
@@ -73,7 +69,6 @@ namespace Android.Views
 	public interface ISubMenu : IMenu
 	{
 	}
-
 	public interface IMenuItem : IJavaObject
 	{
 		View ActionView { get; }
@@ -96,20 +91,9 @@ namespace Android.Views
 		IMenuItem SetEnabled(bool enabled);
 		IMenuItem SetIcon(int iconRes);
 		IMenuItem SetIcon(Drawable icon);
-		IMenuItem SetShowAsAction(ShowAsAction actionEnum);
 		IMenuItem SetTitle(string title);
 		IMenuItem SetTitle(int title);
 		IMenuItem SetVisible(bool visible);
-	}
-
-	[Flags]
-	public enum ShowAsAction
-	{
-		Never = 0,
-		IfRoom = 1,
-		Always = 2,
-		WithText = 4,
-		CollapseActionView = 8,
 	}
 
 	/// <summary>The options menu of a screen: a list of items that keep their state.</summary>
@@ -117,7 +101,6 @@ namespace Android.Views
 	{
 		readonly Context context;
 		readonly List<MenuItem> items = new List<MenuItem>();
-
 		public Menu(Context context)
 		{
 			this.context = context;
@@ -127,7 +110,6 @@ namespace Android.Views
 
 		/// <summary>Every item, including those of submenus.</summary>
 		public IEnumerable<MenuItem> AllItems => items.SelectMany(i => new[] { i }.Concat(i.Sub?.AllItems ?? Enumerable.Empty<MenuItem>()));
-
 		public IMenuItem Add(int groupId, int itemId, int order, string title)
 		{
 			var item = new MenuItem(context, itemId) { GroupIdValue = groupId, OrderValue = order };
@@ -137,11 +119,8 @@ namespace Android.Views
 		}
 
 		public IMenuItem Add(string title) => Add(0, 0, 0, title);
-
 		internal void Add(MenuItem item) => items.Add(item);
-
 		public void Clear() => items.Clear();
-
 		public IMenuItem FindItem(int id)
 		{
 			foreach (var i in items)
@@ -156,11 +135,8 @@ namespace Android.Views
 		}
 
 		public IMenuItem GetItem(int index) => items[index];
-
 		public bool HasVisibleItems => items.Any(i => i.IsVisible);
-
 		public void RemoveItem(int id) => items.RemoveAll(i => i.ItemId == id);
-
 		public void SetGroupVisible(int group, bool visible)
 		{
 			foreach (var i in items.Where(i => i.GroupId == group))
@@ -188,7 +164,6 @@ namespace Android.Views
 		internal int GroupIdValue;
 		internal int OrderValue;
 		internal Menu Sub;
-
 		public View ActionView { get; private set; }
 		public int GroupId => GroupIdValue;
 		public bool HasSubMenu => Sub != null;
@@ -203,7 +178,6 @@ namespace Android.Views
 		public ISubMenu SubMenu => Sub;
 		public string Title => title;
 		public Java.Lang.ICharSequence TitleFormatted => title == null ? null : new Java.Lang.String(title);
-
 		public IMenuItem SetActionView(View view)
 		{
 			ActionView = view;
@@ -250,8 +224,6 @@ namespace Android.Views
 			return this;
 		}
 
-		public IMenuItem SetShowAsAction(ShowAsAction actionEnum) => this;
-
 		public IMenuItem SetTitle(string value)
 		{
 			title = value;
@@ -259,7 +231,6 @@ namespace Android.Views
 		}
 
 		public IMenuItem SetTitle(int resId) => SetTitle(context.GetString(resId));
-
 		public IMenuItem SetVisible(bool value)
 		{
 			visible = value;
@@ -272,7 +243,6 @@ namespace Android.Views
 	public class MenuInflater : Java.Lang.Object
 	{
 		readonly Context context;
-
 		public MenuInflater(Context context)
 		{
 			this.context = context;
@@ -360,14 +330,9 @@ namespace Android.Views
 		AdjustNothing = 48,
 	}
 
-	public class Window : Java.Lang.Object
+	public class Window(View decorView) : Java.Lang.Object
 	{
-		internal Window(View decorView)
-		{
-			DecorView = decorView;
-		}
-
-		public View DecorView { get; }
+		public View DecorView { get; } = decorView;
 		public WindowManagerFlags Flags { get; private set; }
 		public SoftInput SoftInputMode { get; private set; }
 

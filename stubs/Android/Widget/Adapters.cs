@@ -19,7 +19,6 @@ namespace Android.Database
 		public virtual void OnChanged()
 		{
 		}
-
 		public virtual void OnInvalidated()
 		{
 		}
@@ -61,11 +60,9 @@ namespace Android.Widget
 	public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
 	{
 		readonly List<DataSetObserver> observers = new List<DataSetObserver>();
-
 		protected BaseAdapter()
 		{
 		}
-
 		public abstract int Count { get; }
 		public abstract Java.Lang.Object GetItem(int position);
 		public abstract long GetItemId(int position);
@@ -77,10 +74,8 @@ namespace Android.Widget
 		public virtual bool AreAllItemsEnabled() => true;
 		public virtual bool IsEnabled(int position) => true;
 		public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
-
 		public void RegisterDataSetObserver(DataSetObserver observer) => observers.Add(observer);
 		public void UnregisterDataSetObserver(DataSetObserver observer) => observers.Remove(observer);
-
 		public virtual void NotifyDataSetChanged()
 		{
 			foreach (var o in observers.ToList())
@@ -99,7 +94,6 @@ namespace Android.Widget
 		protected BaseAdapter()
 		{
 		}
-
 		public abstract T this[int position] { get; }
 
 		public override Java.Lang.Object GetItem(int position) => Java.Lang.Object.Box(this[position]);
@@ -111,7 +105,6 @@ namespace Android.Widget
 		protected readonly int resource;
 		protected readonly int textViewResourceId;
 		protected int dropDownResource;
-
 		public ArrayAdapter(Context context, int resource, int textViewResourceId)
 		{
 			this.context = context;
@@ -121,17 +114,13 @@ namespace Android.Widget
 		}
 
 		internal virtual IList<object> Items => new object[0];
-
 		public Context Context => context;
 		public override int Count => Items.Count;
 		public override Java.Lang.Object GetItem(int position) => Java.Lang.Object.Box(Items[position]);
 		public override long GetItemId(int position) => position;
 		public virtual Filter Filter => null;
-
 		public void SetDropDownViewResource(int resource) => dropDownResource = resource;
-
 		public override View GetView(int position, View convertView, ViewGroup parent) => Bind(position, convertView, parent, resource);
-
 		public override View GetDropDownView(int position, View convertView, ViewGroup parent) => Bind(position, convertView, parent, dropDownResource);
 
 		View Bind(int position, View convertView, ViewGroup parent, int layout)
@@ -149,7 +138,6 @@ namespace Android.Widget
 	public class ArrayAdapter<T> : ArrayAdapter
 	{
 		readonly List<T> items;
-
 		public ArrayAdapter(Context context, int textViewResourceId) : base(context, textViewResourceId, 0)
 		{
 			items = new List<T>();
@@ -176,11 +164,8 @@ namespace Android.Widget
 		}
 
 		internal override IList<object> Items => items.Cast<object>().ToList();
-
 		public override int Count => items.Count;
-
 		public new T GetItem(int position) => items[position];
-
 		public void Add(T item)
 		{
 			items.Add(item);
@@ -223,11 +208,9 @@ namespace Android.Widget
 	public abstract class BaseExpandableListAdapter : Java.Lang.Object, IExpandableListAdapter
 	{
 		readonly List<DataSetObserver> observers = new List<DataSetObserver>();
-
 		protected BaseExpandableListAdapter()
 		{
 		}
-
 		public abstract int GroupCount { get; }
 		public abstract bool HasStableIds { get; }
 		public abstract Java.Lang.Object GetChild(int groupPosition, int childPosition);
@@ -240,18 +223,14 @@ namespace Android.Widget
 		public abstract bool IsChildSelectable(int groupPosition, int childPosition);
 		public virtual bool IsEmpty => GroupCount == 0;
 		public virtual bool AreAllItemsEnabled() => true;
-
 		public virtual void OnGroupCollapsed(int groupPosition)
 		{
 		}
-
 		public virtual void OnGroupExpanded(int groupPosition)
 		{
 		}
-
 		public void RegisterDataSetObserver(DataSetObserver observer) => observers.Add(observer);
 		public void UnregisterDataSetObserver(DataSetObserver observer) => observers.Remove(observer);
-
 		public virtual void NotifyDataSetChanged()
 		{
 			foreach (var o in observers.ToList())
@@ -274,7 +253,6 @@ namespace Android.Widget
 		}
 
 		protected abstract FilterResults PerformFiltering(Java.Lang.ICharSequence constraint);
-
 		protected abstract void PublishResults(Java.Lang.ICharSequence constraint, FilterResults results);
 
 		/// <summary>Filters on a worker thread and publishes the results on the UI thread, as Android does.</summary>
@@ -305,7 +283,7 @@ namespace Android.Widget
 	}
 
 	/// <summary>A view that shows the items of an adapter as its children.</summary>
-	public abstract class AdapterView : ViewGroup
+	public abstract class AdapterView(Context context) : ViewGroup(context)
 	{
 		public class ItemClickEventArgs : EventArgs
 		{
@@ -353,32 +331,21 @@ namespace Android.Widget
 		sealed class Observer : DataSetObserver
 		{
 			readonly AdapterView owner;
-
 			public Observer(AdapterView owner)
 			{
 				this.owner = owner;
 			}
 
 			public override void OnChanged() => owner.RequestLayoutPass();
-
 			public override void OnInvalidated() => owner.RequestLayoutPass();
 		}
 
 		bool layoutPending;
 		DataSetObserver observer;
 
-		protected AdapterView(Context context) : base(context)
-		{
-		}
-
-		protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		public event EventHandler<ItemClickEventArgs> ItemClick;
 		public event EventHandler<ItemSelectedEventArgs> ItemSelected;
 		public event EventHandler<NothingSelectedEventArgs> NothingSelected;
-
 		internal abstract IAdapter RawAdapterValue { get; }
 
 		internal void ObserveAdapter(object oldAdapter, object newAdapter)
@@ -412,11 +379,7 @@ namespace Android.Widget
 		}
 
 		internal abstract void Populate();
-
 		public int Count => RawAdapterValue?.Count ?? 0;
-
-		public Java.Lang.Object GetItemAtPosition(int position) => RawAdapterValue?.GetItem(position);
-
 		internal virtual long ItemIdAt(int position)
 		{
 			var a = RawAdapterValue;
@@ -424,7 +387,6 @@ namespace Android.Widget
 		}
 
 		public int FirstVisiblePosition => 0;
-
 		public View EmptyView { get; set; }
 
 		/// <summary>A tap on an item: fires ItemClick (Android's performItemClick).</summary>
@@ -437,30 +399,19 @@ namespace Android.Widget
 		}
 
 		internal void FireItemSelected(View view, int position, long id) => ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, view, position, id));
-
 		internal void FireNothingSelected() => NothingSelected?.Invoke(this, new NothingSelectedEventArgs(this));
-
 		public virtual int SelectedItemPosition => -1;
-
 		public abstract void SetSelection(int position);
 	}
 
-	public abstract class AdapterView<T> : AdapterView where T : class, IAdapter
+	public abstract class AdapterView<T>(Context context) : AdapterView(context) where T : class, IAdapter
 	{
-		protected AdapterView(Context context) : base(context)
-		{
-		}
-
-		protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		public abstract T Adapter { get; set; }
 
 		internal override IAdapter RawAdapterValue => Adapter;
 	}
 
-	public abstract class AbsListView : AdapterView<IListAdapter>
+	public abstract class AbsListView(Context context) : AdapterView<IListAdapter>(context)
 	{
 		public interface IOnScrollListener : IJavaObject
 		{
@@ -478,14 +429,6 @@ namespace Android.Widget
 		readonly HashSet<int> checkedPositions = new HashSet<int>();
 		IRecyclerListener recycler;
 		IOnScrollListener scrollListener;
-
-		protected AbsListView(Context context) : base(context)
-		{
-		}
-
-		protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
 
 		public override IListAdapter Adapter
 		{
@@ -513,28 +456,20 @@ namespace Android.Widget
 		}
 
 		public bool IsItemChecked(int position) => checkedPositions.Contains(position);
-
 		public void SetRecyclerListener(IRecyclerListener listener) => recycler = listener;
-
 		public void SetOnScrollListener(IOnScrollListener listener) => scrollListener = listener;
-
 		public void SmoothScrollToPosition(int position)
 		{
 		}
-
 		public override void SetSelection(int position)
 		{
 		}
-
 		public void InvalidateViews() => RequestLayoutPass();
 
 		/// <summary>The rows of items (headers and footers excluded), by adapter position.</summary>
 		internal IList<View> ItemRows => rows.Select(r => r.view).ToList();
-
 		internal virtual IEnumerable<View> Headers => Enumerable.Empty<View>();
-
 		internal virtual IEnumerable<View> Footers => Enumerable.Empty<View>();
-
 		internal override void Populate()
 		{
 			var old = rows.ToList();
@@ -578,9 +513,7 @@ namespace Android.Widget
 		}
 
 		int HeaderCount => Headers.Count();
-
 		internal override long ItemIdAt(int position) => base.ItemIdAt(position - HeaderCount);
-
 		public override bool PerformItemClick(View view, int position, long id)
 		{
 			if (ChoiceMode != ChoiceMode.None)
@@ -589,64 +522,34 @@ namespace Android.Widget
 		}
 	}
 
-	public class ListView : AbsListView
+	public class ListView(Context context) : AbsListView(context)
 	{
 		readonly List<View> headers = new List<View>();
 		readonly List<View> footers = new List<View>();
-
-		public ListView(Context context) : base(context)
-		{
-		}
-
-		public ListView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		public bool ItemsCanFocus { get; set; }
 
 		internal override IEnumerable<View> Headers => headers;
-
 		internal override IEnumerable<View> Footers => footers;
-
 		public void SetSelectionFromTop(int position, int y)
 		{
 		}
-
 		public void SmoothScrollToPositionFromTop(int position, int offset)
 		{
 		}
-
 		public void SmoothScrollToPositionFromTop(int position, int offset, int duration)
 		{
 		}
 	}
 
-	public class GridView : AbsListView
-	{
-		public GridView(Context context) : base(context)
-		{
-		}
-
-		public GridView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-	}
+	public class GridView(Context context) : AbsListView(context);
 
 	/// <summary>Shows the selected item's view; a pick (SetSelection) reports ItemSelected on the next layout pass.</summary>
-	public class Spinner : AdapterView<ISpinnerAdapter>
+	public class Spinner(Context context) : AdapterView<ISpinnerAdapter>(context)
 	{
 		ISpinnerAdapter adapter;
 		int selected = -1;
 		int reported = -1;
 		View selectedView;
-
-		public Spinner(Context context) : base(context)
-		{
-		}
-
-		public Spinner(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
 
 		public override ISpinnerAdapter Adapter
 		{
@@ -661,7 +564,6 @@ namespace Android.Widget
 		}
 
 		public override int SelectedItemPosition => selected;
-
 		public override void SetSelection(int position)
 		{
 			selected = position;
@@ -669,7 +571,6 @@ namespace Android.Widget
 		}
 
 		public void SetSelection(int position, bool animate) => SetSelection(position);
-
 		internal override void Populate()
 		{
 			var a = adapter;
@@ -699,7 +600,7 @@ namespace Android.Widget
 		}
 	}
 
-	public class ExpandableListView : ListView
+	public class ExpandableListView(Context context) : ListView(context)
 	{
 		public class GroupClickEventArgs : EventArgs
 		{
@@ -762,22 +663,11 @@ namespace Android.Widget
 		IExpandableListAdapter expandable;
 		readonly HashSet<int> expanded = new HashSet<int>();
 		readonly List<(int group, int child, View view)> flat = new List<(int, int, View)>();
-
-		public ExpandableListView(Context context) : base(context)
-		{
-		}
-
-		public ExpandableListView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		public event EventHandler<GroupClickEventArgs> GroupClick;
 		public event EventHandler<ChildClickEventArgs> ChildClick;
 		public event EventHandler<GroupExpandEventArgs> GroupExpand;
 		public event EventHandler<GroupCollapseEventArgs> GroupCollapse;
-
 		public IExpandableListAdapter ExpandableListAdapter => expandable;
-
 		public void SetAdapter(IExpandableListAdapter adapter)
 		{
 			var old = expandable;
@@ -787,7 +677,6 @@ namespace Android.Widget
 		}
 
 		public bool ExpandGroup(int groupPosition) => ExpandGroup(groupPosition, false);
-
 		public bool ExpandGroup(int groupPosition, bool animate)
 		{
 			if (!expanded.Add(groupPosition))
@@ -809,11 +698,9 @@ namespace Android.Widget
 		}
 
 		public bool IsGroupExpanded(int groupPosition) => expanded.Contains(groupPosition);
-
 		public void SetSelectedGroup(int groupPosition)
 		{
 		}
-
 		public bool SetSelectedChild(int groupPosition, int childPosition, bool shouldExpandGroup)
 		{
 			if (shouldExpandGroup)

@@ -17,15 +17,13 @@ namespace Android.Widget
 
 	public class LinearLayout : ViewGroup
 	{
-		public new class LayoutParams : MarginLayoutParams
+		public new class LayoutParams : ViewGroup.LayoutParams
 		{
 			public float Weight;
 			public GravityFlags Gravity;
-
 			public LayoutParams(int width, int height) : base(width, height)
 			{
 			}
-
 			public LayoutParams(int width, int height, float weight) : base(width, height)
 			{
 				Weight = weight;
@@ -39,11 +37,9 @@ namespace Android.Widget
 		public LinearLayout(Context context) : base(context)
 		{
 		}
-
 		public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
-
 		internal override void OnApplyAttributes(XmlAttributeSet a)
 		{
 			base.OnApplyAttributes(a);
@@ -60,7 +56,6 @@ namespace Android.Widget
 		public FrameLayout(Context context) : base(context)
 		{
 		}
-
 		public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
@@ -71,85 +66,20 @@ namespace Android.Widget
 		public RelativeLayout(Context context) : base(context)
 		{
 		}
-
 		public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
 	}
 
-	public class TableLayout : LinearLayout
+	public class TableLayout(Context context) : LinearLayout(context);
+	public class TableRow(Context context) : LinearLayout(context);
+	public class ScrollView(Context context) : FrameLayout(context);
+
+	public class HorizontalScrollView(Context context) : FrameLayout(context);
+	public class AbsoluteLayout(Context context) : ViewGroup(context);
+	public class RadioGroup(Context context) : LinearLayout(context)
 	{
-		public TableLayout(Context context) : base(context)
-		{
-		}
-
-		public TableLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-	}
-
-	public class TableRow : LinearLayout
-	{
-		public TableRow(Context context) : base(context)
-		{
-		}
-
-		public TableRow(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-	}
-
-	public class ScrollView : FrameLayout
-	{
-		public ScrollView(Context context) : base(context)
-		{
-		}
-
-		public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-	}
-
-	public enum FocusSearchDirection
-	{
-		Up = 33,
-		Down = 130,
-	}
-
-	public class HorizontalScrollView : FrameLayout
-	{
-		public HorizontalScrollView(Context context) : base(context)
-		{
-		}
-
-		public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-	}
-
-	public class AbsoluteLayout : ViewGroup
-	{
-		public AbsoluteLayout(Context context) : base(context)
-		{
-		}
-
-		public AbsoluteLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-	}
-
-	public class RadioGroup : LinearLayout
-	{
-		public RadioGroup(Context context) : base(context)
-		{
-		}
-
-		public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		public int CheckedRadioButtonId { get; private set; } = -1;
-
 		public void Check(int id)
 		{
 			CheckedRadioButtonId = id;

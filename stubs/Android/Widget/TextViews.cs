@@ -25,32 +25,22 @@ namespace Android.Widget
 			Editable = 2,
 		}
 
-		public class EditorActionEventArgs : EventArgs
+		public class EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e) : EventArgs
 		{
-			public EditorActionEventArgs(bool handled, ImeAction actionId, KeyEvent e)
-			{
-				Handled = handled;
-				ActionId = actionId;
-				Event = e;
-			}
-
-			public ImeAction ActionId { get; }
-			public KeyEvent Event { get; }
-			public bool Handled { get; set; }
+			public ImeAction ActionId { get; } = actionId;
+			public KeyEvent Event { get; } = e;
+			public bool Handled { get; set; } = handled;
 		}
 
 		string text = "";
 		Java.Lang.ICharSequence formatted;
 		IInputFilter[] filters = new IInputFilter[0];
-
 		public TextView(Context context) : base(context)
 		{
 		}
-
 		public TextView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
-
 		internal override void OnApplyAttributes(XmlAttributeSet a)
 		{
 			base.OnApplyAttributes(a);
@@ -97,11 +87,8 @@ namespace Android.Widget
 		}
 
 		public void SetText(string value, BufferType type) => Text = value;
-
 		public void SetText(Java.Lang.ICharSequence value, BufferType type) => TextFormatted = value;
-
 		public void SetText(int resid) => Text = Context.GetString(resid);
-
 		public string Hint { get; set; }
 		public InputTypes InputType { get; set; }
 		public GravityFlags Gravity { get; set; }
@@ -113,23 +100,16 @@ namespace Android.Widget
 		public Typeface Typeface { get; private set; }
 
 		public void SetMaxLines(int maxLines) => MaxLines = maxLines;
-
 		public void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : 0;
-
 		public void SetFilters(IInputFilter[] value) => filters = value ?? new IInputFilter[0];
-
 		public void SetTextColor(Color color) => TextColor = color;
-
 		public void SetTextAppearance(Context context, int resId)
 		{
 		}
-
 		public void SetTextAppearance(int resId)
 		{
 		}
-
 		public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = tf;
-
 		public void SetTypeface(Typeface tf) => Typeface = tf;
 
 		/// <summary>The IME action key (Done, Go, ...) pressed on this field.</summary>
@@ -195,16 +175,8 @@ namespace Android.Widget
 		}
 	}
 
-	public class AutoCompleteTextView : EditText
+	public class AutoCompleteTextView(Context context) : EditText(context)
 	{
-		public AutoCompleteTextView(Context context) : base(context)
-		{
-		}
-
-		public AutoCompleteTextView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		public IListAdapter Adapter { get; set; }
 
 		public void SetAdapter(IListAdapter adapter) => Adapter = adapter;
@@ -215,7 +187,6 @@ namespace Android.Widget
 		public Button(Context context) : base(context)
 		{
 		}
-
 		public Button(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
@@ -229,14 +200,9 @@ namespace Android.Widget
 
 	public abstract class CompoundButton : Button, ICheckable
 	{
-		public class CheckedChangeEventArgs : EventArgs
+		public class CheckedChangeEventArgs(bool isChecked) : EventArgs
 		{
-			public CheckedChangeEventArgs(bool isChecked)
-			{
-				IsChecked = isChecked;
-			}
-
-			public bool IsChecked { get; }
+			public bool IsChecked { get; } = isChecked;
 		}
 
 		bool isChecked;
@@ -244,11 +210,9 @@ namespace Android.Widget
 		protected CompoundButton(Context context) : base(context)
 		{
 		}
-
 		protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
-
 		internal override void OnApplyAttributes(XmlAttributeSet a)
 		{
 			base.OnApplyAttributes(a);
@@ -281,27 +245,9 @@ namespace Android.Widget
 		}
 	}
 
-	public class CheckBox : CompoundButton
+	public class CheckBox(Context context) : CompoundButton(context);
+	public class RadioButton(Context context) : CompoundButton(context)
 	{
-		public CheckBox(Context context) : base(context)
-		{
-		}
-
-		public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-	}
-
-	public class RadioButton : CompoundButton
-	{
-		public RadioButton(Context context) : base(context)
-		{
-		}
-
-		public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		/// <summary>A radio button only checks itself; the group unchecks the others.</summary>
 		public override void Toggle()
 		{
@@ -314,27 +260,15 @@ namespace Android.Widget
 		}
 	}
 
-	public class Switch : CompoundButton
-	{
-		public Switch(Context context) : base(context)
-		{
-		}
-
-		public Switch(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-	}
-
+	public class Switch(Context context) : CompoundButton(context);
 	public class CheckedTextView : TextView, ICheckable
 	{
 		public CheckedTextView(Context context) : base(context)
 		{
 		}
-
 		public CheckedTextView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
-
 		public bool Checked { get; set; }
 
 		public void Toggle() => Checked = !Checked;
@@ -345,11 +279,9 @@ namespace Android.Widget
 		public ImageView(Context context) : base(context)
 		{
 		}
-
 		public ImageView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
 		}
-
 		internal override void OnApplyAttributes(XmlAttributeSet a)
 		{
 			base.OnApplyAttributes(a);
@@ -396,16 +328,8 @@ namespace Android.Widget
 		}
 	}
 
-	public class ProgressBar : View
+	public class ProgressBar(Context context) : View(context)
 	{
-		public ProgressBar(Context context) : base(context)
-		{
-		}
-
-		public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		internal override void OnApplyAttributes(XmlAttributeSet a)
 		{
 			base.OnApplyAttributes(a);
@@ -419,7 +343,7 @@ namespace Android.Widget
 		public int Progress { get; set; }
 	}
 
-	public class NumberPicker : LinearLayout
+	public class NumberPicker(Context context) : LinearLayout(context)
 	{
 		public class ValueChangeEventArgs : EventArgs
 		{
@@ -438,16 +362,7 @@ namespace Android.Widget
 		int value;
 		string[] displayed;
 
-		public NumberPicker(Context context) : base(context)
-		{
-		}
-
-		public NumberPicker(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
-
 		public event EventHandler<ValueChangeEventArgs> ValueChanged;
-
 		public int MinValue { get; set; }
 		public int MaxValue { get; set; }
 
@@ -493,15 +408,11 @@ namespace Android.Widget
 		}
 
 		public string Text => text;
-
 		public ToastLength Duration { get; set; }
 
 		public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text) { Duration = duration };
-
 		public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(context.GetString(resId)) { Duration = duration };
-
 		public static Toast MakeText(Context context, Java.Lang.ICharSequence text, ToastLength duration) => new Toast(text?.ToString()) { Duration = duration };
-
 		public void Show()
 		{
 			if (UiThread.IsUiThread || UiThread.Thread == null)
@@ -523,13 +434,6 @@ namespace Android.Util
 {
 	public interface IAttributeSet : IJavaObject
 	{
-	}
-
-	public enum ComplexUnitType
-	{
-		Px = 0,
-		Dip = 1,
-		Sp = 2,
 	}
 
 	public class DisplayMetrics : Java.Lang.Object
