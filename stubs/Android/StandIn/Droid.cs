@@ -78,7 +78,8 @@ namespace Android.StandIn
 				var root = XDocument.Load(file).Root;
 				packageName = (string)root.Attribute("package");
 				versionName = (string)root.Attribute(ResourceTable.AndroidNs + "versionName") ?? versionName;
-				int.TryParse((string)root.Attribute(ResourceTable.AndroidNs + "versionCode"), out versionCode);
+				if (int.TryParse((string)root.Attribute(ResourceTable.AndroidNs + "versionCode"), out var code))
+					versionCode = code;
 			}
 			if (string.IsNullOrEmpty(packageName))
 				packageName = (AppAssembly ?? ResourceTable.AppResourceType?.Assembly)?.GetName().Name?.ToLowerInvariant() ?? "app";
@@ -427,6 +428,24 @@ namespace Android.StandIn
 				foreach (var c in g.Children.ToList())
 					foreach (var v in Walk(c))
 						yield return v;
+		}
+
+		/// <summary>The shown views of a tree, one a line, indented by depth: class, #id name, text (what a driver prints for `screen`).</summary>
+		public static string Dump(View root)
+		{
+			var sb = new System.Text.StringBuilder();
+			void Add(View v, int depth)
+			{
+				if (v.Visibility != ViewStates.Visible)
+					return;
+				sb.Append(new string(' ', depth * 2)).Append(v).Append(v.Enabled ? "" : " (disabled)").Append('\n');
+				if (v is ViewGroup g)
+					foreach (var c in g.Children)
+						Add(c, depth + 1);
+			}
+			if (root != null)
+				Add(root, 0);
+			return sb.ToString();
 		}
 
 		/// <summary>A tap as the user makes it: only on a shown, enabled view; false when nothing handled it.</summary>

@@ -229,6 +229,8 @@ namespace Android.StandIn
 		/// </summary>
 		public static bool RunUntilIdle(int quietMs = 50, int timeoutMs = 10000)
 		{
+			if (thread == null)
+				Attach();
 			var end = Now + timeoutMs;
 			var quietSince = Now;
 			while (Now < end)

@@ -236,6 +236,8 @@ namespace Android.Widget
 
 		public virtual void Toggle() => Checked = !Checked;
 
+		public override string ToString() => base.ToString() + (isChecked ? " [x]" : " [ ]");
+
 		/// <summary>A tap toggles the button and then calls its click listeners.</summary>
 		public override bool PerformClick()
 		{
