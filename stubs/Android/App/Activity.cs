@@ -76,9 +76,7 @@ namespace Android.App
 		/// <summary>The application object as a Context (Application.Context of Xamarin).</summary>
 		public static Context Context => current ?? Droid.SystemContext;
 		public override Context ApplicationContext => this;
-		public virtual void OnCreate()
-		{
-		}
+		public virtual void OnCreate() { }
 	}
 
 	public class Activity() : ContextThemeWrapper
@@ -194,66 +192,28 @@ namespace Android.App
 
 		internal void PerformNewIntent(Intent newIntent) => OnNewIntent(newIntent);
 		internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
-		internal virtual void OnHostCreated()
-		{
-		}
-		internal virtual void OnHostStarting()
-		{
-		}
-		internal virtual void OnHostResumed()
-		{
-		}
-		internal virtual void OnHostPausing()
-		{
-		}
-		internal virtual void OnHostStopping()
-		{
-		}
-		internal virtual void OnHostDestroying()
-		{
-		}
+		internal virtual void OnHostCreated() { }
+		internal virtual void OnHostStarting() { }
+		internal virtual void OnHostResumed() { }
+		internal virtual void OnHostPausing() { }
+		internal virtual void OnHostStopping() { }
+		internal virtual void OnHostDestroying() { }
 
 		// ---- lifecycle callbacks -----------------------------------------------------------------------------
 
-		protected virtual void OnCreate(Bundle savedInstanceState)
-		{
-		}
-		protected virtual void OnStart()
-		{
-		}
-		protected virtual void OnRestart()
-		{
-		}
-		protected virtual void OnPostCreate(Bundle savedInstanceState)
-		{
-		}
-		protected virtual void OnResume()
-		{
-		}
-		protected virtual void OnPostResume()
-		{
-		}
-		protected virtual void OnPause()
-		{
-		}
-		protected virtual void OnStop()
-		{
-		}
-		protected virtual void OnDestroy()
-		{
-		}
-		protected virtual void OnSaveInstanceState(Bundle outState)
-		{
-		}
-		protected virtual void OnNewIntent(Intent intent)
-		{
-		}
-		protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
-		{
-		}
-		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
-		{
-		}
+		protected virtual void OnCreate(Bundle savedInstanceState) { }
+		protected virtual void OnStart() { }
+		protected virtual void OnRestart() { }
+		protected virtual void OnPostCreate(Bundle savedInstanceState) { }
+		protected virtual void OnResume() { }
+		protected virtual void OnPostResume() { }
+		protected virtual void OnPause() { }
+		protected virtual void OnStop() { }
+		protected virtual void OnDestroy() { }
+		protected virtual void OnSaveInstanceState(Bundle outState) { }
+		protected virtual void OnNewIntent(Intent intent) { }
+		protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
+		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
 		public virtual void OnBackPressed()
 		{
 			Finish();
@@ -297,9 +257,7 @@ namespace Android.App
 		public override void StartActivity(Intent intent) => Droid.StartActivity(this, intent, -1, null);
 		public virtual void StartActivityForResult(Intent intent, int requestCode) => Droid.StartActivity(this, intent, requestCode, this);
 		public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);
-		public void OverridePendingTransition(int enterAnim, int exitAnim)
-		{
-		}
+		public void OverridePendingTransition(int enterAnim, int exitAnim) { }
 
 		/// <summary>Runs the action now on the UI thread, or posts it there from another thread.</summary>
 		public void RunOnUiThread(Action action)
@@ -375,9 +333,7 @@ namespace Android.App
 			});
 		}
 
-		internal virtual void CreateFragmentMenus(IMenu menu)
-		{
-		}
+		internal virtual void CreateFragmentMenus(IMenu menu) { }
 
 		/// <summary>An options item tapped: the activity first, then its fragments (as Android does).</summary>
 		public virtual bool DispatchOptionsItemSelected(IMenuItem item)

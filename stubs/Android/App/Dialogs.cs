@@ -25,9 +25,7 @@ namespace Android.App
 			this.context = context;
 		}
 
-		public Dialog(Context context, int themeResId) : this(context)
-		{
-		}
+		public Dialog(Context context, int themeResId) : this(context) { }
 		public Context Context => context;
 		public bool IsShowing { get; private set; }
 		public bool IsCancelable { get; private set; } = true;
@@ -59,12 +57,8 @@ namespace Android.App
 				root.AddView(contentView);
 		}
 
-		internal virtual void BuildContent(ViewGroup root)
-		{
-		}
-		protected virtual void OnCreate(Bundle savedInstanceState)
-		{
-		}
+		internal virtual void BuildContent(ViewGroup root) { }
+		protected virtual void OnCreate(Bundle savedInstanceState) { }
 		public Window Window => new Window(ContentRoot);
 		public void SetContentView(View view)
 		{
@@ -145,9 +139,7 @@ namespace Android.App
 		internal bool singleChoice;
 		TextView messageView;
 
-		protected internal AlertDialog(Context context) : base(context)
-		{
-		}
+		protected internal AlertDialog(Context context) : base(context) { }
 		public string Message => message;
 		public void SetMessage(string text)
 		{
@@ -236,9 +228,7 @@ namespace Android.App
 				this.context = context;
 			}
 
-			public Builder(Context context, int themeResId) : this(context)
-			{
-			}
+			public Builder(Context context, int themeResId) : this(context) { }
 			public Context Context => context;
 			public Builder SetTitle(string value)
 			{
@@ -360,21 +350,15 @@ namespace Android.App
 
 	public class ProgressDialog : AlertDialog
 	{
-		public ProgressDialog(Context context) : base(context)
-		{
-		}
-		public ProgressDialog(Context context, int theme) : base(context)
-		{
-		}
+		public ProgressDialog(Context context) : base(context) { }
+		public ProgressDialog(Context context, int theme) : base(context) { }
 		public int Max { get; set; } = 100;
 		public int Progress { get; set; }
 		public bool Indeterminate { get; set; }
 		public ProgressDialogStyle Style { get; private set; }
 
 		public void SetProgressStyle(ProgressDialogStyle style) => Style = style;
-		public void SetProgressNumberFormat(string format)
-		{
-		}
+		public void SetProgressNumberFormat(string format) { }
 		public static ProgressDialog Show(Context context, string title, string message)
 		{
 			var d = new ProgressDialog(context);

@@ -33,13 +33,9 @@ namespace Android.App
 
 
 		public Application Application => Droid.Application;
-		public virtual void OnCreate()
-		{
-		}
+		public virtual void OnCreate() { }
 		public virtual StartCommandResult OnStartCommand(Intent intent, [GeneratedEnum] StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
-		public virtual void OnDestroy()
-		{
-		}
+		public virtual void OnDestroy() { }
 		public abstract IBinder OnBind(Intent intent);
 		internal virtual void DeliverStart(Intent intent) => OnStartCommand(intent, 0, ++lastStartId);
 	}

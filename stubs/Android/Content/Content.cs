@@ -46,9 +46,7 @@ namespace Android.Content
 	{
 		Context baseContext;
 
-		public ContextWrapper()
-		{
-		}
+		public ContextWrapper() { }
 		public ContextWrapper(Context baseContext)
 		{
 			this.baseContext = baseContext;
@@ -100,9 +98,7 @@ namespace Android.Content
 		public override string ToString() => "ComponentInfo{" + PackageName + "/" + ClassName + "}";
 	}
 
-	public class ContentResolver : Java.Lang.Object
-	{
-	}
+	public class ContentResolver : Java.Lang.Object { }
 
 	[Flags]
 	public enum ActivityFlags
@@ -151,9 +147,7 @@ namespace Android.Content
 
 		Bundle extras;
 		readonly List<string> categories = new List<string>();
-		public Intent()
-		{
-		}
+		public Intent() { }
 		public Intent(string action)
 		{
 			Action = action;
@@ -279,9 +273,7 @@ namespace Android.Content
 	{
 		readonly List<string> actions = new List<string>();
 		readonly List<string> categories = new List<string>();
-		public IntentFilter()
-		{
-		}
+		public IntentFilter() { }
 		public IntentFilter(string action)
 		{
 			AddAction(action);

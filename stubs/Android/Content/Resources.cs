@@ -17,12 +17,8 @@ namespace Android.Content.Res
 	{
 		public class NotFoundException : Java.Lang.Exception
 		{
-			public NotFoundException()
-			{
-			}
-			public NotFoundException(string message) : base(message)
-			{
-			}
+			public NotFoundException() { }
+			public NotFoundException(string message) : base(message) { }
 		}
 
 		readonly Configuration configuration = new Configuration();

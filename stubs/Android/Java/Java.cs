@@ -13,12 +13,8 @@ namespace Java.Lang
 		internal object boxed;
 		bool disposed;
 
-		public Object()
-		{
-		}
-		public Object(IntPtr handle, JniHandleOwnership transfer)
-		{
-		}
+		public Object() { }
+		public Object(IntPtr handle, JniHandleOwnership transfer) { }
 		internal Object(object value)
 		{
 			boxed = value;
@@ -34,9 +30,7 @@ namespace Java.Lang
 			GC.SuppressFinalize(this);
 		}
 
-		protected virtual void Dispose(bool disposing)
-		{
-		}
+		protected virtual void Dispose(bool disposing) { }
 		public override string ToString()
 		{
 			if (boxed != null)
@@ -121,15 +115,9 @@ namespace Java.Lang
 
 	public class Exception : System.Exception
 	{
-		public Exception()
-		{
-		}
-		public Exception(string message) : base(message)
-		{
-		}
-		public Exception(string message, System.Exception cause) : base(message, cause)
-		{
-		}
+		public Exception() { }
+		public Exception(string message) : base(message) { }
+		public Exception(string message, System.Exception cause) : base(message, cause) { }
 	}
 
 	public static class Math
@@ -142,9 +130,7 @@ namespace Java.Lang
 
 	public class Integer : Object
 	{
-		public Integer(int value) : base((object)value)
-		{
-		}
+		public Integer(int value) : base((object)value) { }
 		public int IntValue() => (int)boxed;
 	}
 }
@@ -154,9 +140,7 @@ namespace Java.Util
 	public class Locale : Java.Lang.Object
 	{
 		static Locale current = FromCulture(System.Globalization.CultureInfo.CurrentCulture);
-		public Locale(string language) : this(language, "")
-		{
-		}
+		public Locale(string language) : this(language, "") { }
 		public Locale(string language, string country)
 		{
 			Language = (language ?? "").ToLowerInvariant();
@@ -236,9 +220,7 @@ namespace Java.IO
 			Path = System.IO.Path.Combine(parent ?? "", child);
 		}
 
-		public File(File parent, string child) : this(parent?.Path, child)
-		{
-		}
+		public File(File parent, string child) : this(parent?.Path, child) { }
 		public string Path { get; }
 		public string AbsolutePath => System.IO.Path.GetFullPath(Path);
 		public string Name => System.IO.Path.GetFileName(Path);
@@ -263,9 +245,7 @@ namespace Java.Interop
 	[AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor)]
 	public sealed class ExportAttribute : Attribute
 	{
-		public ExportAttribute()
-		{
-		}
+		public ExportAttribute() { }
 		public ExportAttribute(string name)
 		{
 			Name = name;

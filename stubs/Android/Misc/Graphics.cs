@@ -17,9 +17,7 @@ namespace Android.Graphics
 			this.argb = argb;
 		}
 
-		public Color(int r, int g, int b) : this(255, r, g, b)
-		{
-		}
+		public Color(int r, int g, int b) : this(255, r, g, b) { }
 		public Color(int r, int g, int b, int a)
 		{
 			argb = (a & 0xff) << 24 | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff);
@@ -85,9 +83,7 @@ namespace Android.Graphics
 
 	public class BitmapFactory : Java.Lang.Object
 	{
-		public class Options : Java.Lang.Object
-		{
-		}
+		public class Options : Java.Lang.Object { }
 		public static Bitmap DecodeByteArray(byte[] data, int offset, int length) => DecodeByteArray(data, offset, length, null);
 
 		/// <summary>Keeps the bytes; returns null for no data, as Android does for undecodable input.</summary>
@@ -105,9 +101,7 @@ namespace Android.Graphics
 		public int Top;
 		public int Right;
 		public int Bottom;
-		public Rect()
-		{
-		}
+		public Rect() { }
 		public Rect(int left, int top, int right, int bottom)
 		{
 			Left = left;
@@ -122,9 +116,7 @@ namespace Android.Graphics.Drawables
 {
 	public class Drawable : Java.Lang.Object
 	{
-		public Drawable()
-		{
-		}
+		public Drawable() { }
 		internal Drawable(int resourceId)
 		{
 			ResourceId = resourceId;
@@ -143,12 +135,8 @@ namespace Android.Animation
 		float GetInterpolation(float input);
 	}
 
-	public interface ITypeEvaluator : Android.Runtime.IJavaObject
-	{
-	}
-	public class ArgbEvaluator : Java.Lang.Object, ITypeEvaluator
-	{
-	}
+	public interface ITypeEvaluator : Android.Runtime.IJavaObject { }
+	public class ArgbEvaluator : Java.Lang.Object, ITypeEvaluator { }
 	public abstract class Animator : Java.Lang.Object
 	{
 		public interface IAnimatorListener : Android.Runtime.IJavaObject
@@ -167,18 +155,10 @@ namespace Android.Animation
 
 	public abstract class AnimatorListenerAdapter : Java.Lang.Object, Animator.IAnimatorListener
 	{
-		public virtual void OnAnimationCancel(Animator animation)
-		{
-		}
-		public virtual void OnAnimationEnd(Animator animation)
-		{
-		}
-		public virtual void OnAnimationRepeat(Animator animation)
-		{
-		}
-		public virtual void OnAnimationStart(Animator animation)
-		{
-		}
+		public virtual void OnAnimationCancel(Animator animation) { }
+		public virtual void OnAnimationEnd(Animator animation) { }
+		public virtual void OnAnimationRepeat(Animator animation) { }
+		public virtual void OnAnimationStart(Animator animation) { }
 	}
 
 	public enum ValueAnimatorRepeatMode
@@ -210,9 +190,7 @@ namespace Android.Animation
 
 		public void SetEvaluator(ITypeEvaluator value) => Evaluator = value;
 		public void SetInterpolator(ITimeInterpolator value) => Interpolator = value;
-		internal virtual void ApplyEnd()
-		{
-		}
+		internal virtual void ApplyEnd() { }
 
 		/// <summary>Reports the start; a finite animation sets its end value and ends after its duration.</summary>
 		public override void Start()
@@ -284,9 +262,7 @@ namespace Android.Animation
 				{
 					p.SetValue(target, Convert.ChangeType(endValue, p.PropertyType));
 				}
-				catch (InvalidCastException)
-				{
-				}
+				catch (InvalidCastException) { }
 			}
 		}
 	}
@@ -294,17 +270,11 @@ namespace Android.Animation
 
 namespace Android.Views.Animations
 {
-	public interface IInterpolator : Android.Animation.ITimeInterpolator
-	{
-	}
+	public interface IInterpolator : Android.Animation.ITimeInterpolator { }
 	public class AccelerateInterpolator : Java.Lang.Object, IInterpolator
 	{
-		public AccelerateInterpolator()
-		{
-		}
-		public AccelerateInterpolator(float factor)
-		{
-		}
+		public AccelerateInterpolator() { }
+		public AccelerateInterpolator(float factor) { }
 		public float GetInterpolation(float input) => input * input;
 	}
 

@@ -18,9 +18,7 @@ using Android.Widget;
 
 namespace Android.Arch.Lifecycle
 {
-	public interface ILifecycleObserver : Android.Runtime.IJavaObject
-	{
-	}
+	public interface ILifecycleObserver : Android.Runtime.IJavaObject { }
 	public interface ILifecycleOwner : Android.Runtime.IJavaObject
 	{
 		Lifecycle Lifecycle { get; }
@@ -30,19 +28,13 @@ namespace Android.Arch.Lifecycle
 	{
 		public sealed class Event : Java.Lang.Object
 		{
-			Event()
-			{
-			}
+			Event() { }
 
 			[AttributeUsage(AttributeTargets.Method)]
-			public sealed class OnStartAttribute : Attribute
-			{
-			}
+			public sealed class OnStartAttribute : Attribute { }
 
 			[AttributeUsage(AttributeTargets.Method)]
-			public sealed class OnStopAttribute : Attribute
-			{
-			}
+			public sealed class OnStopAttribute : Attribute { }
 		}
 
 		internal readonly List<ILifecycleObserver> observers = new List<ILifecycleObserver>();
@@ -56,9 +48,7 @@ namespace Android.Arch.Lifecycle
 		static readonly ProcessLifecycleOwner instance = new ProcessLifecycleOwner();
 		readonly Lifecycle lifecycle = new Lifecycle();
 
-		ProcessLifecycleOwner()
-		{
-		}
+		ProcessLifecycleOwner() { }
 		public static ILifecycleOwner Get() => instance;
 		public Lifecycle Lifecycle => lifecycle;
 		internal static ProcessLifecycleOwner Instance => instance;
@@ -105,9 +95,7 @@ namespace Android.Gms.Analytics
 		public static GoogleAnalytics GetInstance(Context context) => instance ?? (instance = new GoogleAnalytics());
 		public Tracker NewTracker(string trackingId) => new Tracker();
 		public Tracker NewTracker(int configResId) => new Tracker();
-		public void SetLocalDispatchPeriod(int dispatchPeriodInSeconds)
-		{
-		}
+		public void SetLocalDispatchPeriod(int dispatchPeriodInSeconds) { }
 	}
 
 	public class Tracker() : Java.Lang.Object
@@ -199,9 +187,7 @@ namespace HockeyApp.Android
 	/// <summary>Crash reporting: registration is kept, nothing is uploaded.</summary>
 	public static class CrashManager
 	{
-		public static void Register(Context context, string appIdentifier, CrashManagerListener listener)
-		{
-		}
+		public static void Register(Context context, string appIdentifier, CrashManagerListener listener) { }
 	}
 }
 
@@ -303,9 +289,7 @@ namespace XamDroid.ExpandableRecyclerView
 
 	public class ParentViewHolder : global::Android.Support.V7.Widget.RecyclerView.ViewHolder
 	{
-		public ParentViewHolder(View itemView) : base(itemView)
-		{
-		}
+		public ParentViewHolder(View itemView) : base(itemView) { }
 		public bool IsExpanded { get; internal set; }
 
 		internal bool clickHooked;
@@ -313,9 +297,7 @@ namespace XamDroid.ExpandableRecyclerView
 
 	public class ChildViewHolder : global::Android.Support.V7.Widget.RecyclerView.ViewHolder
 	{
-		public ChildViewHolder(View itemView) : base(itemView)
-		{
-		}
+		public ChildViewHolder(View itemView) : base(itemView) { }
 	}
 
 	/// <summary>
@@ -381,7 +363,7 @@ namespace XamDroid.ExpandableRecyclerView
 				if (!ph.clickHooked)
 				{
 					ph.clickHooked = true;
-					ph.ItemView.Click += (s, e) => ToggleAt(ph.AdapterPosition);
+					ph.ItemView.Click += (s, e) => OnParentItemClickListener(ph.AdapterPosition);
 				}
 				OnBindParentViewHolder(ph, position, parent);
 			}
@@ -389,7 +371,8 @@ namespace XamDroid.ExpandableRecyclerView
 				OnBindChildViewHolder((C)holder, position, item);
 		}
 
-		void ToggleAt(int position)
+		/// <summary>A tap on the parent row at a flat position: expands or collapses it (a child's position is ignored).</summary>
+		public void OnParentItemClickListener(int position)
 		{
 			if (position < 0 || position >= _itemList.Count || !(_itemList[position] is IParentObject p))
 				return;

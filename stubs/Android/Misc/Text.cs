@@ -37,20 +37,14 @@ namespace Android.Text
 		ExclusiveInclusive = 34,
 	}
 
-	public interface ISpanned : Java.Lang.ICharSequence
-	{
-	}
+	public interface ISpanned : Java.Lang.ICharSequence { }
 	public interface ISpannable : ISpanned
 	{
 		void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags);
 	}
 
-	public interface IEditable : Java.Lang.ICharSequence
-	{
-	}
-	public interface IInputFilter : IJavaObject
-	{
-	}
+	public interface IEditable : Java.Lang.ICharSequence { }
+	public interface IInputFilter : IJavaObject { }
 	public class InputFilterLengthFilter : Java.Lang.Object, IInputFilter
 	{
 		public InputFilterLengthFilter(int max)
@@ -70,9 +64,7 @@ namespace Android.Text
 			text = source ?? "";
 		}
 
-		public SpannableString(Java.Lang.ICharSequence source) : this(source?.ToString())
-		{
-		}
+		public SpannableString(Java.Lang.ICharSequence source) : this(source?.ToString()) { }
 		public List<(Java.Lang.Object what, int start, int end)> Spans { get; } = new List<(Java.Lang.Object, int, int)>();
 		public void SetSpan(Java.Lang.Object what, int start, int end, SpanTypes flags) => Spans.Add((what, start, end));
 		public int Length() => text.Length;
@@ -152,9 +144,7 @@ namespace Android.Text
 		/// <summary>A Java enum, bound as a class of constants (so a TextView's Ellipsize can be null).</summary>
 		public sealed class TruncateAt : Java.Lang.Object
 		{
-			TruncateAt()
-			{
-			}
+			TruncateAt() { }
 			public static TruncateAt Start { get; } = new TruncateAt();
 			public static TruncateAt End { get; } = new TruncateAt();
 		}
@@ -165,9 +155,7 @@ namespace Android.Text
 
 namespace Android.Text.Method
 {
-	public interface IMovementMethod : IJavaObject
-	{
-	}
+	public interface IMovementMethod : IJavaObject { }
 	public class LinkMovementMethod : Java.Lang.Object, IMovementMethod
 	{
 		static readonly LinkMovementMethod instance = new LinkMovementMethod();

@@ -9,9 +9,7 @@ namespace Android.OS
 	public sealed class Bundle : Java.Lang.Object, IParcelable
 	{
 		readonly Dictionary<string, object> map = new Dictionary<string, object>();
-		public Bundle()
-		{
-		}
+		public Bundle() { }
 		public Bundle(Bundle other)
 		{
 			if (other != null)
@@ -68,34 +66,22 @@ namespace Android.OS
 		public override string ToString() => "Bundle[" + string.Join(", ", map.Keys) + "]";
 	}
 
-	public interface IParcelable : Android.Runtime.IJavaObject
-	{
-	}
-	public interface IBinder : Android.Runtime.IJavaObject
-	{
-	}
-	internal sealed class Binder : Java.Lang.Object, IBinder
-	{
-	}
+	public interface IParcelable : Android.Runtime.IJavaObject { }
+	public interface IBinder : Android.Runtime.IJavaObject { }
+	internal sealed class Binder : Java.Lang.Object, IBinder { }
 	public sealed class Looper : Java.Lang.Object
 	{
 		static readonly Looper main = new Looper();
 
-		Looper()
-		{
-		}
+		Looper() { }
 		public static Looper MainLooper => main;
 	}
 
 	/// <summary>Posts to the stand-in's UI thread (the only looper there is).</summary>
 	public class Handler : Java.Lang.Object
 	{
-		public Handler()
-		{
-		}
-		public Handler(Looper looper)
-		{
-		}
+		public Handler() { }
+		public Handler(Looper looper) { }
 		public bool Post(Action action)
 		{
 			UiThread.PostDelayed(action, 0, this);
@@ -173,7 +159,5 @@ namespace Android.OS
 
 namespace Java.Lang
 {
-	public class Thread : Object
-	{
-	}
+	public class Thread : Object { }
 }

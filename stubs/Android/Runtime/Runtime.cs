@@ -37,16 +37,12 @@ namespace Android.Runtime
 	}
 
 	[AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
-	public sealed class GeneratedEnumAttribute : Attribute
-	{
-	}
+	public sealed class GeneratedEnumAttribute : Attribute { }
 
 	/// <summary>In Xamarin this rewrites library resource ids to the app's; here the ids stay as they are.</summary>
 	public static class ResourceIdManager
 	{
-		public static void UpdateIdValues()
-		{
-		}
+		public static void UpdateIdValues() { }
 	}
 
 	public static class Extensions

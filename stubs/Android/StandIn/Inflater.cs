@@ -66,6 +66,11 @@ namespace Android.StandIn
 			var lp = new LinearLayout.LayoutParams(Size(w), Size(h));
 			if (weight != null)
 				float.TryParse(weight, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lp.Weight);
+			foreach (var g in (Get("layout_gravity") ?? "").Split('|'))
+			{
+				if (Enum.TryParse<GravityFlags>(g.Replace("_", ""), true, out var flag))
+					lp.Gravity |= flag;
+			}
 			return lp;
 		}
 

@@ -93,71 +93,29 @@ namespace Android.Support.V4.App
 
 		public virtual void OnAttach(Context context) => OnAttach(context as Android.App.Activity);
 		[Obsolete]
-		public virtual void OnAttach(Android.App.Activity activity)
-		{
-		}
-		public virtual void OnCreate(Bundle savedInstanceState)
-		{
-		}
+		public virtual void OnAttach(Android.App.Activity activity) { }
+		public virtual void OnCreate(Bundle savedInstanceState) { }
 		public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
-		public virtual void OnViewCreated(View view, Bundle savedInstanceState)
-		{
-		}
-		public virtual void OnActivityCreated(Bundle savedInstanceState)
-		{
-		}
-		public virtual void OnStart()
-		{
-		}
-		public virtual void OnResume()
-		{
-		}
-		public virtual void OnPause()
-		{
-		}
-		public virtual void OnStop()
-		{
-		}
-		public virtual void OnDestroyView()
-		{
-		}
-		public virtual void OnDestroy()
-		{
-		}
-		public virtual void OnDetach()
-		{
-		}
-		public virtual void OnSaveInstanceState(Bundle outState)
-		{
-		}
-		public virtual void OnHiddenChanged(bool hidden)
-		{
-		}
-		public virtual void OnActivityResult(int requestCode, [GeneratedEnum] Android.App.Result resultCode, Intent data)
-		{
-		}
-		public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
-		{
-		}
-		public virtual void OnPrepareOptionsMenu(IMenu menu)
-		{
-		}
+		public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
+		public virtual void OnActivityCreated(Bundle savedInstanceState) { }
+		public virtual void OnStart() { }
+		public virtual void OnResume() { }
+		public virtual void OnPause() { }
+		public virtual void OnStop() { }
+		public virtual void OnDestroyView() { }
+		public virtual void OnDestroy() { }
+		public virtual void OnDetach() { }
+		public virtual void OnSaveInstanceState(Bundle outState) { }
+		public virtual void OnHiddenChanged(bool hidden) { }
+		public virtual void OnActivityResult(int requestCode, [GeneratedEnum] Android.App.Result resultCode, Intent data) { }
+		public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
+		public virtual void OnPrepareOptionsMenu(IMenu menu) { }
 		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
-		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults)
-		{
-		}
-		internal virtual void AfterViewCreated(Bundle saved)
-		{
-		}
-		internal virtual void OnStartedInternal()
-		{
-		}
-		internal virtual void OnStoppingInternal()
-		{
-		}
-		internal virtual void OnDestroyingViewInternal()
-		{
-		}
+		public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Android.Content.PM.Permission[] grantResults) { }
+		internal virtual void AfterViewCreated(Bundle saved) { }
+		internal virtual void OnStartedInternal() { }
+		internal virtual void OnStoppingInternal() { }
+		internal virtual void OnDestroyingViewInternal() { }
 		public override string ToString() => GetType().Name + (Tag != null ? " [" + Tag + "]" : "");
 	}
 
@@ -628,9 +586,7 @@ namespace Android.Support.V4.App
 		Dialog dialog;
 		bool dismissed;
 
-		public DialogFragment()
-		{
-		}
+		public DialogFragment() { }
 		public Dialog Dialog => dialog;
 		public bool Cancelable { get; set; } = true;
 		public bool ShowsDialog { get; set; } = true;
@@ -666,9 +622,7 @@ namespace Android.Support.V4.App
 				DismissInternal();
 		}
 
-		public virtual void OnCancel(IDialogInterface dialogInterface)
-		{
-		}
+		public virtual void OnCancel(IDialogInterface dialogInterface) { }
 		internal override void AfterViewCreated(Bundle saved)
 		{
 			if (!ShowsDialog)
@@ -779,9 +733,7 @@ namespace Android.Support.V4.App
 				this.context = context;
 			}
 
-			public Builder(Context context, string channelId) : this(context)
-			{
-			}
+			public Builder(Context context, string channelId) : this(context) { }
 			public Builder SetContentTitle(string title)
 			{
 				notification.ContentTitle = title;
@@ -815,11 +767,7 @@ namespace Android.Support.V4.App
 			public Notification Build() => notification;
 		}
 
-		public abstract class Style : Java.Lang.Object
-		{
-		}
-		public class BigTextStyle : Style
-		{
-		}
+		public abstract class Style : Java.Lang.Object { }
+		public class BigTextStyle : Style { }
 	}
 }

@@ -33,31 +33,19 @@ namespace Android.Support.V7.App
 				toolbar.Title = Title;
 		}
 
-		public void SetSupportProgressBarVisibility(bool visible)
-		{
-		}
-		public void SetSupportProgressBarIndeterminate(bool indeterminate)
-		{
-		}
-		public void SetSupportProgressBarIndeterminateVisibility(bool visible)
-		{
-		}
+		public void SetSupportProgressBarVisibility(bool visible) { }
+		public void SetSupportProgressBarIndeterminate(bool indeterminate) { }
+		public void SetSupportProgressBarIndeterminateVisibility(bool visible) { }
 	}
 
 	/// <summary>The appcompat AlertDialog; here it is the framework AlertDialog with its own Builder.</summary>
 	public class AlertDialog : Android.App.AlertDialog
 	{
-		protected internal AlertDialog(Context context) : base(context)
-		{
-		}
+		protected internal AlertDialog(Context context) : base(context) { }
 		public new class Builder : Android.App.AlertDialog.Builder
 		{
-			public Builder(Context context) : base(context)
-			{
-			}
-			public Builder(Context context, int themeResId) : base(context)
-			{
-			}
+			public Builder(Context context) : base(context) { }
+			public Builder(Context context, int themeResId) : base(context) { }
 			protected override Android.App.AlertDialog NewDialog(Context c) => new AlertDialog(c);
 			public new AlertDialog Create() => (AlertDialog)base.Create();
 			public new AlertDialog Show()
@@ -113,9 +101,7 @@ namespace Android.Support.V7.App
 		}
 
 		public bool DrawerIndicatorEnabled { get; set; } = true;
-		public void SyncState()
-		{
-		}
+		public void SyncState() { }
 		public bool OnOptionsItemSelected(IMenuItem item)
 		{
 			if (item != null && item.ItemId == Android.Resource.Id.Home && DrawerIndicatorEnabled)
@@ -126,18 +112,10 @@ namespace Android.Support.V7.App
 			return false;
 		}
 
-		public virtual void OnDrawerOpened(View drawerView)
-		{
-		}
-		public virtual void OnDrawerClosed(View drawerView)
-		{
-		}
-		public virtual void OnDrawerSlide(View drawerView, float slideOffset)
-		{
-		}
-		public virtual void OnDrawerStateChanged(int newState)
-		{
-		}
+		public virtual void OnDrawerOpened(View drawerView) { }
+		public virtual void OnDrawerClosed(View drawerView) { }
+		public virtual void OnDrawerSlide(View drawerView, float slideOffset) { }
+		public virtual void OnDrawerStateChanged(int newState) { }
 	}
 }
 
@@ -145,9 +123,7 @@ namespace Android.Support.V7.Widget
 {
 	public class Toolbar(Context context) : ViewGroup(context)
 	{
-		public class NavigationClickEventArgs : EventArgs
-		{
-		}
+		public class NavigationClickEventArgs : EventArgs { }
 		public string Title { get; set; }
 
 		public event EventHandler<NavigationClickEventArgs> NavigationClick;
@@ -161,9 +137,7 @@ namespace Android.Support.V7.Widget
 		public abstract class Adapter : Java.Lang.Object
 		{
 			internal readonly List<RecyclerView> views = new List<RecyclerView>();
-			protected Adapter()
-			{
-			}
+			protected Adapter() { }
 			public abstract int ItemCount { get; }
 			public abstract void OnBindViewHolder(ViewHolder holder, int position);
 			public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
@@ -171,14 +145,10 @@ namespace Android.Support.V7.Widget
 			public virtual long GetItemId(int position) => -1;
 			public bool HasStableIds { get; set; }
 
-			public virtual void OnViewRecycled(Java.Lang.Object holder)
-			{
-			}
+			public virtual void OnViewRecycled(Java.Lang.Object holder) { }
 
 			/// <summary>Called before each layout pass (the expandable adapter rebuilds its flat list there).</summary>
-			internal virtual void BeforeLayout()
-			{
-			}
+			internal virtual void BeforeLayout() { }
 
 			void Changed()
 			{
@@ -204,9 +174,7 @@ namespace Android.Support.V7.Widget
 			public long ItemId { get; internal set; } = -1;
 		}
 
-		public abstract class LayoutManager : Java.Lang.Object
-		{
-		}
+		public abstract class LayoutManager : Java.Lang.Object { }
 
 		Adapter adapter;
 		LayoutManager layoutManager;
@@ -230,9 +198,7 @@ namespace Android.Support.V7.Widget
 			RequestLayoutPass();
 		}
 
-		public void SmoothScrollToPosition(int position)
-		{
-		}
+		public void SmoothScrollToPosition(int position) { }
 		internal void RequestLayoutPass()
 		{
 			if (layoutPending)
@@ -287,9 +253,7 @@ namespace Android.Support.V7.Widget
 	{
 		public const int Horizontal = 0;
 		public const int Vertical = 1;
-		public LinearLayoutManager(Context context)
-		{
-		}
+		public LinearLayoutManager(Context context) { }
 		public LinearLayoutManager(Context context, int orientation, bool reverseLayout)
 		{
 			Orientation = orientation;
@@ -407,9 +371,7 @@ namespace Android.Support.V4.View.Animation
 		public float GetInterpolation(float input) => input;
 	}
 
-	public class FastOutSlowInInterpolator : LookupTableInterpolator
-	{
-	}
+	public class FastOutSlowInInterpolator : LookupTableInterpolator { }
 }
 
 namespace Android.Support.V4.Widget
@@ -434,9 +396,7 @@ namespace Android.Support.V4.Widget
 				listeners.Add(listener);
 		}
 
-		public void SetDrawerShadow(int resId, int gravity)
-		{
-		}
+		public void SetDrawerShadow(int resId, int gravity) { }
 
 		Android.Views.View DrawerFor(int gravity)
 		{
@@ -493,9 +453,7 @@ namespace Android.Support.V4.Widget
 		public bool Refreshing { get; set; }
 
 		public event EventHandler Refresh;
-		public void SetColorSchemeResources(params int[] colorResIds)
-		{
-		}
+		public void SetColorSchemeResources(params int[] colorResIds) { }
 
 		/// <summary>The user's pull-to-refresh: shows the spinner and raises Refresh (when enabled).</summary>
 		public bool PerformRefresh()
@@ -529,9 +487,7 @@ namespace Android.Support.V4.Content
 		static LocalBroadcastManager instance;
 		readonly List<(BroadcastReceiver receiver, IntentFilter filter)> receivers = new List<(BroadcastReceiver, IntentFilter)>();
 
-		LocalBroadcastManager()
-		{
-		}
+		LocalBroadcastManager() { }
 		public static LocalBroadcastManager GetInstance(Context context)
 		{
 			if (instance == null)
@@ -585,16 +541,10 @@ namespace Android.Support.Design.Widget
 	{
 		public abstract class Behavior : Java.Lang.Object
 		{
-			protected Behavior()
-			{
-			}
-			protected Behavior(Context context, IAttributeSet attrs)
-			{
-			}
+			protected Behavior() { }
+			protected Behavior(Context context, IAttributeSet attrs) { }
 			public virtual bool OnStartNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, Android.Views.View directTargetChild, Android.Views.View target, int nestedScrollAxes) => false;
-			public virtual void OnNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, Android.Views.View target, int dxConsumed, int dyConsumed, int dxUnconsumed, int dyUnconsumed)
-			{
-			}
+			public virtual void OnNestedScroll(CoordinatorLayout coordinatorLayout, Java.Lang.Object child, Android.Views.View target, int dxConsumed, int dyConsumed, int dxUnconsumed, int dyUnconsumed) { }
 		}
 	}
 
@@ -674,9 +624,7 @@ namespace Android.Support.Design.Widget
 
 		public int SelectedTabPosition { get; private set; } = -1;
 		public Tab GetTabAt(int index) => index >= 0 && index < tabs.Count ? tabs[index] : null;
-		public void SetSelectedTabIndicatorColor(int color)
-		{
-		}
+		public void SetSelectedTabIndicatorColor(int color) { }
 		public void SetupWithViewPager(ViewPager viewPager)
 		{
 			pager = viewPager;

@@ -47,18 +47,11 @@ namespace Android.Views
 		ViewEnd = 6,
 	}
 
-	public interface IViewParent : IJavaObject
-	{
-	}
-
+	public interface IViewParent : IJavaObject { }
 	public class InflateException : Java.Lang.Exception
 	{
-		public InflateException(string message) : base(message)
-		{
-		}
-		public InflateException(string message, System.Exception cause) : base(message, cause)
-		{
-		}
+		public InflateException(string message) : base(message) { }
+		public InflateException(string message, System.Exception cause) : base(message, cause) { }
 	}
 
 	public class View : Java.Lang.Object
@@ -299,9 +292,7 @@ namespace Android.Views
 		}
 
 		public ViewPropertyAnimator Animate() => animator ?? (animator = new ViewPropertyAnimator(this));
-		protected virtual void OnFinishInflate()
-		{
-		}
+		protected virtual void OnFinishInflate() { }
 		internal void FinishInflate() => OnFinishInflate();
 
 		/// <summary>A one-line description for a driver's screen dump: class, id name, text.</summary>
@@ -324,20 +315,14 @@ namespace Android.Views
 				Height = height;
 			}
 
-			public LayoutParams(LayoutParams source) : this(source.Width, source.Height)
-			{
-			}
+			public LayoutParams(LayoutParams source) : this(source.Width, source.Height) { }
 			public int Width { get; set; }
 			public int Height { get; set; }
 		}
 
 		readonly List<View> children = new List<View>();
-		public ViewGroup(Context context) : base(context)
-		{
-		}
-		public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
+		public ViewGroup(Context context) : base(context) { }
+		public ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public int ChildCount => children.Count;
 		public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
 		public int IndexOfChild(View child) => children.IndexOf(child);

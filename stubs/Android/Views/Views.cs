@@ -13,12 +13,8 @@ namespace Android.Views
 {
 	public class ContextThemeWrapper : ContextWrapper
 	{
-		public ContextThemeWrapper()
-		{
-		}
-		public ContextThemeWrapper(Context baseContext, int themeResId) : base(baseContext)
-		{
-		}
+		public ContextThemeWrapper() { }
+		public ContextThemeWrapper(Context baseContext, int themeResId) : base(baseContext) { }
 	}
 
 	public class LayoutInflater : Java.Lang.Object
@@ -66,9 +62,7 @@ namespace Android.Views
 		int Size();
 	}
 
-	public interface ISubMenu : IMenu
-	{
-	}
+	public interface ISubMenu : IMenu { }
 	public interface IMenuItem : IJavaObject
 	{
 		View ActionView { get; }

@@ -16,12 +16,8 @@ namespace Android.Database
 {
 	public abstract class DataSetObserver : Java.Lang.Object
 	{
-		public virtual void OnChanged()
-		{
-		}
-		public virtual void OnInvalidated()
-		{
-		}
+		public virtual void OnChanged() { }
+		public virtual void OnInvalidated() { }
 	}
 }
 
@@ -60,9 +56,7 @@ namespace Android.Widget
 	public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
 	{
 		readonly List<DataSetObserver> observers = new List<DataSetObserver>();
-		protected BaseAdapter()
-		{
-		}
+		protected BaseAdapter() { }
 		public abstract int Count { get; }
 		public abstract Java.Lang.Object GetItem(int position);
 		public abstract long GetItemId(int position);
@@ -91,9 +85,7 @@ namespace Android.Widget
 
 	public abstract class BaseAdapter<T> : BaseAdapter
 	{
-		protected BaseAdapter()
-		{
-		}
+		protected BaseAdapter() { }
 		public abstract T this[int position] { get; }
 
 		public override Java.Lang.Object GetItem(int position) => Java.Lang.Object.Box(this[position]);
@@ -208,9 +200,7 @@ namespace Android.Widget
 	public abstract class BaseExpandableListAdapter : Java.Lang.Object, IExpandableListAdapter
 	{
 		readonly List<DataSetObserver> observers = new List<DataSetObserver>();
-		protected BaseExpandableListAdapter()
-		{
-		}
+		protected BaseExpandableListAdapter() { }
 		public abstract int GroupCount { get; }
 		public abstract bool HasStableIds { get; }
 		public abstract Java.Lang.Object GetChild(int groupPosition, int childPosition);
@@ -223,12 +213,8 @@ namespace Android.Widget
 		public abstract bool IsChildSelectable(int groupPosition, int childPosition);
 		public virtual bool IsEmpty => GroupCount == 0;
 		public virtual bool AreAllItemsEnabled() => true;
-		public virtual void OnGroupCollapsed(int groupPosition)
-		{
-		}
-		public virtual void OnGroupExpanded(int groupPosition)
-		{
-		}
+		public virtual void OnGroupCollapsed(int groupPosition) { }
+		public virtual void OnGroupExpanded(int groupPosition) { }
 		public void RegisterDataSetObserver(DataSetObserver observer) => observers.Add(observer);
 		public void UnregisterDataSetObserver(DataSetObserver observer) => observers.Remove(observer);
 		public virtual void NotifyDataSetChanged()
@@ -313,9 +299,7 @@ namespace Android.Widget
 
 		public class ItemSelectedEventArgs : ItemClickEventArgs
 		{
-			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id)
-			{
-			}
+			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id) { }
 		}
 
 		public class NothingSelectedEventArgs : EventArgs
@@ -458,12 +442,8 @@ namespace Android.Widget
 		public bool IsItemChecked(int position) => checkedPositions.Contains(position);
 		public void SetRecyclerListener(IRecyclerListener listener) => recycler = listener;
 		public void SetOnScrollListener(IOnScrollListener listener) => scrollListener = listener;
-		public void SmoothScrollToPosition(int position)
-		{
-		}
-		public override void SetSelection(int position)
-		{
-		}
+		public void SmoothScrollToPosition(int position) { }
+		public override void SetSelection(int position) { }
 		public void InvalidateViews() => RequestLayoutPass();
 
 		/// <summary>The rows of items (headers and footers excluded), by adapter position.</summary>
@@ -530,15 +510,9 @@ namespace Android.Widget
 
 		internal override IEnumerable<View> Headers => headers;
 		internal override IEnumerable<View> Footers => footers;
-		public void SetSelectionFromTop(int position, int y)
-		{
-		}
-		public void SmoothScrollToPositionFromTop(int position, int offset)
-		{
-		}
-		public void SmoothScrollToPositionFromTop(int position, int offset, int duration)
-		{
-		}
+		public void SetSelectionFromTop(int position, int y) { }
+		public void SmoothScrollToPositionFromTop(int position, int offset) { }
+		public void SmoothScrollToPositionFromTop(int position, int offset, int duration) { }
 	}
 
 	public class GridView(Context context) : AbsListView(context);
@@ -698,9 +672,7 @@ namespace Android.Widget
 		}
 
 		public bool IsGroupExpanded(int groupPosition) => expanded.Contains(groupPosition);
-		public void SetSelectedGroup(int groupPosition)
-		{
-		}
+		public void SetSelectedGroup(int groupPosition) { }
 		public bool SetSelectedChild(int groupPosition, int childPosition, bool shouldExpandGroup)
 		{
 			if (shouldExpandGroup)

@@ -21,25 +21,17 @@ namespace Android.Widget
 		{
 			public float Weight;
 			public GravityFlags Gravity;
-			public LayoutParams(int width, int height) : base(width, height)
-			{
-			}
+			public LayoutParams(int width, int height) : base(width, height) { }
 			public LayoutParams(int width, int height, float weight) : base(width, height)
 			{
 				Weight = weight;
 			}
 
-			public LayoutParams(ViewGroup.LayoutParams source) : base(source)
-			{
-			}
+			public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
 		}
 
-		public LinearLayout(Context context) : base(context)
-		{
-		}
-		public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
+		public LinearLayout(Context context) : base(context) { }
+		public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		internal override void OnApplyAttributes(XmlAttributeSet a)
 		{
 			base.OnApplyAttributes(a);
@@ -53,28 +45,19 @@ namespace Android.Widget
 
 	public class FrameLayout : ViewGroup
 	{
-		public FrameLayout(Context context) : base(context)
-		{
-		}
-		public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
+		public FrameLayout(Context context) : base(context) { }
+		public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
 	public class RelativeLayout : ViewGroup
 	{
-		public RelativeLayout(Context context) : base(context)
-		{
-		}
-		public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
+		public RelativeLayout(Context context) : base(context) { }
+		public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
 	public class TableLayout(Context context) : LinearLayout(context);
 	public class TableRow(Context context) : LinearLayout(context);
 	public class ScrollView(Context context) : FrameLayout(context);
-
 	public class HorizontalScrollView(Context context) : FrameLayout(context);
 	public class AbsoluteLayout(Context context) : ViewGroup(context);
 	public class RadioGroup(Context context) : LinearLayout(context)

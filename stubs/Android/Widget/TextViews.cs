@@ -35,12 +35,8 @@ namespace Android.Widget
 		string text = "";
 		Java.Lang.ICharSequence formatted;
 		IInputFilter[] filters = new IInputFilter[0];
-		public TextView(Context context) : base(context)
-		{
-		}
-		public TextView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
+		public TextView(Context context) : base(context) { }
+		public TextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		internal override void OnApplyAttributes(XmlAttributeSet a)
 		{
 			base.OnApplyAttributes(a);
@@ -103,12 +99,8 @@ namespace Android.Widget
 		public void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : 0;
 		public void SetFilters(IInputFilter[] value) => filters = value ?? new IInputFilter[0];
 		public void SetTextColor(Color color) => TextColor = color;
-		public void SetTextAppearance(Context context, int resId)
-		{
-		}
-		public void SetTextAppearance(int resId)
-		{
-		}
+		public void SetTextAppearance(Context context, int resId) { }
+		public void SetTextAppearance(int resId) { }
 		public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = tf;
 		public void SetTypeface(Typeface tf) => Typeface = tf;
 
@@ -170,9 +162,7 @@ namespace Android.Widget
 			Focusable = true;
 		}
 
-		public void SetSelection(int index)
-		{
-		}
+		public void SetSelection(int index) { }
 	}
 
 	public class AutoCompleteTextView(Context context) : EditText(context)
@@ -184,12 +174,8 @@ namespace Android.Widget
 
 	public class Button : TextView
 	{
-		public Button(Context context) : base(context)
-		{
-		}
-		public Button(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
+		public Button(Context context) : base(context) { }
+		public Button(Context context, IAttributeSet attrs) : base(context, attrs) { }
 	}
 
 	public interface ICheckable : IJavaObject
@@ -207,12 +193,8 @@ namespace Android.Widget
 
 		bool isChecked;
 
-		protected CompoundButton(Context context) : base(context)
-		{
-		}
-		protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
+		protected CompoundButton(Context context) : base(context) { }
+		protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		internal override void OnApplyAttributes(XmlAttributeSet a)
 		{
 			base.OnApplyAttributes(a);
@@ -235,7 +217,6 @@ namespace Android.Widget
 		}
 
 		public virtual void Toggle() => Checked = !Checked;
-
 		public override string ToString() => base.ToString() + (isChecked ? " [x]" : " [ ]");
 
 		/// <summary>A tap toggles the button and then calls its click listeners.</summary>
@@ -265,12 +246,8 @@ namespace Android.Widget
 	public class Switch(Context context) : CompoundButton(context);
 	public class CheckedTextView : TextView, ICheckable
 	{
-		public CheckedTextView(Context context) : base(context)
-		{
-		}
-		public CheckedTextView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
+		public CheckedTextView(Context context) : base(context) { }
+		public CheckedTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		public bool Checked { get; set; }
 
 		public void Toggle() => Checked = !Checked;
@@ -278,12 +255,8 @@ namespace Android.Widget
 
 	public class ImageView : View
 	{
-		public ImageView(Context context) : base(context)
-		{
-		}
-		public ImageView(Context context, IAttributeSet attrs) : base(context, attrs)
-		{
-		}
+		public ImageView(Context context) : base(context) { }
+		public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
 		internal override void OnApplyAttributes(XmlAttributeSet a)
 		{
 			base.OnApplyAttributes(a);
@@ -427,17 +400,12 @@ namespace Android.Widget
 
 namespace Android.Views
 {
-	public class KeyEvent : Java.Lang.Object
-	{
-	}
+	public class KeyEvent : Java.Lang.Object { }
 }
 
 namespace Android.Util
 {
-	public interface IAttributeSet : IJavaObject
-	{
-	}
-
+	public interface IAttributeSet : IJavaObject { }
 	public class DisplayMetrics : Java.Lang.Object
 	{
 		public float Density { get; set; } = 1f;
