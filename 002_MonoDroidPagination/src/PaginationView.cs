@@ -36,9 +36,7 @@ namespace MonoDroid.Pagination
 		readonly Dictionary<Button, PageNumberState> states = new Dictionary<Button, PageNumberState>();
 		bool filling;
 
-		public PaginationView(Context context) : this(context, null)
-		{
-		}
+		public PaginationView(Context context) : this(context, null) { }
 
 		public PaginationView(Context context, IAttributeSet attrs) : base(context, attrs)
 		{
