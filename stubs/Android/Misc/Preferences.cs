@@ -177,6 +177,12 @@ namespace Android.Preferences
 
 		public Preference FindPreference(string key) => PreferenceScreen.FindPreference(key);
 
+		protected override void OnResume()
+		{
+			base.OnResume();
+			Refresh();
+		}
+
 		/// <summary>Shows the preferences as rows: a check box per CheckBoxPreference (bound to its value), a text row otherwise.</summary>
 		internal void Refresh()
 		{

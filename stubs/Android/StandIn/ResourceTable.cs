@@ -20,6 +20,8 @@ namespace Android.StandIn
 		static Dictionary<string, Dictionary<string, int>> nameToId;
 		static readonly Dictionary<string, ValueSet> values = new Dictionary<string, ValueSet>(StringComparer.OrdinalIgnoreCase);
 		static int nextDynamicId = 0x7f700000;
+		static Dictionary<string, Dictionary<string, string>> files;
+		static readonly Dictionary<string, XElement> xmlCache = new Dictionary<string, XElement>();
 
 		/// <summary>The resource type names of Android (as in @type/name) and the nested class of `Resource` for each.</summary>
 		static readonly Dictionary<string, string> typeClasses = new Dictionary<string, string>
@@ -101,6 +103,8 @@ namespace Android.StandIn
 				{
 					resourceDirectory = value;
 					values.Clear();
+					files = null;
+					xmlCache.Clear();
 				}
 			}
 		}
@@ -422,28 +426,26 @@ namespace Android.StandIn
 		/// <summary>The file of a file resource (layout, menu, drawable, anim, xml, raw...), searching &lt;type&gt;*/ folders.</summary>
 		public static string FindFile(string type, string name)
 		{
-			var dir = ResourceDirectory;
-			if (!Directory.Exists(dir))
-				return null;
-			var folders = Directory.GetDirectories(dir)
-				.Where(d =>
-				{
-					var f = Path.GetFileName(d);
-					return string.Equals(f, type, StringComparison.OrdinalIgnoreCase) || f.StartsWith(type + "-", StringComparison.OrdinalIgnoreCase);
-				})
-				.OrderBy(d => d.Length);
-			foreach (var folder in folders)
+			lock (gate)
 			{
-				foreach (var file in Directory.GetFiles(folder))
+				if (files == null)
 				{
-					var n = Path.GetFileName(file);
-					var dot = n.IndexOf('.');
-					var stem = dot < 0 ? n : n.Substring(0, dot);
-					if (string.Equals(stem, name, StringComparison.OrdinalIgnoreCase))
-						return file;
+					// type -> stem -> file; a folder without qualifiers wins over values-like "type-xx" ones.
+					files = new Dictionary<string, Dictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
+					var dir = ResourceDirectory;
+					var folders = Directory.Exists(dir) ? Directory.GetDirectories(dir).OrderByDescending(d => d.Length) : Enumerable.Empty<string>();
+					foreach (var folder in folders)
+					{
+						var f = Path.GetFileName(folder);
+						var t = f.Split('-')[0];
+						if (!files.TryGetValue(t, out var map))
+							files[t] = map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+						foreach (var file in Directory.GetFiles(folder))
+							map[Path.GetFileName(file).Split('.')[0]] = file;
+					}
 				}
+				return files.TryGetValue(type, out var m) && m.TryGetValue(name, out var path) ? path : null;
 			}
-			return null;
 		}
 
 		/// <summary>Loads the XML of a file resource by id; throws Resources.NotFoundException as Android does.</summary>
@@ -455,7 +457,12 @@ namespace Android.StandIn
 			var file = FindFile(type, name);
 			if (file == null)
 				throw new Android.Content.Res.Resources.NotFoundException("Resource " + type + "/" + name + " (#0x" + id.ToString("x") + ") has no file in " + ResourceDirectory);
-			return XDocument.Load(file).Root;
+			lock (gate)
+			{
+				if (!xmlCache.TryGetValue(file, out var root))
+					xmlCache[file] = root = XDocument.Load(file).Root;
+				return root;
+			}
 		}
 
 		/// <summary>True when a drawable id names a file (drawable*/, mipmap*/) or a values entry (drawable or color).</summary>
