@@ -203,11 +203,6 @@ namespace Android.StandIn
 				Console.Error.WriteLine("[android] external intent: " + intent + (intent.Data != null ? " " + intent.Data : ""));
 				return;
 			}
-			if (from is Activity == false && (intent.Flags & ActivityFlags.NewTask) == 0 && from != SystemContext)
-			{
-				// Android requires NEW_TASK outside an activity; it throws AndroidRuntimeException.
-				throw new Android.Util.AndroidRuntimeException("Calling startActivity() from outside of an Activity context requires the FLAG_ACTIVITY_NEW_TASK flag.");
-			}
 			var copy = new Intent(intent);
 			UiThread.Post(() => Launch(copy, type, requestCode, resultTo));
 		}
@@ -309,6 +304,7 @@ namespace Android.StandIn
 			activity.PerformCreate(null);
 			if (activity.IsFinishing)
 			{
+				DeliverResult(activity);
 				DestroyActivity(activity);
 				var below = CurrentActivity;
 				if (below != null)
@@ -374,13 +370,18 @@ namespace Android.StandIn
 				if (wasTop && a.State == ActivityState.Resumed)
 					a.PerformPause();
 				stack.Remove(a);
-				if (a.ResultTo != null && a.RequestCode >= 0 && a.ResultTo.State != ActivityState.Destroyed)
-					a.ResultTo.PerformActivityResult(a.RequestCode, a.ResultCode, a.ResultData);
+				DeliverResult(a);
 				if (wasTop && CurrentActivity != null)
 					BringUp(CurrentActivity);
 				stack.Add(a);
 				DestroyActivity(a);
 			});
+		}
+
+		static void DeliverResult(Activity a)
+		{
+			if (a.ResultTo != null && a.RequestCode >= 0 && a.ResultTo.State != ActivityState.Destroyed)
+				a.ResultTo.PerformActivityResult(a.RequestCode, a.ResultCode, a.ResultData);
 		}
 
 		internal static void ActivityStarted()
@@ -843,9 +844,4 @@ namespace Android.StandIn
 namespace Java.Lang
 {
 	public class ClassCastException(string message) : Exception(message);
-}
-
-namespace Android.Util
-{
-	public class AndroidRuntimeException(string message) : Java.Lang.Exception(message);
 }
