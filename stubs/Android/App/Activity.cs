@@ -86,7 +86,7 @@ namespace Android.App
 		FrameLayout content;
 		Window window;
 		string title;
-		Menu optionsMenu;
+		OptionsMenu optionsMenu;
 		bool menuPending;
 		internal bool finishing;
 
@@ -102,7 +102,7 @@ namespace Android.App
 		/// <summary>The view tree of the window (content frame with the view set by SetContentView).</summary>
 		public ViewGroup ContentRoot => EnsureDecor();
 		/// <summary>The options menu as last built (OnCreateOptionsMenu + fragments'), or null.</summary>
-		public Menu OptionsMenu => optionsMenu;
+		public OptionsMenu OptionsMenu => optionsMenu;
 		internal void AttachActivity(Context app, Intent launchIntent, int requestCode, Activity resultTo)
 		{
 			Attach(app);
@@ -325,7 +325,7 @@ namespace Android.App
 				menuPending = false;
 				if (State == ActivityState.Destroyed)
 					return;
-				var menu = new Menu(this);
+				var menu = new OptionsMenu(this);
 				var show = OnCreateOptionsMenu(menu);
 				CreateFragmentMenus(menu);
 				OnPrepareOptionsMenu(menu);

@@ -518,9 +518,9 @@ namespace Android.StandIn
 			var a = CurrentActivity;
 			if (a == null)
 				return false;
-			var item = a.OptionsMenu?.FindItem(id) as Android.Views.MenuItem;
+			var item = a.OptionsMenu?.FindItem(id) as OptionsMenuItem;
 			if (item == null && id == Android.Resource.Id.Home)
-				item = new Android.Views.MenuItem(a, id);
+				item = new OptionsMenuItem(a, id);
 			if (item == null || !item.IsVisible || !item.IsEnabled)
 				return false;
 			return a.DispatchOptionsItemSelected(item);

@@ -90,30 +90,137 @@ namespace Android.Views
 		IMenuItem SetVisible(bool visible);
 	}
 
-	/// <summary>The options menu of a screen: a list of items that keep their state.</summary>
-	public class Menu : Java.Lang.Object, ISubMenu
+	public class MenuInflater : Java.Lang.Object
 	{
 		readonly Context context;
-		readonly List<MenuItem> items = new List<MenuItem>();
-		public Menu(Context context)
+		public MenuInflater(Context context)
 		{
 			this.context = context;
 		}
 
-		public IReadOnlyList<MenuItem> Items => items;
+		/// <summary>Adds the items of Resources/menu/&lt;name&gt;.xml to the menu.</summary>
+		public void Inflate(int menuRes, IMenu menu)
+		{
+			var xml = ResourceTable.LoadXml("menu", menuRes);
+			Fill((OptionsMenu)menu, xml, 0);
+		}
+
+		void Fill(OptionsMenu menu, XElement xml, int groupId)
+		{
+			foreach (var e in xml.Elements())
+			{
+				var a = new XmlAttributeSet(e);
+				if (e.Name.LocalName == "group")
+				{
+					var gid = a.Get("id") != null ? ResourceTable.ResolveReference(a.Get("id")) : 0;
+					Fill(menu, e, gid);
+					if (a.Get("visible") == "false")
+						menu.SetGroupVisible(gid, false);
+					continue;
+				}
+				if (e.Name.LocalName != "item")
+					continue;
+				var id = a.Get("id") != null ? ResourceTable.ResolveReference(a.Get("id")) : 0;
+				var item = new OptionsMenuItem(context, id) { GroupIdValue = groupId, OrderValue = a.GetInt("orderInCategory", 0) };
+				if (a.Get("title") != null)
+					item.SetTitle(a.GetText("title"));
+				if (a.Get("icon") != null)
+					item.SetIcon(ResourceTable.ResolveReference(a.Get("icon")));
+				item.SetVisible(a.GetBool("visible", true));
+				item.SetEnabled(a.GetBool("enabled", true));
+				item.SetCheckable(a.GetBool("checkable", false));
+				item.SetChecked(a.GetBool("checked", false));
+				var actionLayout = a.Get("actionLayout");
+				if (actionLayout != null)
+				{
+					var layoutId = ResourceTable.ResolveReference(actionLayout);
+					if (layoutId == 0)
+						throw new Android.Content.Res.Resources.NotFoundException("Layout " + actionLayout);
+					item.SetActionView(layoutId);
+				}
+				var actionViewClass = a.Get("actionViewClass");
+				if (actionViewClass != null)
+				{
+					var t = Inflater.ResolveViewType(actionViewClass);
+					item.SetActionView((View)Activator.CreateInstance(t, context));
+				}
+				var sub = e.Element("menu");
+				if (sub != null)
+				{
+					item.Sub = new OptionsMenu(context);
+					Fill(item.Sub, sub, 0);
+				}
+				menu.Add(item);
+			}
+		}
+	}
+
+	[Flags]
+	public enum WindowManagerFlags
+	{
+		KeepScreenOn = 0x80,
+		Fullscreen = 0x400,
+		Secure = 0x2000,
+		DrawsSystemBarBackgrounds = unchecked((int)0x80000000),
+		TranslucentStatus = 0x4000000,
+	}
+
+	[Flags]
+	public enum SoftInput
+	{
+		StateUnspecified = 0,
+		StateUnchanged = 1,
+		StateHidden = 2,
+		StateAlwaysHidden = 3,
+		StateVisible = 4,
+		StateAlwaysVisible = 5,
+		AdjustUnspecified = 0,
+		AdjustResize = 16,
+		AdjustPan = 32,
+		AdjustNothing = 48,
+	}
+
+	public class Window(View decorView) : Java.Lang.Object
+	{
+		public View DecorView { get; } = decorView;
+		public WindowManagerFlags Flags { get; private set; }
+		public SoftInput SoftInputMode { get; private set; }
+
+		public void AddFlags(WindowManagerFlags flags) => Flags |= flags;
+		public void ClearFlags(WindowManagerFlags flags) => Flags &= ~flags;
+		public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Flags = (Flags & ~mask) | (flags & mask);
+		public void SetSoftInputMode(SoftInput mode) => SoftInputMode = mode;
+	}
+}
+
+namespace Android.StandIn
+{
+	using Android.Views;
+
+	/// <summary>The options menu of a screen: a list of items that keep their state.</summary>
+	public class OptionsMenu : Java.Lang.Object, ISubMenu
+	{
+		readonly Context context;
+		readonly List<OptionsMenuItem> items = new List<OptionsMenuItem>();
+		public OptionsMenu(Context context)
+		{
+			this.context = context;
+		}
+
+		public IReadOnlyList<OptionsMenuItem> Items => items;
 
 		/// <summary>Every item, including those of submenus.</summary>
-		public IEnumerable<MenuItem> AllItems => items.SelectMany(i => new[] { i }.Concat(i.Sub?.AllItems ?? Enumerable.Empty<MenuItem>()));
+		public IEnumerable<OptionsMenuItem> AllItems => items.SelectMany(i => new[] { i }.Concat(i.Sub?.AllItems ?? Enumerable.Empty<OptionsMenuItem>()));
 		public IMenuItem Add(int groupId, int itemId, int order, string title)
 		{
-			var item = new MenuItem(context, itemId) { GroupIdValue = groupId, OrderValue = order };
+			var item = new OptionsMenuItem(context, itemId) { GroupIdValue = groupId, OrderValue = order };
 			item.SetTitle(title);
 			items.Add(item);
 			return item;
 		}
 
 		public IMenuItem Add(string title) => Add(0, 0, 0, title);
-		internal void Add(MenuItem item) => items.Add(item);
+		internal void Add(OptionsMenuItem item) => items.Add(item);
 		public void Clear() => items.Clear();
 		public IMenuItem FindItem(int id)
 		{
@@ -140,7 +247,7 @@ namespace Android.Views
 		public int Size() => items.Count;
 	}
 
-	public class MenuItem : Java.Lang.Object, IMenuItem
+	public class OptionsMenuItem : Java.Lang.Object, IMenuItem
 	{
 		readonly Context context;
 		string title;
@@ -149,7 +256,7 @@ namespace Android.Views
 		bool checkable;
 		bool isChecked;
 
-		internal MenuItem(Context context, int id)
+		internal OptionsMenuItem(Context context, int id)
 		{
 			this.context = context;
 			ItemId = id;
@@ -157,7 +264,7 @@ namespace Android.Views
 
 		internal int GroupIdValue;
 		internal int OrderValue;
-		internal Menu Sub;
+		internal OptionsMenu Sub;
 		public View ActionView { get; private set; }
 		public int GroupId => GroupIdValue;
 		public bool HasSubMenu => Sub != null;
@@ -232,107 +339,5 @@ namespace Android.Views
 		}
 
 		public override string ToString() => "MenuItem #" + (ResourceTable.GetName("id", ItemId) ?? ItemId.ToString()) + " \"" + title + "\"";
-	}
-
-	public class MenuInflater : Java.Lang.Object
-	{
-		readonly Context context;
-		public MenuInflater(Context context)
-		{
-			this.context = context;
-		}
-
-		/// <summary>Adds the items of Resources/menu/&lt;name&gt;.xml to the menu.</summary>
-		public void Inflate(int menuRes, IMenu menu)
-		{
-			var xml = ResourceTable.LoadXml("menu", menuRes);
-			Fill((Menu)menu, xml, 0);
-		}
-
-		void Fill(Menu menu, XElement xml, int groupId)
-		{
-			foreach (var e in xml.Elements())
-			{
-				var a = new XmlAttributeSet(e);
-				if (e.Name.LocalName == "group")
-				{
-					var gid = a.Get("id") != null ? ResourceTable.ResolveReference(a.Get("id")) : 0;
-					Fill(menu, e, gid);
-					if (a.Get("visible") == "false")
-						menu.SetGroupVisible(gid, false);
-					continue;
-				}
-				if (e.Name.LocalName != "item")
-					continue;
-				var id = a.Get("id") != null ? ResourceTable.ResolveReference(a.Get("id")) : 0;
-				var item = new MenuItem(context, id) { GroupIdValue = groupId, OrderValue = a.GetInt("orderInCategory", 0) };
-				if (a.Get("title") != null)
-					item.SetTitle(a.GetText("title"));
-				if (a.Get("icon") != null)
-					item.SetIcon(ResourceTable.ResolveReference(a.Get("icon")));
-				item.SetVisible(a.GetBool("visible", true));
-				item.SetEnabled(a.GetBool("enabled", true));
-				item.SetCheckable(a.GetBool("checkable", false));
-				item.SetChecked(a.GetBool("checked", false));
-				var actionLayout = a.Get("actionLayout");
-				if (actionLayout != null)
-				{
-					var layoutId = ResourceTable.ResolveReference(actionLayout);
-					if (layoutId == 0)
-						throw new Android.Content.Res.Resources.NotFoundException("Layout " + actionLayout);
-					item.SetActionView(layoutId);
-				}
-				var actionViewClass = a.Get("actionViewClass");
-				if (actionViewClass != null)
-				{
-					var t = Inflater.ResolveViewType(actionViewClass);
-					item.SetActionView((View)Activator.CreateInstance(t, context));
-				}
-				var sub = e.Element("menu");
-				if (sub != null)
-				{
-					item.Sub = new Menu(context);
-					Fill(item.Sub, sub, 0);
-				}
-				menu.Add(item);
-			}
-		}
-	}
-
-	[Flags]
-	public enum WindowManagerFlags
-	{
-		KeepScreenOn = 0x80,
-		Fullscreen = 0x400,
-		Secure = 0x2000,
-		DrawsSystemBarBackgrounds = unchecked((int)0x80000000),
-		TranslucentStatus = 0x4000000,
-	}
-
-	[Flags]
-	public enum SoftInput
-	{
-		StateUnspecified = 0,
-		StateUnchanged = 1,
-		StateHidden = 2,
-		StateAlwaysHidden = 3,
-		StateVisible = 4,
-		StateAlwaysVisible = 5,
-		AdjustUnspecified = 0,
-		AdjustResize = 16,
-		AdjustPan = 32,
-		AdjustNothing = 48,
-	}
-
-	public class Window(View decorView) : Java.Lang.Object
-	{
-		public View DecorView { get; } = decorView;
-		public WindowManagerFlags Flags { get; private set; }
-		public SoftInput SoftInputMode { get; private set; }
-
-		public void AddFlags(WindowManagerFlags flags) => Flags |= flags;
-		public void ClearFlags(WindowManagerFlags flags) => Flags &= ~flags;
-		public void SetFlags(WindowManagerFlags flags, WindowManagerFlags mask) => Flags = (Flags & ~mask) | (flags & mask);
-		public void SetSoftInputMode(SoftInput mode) => SoftInputMode = mode;
 	}
 }
