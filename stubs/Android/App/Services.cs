@@ -173,6 +173,12 @@ namespace Android.App
 			}
 		}
 
+		internal static void Reset()
+		{
+			lock (live)
+				live.Clear();
+		}
+
 		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(Kind.Activity, context, requestCode, intent, flags);
 		public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => Get(Kind.Service, context, requestCode, intent, flags);
 		public void Cancel()

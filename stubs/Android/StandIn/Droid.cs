@@ -396,6 +396,43 @@ namespace Android.StandIn
 				Android.Arch.Lifecycle.ProcessLifecycleOwner.Instance.Dispatch(false);
 		}
 
+		/// <summary>
+		/// For tests: destroys the activities and services, forgets receivers, dialogs, toasts, notifications, alarms,
+		/// preferences, the application and the UI queue's pending work, so the next test starts afresh.
+		/// </summary>
+		public static void Reset()
+		{
+			UiThread.Invoke(() =>
+			{
+				foreach (var a in Enumerable.Reverse(stack.ToList()))
+				{
+					a.finishing = true;
+					DestroyActivity(a);
+				}
+				foreach (var t in services.Keys.ToList())
+					StopService(t);
+				lock (receivers)
+					receivers.Clear();
+				lock (preferences)
+					preferences.Clear();
+				lock (systemServices)
+					systemServices.Clear();
+				lock (Notifications)
+					Notifications.Clear();
+				dialogs.Clear();
+				Toasts.Clear();
+				ExternalIntents.Clear();
+				startedActivities = 0;
+				FocusedView = null;
+				Application = null;
+				AllActivitiesFinished = false;
+				Android.Support.V4.Content.LocalBroadcastManager.Reset();
+				PendingIntent.Reset();
+				Android.Arch.Lifecycle.ProcessLifecycleOwner.Instance.Lifecycle.observers.Clear();
+			});
+			UiThread.Clear();
+		}
+
 		// ---- driver -----------------------------------------------------------------------------------------
 
 		/// <summary>The top dialog if one shows, else the current activity's content view.</summary>

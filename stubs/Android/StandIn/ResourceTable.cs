@@ -17,6 +17,7 @@ namespace Android.StandIn
 		static Type appResourceType;
 		static string resourceDirectory;
 		static Dictionary<string, Dictionary<int, string>> idToName;
+		static bool idsHaveApp;
 		static Dictionary<string, Dictionary<string, int>> nameToId;
 		static readonly Dictionary<string, ValueSet> values = new Dictionary<string, ValueSet>(StringComparer.OrdinalIgnoreCase);
 		static int nextDynamicId = 0x7f700000;
@@ -93,7 +94,10 @@ namespace Android.StandIn
 					if (asm != null && !string.IsNullOrEmpty(asm.Location))
 						candidates.Add(Path.Combine(Path.GetDirectoryName(asm.Location), "Resources"));
 					candidates.Add(Path.Combine(AppContext.BaseDirectory, "Resources"));
-					resourceDirectory = candidates.FirstOrDefault(Directory.Exists) ?? candidates.Last();
+					var found = candidates.FirstOrDefault(Directory.Exists);
+					if (found == null)
+						return candidates.Last();
+					resourceDirectory = found;
 				}
 				return resourceDirectory;
 			}
@@ -145,13 +149,14 @@ namespace Android.StandIn
 			return null;
 		}
 
+		/// <summary>Builds the id tables; until the app's Resource class is found (its assembly loaded) it looks again on each use.</summary>
 		static void EnsureIds()
 		{
-			if (idToName != null)
+			if (idToName != null && (idsHaveApp || AppResourceType == null))
 				return;
 			lock (gate)
 			{
-				if (idToName != null)
+				if (idToName != null && (idsHaveApp || AppResourceType == null))
 					return;
 				var byId = new Dictionary<string, Dictionary<int, string>>();
 				var byName = new Dictionary<string, Dictionary<string, int>>();
@@ -182,6 +187,7 @@ namespace Android.StandIn
 				}
 				nameToId = byName;
 				idToName = byId;
+				idsHaveApp = AppResourceType != null;
 			}
 		}
 

@@ -97,6 +97,15 @@ namespace Android.StandIn
 				queue.RemoveAll(w => match(w.Token, w.Action));
 		}
 
+		/// <summary>Drops all queued work and the recorded errors.</summary>
+		public static void Clear()
+		{
+			lock (gate)
+				queue.Clear();
+			lock (Errors)
+				Errors.Clear();
+		}
+
 		/// <summary>Runs the action on the UI thread and waits for it (inline when already on it).</summary>
 		public static void Invoke(Action action)
 		{

@@ -488,6 +488,8 @@ namespace Android.Support.V4.Content
 		readonly List<(BroadcastReceiver receiver, IntentFilter filter)> receivers = new List<(BroadcastReceiver, IntentFilter)>();
 
 		LocalBroadcastManager() { }
+		internal static void Reset() => instance = null;
+
 		public static LocalBroadcastManager GetInstance(Context context)
 		{
 			if (instance == null)
