@@ -175,7 +175,7 @@ namespace Android.StandIn
 			if (className == null)
 				return null;
 			foreach (var t in AppTypes())
-				if (t.FullName == className || t.Name == className)
+				if (string.Equals(t.FullName, className, StringComparison.OrdinalIgnoreCase) || t.Name == className)
 					return t;
 			return null;
 		}
