@@ -91,9 +91,7 @@ namespace Android.Support.V4.App
 
 		// ---- callbacks -------------------------------------------------------------------------------------
 
-		public virtual void OnAttach(Context context) => OnAttach(context as Android.App.Activity);
-		[Obsolete]
-		public virtual void OnAttach(Android.App.Activity activity) { }
+		public virtual void OnAttach(Context context) { }
 		public virtual void OnCreate(Bundle savedInstanceState) { }
 		public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
 		public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
