@@ -104,12 +104,6 @@ namespace Android.Text
 		public override string ToString() => text;
 	}
 
-	public enum FromHtmlOptions
-	{
-		ModeLegacy = 0,
-		ModeCompact = 63,
-	}
-
 	public static class Html
 	{
 		/// <summary>The text of the HTML: tags dropped, &lt;br&gt; and block ends as line breaks, entities decoded.</summary>
@@ -123,7 +117,6 @@ namespace Android.Text
 			return new SpannedString(s.TrimEnd('\n'));
 		}
 
-		public static ISpanned FromHtml(string source, FromHtmlOptions flags) => FromHtml(source);
 	}
 
 	public class TextChangedEventArgs(IEnumerable<char> text, int start, int before, int after) : EventArgs

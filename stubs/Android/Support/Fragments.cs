@@ -764,8 +764,5 @@ namespace Android.Support.V4.App
 
 			public Notification Build() => notification;
 		}
-
-		public abstract class Style : Java.Lang.Object { }
-		public class BigTextStyle : Style { }
 	}
 }

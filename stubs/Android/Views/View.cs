@@ -62,11 +62,6 @@ namespace Android.Views
 			public bool Handled { get; set; }
 		}
 
-		public class LongClickEventArgs(bool handled) : EventArgs
-		{
-			public bool Handled { get; set; } = handled;
-		}
-
 		readonly Context context;
 		ViewStates visibility;
 		bool enabled = true;

@@ -1,5 +1,5 @@
 // Stand-in for the adapters and adapter views of Android.Widget (Mono.Android): BaseAdapter(<T>), ArrayAdapter(<T>),
-// BaseExpandableListAdapter, Filter; AdapterView, ListView, GridView, Spinner, ExpandableListView. An adapter view
+// BaseExpandableListAdapter, Filter; AdapterView, ListView, Spinner, ExpandableListView. An adapter view
 // asks its adapter for every item view (GetView, passing the old row as convertView) in a layout pass posted to
 // the UI queue when the adapter is set or reports a data change, as Android lays out on its next frame.
 using System;
@@ -287,16 +287,6 @@ namespace Android.Widget
 			public long Id { get; }
 		}
 
-		public class ItemLongClickEventArgs : ItemClickEventArgs
-		{
-			public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id) : base(parent, view, position, id)
-			{
-				Handled = handled;
-			}
-
-			public bool Handled { get; set; }
-		}
-
 		public class ItemSelectedEventArgs : ItemClickEventArgs
 		{
 			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id) { }
@@ -514,8 +504,6 @@ namespace Android.Widget
 		public void SmoothScrollToPositionFromTop(int position, int offset) { }
 		public void SmoothScrollToPositionFromTop(int position, int offset, int duration) { }
 	}
-
-	public class GridView(Context context) : AbsListView(context);
 
 	/// <summary>Shows the selected item's view; a pick (SetSelection) reports ItemSelected on the next layout pass.</summary>
 	public class Spinner(Context context) : AdapterView<ISpinnerAdapter>(context)

@@ -243,7 +243,6 @@ namespace Android.Widget
 		}
 	}
 
-	public class Switch(Context context) : CompoundButton(context);
 	public class CheckedTextView : TextView, ICheckable
 	{
 		public CheckedTextView(Context context) : base(context) { }
