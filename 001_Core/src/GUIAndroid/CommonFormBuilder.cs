@@ -10,7 +10,7 @@ using Android.Views;
 using Core;
 using Core.DL;
 using Core.BL;
-using Core.BL.CommonForm;
+using static Core.BL.CommonForm;
 using Core.BL.Managers;
 
 namespace GUIAndroid

@@ -1344,6 +1344,114 @@ namespace GUIAndroid
 			// aapt resource value: 0x7f020176
 			public const int win_bet_bg = 2130837878;
 
+			public const int ClosedCouponOutcomeEvenRowBackgroundShape = 2130837887;
+			public const int ClosedCouponOutcomeOddRowBackgroundShape = 2130837888;
+			public const int EventItem = 2130837889;
+			public const int EventItem_darker = 2130837890;
+			public const int ExpandableListDarkBackground = 2130837891;
+			public const int ExpandableListLightBackground = 2130837892;
+			public const int ListEvenBackGroundColor = 2130837893;
+			public const int ListItemColor1 = 2130837894;
+			public const int ListItemColor2 = 2130837895;
+			public const int ListNewsOddBackGroundColor = 2130837896;
+			public const int LosingCoupon = 2130837897;
+			public const int PartialWinningCoupon = 2130837898;
+			public const int SportType0 = 2130837899;
+			public const int Sport_Undefined = 2130837900;
+			public const int WinningCoupon = 2130837901;
+			public const int _s26_OtherBck = 2130837902;
+			public const int actionbar_calendar = 2130837903;
+			public const int baseline_done_24 = 2130837904;
+			public const int bc_small_icon = 2130837905;
+			public const int bet_menu_selector = 2130837906;
+			public const int bg_list_item_dark = 2130837907;
+			public const int bg_list_item_light = 2130837908;
+			public const int bl_odd_selected = 2130837909;
+			public const int blackgradient = 2130837910;
+			public const int calendar_colored = 2130837911;
+			public const int calendar_white = 2130837912;
+			public const int cart_white_24dp = 2130837913;
+			public const int cell_background = 2130837914;
+			public const int cell_border = 2130837915;
+			public const int close = 2130837916;
+			public const int container1 = 2130837917;
+			public const int container2 = 2130837918;
+			public const int cup_icon_24dp = 2130837919;
+			public const int defaultsport = 2130837920;
+			public const int dev_bubbles = 2130837921;
+			public const int dev_eye_off = 2130837922;
+			public const int dev_eye_off_in_text = 2130837923;
+			public const int dev_ribbon = 2130837924;
+			public const int dev_scores_by_match = 2130837925;
+			public const int divider = 2130837926;
+			public const int drawer_shadow = 2130837927;
+			public const int dve_scores_eye = 2130837928;
+			public const int empty_won_tickets_hint = 2130837929;
+			public const int eventDarkBG = 2130837930;
+			public const int eventLightBG = 2130837931;
+			public const int expandable_listview_row_selector = 2130837932;
+			public const int expandable_listview_row_selector_dark = 2130837933;
+			public const int graygradient = 2130837934;
+			public const int greengradient = 2130837935;
+			public const int grey_menu_misho = 2130837936;
+			public const int gridlistitemselector = 2130837937;
+			public const int gridlistitemselector_grey = 2130837938;
+			public const int iDropButtonActive_Arrow = 2130837939;
+			public const int iDropButton_Arrow = 2130837940;
+			public const int ic_action_cart = 2130837941;
+			public const int ic_action_select = 2130837942;
+			public const int ic_actionbar_close = 2130837943;
+			public const int ic_cart = 2130837944;
+			public const int ic_filter = 2130837945;
+			public const int ic_filter_active = 2130837946;
+			public const int ic_filter_off = 2130837947;
+			public const int ic_filter_on = 2130837948;
+			public const int ic_filter_selected = 2130837949;
+			public const int ic_menu_flame = 2130837950;
+			public const int ic_menu_flameselected = 2130837951;
+			public const int ic_stat_hybrid = 2130837952;
+			public const int ic_white_filter_list_black_24dp = 2130837953;
+			public const int ic_white_filter_list_black_24dp_active = 2130837954;
+			public const int ic_white_flash_off_black_24dp = 2130837955;
+			public const int ic_white_flash_on_black_24dp = 2130837956;
+			public const int icon_about = 2130837957;
+			public const int icon_calendar = 2130837958;
+			public const int icon_cashin_white = 2130837959;
+			public const int icon_cashout_white = 2130837960;
+			public const int icon_exit = 2130837961;
+			public const int icon_helpdesk = 2130837962;
+			public const int icon_list_white = 2130837963;
+			public const int icon_location = 2130837964;
+			public const int icon_menu_notification = 2130837965;
+			public const int icon_mncalendar = 2130837966;
+			public const int icon_mnline = 2130837967;
+			public const int icon_mnmytoto = 2130837968;
+			public const int icon_mnscores = 2130837969;
+			public const int icon_other = 2130837970;
+			public const int icon_rules_with_star_white = 2130837971;
+			public const int icon_scores = 2130837972;
+			public const int list_body_shadow_bg_gray = 2130837973;
+			public const int no_flag = 2130837974;
+			public const int notification_close_icon = 2130837975;
+			public const int notification_install_icon = 2130837976;
+			public const int open = 2130837977;
+			public const int profile_notif = 2130837978;
+			public const int shadow_above = 2130837979;
+			public const int shop_assistant_pressed = 2130837980;
+			public const int shopping_cart = 2130837981;
+			public const int shopping_ticket_grey_background = 2130837982;
+			public const int shopping_ticket_white_background = 2130837983;
+			public const int sport3 = 2130837984;
+			public const int sport_default_icon = 2130837985;
+			public const int table_row_back_v2_even_rect = 2130837986;
+			public const int table_row_back_v2_odd_rect = 2130837987;
+			public const int template_body_bg_shadows = 2130837988;
+			public const int toolbar_cart_icon = 2130837989;
+			public const int toto_exit = 2130837990;
+			public const int tournaments_offers_listview_separator = 2130837991;
+			public const int white_menu_misho = 2130837992;
+			public const int yellowgradient = 2130837993;
+
 			static Drawable()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -1352,6 +1460,123 @@ namespace GUIAndroid
 			private Drawable()
 			{
 			}
+		}
+
+		public class Animation
+		{
+			public const int Slide_in_shake = 2130968576;
+			public const int Slide_out_shake = 2130968577;
+			public const int abc_fade_in = 2130968578;
+			public const int abc_fade_out = 2130968579;
+			public const int activity_back_in = 2130968580;
+			public const int activity_back_out = 2130968581;
+			public const int activity_close_enter_left = 2130968582;
+			public const int activity_close_exit_right = 2130968583;
+			public const int activity_fading_in = 2130968584;
+			public const int activity_fading_out = 2130968585;
+			public const int activity_open_enter_right = 2130968586;
+			public const int activity_open_exit_left = 2130968587;
+			public const int animSlideInLeft = 2130968588;
+			public const int animSlideOutLeft = 2130968589;
+			public const int anim_bcscreen_back_hide = 2130968590;
+			public const int anim_bcscreen_back_show = 2130968591;
+			public const int anim_bcscreen_hide = 2130968592;
+			public const int anim_bcscreen_show = 2130968593;
+			public const int anim_hold = 2130968594;
+			public const int anim_no_animation = 2130968595;
+			public const int anim_rotate_indefinitely_halfsecondperturn = 2130968596;
+			public const int anim_slide_in_left = 2130968597;
+			public const int anim_slide_in_request = 2130968598;
+			public const int anim_slide_in_up = 2130968599;
+			public const int anim_slide_out_down = 2130968600;
+			public const int anim_slide_out_left = 2130968601;
+			public const int anim_slide_out_request = 2130968602;
+			public const int anim_slide_right = 2130968603;
+			public const int clockwise = 2130968604;
+			public const int close_main = 2130968605;
+			public const int copyservershutohide = 2130968606;
+			public const int enter_from_top = 2130968607;
+			public const int exit_to_bottom = 2130968608;
+			public const int exit_to_top = 2130968609;
+			public const int fadein = 2130968610;
+			public const int fadeout = 2130968611;
+			public const int left_slide_out = 2130968612;
+			public const int lefttoright = 2130968613;
+			public const int my_anim = 2130968614;
+			public const int my_anim_fadeout = 2130968615;
+			public const int open_next = 2130968616;
+			public const int right_slide_in = 2130968617;
+			public const int rotation = 2130968618;
+			public const int slide_enter_to_left = 2130968619;
+			public const int slide_exit_to_left = 2130968620;
+			public const int slide_in_left = 2130968621;
+			public const int slide_in_right = 2130968622;
+			public const int slide_out_left = 2130968623;
+			public const int slide_out_right = 2130968624;
+			public const int slide_to_down = 2130968625;
+			public const int slide_to_up = 2130968626;
+		}
+
+		public class Animator
+		{
+			public const int fade_in = 2131034112;
+			public const int fade_out = 2131034113;
+		}
+
+		public class Array
+		{
+			public const int history_time_filter_options = 2131099648;
+			public const int peak_hour_filters_bet = 2131099649;
+			public const int timefilter_champrs_entries = 2131099650;
+		}
+
+		public class Color
+		{
+			public const int bet_sport_max_win_black = 2131361792;
+			public const int black = 2131361793;
+			public const int clrStoped = 2131361794;
+			public const int clrWhite = 2131361795;
+			public const int dark_gray = 2131361796;
+			public const int dark_green = 2131361797;
+			public const int dark_yellow = 2131361798;
+			public const int default_white = 2131361799;
+			public const int live_scores_green_light = 2131361800;
+			public const int live_scores_red_light = 2131361801;
+			public const int loss = 2131361802;
+			public const int money_back = 2131361803;
+			public const int payment_group_back = 2131361804;
+			public const int primaryColor = 2131361805;
+			public const int red = 2131361806;
+			public const int refresher_scheme1 = 2131361807;
+			public const int refresher_scheme2 = 2131361808;
+			public const int refresher_scheme3 = 2131361809;
+			public const int refresher_scheme4 = 2131361810;
+			public const int text_lightBlue = 2131361811;
+			public const int text_lightGray = 2131361812;
+			public const int win = 2131361813;
+		}
+
+		public class Mipmap
+		{
+			public const int light_rowselector = 2131558400;
+			public const int transparent_rowselector = 2131558401;
+		}
+
+		public class Style
+		{
+			public const int VIPAdd = 2131623936;
+			public const int VIPRemove = 2131623937;
+		}
+
+		public class Transition
+		{
+			public const int pull_up_from_bottom = 2131689472;
+			public const int push_down_from_top = 2131689473;
+		}
+
+		public class Xml
+		{
+			public const int Preferences = 2131755008;
 		}
 	}
 }

@@ -12,7 +12,7 @@ using Core.BL.Managers;
 using Core.DL;
 using Java.IO;
 using Java.Net;
-using Core.CoreUtils;
+using Core.Utils;
 using GUIAndroid;
 using GUIAndroid.Screens;
 using Android.Support.V4.App;

@@ -7,7 +7,7 @@ using Android.OS;
 using Android.Widget;
 using Core.BL;
 using Core.BL.Managers;
-using Core.CoreUtils;
+using Core.Utils;
 using Core.DL;
 using Android.Support.V7.App;
 using Android.Support.V4.Widget;
@@ -16,13 +16,11 @@ using Android.Support.V7.Widget;
 using Android.Support.V7.Widget.Helper;
 using Android.Views;
 using System.Collections.Generic;
-using Core.BL.Items;
 using Android.Provider;
 using Android.Graphics;
 using static Android.Text.Html;
 using Android.Support.V4.Content;
 using System.Threading;
-using Core.BL.Managers.BetInfoManagement;
 using AlertDialog = Android.Support.V7.App.AlertDialog;
 
 namespace GUIAndroid.Screens

@@ -12,7 +12,6 @@ using Android.Widget;
 
 using MonoDroid.Pagination;
 
-using GUIAndroid.MenuActions;
 
 using Core;
 using Core.BL;

@@ -10,7 +10,6 @@ using Android.Widget;
 using Core;
 using Core.DL;
 using Core.BL.Managers;
-using GUIAndroid.Controls;
 using GUIAndroidService;
 
 namespace GUIAndroid.Screens

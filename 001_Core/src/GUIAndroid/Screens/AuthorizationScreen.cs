@@ -5,7 +5,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Support.V7.App;
 using Android.Views;
-using GUIAndroid.Fragments;
 using AlertDialog = Android.Support.V7.App.AlertDialog;
 
 namespace GUIAndroid.Screens

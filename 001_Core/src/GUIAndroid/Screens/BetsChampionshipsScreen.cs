@@ -7,8 +7,6 @@ using Android.Support.V4.App;
 using Android.Util;
 using Android.Views;
 using Core.BL;
-using Core.BL.Groups;
-using Core.BL.Items;
 using Core.BL.Managers;
 using Core.Utils;
 

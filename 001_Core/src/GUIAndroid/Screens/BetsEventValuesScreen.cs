@@ -9,8 +9,6 @@ using Android.Views;
 
 using Core.BL;
 using Core.BL.Managers;
-using Core.BL.Items;
-using Core.BL.Groups;
 using Core.Utils;
 using Android.Exceptions;
 

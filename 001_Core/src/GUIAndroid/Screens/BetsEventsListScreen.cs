@@ -8,8 +8,6 @@ using Android.Exceptions;
 
 using Core.BL;
 using Core.BL.Managers;
-using Core.BL.Items;
-using Core.BL.Groups;
 using Core.Utils;
 
 namespace GUIAndroid.Screens

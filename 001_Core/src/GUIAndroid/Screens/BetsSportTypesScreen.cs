@@ -7,15 +7,11 @@ using Android.OS;
 using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
-using BelteTra.Templates;
-using BelteTra.Util;
-using Core.BL.Exceptions;
 using Core.BL.Managers;
-using Core.CoreUtils;
-using Core.DL.Api;
-using Core.Network.Auth;
+using Core.Utils;
 
 using AlertDialog = Android.Support.V7.App.AlertDialog;
+using R = GUIAndroid.Resource;
 
 namespace GUIAndroid.Screens
 {

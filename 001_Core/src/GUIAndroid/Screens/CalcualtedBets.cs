@@ -5,7 +5,7 @@ using Android.OS;
 using Android.Widget;
 using Android.Views;
 using Core.BL.Managers;
-using Core.CoreUtils;
+using Core.Utils;
 using Core.BL;
 using System;
 using System.Collections.Generic;

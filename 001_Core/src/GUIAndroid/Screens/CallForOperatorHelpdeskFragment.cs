@@ -9,11 +9,9 @@ using Android.Runtime;
 
 using Core;
 using Core.BL;
-using Core.BL.Interfaces;
 using Core.BL.Managers;
 using Core.DL;
-using Core.Logging;
-using Core.Settings;
+using static Core.Logging;
 using Core.Utils;
 
 namespace GUIAndroid.Screens

@@ -9,7 +9,6 @@ using Android.OS;
 using Android.Views;
 using Android.Preferences;
 
-using Core.BL.OldLoto;
 using Android.Text;
 using Android.Text.Method;
 using Android.Widget;

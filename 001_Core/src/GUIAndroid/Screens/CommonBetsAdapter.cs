@@ -9,7 +9,7 @@ namespace GUIAndroid.Screens
     using Android.Views;
     using Android.Widget;
     using Core.BL;
-    using Core.CoreUtils;
+    using Core.Utils;
     using static Core.BL.CommonBet;
 
     public class CommonBetsAdapter : BaseExpandableListAdapter

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Core.BL.SportEvent;
+using static Core.BL.SportEvent;
 using XamDroid.ExpandableRecyclerView;
 
 namespace GUIAndroid.Screens

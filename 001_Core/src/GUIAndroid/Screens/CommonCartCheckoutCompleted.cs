@@ -8,7 +8,7 @@ using Android.Views;
 using Android.Widget;
 using Core.BL.HybridCart;
 using Core.BL.Managers;
-using GUIAndroidService.CheckoutService;
+using static GUIAndroidService.CheckoutService;
 using System;
 using System.Linq;
 using System.Threading;
@@ -16,11 +16,10 @@ using System.Threading;
 namespace GUIAndroid.Screens
 {
     using Core.BL;
-    using Core.CoreUtils;
+    using Core.Utils;
     using Core.DL;
     using Core.Utils;
 
-    using Localization;
 
     /// <summary>
     /// Orientation, screen-size and keyboard changes are declared as handled, so rotation does not

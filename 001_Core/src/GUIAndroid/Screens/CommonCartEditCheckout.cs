@@ -16,11 +16,9 @@ using Android.Widget;
 using GUIAndroid.Screens.Cart.Fragments;
 using Android.Runtime;
 using Core.BL;
-using Core.BL.BL;
 using Core.BL.HybridCart;
 using Core.BL.Managers;
 using Core.DL;
-using Core.DL.BL;
 using Java.Interop;
 using Android.Support.Design.Widget;
 using Android.Support.V4.App;
@@ -29,7 +27,6 @@ using AlertDialog = Android.Support.V7.App.AlertDialog;
 using Fragment = Android.Support.V4.App.Fragment;
 using Thread = System.Threading.Thread;
 using Options = Android.Graphics.BitmapFactory.Options;
-using Core.Interfaces.Sport;
 
 namespace GUIAndroid.Screens
 {

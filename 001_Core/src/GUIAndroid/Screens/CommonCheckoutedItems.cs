@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Core.BL;
+using HybridCart = Core.BL.HybridCart;
 using Core.BL.Managers;
-using Core.Common.BL;
 using fastJSON;
 using static Core.BL.Managers.CartManager.CommonCheckoutCompletedEventArgs;
 

@@ -10,22 +10,19 @@ using Android.Text.Style;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using DataModelAndroid.Model;
 using i = Core.Resources.Strings;
 using Core;
 using Core.BL;
-using Core.BL.CommonForm;
+using static Core.BL.CommonForm;
 using Core.BL.Managers;
-using Core.CoreUtils;
+using Core.Utils;
 using Core.DL;
 using Core.Utils;
-using GUIAndroid.Common;
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using static Core.CoreUtils.Utils;
-using static GUIAndroid.Common.CommonLogic;
+using static Core.Utils.Utils;
 using static Core.BL.Managers.PaymentSystemsManager;
 
 namespace GUIAndroid.Screens

@@ -17,7 +17,7 @@ using Core.BL.Managers;
 using Core.DL;
 using Core.Utils;
 using Toolbox = Android.Support.V7.Widget.Toolbar;
-using Core.BL.CommonForm;
+using static Core.BL.CommonForm;
 
 using Color = Android.Graphics.Color;
 

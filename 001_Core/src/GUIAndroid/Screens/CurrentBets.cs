@@ -15,7 +15,6 @@ using Core.BL.Managers;
 using Core.DL;
 
 using GUIAndroid.Adapters;
-using GUIAndroid.Controls;
 
 using MonoDroid.Pagination;
 

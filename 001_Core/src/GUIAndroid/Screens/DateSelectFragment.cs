@@ -12,7 +12,7 @@ using Android.Support.V4.App;
 using Android.Content;
 using MonoDroid.TimesSquare;
 using Core.Utils;
-using Core.CoreUtils;
+using Core.Utils;
 
 namespace GUIAndroid.Screens
 {

@@ -8,7 +8,7 @@ using Android.Widget;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.CoreUtils;
+using Core.Utils;
 using MonoDroid.TimesSquare;
 
 namespace GUIAndroid.Screens

@@ -4,11 +4,9 @@ using Android.OS;
 using Android.Widget;
 using Core;
 using Core.BL.Managers;
-using Core.CoreUtils;
+using Core.Utils;
 using Core.DL;
-using GUIAndroid.Helpers.Utils;
 using Android.Content;
-using Core.COMMON;
 
 namespace GUIAndroid.Screens
 {

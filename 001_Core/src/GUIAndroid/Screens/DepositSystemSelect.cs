@@ -6,7 +6,7 @@ using Android.Widget;
 using Core;
 using Core.BL;
 using Core.BL.Managers;
-using Core.CoreUtils;
+using Core.Utils;
 using Core.DL;
 using Android.OS;
 using System.Threading.Tasks;

@@ -4,7 +4,7 @@ using Android.Content;
 using Android.Support.V7.App;
 using Android.Net;
 using Core.BL.Managers;
-using Core.BL.CommonForm;
+using static Core.BL.CommonForm;
 using System.Threading;
 
 namespace GUIAndroid.Screens

@@ -12,11 +12,10 @@ using Android.Support.V4.Widget;
 using Android.Views;
 using Android.Widget;
 using Core.BL;
-using Core.BL.CommonForm;
+using static Core.BL.CommonForm;
 using Core.BL.Managers;
 using Core.DL;
 using Core.Utils;
-using GUIAndroid.Controls;
 using Object = Java.Lang.Object;
 using String = Java.Lang.String;
 // ReSharper disable AccessToStaticMemberViaDerivedType

@@ -6,7 +6,6 @@ using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
 using GUIAndroid;
-using GUIAndroid.Controls;
 using GUIAndroid.Screens;
 
 namespace GUIAndroid.Screens

@@ -150,6 +150,16 @@ namespace GUIAndroid.Screens
             return view;
         }
 
+        public override Java.Lang.Object GetChild(int groupPosition, int childPosition)
+        {
+            return _items.ElementAt(groupPosition).Value.subItems.ElementAt(childPosition).Value.Title;
+        }
+
+        public override long GetChildId(int groupPosition, int childPosition)
+        {
+            return (int)_items.ElementAt(groupPosition).Value.subItems.ElementAt(childPosition).Value.Id;
+        }
+
         public override bool IsChildSelectable(int groupPosition, int childPosition)
         {
             return true;

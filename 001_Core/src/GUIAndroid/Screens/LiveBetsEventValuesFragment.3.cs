@@ -20,13 +20,11 @@ namespace GUIAndroid.Screens
     using Android.Text;
     using Android.Views;
     using Android.Widget;
-    using BelteTra.Android.Adapters;
     using Core;
     using Core.BL;
-    using Core.BL.CommonForm;
+    using static Core.BL.CommonForm;
     using Core.BL.Managers;
     using XamDroid.ExpandableRecyclerView;
-    using Resource = BelteTra.Android.Resource;
     using Task = System.Threading.Tasks.Task;
 
     /// <summary>

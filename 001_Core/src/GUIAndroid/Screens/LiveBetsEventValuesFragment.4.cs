@@ -13,10 +13,9 @@ using Android.Views;
 using Android.Widget;
 using Core.BL;
 using Core.BL.Managers;
-using Core.CoreUtils;
+using Core.Utils;
 using Core.DAL;
 using Core.DL;
-using Core.Localization;
 using AlertDialog = Android.Support.V7.App.AlertDialog;
 using Fragment = Android.Support.V4.App.Fragment;
 
@@ -27,7 +26,6 @@ namespace GUIAndroid.Screens
 		private SportEvent savedEvent;
 		private DateTime? dataTimestamp = null;
 
-		private AlertDialog quickBetConfirmation = null;
 
 		private CancellationTokenSource quickBetCancellationTokenSource = null;
 

@@ -9,19 +9,13 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Core;
 using Core.BL;
-using Core.BL.DataProviders;
 using Core.BL.Managers;
-using Core.CrossCutting;
-using Core.CrossCutting.SportsData;
 using Core.DL;
-using GUIAndroid.BL;
 using fastJSON;
 using static Android.Support.V7.Widget.RecyclerView;
 using static Android.Views.View;
 using static Core.BL.SportTypePayloadCompletedEventArgs;
-using Category = Core.CrossCutting.SportsData.Category;
 using SportEvent = Core.BL.SportEvent;
-using Game = Core.BL.Game;
 
 namespace GUIAndroid.Screens
 {

@@ -20,17 +20,13 @@ using System.Threading;
 using System.Collections.Generic;
 
 using Core.BL;
-using Core.BL.Lines;
-using Core.BL.Lines.LinesManager;
-using Core.BL.Lines.Lines;
 
 using Core.Utils;
 using Core.DL;
 
 using Core.BL.Managers;
 using Core.BL.HybridCart;
-using Core.BL.CommonForm;
-using GUIAndroidService.Cart;
+using static Core.BL.CommonForm;
 using GUIAndroid.Screens;
 
 namespace GUIAndroid.Screens

@@ -12,7 +12,7 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Core.BL;
-using Core.BL.CommonForm;
+using static Core.BL.CommonForm;
 using Core.BL.HybridCart;
 using Core.BL.Managers;
 using Core.DL;

@@ -17,7 +17,6 @@ using Core.DL;
 
 using fastJSON;
 
-using GUIAndroid.DataObjects;
 
 namespace GUIAndroid.Screens
 {

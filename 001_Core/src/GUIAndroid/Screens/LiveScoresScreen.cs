@@ -4,9 +4,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Core.BL;
-using Core.Data;
-using Core.Data.Entery;
-using Core.Log;
 using Fragment = Android.Support.V4.App.Fragment;
 
 namespace GUIAndroid.Screens

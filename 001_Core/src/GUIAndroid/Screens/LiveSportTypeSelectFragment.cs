@@ -10,7 +10,7 @@ using Android.Views;
 using Android.Widget;
 using Core;
 using Core.BL;
-using Core.BL.CommonForm;
+using static Core.BL.CommonForm;
 using Core.BL.Managers;
 using Core.DL;
 

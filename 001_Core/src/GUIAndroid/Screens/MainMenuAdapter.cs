@@ -7,14 +7,11 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using Com.Fentemex.Library;
 using Android.Support.Design.Widget;
 using Android.Graphics.Drawables;
-using Core.BL.Common;
 using Core.BL.Managers;
 using Android.Graphics;
 using Android.Content.Res;
-using Core.BL.Common.Interfaces;
 using Android.Text;
 using Android.Support.V4.Widget;
 using Android.Support.V4.View;
@@ -23,16 +20,8 @@ using Android.Support.V7.App;
 using Android.Support.V4.App;
 using Android.Support.V7.Widget;
 using Android.Text.Method;
-using Core.BL.BFModels.Messages;
-using UI.Common.CustomFieldControls;
 using Android.Util;
-using UI.Common;
-using Core.BL.BFModels.Events;
-using Core.BL.BFModels.Tournaments;
-using Core.BL.BFModels.Sports;
 using Android.Support.V4.Content;
-using Core.BL.BFModels.Locations;
-using GUIAndroid.Fragments;
 
 namespace GUIAndroid.Screens
 {

@@ -24,7 +24,6 @@ using Android.Gms.Common;
 using Android.Support.V4.Content;
 using Android.OS.Storage;
 using GUIAndroid.Adapters;
-using Core.BL.SettingsControls;
 using Java.IO;
 using Android.Support.V7.Widget;
 using Core.BL.HybridCart;

@@ -8,11 +8,7 @@ using Android.Views;
 using Android.Widget;
 using Core.BL;
 using Core.BL.Managers;
-using Core.BL.Notifier;
 using Java.Interop;
-using GUIAndroid.Helpers;
-using BelteTra.Android.Models;
-using Settings = Core.Common.Settings;
 using Object = Java.Lang.Object;
 
 namespace GUIAndroid.Screens

@@ -7,6 +7,7 @@ using Android.Text.Format;
 using Android.Views;
 using Android.Widget;
 using Core.BL;
+using Notification = Core.BL.Notification;
 using Java.Interop;
 
 namespace GUIAndroid.Screens

@@ -5,7 +5,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using Core.BL;
-using GUIAndroid.Services;
 
 namespace GUIAndroid.Screens
 {

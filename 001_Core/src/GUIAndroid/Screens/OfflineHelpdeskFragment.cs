@@ -11,9 +11,8 @@ using Android.Widget;
 using Android.App;
 using Android.Content;
 
-using Core.BL.Exceptions;
 using Core.BL.Managers;
-using Core.CoreUtils;
+using Core.Utils;
 using Core.DL;
 
 namespace GUIAndroid.Screens

@@ -8,7 +8,7 @@ using Android.Text;
 using Android.Views;
 using Android.Widget;
 using Core.BL.Managers;
-using Core.CoreUtils;
+using Core.Utils;
 using Core.DL;
 using GUIAndroidService;
 using System;
@@ -16,7 +16,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
 using Timer = System.Timers.Timer;
-using Utils = Core.CoreUtils.Utils;
+using Utils = Core.Utils.Utils;
 
 namespace GUIAndroid.Screens
 {

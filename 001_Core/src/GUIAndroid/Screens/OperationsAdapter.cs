@@ -9,7 +9,7 @@ using Core.BL;
 using Core.BL.Managers;
 using System.Collections.Generic;
 using System.Linq;
-using Core.CoreUtils;
+using Core.Utils;
 using Core.DL;
 
 namespace GUIAndroid.Screens

@@ -5,7 +5,6 @@ using Android.Support.V7.Widget;
 using Android.Views;
 using Android.Widget;
 using Core.BL;
-using Core.BL.Enums;
 
 namespace GUIAndroid.Screens
 {

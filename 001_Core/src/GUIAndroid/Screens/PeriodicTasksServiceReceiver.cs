@@ -6,11 +6,9 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using UI.Common;
 using System.Runtime.CompilerServices;
-using Core.BL.Managers.UpdateManager;
+using static Core.BL.Managers.UpdateManager;
 using System.Net;
-using STATIC = Core.BL.Common.STATIC;
 namespace GUIAndroid.Screens
 {
     [BroadcastReceiver]

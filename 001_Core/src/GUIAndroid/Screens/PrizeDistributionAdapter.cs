@@ -3,7 +3,7 @@ using Android.Widget;
 using Core.BL;
 using Android.App;
 using Android.Views;
-using Core.CoreUtils;
+using Core.Utils;
 
 namespace GUIAndroid.Screens
 {

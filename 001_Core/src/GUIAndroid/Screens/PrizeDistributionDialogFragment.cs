@@ -6,7 +6,7 @@ using Android.OS;
 using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
-using Core.BL.TotoItem;
+using static Core.BL.TotoItem;
 
 namespace GUIAndroid.Screens
 {

@@ -7,10 +7,11 @@ using Android.Text.Method;
 using Android.Views;
 using Android.Widget;
 using Core.BL.Managers;
-using Core.CoreUtils;
+using Core.Utils;
 using Core.Utils;
 using Core.DL;
 using AlertDialog = Android.App.AlertDialog;
+using R = GUIAndroid.Resource;
 
 namespace GUIAndroid.Screens
 {

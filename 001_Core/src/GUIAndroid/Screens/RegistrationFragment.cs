@@ -8,13 +8,9 @@ using Android.OS;
 using Android.Support.V4.Widget;
 using Android.Views;
 using Android.Widget;
-using BelteTra.Android.Widgets;
-using GUIAndroid.Shops;
 using Core.BL;
 using static Core.BL.CommonForm;
-using Core.BL.Containers;
 using Core.BL.Managers;
-using Core.BL.Utils;
 using Java.Lang;
 using Object = System.Object;
 

@@ -11,12 +11,9 @@ using Android.Views;
 
 using Core;
 using Core.DL;
-using Core.CoreConstants;
 using Core.BL;
 
 using GUIAndroid;
-using GUIAndroid.Base;
-using GUIAndroid.Libary;
 
 namespace GUIAndroid.Screens
 {

@@ -8,16 +8,12 @@ using Android.Widget;
 using Core.BL;
 using Core.BL.Managers;
 using Core.DL;
-using Core.DL.CallsQueue;
-using GoogleAnalytics;
 using GUIAndroid.Adapters;
-using GUIAndroid.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using TransferObjects;
 using Resources = Android.Content.Res.Resources;
 
 namespace GUIAndroid.Screens

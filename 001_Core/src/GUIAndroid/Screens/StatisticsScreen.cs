@@ -11,13 +11,10 @@ using Android.Runtime;
 using Android.OS;
 using Java.Lang;
 
-using Core.BL.Fragments;
 using Core.BL.Managers;
-using Core.BL.RestTemplates;
 using Core.BL;
-using Core.BL.Common;
-using Core.CoreUtils;
-using Core.BL.CommonForm;
+using Core.Utils;
+using static Core.BL.CommonForm;
 using Core.DL;
 
 namespace GUIAndroid.Screens

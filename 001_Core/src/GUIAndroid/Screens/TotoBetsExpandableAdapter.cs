@@ -4,7 +4,7 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using Core.BL;
-using Core.CoreUtils;
+using Core.Utils;
 using Java.Lang;
 using XamDroid.ExpandableRecyclerView;
 

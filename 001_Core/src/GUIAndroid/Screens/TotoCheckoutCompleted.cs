@@ -9,7 +9,6 @@ using Android.Content.Res;
 using Android.Views;
 using SQLite;
 using Core.BL.Managers;
-using GUIAndroid.CustomControls;
 
 namespace GUIAndroid.Screens
 {

@@ -4,14 +4,10 @@ using Android.Content;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
-using GUIAndroid.Domain.BL.Common;
 using Core.BL;
-using GUIAndroid.Domain.BL;
 using System.Linq;
-using static GUIAndroid.Domain.BL.BetslipManager;
 using Android.Graphics;
 using System.Collections.Concurrent;
-using Core.mek.errors;
 
 namespace GUIAndroid.Screens
 {

@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Widget;
 using Android.Graphics;
 using System.Collections.Concurrent;
-using Core.mek.errors;
 using Core.BL.Managers;
 
 namespace GUIAndroid.Screens

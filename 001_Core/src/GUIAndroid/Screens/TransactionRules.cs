@@ -1,9 +1,6 @@
 using Android.App;
 using Android.Content.PM;
 using Android.OS;
-using Core.BL.User;
-using dotMultilang;
-using GUIAndroid.Fragments;
 
 namespace GUIAndroid.Screens
 {

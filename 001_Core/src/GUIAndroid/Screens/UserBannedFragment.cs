@@ -7,10 +7,8 @@ using Android.Views;
 using Android.OS;
 using Android.Support.V4.App;
 
-using Core.Settings;
 using Core.BL;
 using Core.BL.Managers;
-using GUIAndroid.EventArgs;
 
 
 namespace GUIAndroid.Screens

@@ -3,7 +3,7 @@ using Android.OS;
 using Android.Widget;
 using Core;
 using Core.BL.Managers;
-using Core.CoreUtils;
+using Core.Utils;
 using Core.DL;
 
 namespace GUIAndroid.Screens

@@ -12,14 +12,12 @@ using Core.BL.Managers;
 using Core.DL;
 using static Core.Logging;
 using Core.Utils;
-using Core.CoreUtils;
+using Core.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using static Core.BL.Managers.CommonDataManager;
-using GoogleAnalytics;
 using static Core.BL.Managers.PaymentSystemsManager;
 
 namespace GUIAndroid.Screens {

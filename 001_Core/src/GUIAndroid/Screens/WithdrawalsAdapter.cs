@@ -8,7 +8,7 @@ using Android.Views;
 using Android.Widget;
 using Core.BL;
 using Core.BL.Managers;
-using Core.CoreUtils;
+using Core.Utils;
 using Core.DL;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,7 @@ using Android.Views;
 using Android.Widget;
 using Java.Lang;
 
-using CoreUtils = Core.CoreUtils.Utils;
+using CoreUtils = Core.Utils.Utils;
 
 namespace GUIAndroid.Screens.Cart
 {

@@ -5,7 +5,7 @@ using Android.Support.V4.Content;
 using Android.Widget;
 using Core.BL.HybridCart;
 using Core.BL.Managers;
-using Core.CoreUtils;
+using Core.Utils;
 using Core.DL;
 
 namespace GUIAndroid.Screens.Cart.Fragments {

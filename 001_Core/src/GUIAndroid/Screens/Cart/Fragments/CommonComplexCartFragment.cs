@@ -8,9 +8,7 @@ using Android.Widget;
 using Core;
 using Core.BL.HybridCart;
 using Core.BL.Managers;
-using GUIAndroid.Screens.Cart.CartAdapters;
-using static GUIAndroid.Screens.Cart.Fragments.CartItemPresenter;
-using GUIAndroid.Screens.CommonForm;
+using static GUIAndroid.Screens.CartItemPresenter;
 using System;
 using System.Collections.Generic;
 

@@ -6,7 +6,7 @@ using Android.Widget;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.BL.CommonForm;
+using static Core.BL.CommonForm;
 
 namespace GUIAndroid.Screens.Cart.Fragments
 {

@@ -1,0 +1,9 @@
+namespace Core.Resources
+{
+	/// <summary>
+	/// Texts and keys the screens use by name.
+	/// </summary>
+	public static class Strings
+	{
+	}
+}
