@@ -9,3 +9,14 @@ public static class i
 		return key.ToString();
 	}
 }
+
+/// <summary>
+/// The obfuscator's second accessor of the same hidden string table: a key gives back its digits too.
+/// </summary>
+public static class sloppyUriInterjectionLegless
+{
+	public static string UihSeriesGreenKindred158(int key)
+	{
+		return key.ToString();
+	}
+}

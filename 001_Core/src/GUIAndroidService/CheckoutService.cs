@@ -7,6 +7,7 @@ using Core.BL;
 using Core.BL.HybridCart;
 using Core.BL.Managers;
 using Core.DL;
+using GUIAndroid;
 using Newtonsoft.Json;
 using Android.App;
 using Android.Content;

@@ -9,6 +9,7 @@ using Android.Views;
 using Core.BL;
 using Core.BL.Managers;
 using Core.Utils;
+using Serializer = Core.Serializer;
 
 namespace GUIAndroid.Screens
 {

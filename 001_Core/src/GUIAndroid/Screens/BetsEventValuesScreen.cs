@@ -11,6 +11,7 @@ using Core.BL;
 using Core.BL.Managers;
 using Core.Utils;
 using Android.Exceptions;
+using Serializer = Core.Serializer;
 
 namespace GUIAndroid.Screens
 {

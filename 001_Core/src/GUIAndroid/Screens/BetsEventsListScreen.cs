@@ -9,6 +9,7 @@ using Android.Exceptions;
 using Core.BL;
 using Core.BL.Managers;
 using Core.Utils;
+using Serializer = Core.Serializer;
 
 namespace GUIAndroid.Screens
 {

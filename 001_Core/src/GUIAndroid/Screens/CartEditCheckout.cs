@@ -29,6 +29,7 @@ using GUIAndroidService;
 using Core.BL.HybridCart;
 
 using Newtonsoft.Json;
+using Serializer = Core.Serializer;
 
 #endregion
 

@@ -22,7 +22,7 @@ namespace GUIAndroid.Screens
             : base(context, items)
         {
 
-            Core.CoreUtils.Utils.TryGetCurrencySymbolByCode(LanguageMapper.CurrentLanguage,
+            Core.Utils.Utils.TryGetCurrencySymbolByCode(LanguageMapper.CurrentLanguage,
                 AuthorizationManager.accountInfo.IdType, out _currency);
 
             // A null bet array leaves every item's Sum and Bonus as they came in; bets with no
@@ -115,8 +115,8 @@ namespace GUIAndroid.Screens
                 // A positive Bonus is shown instead of Sum; if Bonus is null or zero the cash
                 // stake is shown with the currency symbol.
                 cashTextView.Text = item != null && item.Bonus > 0
-                    ? string.Format(GUIAndroid.i.a(5034), item.Bonus?.ToString(GUIAndroid.i.a(4309)))
-                    : string.Format(GUIAndroid.i.a(21268), item.Sum?.ToString(GUIAndroid.i.a(4309)), _currency);
+                    ? string.Format(global::i.a(5034), item.Bonus?.ToString(global::i.a(4309)))
+                    : string.Format(global::i.a(21268), item.Sum?.ToString(global::i.a(4309)), _currency);
             }
 
             using (var bonusTextView = view.FindViewById<TextView>(Resource.Id.checkedBonusTextView))
@@ -127,8 +127,8 @@ namespace GUIAndroid.Screens
             using (var potentialWinTextView = view.FindViewById<TextView>(Resource.Id.checkedPotentialWinTextView))
             {
                 potentialWinTextView.Visibility = item.PotentialWin == null ? ViewStates.Gone : ViewStates.Visible;
-                potentialWinTextView.Text = string.Format(GUIAndroid.i.a(21268),
-                    item.PotentialWin?.ToString(GUIAndroid.i.a(4309)), _currency);
+                potentialWinTextView.Text = string.Format(global::i.a(21268),
+                    item.PotentialWin?.ToString(global::i.a(4309)), _currency);
             }
 
             using (var liveIndicator = view.FindViewById<TextView>(Resource.Id.checkedLiveIndicatorTextView))

@@ -82,7 +82,7 @@ namespace GUIAndroid.Screens
             string currencySymbol;
             // The result of TryGet is ignored. If no symbol is found, currencySymbol keeps
             // whatever the out parameter was set to, and the labels still format with it.
-            Core.CoreUtils.Utils.TryGetCurrencySymbolByCode(LanguageMapper.CurrentLanguage, AuthorizationManager.accountInfo.IdType, out currencySymbol);
+            Core.Utils.Utils.TryGetCurrencySymbolByCode(LanguageMapper.CurrentLanguage, AuthorizationManager.accountInfo.IdType, out currencySymbol);
 
             using (var systemLabel = FindViewById<TextView>(Resource.Id.txtCartCheckoutTitle))
             {

@@ -14,6 +14,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.Support.V7.App;
 using Android.Support.V4.Widget;
+using Serializer = Core.Serializer;
 
 namespace GUIAndroid.Screens
 {

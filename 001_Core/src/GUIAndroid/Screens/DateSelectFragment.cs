@@ -76,7 +76,7 @@ namespace GUIAndroid.Screens
             {
                 // Dates go out as Unix timestamps and counts as int, to match the long and int
                 // arrays that OnViewCreated reads back.
-                outState.PutLongArray(EXTRA_ITEMS_DATES, this.itemsCount.Select(x => Core.CoreUtils.Utils.ConvertToUnixTimestamp(x.Key)).ToArray());
+                outState.PutLongArray(EXTRA_ITEMS_DATES, this.itemsCount.Select(x => Core.Utils.Utils.ConvertToUnixTimestamp(x.Key)).ToArray());
                 outState.PutIntArray(EXTRA_ITEMS_COUNT, this.itemsCount.Select(x => (int)x.Value).ToArray());
             }
         }
@@ -103,7 +103,7 @@ namespace GUIAndroid.Screens
                     this.itemsCount = new Dictionary<DateTime, long>();
 
                     for (int i = 0; i < itemsDates.Count(); i++)
-                        this.itemsCount.Add(Core.CoreUtils.Utils.ConvertFromUnixTimestamp(itemsDates[i]), (long)itemsCount[i]);
+                        this.itemsCount.Add(Core.Utils.Utils.ConvertFromUnixTimestamp(itemsDates[i]), (long)itemsCount[i]);
                 }
 
                 this.maxDate = Core.Utils.Serializer.BinaryDeserializeObject<DateTime>(savedInstanceState.GetByteArray(EXTRA_MAX_DATE));
@@ -120,7 +120,7 @@ namespace GUIAndroid.Screens
                     this.itemsCount = new Dictionary<DateTime, long>();
 
                     for (int i = 0; i < itemsDates.Count(); i++)
-                        this.itemsCount.Add(Core.CoreUtils.Utils.ConvertFromUnixTimestamp(itemsDates[i]), (long)itemsCount[i]);
+                        this.itemsCount.Add(Core.Utils.Utils.ConvertFromUnixTimestamp(itemsDates[i]), (long)itemsCount[i]);
                 }
 
                 this.maxDate = Core.Utils.Serializer.BinaryDeserializeObject<DateTime>(Arguments.GetByteArray(EXTRA_MAX_DATE));

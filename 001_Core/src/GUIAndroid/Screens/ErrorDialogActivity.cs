@@ -25,7 +25,7 @@ namespace GUIAndroid.Screens
 			// Every resume stores the current UTC time as a Unix timestamp under
 			// LAST_ACTIVITY_TIMESTAMP; Apply writes asynchronously, so a read made straight after
 			// may still see the old value.
-			preferences.Edit().PutLong(LAST_ACTIVITY_TIMESTAMP, Core.CoreUtils.Utils.ConvertToUnixTimestamp(DateTime.UtcNow)).Apply();
+			preferences.Edit().PutLong(LAST_ACTIVITY_TIMESTAMP, Core.Utils.Utils.ConvertToUnixTimestamp(DateTime.UtcNow)).Apply();
 
 			// The flag is set or cleared on each resume, so changing the preference takes effect
 			// the next time any screen built on this class comes to the front.

@@ -18,6 +18,7 @@ using Core.DL;
 using Core.Utils;
 using Object = Java.Lang.Object;
 using String = Java.Lang.String;
+using Serializer = Core.Serializer;
 // ReSharper disable AccessToStaticMemberViaDerivedType
 
 

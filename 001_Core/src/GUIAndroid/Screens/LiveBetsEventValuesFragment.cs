@@ -28,6 +28,7 @@ using Core.BL.Managers;
 using Core.BL.HybridCart;
 using static Core.BL.CommonForm;
 using GUIAndroid.Screens;
+using Serializer = Core.Serializer;
 
 namespace GUIAndroid.Screens
 {

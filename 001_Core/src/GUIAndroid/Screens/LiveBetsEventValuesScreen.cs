@@ -5,6 +5,7 @@ using Android.App;
 using Android.OS;
 using Core.BL;
 using Core.Utils;
+using Serializer = Core.Serializer;
 
 namespace GUIAndroid.Screens
 {

@@ -96,13 +96,13 @@ namespace GUIAndroid.Screens
             
             textViewForeignBets = view.FindViewById<TextView>(R.Id.TextView_ForeignBets);
             
-            var priceInfoText = GetString(R.String.PriceInfo).Replace("{mainAddress}", Core.CoreUtils.Utils.GetMainUrlFormatted("kb",LanguageMapper.CurrentLanguage) + "/");
+            var priceInfoText = GetString(R.String.PriceInfo).Replace("{mainAddress}", Core.Utils.Utils.GetMainUrlFormatted("kb",LanguageMapper.CurrentLanguage) + "/");
             textViewForeignBets.TextFormatted = Html.FromHtml(priceInfoText);
             textViewForeignBets.MovementMethod = LinkMovementMethod.Instance;
 
             string currencySymbol;
             
-            Core.CoreUtils.Utils.TryGetCurrencySymbolByCode(LanguageMapper.CurrentLanguage, AuthorizationManager.accountInfo.IdType, out currencySymbol);
+            Core.Utils.Utils.TryGetCurrencySymbolByCode(LanguageMapper.CurrentLanguage, AuthorizationManager.accountInfo.IdType, out currencySymbol);
             
             textViewBalance = view.FindViewById<TextView>(R.Id.TextView_Amount);
             textViewBalance.Text = currencySymbol;

@@ -925,7 +925,7 @@ namespace GUIAndroid.Screens
 						// values.
 						SettingsManager.localSettings.PutValue(i.a(28377), AuthorizationManager.accountInfo.Id)
 											.PutValue(i.a(28357), AuthorizationManager.accountInfo.Paypass.Status.ToString())
-											.PutValue(i.a(28398), Core.CoreUtils.Utils.ConvertToUnixTimestamp(AuthorizationManager.accountInfo.Paypass.ResetDate, 0L))
+											.PutValue(i.a(28398), Core.Utils.Utils.ConvertToUnixTimestamp(AuthorizationManager.accountInfo.Paypass.ResetDate, 0L))
 											.Commit();
 					});
 
@@ -967,7 +967,7 @@ namespace GUIAndroid.Screens
 			{
 				// If the stored values are missing or cannot be read, the defaults stay MinValue
 				// and NA, which normally differ from the account and so bring the warning back.
-				_resetDate = Core.CoreUtils.Utils.ConvertFromUnixTimestamp(SettingsManager.localSettings.GetLong(i.a(28398), 0), 0L);
+				_resetDate = Core.Utils.Utils.ConvertFromUnixTimestamp(SettingsManager.localSettings.GetLong(i.a(28398), 0), 0L);
 				Enum.TryParse<AuthorizationManager.PaypassStatus>(SettingsManager.localSettings.GetString(i.a(28357), ""), out _resetStatus);
 			}
 			catch (Exception) { }
@@ -1069,7 +1069,7 @@ namespace GUIAndroid.Screens
 					txtAccountId.Visibility = AuthorizationManager.accountInfo.Id > 0 ? ViewStates.Visible : ViewStates.Invisible;
 
 					string _sSymbol;
-					Core.CoreUtils.Utils.TryGetCurrencySymbolByCode(LanguageMapper.CurrentLanguage, AuthorizationManager.accountInfo.IdType, out _sSymbol);
+					Core.Utils.Utils.TryGetCurrencySymbolByCode(LanguageMapper.CurrentLanguage, AuthorizationManager.accountInfo.IdType, out _sSymbol);
 
 					var state = AuthorizationManager.accountInfo.CupisState;
 					switch (state.State)

@@ -58,7 +58,7 @@ namespace GUIAndroid.Screens
             string str = "";
             // If no symbol is found for the account's currency, the amount is shown with an empty
             // suffix.
-            Core.CoreUtils.Utils.TryGetCurrencySymbolByCode(Core.DL.LanguageMapper.CurrentLanguage, AuthorizationManager.accountInfo.IdType, out str);
+            Core.Utils.Utils.TryGetCurrencySymbolByCode(Core.DL.LanguageMapper.CurrentLanguage, AuthorizationManager.accountInfo.IdType, out str);
             total.Text = mSum.ToString() + " " + str;
             // Every group is expanded so all selected events are visible without tapping.
             int i = 0;

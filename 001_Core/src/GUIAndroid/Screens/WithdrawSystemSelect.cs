@@ -19,6 +19,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using static Core.BL.Managers.PaymentSystemsManager;
+using Serializer = Core.Serializer;
 
 namespace GUIAndroid.Screens {
     /// <summary>
@@ -43,7 +44,7 @@ namespace GUIAndroid.Screens {
 
             FindViewById<TextView>(Resource.Id.tv_player_id_value).Text = AuthorizationManager.accountInfo.Id.ToString();
             tvBalance = FindViewById<TextView>(Resource.Id.tv_balance_value);
-            Core.CoreUtils.Utils.TryGetCurrencySymbolByCode(LanguageMapper.CurrentLanguage, AuthorizationManager.accountInfo.IdType, out string formatInfo);
+            Core.Utils.Utils.TryGetCurrencySymbolByCode(LanguageMapper.CurrentLanguage, AuthorizationManager.accountInfo.IdType, out string formatInfo);
             // Concatenating with an empty string turns a null symbol into an empty one when the
             // lookup fails, so the balance still shows.
             formatInfo = "" + formatInfo;
