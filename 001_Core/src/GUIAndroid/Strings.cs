@@ -3,7 +3,7 @@ namespace Core.Resources
 	/// <summary>
 	/// Texts and keys the screens use by name.
 	/// </summary>
-	public static class Strings
+	public static partial class Strings
 	{
 	}
 }
