@@ -1,0 +1,139 @@
+// Stand-in for the phone: starts the app as Android would (the [Application] class, then the launcher activity) on
+// the Android stand-in, and takes the user's actions one command a line.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Android.StandIn;
+using Android.Views;
+
+namespace Device
+{
+	public sealed class Phone
+	{
+		/// <summary>
+		/// How long the app must stay quiet (no work on its UI thread) before a command is taken as done.
+		/// </summary>
+		private const int QuietMs = 400;
+
+		private readonly TextWriter _output;
+
+		/// <summary>
+		/// A phone whose storage is dataDirectory, that prints what the user sees to output.
+		/// </summary>
+		public Phone(string dataDirectory, TextWriter output)
+		{
+			_output = output;
+			Directory.CreateDirectory(dataDirectory);
+			Droid.DataDirectory = dataDirectory;
+			Environment.SetEnvironmentVariable("HOME", dataDirectory);
+			Droid.ToastShown += text => _output.WriteLine("toast: " + text);
+			Droid.DialogShown += dialog => _output.WriteLine("dialog: " + Droid.Dump(dialog.Window.DecorView).Replace("\n", "\n  ").TrimEnd());
+		}
+
+		/// <summary>
+		/// Puts the server list on the phone's external storage, where the app reads it at its start.
+		/// </summary>
+		public void UseServer(Uri server)
+		{
+			var file = Android.OS.Environment.ExternalStorageDirectory.Path + Core.DL.BaseSource.CONST_COREIP_FNAME;
+			File.WriteAllText(file, "[{\"I\":\"" + server.Host + "\",\"P\":" + server.Port + ",\"S\":\"" + server.Scheme + "\"}]");
+		}
+
+		/// <summary>
+		/// Starts the app: its [Application] class, then its launcher activity.
+		/// </summary>
+		public void Start()
+		{
+			UiThread.StartThread();
+			Droid.StartApplication(typeof(GUIAndroid.GuiApp).Assembly);
+			Droid.StartLauncher();
+			Settle();
+		}
+
+		/// <summary>
+		/// Runs one command: screen, tap ID, type ID TEXT, item LIST-ID POSITION, menu ID, back, quit.
+		/// Gives false for quit.
+		/// </summary>
+		public bool Run(string line)
+		{
+			var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 0)
+			{
+				return true;
+			}
+			bool done;
+			switch (parts[0])
+			{
+				case "quit":
+					return false;
+				case "screen":
+					_output.Write(UiThread.Invoke(() => (Droid.CurrentActivity?.GetType().FullName ?? "(no activity)") + "\n" + Droid.Dump(Droid.CurrentRootView)));
+					return true;
+				case "tap" when parts.Length > 1:
+					done = UiThread.Invoke(() => Droid.Tap(Find(parts[1])));
+					break;
+				case "type" when parts.Length > 1:
+					done = UiThread.Invoke(() => Droid.Type(Find(parts[1]), parts.Length > 2 ? parts[2] : ""));
+					break;
+				case "item" when parts.Length > 2:
+					done = UiThread.Invoke(() => Droid.PickItem(Find(parts[1]), int.Parse(parts[2])));
+					break;
+				case "menu" when parts.Length > 1:
+					done = UiThread.Invoke(() => Droid.SelectMenuItem(parts[1] == "home" ? Android.Resource.Id.Home : IdOf(parts[1])));
+					break;
+				case "back":
+					UiThread.Invoke(Droid.Back);
+					done = true;
+					break;
+				default:
+					_output.WriteLine("unknown command: " + line);
+					return true;
+			}
+			Settle();
+			if (!done)
+			{
+				_output.WriteLine("nothing to " + parts[0] + ": " + string.Join(" ", parts.Skip(1)));
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// Waits until the app is quiet, and reports what crashed on its UI thread meanwhile.
+		/// </summary>
+		private void Settle()
+		{
+			UiThread.RunUntilIdle(QuietMs, 30000);
+			lock (UiThread.Errors)
+			{
+				foreach (var error in UiThread.Errors)
+				{
+					_output.WriteLine("error: " + error);
+				}
+				UiThread.Errors.Clear();
+			}
+		}
+
+		/// <summary>
+		/// A view of the screen by its id's name or number, or a dialog button (button1 to button3).
+		/// </summary>
+		private static View Find(string id)
+		{
+			return Droid.Walk(null).FirstOrDefault(v => v.Id == IdOf(id) && v.Id != 0) ?? Droid.FindView(IdOf(id));
+		}
+
+		private static int IdOf(string id)
+		{
+			if (int.TryParse(id, out var number))
+			{
+				return number;
+			}
+			var field = typeof(Android.Resource.Id).GetField(char.ToUpperInvariant(id[0]) + id.Substring(1), BindingFlags.Public | BindingFlags.Static);
+			if (id.StartsWith("button", StringComparison.Ordinal) && field != null)
+			{
+				return (int)field.GetValue(null);
+			}
+			return ResourceTable.GetId("id", id);
+		}
+	}
+}

@@ -1,0 +1,19 @@
+#!/usr/bin/env bash
+# Starts the backend stand-in on a free loopback port and the app on the device stand-in, pointed at it through
+# the app's server list; the device then takes commands from standard input (see README.md).
+set -euo pipefail
+cd "$(dirname "$0")/../.."
+
+dotnet build stubs/Server/Server.csproj -v q -nologo >&2
+dotnet build stubs/Device/Device.csproj -v q -nologo >&2
+
+log=$(mktemp)
+dotnet stubs/Server/bin/Debug/net10.0/Server.dll --port 0 >"$log" &
+server=$!
+trap 'kill $server 2>/dev/null' EXIT
+until grep -q '^http' "$log"; do
+	kill -0 $server
+	sleep 0.2
+done
+
+dotnet stubs/Device/bin/Debug/net10.0/Device.dll --server "$(grep -m1 '^http' "$log")" "$@"
