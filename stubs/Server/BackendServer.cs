@@ -33,6 +33,11 @@ namespace Server
 		private const string ApiPrefix = "/d";
 
 		/// <summary>
+		/// The API error of a server that serves nothing for now.
+		/// </summary>
+		public const long ServiceUnavailable = 566;
+
+		/// <summary>
 		/// Formats the app appends to a URL from its hidden string table (language, modify date). Their
 		/// text is hidden, so the app sends the keys' digits; they are read here under the same digits,
 		/// and dropped.
@@ -140,7 +145,7 @@ namespace Server
 			object reply;
 			try
 			{
-				reply = await handler(request);
+				reply = State.Unavailable && request.Path != PathOf(BaseSource.BASE_IP_URL) ? Fail(ServiceUnavailable, "The service is unavailable") : await handler(request);
 			}
 			catch (ApiException ex)
 			{

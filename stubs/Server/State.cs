@@ -25,6 +25,11 @@ namespace Server
 		/// </summary>
 		public long ModifyDate { get; private set; } = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
+		/// <summary>
+		/// While set, every call but the server check is answered with the service-unavailable error.
+		/// </summary>
+		public bool Unavailable { get; set; }
+
 		public static State Load(string file)
 		{
 			return new State { Data = JObject.Parse(File.ReadAllText(file)) };
