@@ -67,6 +67,21 @@ namespace GUIAndroid
 			public Android.Widget.ImageView ivRefresh;
 			public Android.Widget.EditText etValue;
 			public Android.Support.Design.Widget.TextInputLayout tilValue;
+
+			/// <summary>
+			/// Shows the captcha the form came with, and a tap on the refresh icon asks for another.
+			/// </summary>
+			public CaptchaWrapper(Android.Content.Context context, CaptchaInputItem item, Android.Widget.ImageView ivCaptcha, Android.Widget.ImageView ivRefresh, Android.Widget.EditText etValue, Android.Support.Design.Widget.TextInputLayout tilValue)
+				: base(context, item)
+			{
+				this.ivCaptcha = ivCaptcha;
+				this.ivRefresh = ivRefresh;
+				this.etValue = etValue;
+				this.tilValue = tilValue;
+
+				AdjustCaptchaImage();
+				ivRefresh.Click += async (a, q) => await RefreshCaptcha();
+			}
 		
 			public void AdjustCaptchaImage()
 			{
@@ -431,7 +446,7 @@ namespace GUIAndroid
 					_input.Adapter = auto;
 				}
 
-				_item.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, item.Weight);
+				_item.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, (float)item.Weight);
 				rowItems.AddView(_item);
 
 				AddErrorView(item, _wrapper);
@@ -445,7 +460,7 @@ namespace GUIAndroid
 			if (label != null)
 			{
 				label.Text = item.Text;
-				label.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, item.Weight);
+				label.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, (float)item.Weight);
 				rowItems.AddView(label);
 			}
 		}
@@ -458,7 +473,7 @@ namespace GUIAndroid
 			if (_item == null)
 				return;
 
-			_item.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, item.Weight);
+			_item.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, (float)item.Weight);
 			rowItems.AddView(_item);
 
 			Android.Support.Design.Widget.TextInputLayout _wrapper = null;
@@ -494,7 +509,7 @@ namespace GUIAndroid
 			if (_item == null)
 				return;
 
-			_item.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, item.Weight);
+			_item.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, (float)item.Weight);
 			rowItems.AddView(_item);
 
 			var _button = _item.FindViewById<Android.Widget.Button>(Resource.Id.button);
@@ -531,7 +546,7 @@ namespace GUIAndroid
 			if (_item == null)
 				return;
 
-			_item.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, item.Weight);
+			_item.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, (float)item.Weight);
 			rowItems.AddView(_item);
 
 			var _input = _item.FindViewById<Android.Widget.CheckBox>(Resource.Id.checkbox);
@@ -573,7 +588,7 @@ namespace GUIAndroid
 				{ OnUserInput(item.Param, q.Text.ToString()); };
 				_input.Hint = item.Placeholder;
 
-				_item.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, item.Weight);
+				_item.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, (float)item.Weight);
 				rowItems.AddView(_item);
 
 				AddErrorView(item, _item);
@@ -595,7 +610,7 @@ namespace GUIAndroid
 				if (item.DefaultValue != null)
 					_input.Text = (string)item.DefaultValue;
 
-				_item.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, item.Weight);
+				_item.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, (float)item.Weight);
 				rowItems.AddView(_item);
 
 				AddErrorView(item, _item);
@@ -719,7 +734,7 @@ namespace GUIAndroid
 				}
 			}
 
-			_item.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, item.Weight);
+			_item.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, (float)item.Weight);
 			rowItems.AddView(_item);
 			AddErrorView(item, _item);
 		}
@@ -756,7 +771,7 @@ namespace GUIAndroid
 				if (item.Param == "fiatCurrency")
 					weight = 0.925f;
 
-				_item.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, item.Weight * weight);
+				_item.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent, (float)(item.Weight * weight));
 				rowItems.AddView(_item);
 				AddErrorView(item, _item);
 			}

@@ -36,6 +36,11 @@ namespace GUIAndroid
 
 		public static GuiApp Current { get { return current; } set { current = value; } }
 
+		/// <summary>
+		/// The extra of the update notification's intents that tells MainScreen whether to start the update service.
+		/// </summary>
+		public const string RUN_UPDATE_SERVICE = "RUN_UPDATE_SERVICE";
+
 		public const string UserAgent = "CPAB";
 		public string GetUserAgent() { return "CPAB"; }
 		readonly string logTag = "GuiApp";
@@ -242,7 +247,7 @@ namespace GUIAndroid
 			}
 			else
 			{
-				serviceIntent.SetAction(GUIAndroidService.PeriodicTasksService.ACTION_CHECK_UPDATES);
+				serviceIntent.SetAction(GUIAndroidService.PeriodicTasksService.ACTION_CHECK_VERSION);
 			}
 
 			this.StartService(serviceIntent);

@@ -66,6 +66,18 @@ namespace GUIAndroidService
 
 		public const string ACTION_PAYPASS_WARNING = "com.beltetra.full.periodic.action.PAYPASS_WARNING";
 
+		public const string ACTION_APP_STARTED = "com.beltetra.full.periodic.action.APP_STARTED";
+
+		public const string ACTION_ONCE_APP_INSTALLED = "com.beltetra.full.periodic.action.ONCE_APP_INSTALLED";
+
+		public const string ACTION_CURRENT_SEGMENT_CHANGED = "com.beltetra.full.periodic.action.CURRENT_SEGMENT_CHANGED";
+
+		public const string ACTION_CURRENT_GAME_CHANGED = "com.beltetra.full.periodic.action.CURRENT_GAME_CHANGED";
+
+		public const string ACTION_SKIPPED_UPDATE = "com.beltetra.full.periodic.action.SKIPPED_UPDATE";
+
+		public const string ACTION_NOTIFICATION_CLICK = "com.beltetra.full.periodic.action.NOTIFICATION_CLICK";
+
 
 		protected const int REQUEST_UPDATE_SETTINGS_ID = 1;
 		protected const int REQUEST_CHECK_VERSION_ID = 2;
@@ -92,6 +104,9 @@ namespace GUIAndroidService
 		public const string EXTRA_LATEST_VERSION_NUMBER = "LATEST_VERSION";
 		public const string EXTRA_MINIMAL_VERSION_NUMBER = "MINIMAL_VERSION";
 		public const string EXTRA_PREVIOUS_UPDATES_CHECK_TIMESTAMP = "UPDATES_CHECK_TIMESTAMP";
+		public const string EXTRA_UPDATE_VERSION = "UPDATE_VERSION";
+		public const string EXTRA_UPDATE_URL = "UPDATE_URL";
+		public const string EXTRA_UPDATE_NOTES = "UPDATE_NOTES";
 
 		private string login;
 		private string password;
@@ -406,11 +421,11 @@ namespace GUIAndroidService
 		{
 			var showNotification = false;
 
-			if (AuthorizationManager.accountInfo.Paypass.Status == AuthorizationManager.PaypassStatus.Blocked
-				|| AuthorizationManager.accountInfo.Paypass.Status == AuthorizationManager.PaypassStatus.Warning)
+			if (AuthorizationManager.accountInfo.Paypass.Status == AuthorizationManager.PaypassStatus.ResetCompleted
+				|| AuthorizationManager.accountInfo.Paypass.Status == AuthorizationManager.PaypassStatus.ResetPending)
 			{
 				DateTime resetDate = DateTime.MinValue;
-				AuthorizationManager.PaypassStatus previousStatus = AuthorizationManager.PaypassStatus.None;
+				AuthorizationManager.PaypassStatus previousStatus = AuthorizationManager.PaypassStatus.NA;
 				try
 				{
 					resetDate = Utils.ConvertFromUnixTimestamp(SettingsManager.localSettings.GetLong(AuthorizationManager.PaypostStatusCached.PaypassStatusResetDateCached, 0), 0);

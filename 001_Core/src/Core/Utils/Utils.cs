@@ -27,6 +27,52 @@ namespace Core.Utils
 			return origin.AddSeconds(timestamp);
 		}
 
+		/// <summary>
+		/// The form that takes a shift: the shift in seconds is taken off the timestamp first, so
+		/// ConvertFromUnixTimestamp(ConvertToUnixTimestamp(d, s), s) gives d back to the second.
+		/// </summary>
+		public static DateTime ConvertFromUnixTimestamp(double timestamp, long shiftSeconds)
+		{
+			return ConvertFromUnixTimestamp(timestamp - shiftSeconds);
+		}
+
+		/// <summary>
+		/// Whole seconds from 1970-01-01 00:00 to the date, plus the shift in seconds; the date's
+		/// Kind is not looked at, as in ConvertFromUnixTimestamp.
+		/// </summary>
+		public static long ConvertToUnixTimestamp(DateTime date, long shiftSeconds = 0)
+		{
+			var origin = new DateTime(1970, 1, 1, 0, 0, 0, 0);
+
+			return (long)Math.Floor((date - origin).TotalSeconds) + shiftSeconds;
+		}
+
+		/// <summary>
+		/// The symbol of a currency by its numeric ISO 4217 code, in the form the language given by
+		/// its ISO 639-2 code writes it. False, and a null symbol, for a code the table lacks.
+		/// </summary>
+		public static bool TryGetCurrencySymbolByCode(string langIso3, long code, out string symbol)
+		{
+			switch (code)
+			{
+				case 933:
+					symbol = langIso3 == "eng" ? "BYN" : "руб.";
+					return true;
+				case 643:
+					symbol = langIso3 == "eng" ? "RUB" : "₽";
+					return true;
+				case 978:
+					symbol = "€";
+					return true;
+				case 840:
+					symbol = "$";
+					return true;
+				default:
+					symbol = null;
+					return false;
+			}
+		}
+
 		public static long ConvertToJulian(DateTime Date)
 		{
 			var mm = Date.Month;

@@ -11,6 +11,7 @@ using Core;
 using Core.BL;
 using Core.BL.Managers;
 using Core.DL;
+using Core.Resources;
 using static Core.Logging;
 using Core.Utils;
 

@@ -237,6 +237,14 @@ namespace GUIAndroid.Screens
 			}
 		}
 
+		/// <summary>
+		/// A short message from a string resource in a dialog of its own, with OK only.
+		/// </summary>
+		public void ShowError(int messageId)
+		{
+			BuildErrorDialog(messageId);
+		}
+
 		public void HideErrorDetails()
 		{
 			if (alertDialog != null)
@@ -261,7 +269,7 @@ namespace GUIAndroid.Screens
 		{
 			try
 			{
-				GAService.GetGASInstance().Track_App_Event(category: sCategory, action: sEvent);
+				GAService.GetGASInstance().Track_App_Event(sCategory, sEvent);
 			}
 			catch (Exception ex) { }
 		}
@@ -270,7 +278,7 @@ namespace GUIAndroid.Screens
 		{
 			try
 			{
-				GAService.GetGASInstance().Track_App_Exception(exp: ex);
+				GAService.GetGASInstance().Track_App_Exception(ex);
 			}
 			catch (Exception e) { }
 		}

@@ -204,7 +204,7 @@ namespace GUIAndroid.Screens
         {
             var intent = new Intent(this, typeof(PeriodicTasksService));
 
-            intent.SetAction(PeriodicTasksService.ACTION_CANCEL_UPDATE);
+            intent.SetAction(PeriodicTasksService.ACTION_CANCEL_NEW_VERSION_DOWNLOAD);
 
             StartService(intent);
 
@@ -564,7 +564,7 @@ namespace GUIAndroid.Screens
         {
             var intent = new Intent(this, typeof(PeriodicTasksService));
 
-            intent.SetAction(PeriodicTasksService.ACTION_UPDATE);
+            intent.SetAction(PeriodicTasksService.ACTION_DOWNLOAD_NEW_VERSION);
 
             StartService(intent);
 
@@ -779,8 +779,8 @@ namespace GUIAndroid.Screens
             ShowHideTotoMenu();
 
             IntentFilter inf = new IntentFilter();
-            inf.AddAction(PeriodicTasksService.ACTION_UI_LOCALE_ACTIVITY_FOREGROUND_CHANGED);
-            inf.AddAction(PeriodicTasksService.ACTION_UNREAD_BET_GET_COMPLETED);
+            inf.AddAction(PeriodicTasksService.ACTION_DOWNLOADING_STATE_CHANGED);
+            inf.AddAction(PeriodicTasksService.ACTION_NEW_VERSION_DOWNLOADING);
 
             LocalBroadcastManager.GetInstance(this).RegisterReceiver(this.updateReceiver, inf);
 
@@ -977,7 +977,7 @@ namespace GUIAndroid.Screens
                 case (Resource.Id.menuItemUpdate):
                     Intent intent = new Intent(this.ApplicationContext, typeof(PeriodicTasksService));
 
-                    intent.SetAction(PeriodicTasksService.ACTION_AVAILABLE_UPDATE_CHECK);
+                    intent.SetAction(PeriodicTasksService.ACTION_CHECK_VERSION);
 
                     isUpdateButtonClicked = true;
 

@@ -30,7 +30,7 @@ namespace GUIAndroid.Screens {
         {
             base.OnResume ();
 
-            this.SetAnalyticsScreen (Resource.String.GoogleAnalytics_HelpdeskOnlineMessage);
+            this.SetAnalyticsScreen (GetString(Resource.String.GoogleAnalytics_HelpdeskOnlineMessage));
         }
 
         public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)

@@ -28,20 +28,20 @@ namespace GUIAndroid.Screens
         {
             switch (intent.Action)
             {
-                case Version.TYPE_BASEURL:
+                case GUIAndroidService.PeriodicTasksService.ACTION_DOWNLOADING_STATE_CHANGED:
                     // A missing "state" extra reads as 0, which is then cast to whatever state has
                     // that value.
-                    var state = (UpdateDownloader.StateEnum)intent.GetIntExtra("state", 0);
-                    var msg = intent.GetStringExtra("message");
+                    var state = (UpdateDownloader.StateEnum)intent.GetIntExtra(GUIAndroidService.PeriodicTasksService.EXTRA_STATE, 0);
+                    var msg = intent.GetStringExtra(GUIAndroidService.PeriodicTasksService.EXTRA_MESSAGE);
 
                     StateChanged(state, msg);
                     break;
 
-                case Version.TYPE_DIRECTORY:
+                case GUIAndroidService.PeriodicTasksService.ACTION_NEW_VERSION_DOWNLOADING:
                     {
                         // Missing extras read as 0, so listeners must cope with a total of zero.
-                        long total = intent.GetLongExtra("total", 0);
-                        long completed = intent.GetLongExtra("completed", 0);
+                        long total = intent.GetLongExtra(GUIAndroidService.PeriodicTasksService.EXTRA_VERSION_TOTAL_SIZE, 0);
+                        long completed = intent.GetLongExtra(GUIAndroidService.PeriodicTasksService.EXTRA_VERSION_COMPLETED_SIZE, 0);
 
                         // Handlers run on the thread that delivered the broadcast, normally the
                         // main thread.

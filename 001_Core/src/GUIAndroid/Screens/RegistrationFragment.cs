@@ -62,7 +62,7 @@ namespace GUIAndroid.Screens
             {
                 _registerButton.Enabled = false;
                 progressDialog = ProgressDialog.Show(Context, GetString(Resource.String.registration_label), GetString(Resource.String.please_wait_label), true);
-                var portalRes = await _formBuilder.SubmitForm();
+                var portalRes = await _formBuilder.SubmitForm(System.Threading.CancellationToken.None);
                 // If the fragment was detached during the request, nothing below may touch views
                 // or Activity; the finally block still disposes the dialog.
                 if (!this.IsAdded) return;
@@ -152,7 +152,7 @@ namespace GUIAndroid.Screens
         {
             base.OnResume();
             ((Activity as AuthorizationScreen)).SetTitle(Resource.String.registration_title);
-            SetAnalyticsScreen(Core.BL.Constants.GaScreens.Registration);
+            SetAnalyticsScreen(GoogleAnalyticsScreenNames.Registration);
             // The form is loaded only once; later resumes keep the existing builder and whatever
             // the user already entered.
             if (_formBuilder == null) Activity.RunOnUiThread(async () => await GetForm());
@@ -258,7 +258,7 @@ namespace GUIAndroid.Screens
             {
                 progressDialog = ProgressDialog.Show(Context, GetString(Resource.String.please_wait_label), "", true);
 
-                PaymentSystemsManager.GetSmsOperationEventArgs res = await _formBuilder.GetSmsCode();
+                PaymentSystemsManager.GetSmsOperationEventArgs res = await _formBuilder.GetSmsCode(System.Threading.CancellationToken.None);
 
                 progressDialog.Dismiss();
 

@@ -574,7 +574,7 @@ namespace GUIAndroid.Screens
 		{
 			// The downloader state is reset only when no download is running, so a download
 			// already in progress keeps going.
-			if (UpdateManager.DownloaderState != UpdateManager.UpdateDownloader.StateEnum.InProgress)
+			if (UpdateManager.DownloaderState != UpdateManager.UpdateDownloader.StateEnum.Downloading)
 				UpdateManager.ResetDownloaderState();
 
 			StartUpdate();

@@ -14,5 +14,15 @@ namespace Core.BL.Managers
 		{
 			AuthTokenChangedEvent(authToken.Value);
 		}
+
+		/// <summary>
+		/// The local-settings keys under which the payment-password status and its reset date
+		/// (Unix time) are kept once the user has been told of them.
+		/// </summary>
+		public static class PaypostStatusCached
+		{
+			public const string PaypassStatusCached = "PaypassStatusCached";
+			public const string PaypassStatusResetDateCached = "PaypassStatusResetDateCached";
+		}
 	}
 }

@@ -16,6 +16,10 @@ namespace Core.BL.Managers
     {
         public delegate void UserSettingsChangedEventHandler(GeneralSettings UserSettings);
         public static LocalSettings localSettings = new LocalSettings();
+		/// <summary>
+		/// The preference key of the Unix time of the last settings update.
+		/// </summary>
+		public const string CACHE_PREV_UPDATE_TIMESTAMP = "CachePrevUpdateTimestamp";
         public class GeneralSettings
         {
             private string _HostHelpdesk;

@@ -1,0 +1,44 @@
+using System;
+
+using Core.BL.Managers;
+
+namespace GUIAndroid
+{
+	/// <summary>
+	/// Small helpers of the app: what it remembers between runs, and With for building an object in one expression.
+	/// </summary>
+	public static class AppHelpers
+	{
+		/// <summary>
+		/// Runs the action on the object and hands the object on.
+		/// </summary>
+		public static T With<T>(this T obj, Action<T> action)
+		{
+			action(obj);
+			return obj;
+		}
+
+		/// <summary>
+		/// Values the app keeps in the local settings.
+		/// </summary>
+		public static class Settings
+		{
+			const string LastUsedPhoneNumberOnHelpdeskKey = "LastUsedPhoneNumberOnHelpdesk";
+
+			/// <summary>
+			/// The phone number last given to the helpdesk; empty before the first one.
+			/// </summary>
+			public static string LastUsedPhoneNumberOnHelpdesk
+			{
+				get
+				{
+					return SettingsManager.localSettings.GetString(LastUsedPhoneNumberOnHelpdeskKey, "");
+				}
+				set
+				{
+					SettingsManager.localSettings.PutValue(LastUsedPhoneNumberOnHelpdeskKey, value).Commit();
+				}
+			}
+		}
+	}
+}
