@@ -23,7 +23,7 @@ namespace GUIAndroidService
 	/// messages that came since it started (UnreadedMessages, shown by the drawer); a new one is told
 	/// by a notification, the one the chat screen clears when it comes back.
 	/// </summary>
-	[Service(Exported = false)]
+	[Service(Exported = false), IntentFilter(new string[] { "com.beltetra.full.helpdesk" })]
 	public class Helpdesk : Service
 	{
 		public const int NOTIFICATION_ID = 1;
