@@ -14,6 +14,7 @@ using Android.Content;
 using Android.Support.V4.Content;
 using Android.Support.V4.App;
 using Android.OS;
+using Notification = Android.App.Notification;
 
 namespace GUIAndroidService
 {
@@ -276,8 +277,8 @@ namespace GUIAndroidService
                 // leaves an earlier success on disk.
                 ClearResult();
                 
-                var par = Core.Utils.Serializer.BinaryDeserializeObject<HybridCartManager.CheckoutParameters>(intent.GetByteArrayExtra(CheckoutService.EXTRA_CHECKOUT_PARAMS));
-                var bets = Core.Utils.Serializer.BinaryDeserializeObject<QuickBetRequest>(intent.GetByteArrayExtra(CheckoutService.EXTRA_QUICK_PARAMS));
+                var par = Core.Serializer.BinaryDeserializeObject<HybridCartManager.CheckoutParameters>(intent.GetByteArrayExtra(CheckoutService.EXTRA_CHECKOUT_PARAMS));
+                var bets = Core.Serializer.BinaryDeserializeObject<QuickBetRequest>(intent.GetByteArrayExtra(CheckoutService.EXTRA_QUICK_PARAMS));
                 // The request comes only from the serialized QuickBetRequest, so the quick bet
                 // does not depend on the contents of the current cart.
                 var request = await Core.BL.Managers.CartManager.HybridCartMakeQuickBetTaskAsync(System.Threading.CancellationToken.None, bets.ToBetCoefficient(), bets.Sum, Core.DL.LanguageMapper.CurrentLanguage);
@@ -347,7 +348,7 @@ namespace GUIAndroidService
                 // Cleared first for the same reason as in CheckoutQuickBet: only a result from
                 // this checkout may be saved.
                 ClearResult();
-                var par = Core.Utils.Serializer.BinaryDeserializeObject<HybridCartManager.CheckoutParameters>(intent.GetByteArrayExtra(CheckoutService.EXTRA_CHECKOUT_PARAMS));
+                var par = Core.Serializer.BinaryDeserializeObject<HybridCartManager.CheckoutParameters>(intent.GetByteArrayExtra(CheckoutService.EXTRA_CHECKOUT_PARAMS));
                 var request = await Core.BL.Managers.HybridCartManager.HybridCartCheckoutTaskAsync(System.Threading.CancellationToken.None, par, Core.DL.LanguageMapper.CurrentLanguage);
 
                 string message = null;
@@ -415,12 +416,12 @@ namespace GUIAndroidService
                     intent1.SetAction(ACTION_CHECKOUT_HYBRID_CART_COMPLETED);
                     if(!lbm.SendBroadcast(intent1))
                     {
-                        Intent intent = new Intent(this, typeof(GUIAndroid.Screens.CommonCartCheckoutCompleted));
-                        intent.SetAction(ACTION_CHECKOUT_HYBRID_CART_COMPLETED);
-                        intent.PutExtra(CheckoutService.EXTRA_CHECKOUT_RESULT_SUCCESS_CART, cartString);
-                        intent.PutExtra(CheckoutService.EXTRA_CHECKOUT_PARAMS, checkoutParameters);
-                        intent.PutExtra(Consts.ResultSuccessExtra, true);
-                        CreateCheckoutNotification(intent, GetString(Resource.String.checkout_success_hybrid_cart_title), GetString(Resource.String.checkout_hybrid_success_dialog), HYBRID_CHECKOUTED_NOTIFICATION_ID);
+                        Intent completed = new Intent(this, typeof(GUIAndroid.Screens.CommonCartCheckoutCompleted));
+                        completed.SetAction(ACTION_CHECKOUT_HYBRID_CART_COMPLETED);
+                        completed.PutExtra(CheckoutService.EXTRA_CHECKOUT_RESULT_SUCCESS_CART, cartString);
+                        completed.PutExtra(CheckoutService.EXTRA_CHECKOUT_PARAMS, checkoutParameters);
+                        completed.PutExtra(Consts.ResultSuccessExtra, true);
+                        CreateCheckoutNotification(completed, GetString(Resource.String.checkout_success_hybrid_cart_title), GetString(Resource.String.checkout_hybrid_success_dialog), HYBRID_CHECKOUTED_NOTIFICATION_ID);
 
                         // Here the reply is stored as successCart directly, while the quick bet
                         // path stores a HybridCart rebuilt from JSON.
@@ -454,6 +455,7 @@ namespace GUIAndroidService
 
         public const string ACTION_CART_REPAINT_NEEDED = "com.beltetra.full.checkout.CART_REPAINT_NEEDED";
         public const string ACTION_SHOW_ERROR_MESSAGE = "com.beltetra.full.checkout.SHOW_ERROR_MESSAGE";
+        public const string NOTIFICATION_CHECKED = "com.beltetra.full.checkout.NOTIFICATION_CHECKED";
 
         public const string EXTRA_CHECKOUT_PARAMS = "CHECKOUT_PARAMS";
 		public const string EXTRA_CHECKOUT_RESULT = "CHECKOUT_RESULT";

@@ -8,6 +8,8 @@ namespace Core.BL
 		NA = -1,
 		Pending,
 		Accepted = 2,
-		Declined
+		Declined,
+		Success = Accepted,
+		Warning = 4
 	}
 }

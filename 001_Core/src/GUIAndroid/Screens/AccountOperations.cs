@@ -32,6 +32,7 @@ namespace GUIAndroid.Screens
         PaginationView bottomPagination;
         int currenctPage;
         const int PageSize = 64;
+        const string PageNumberState = "PageNumberState";
 
         protected override void OnCreate(Bundle bundle)
         {

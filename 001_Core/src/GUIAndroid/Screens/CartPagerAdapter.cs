@@ -48,6 +48,14 @@ namespace GUIAndroid.Screens
             return new Java.Lang.String(this.titles[position].ToUpper());
         }
 
+        /// <summary>
+        /// Shows the pages afresh after the slip was emptied by a checkout.
+        /// </summary>
+        public void Clear()
+        {
+            UpdatePages();
+        }
+
         internal void UpdatePages()
         {
             for (int i = 0; i < pages.Length; i++)

@@ -8,6 +8,7 @@ namespace GUIAndroid.Screens
 		Odinar,
 		Express,
 		System,
-		QuickBet
+		QuickBet,
+		HybridCart
 	}
 }

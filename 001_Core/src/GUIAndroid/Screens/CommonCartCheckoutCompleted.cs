@@ -9,6 +9,7 @@ using Android.Widget;
 using Core.BL.HybridCart;
 using Core.BL.Managers;
 using static GUIAndroidService.CheckoutService;
+using GUIAndroidService;
 using System;
 using System.Linq;
 using System.Threading;
@@ -325,10 +326,10 @@ namespace GUIAndroid.Screens
             // The receiver is registered on every resume and unregistered in OnPause. These calls
             // must stay paired, or broadcasts would be delivered twice or to a paused screen.
             var intentFilter = new IntentFilter();
-            intentFilter.AddAction(CheckoutService.CHECKOUT_COMPLETED);
-            intentFilter.AddAction(CheckoutService.CHECKOUT1_COMPLETED);
-            intentFilter.AddAction(CheckoutService.CHECKOUT_PROGRESS_CHANGED);
-            intentFilter.AddAction(CheckoutService.CHECKOUT_ERROR);
+            intentFilter.AddAction(CheckoutService.ACTION_CHECKOUT_HYBRID_CART_COMPLETED);
+            intentFilter.AddAction(CheckoutService.ACTION_CHECKOUT_QUICK_BET_COMPLETED);
+            intentFilter.AddAction(CheckoutService.ACTION_CHECKOUT_HYBRID_CART_PROGRESS);
+            intentFilter.AddAction(CheckoutService.ACTION_SHOW_ERROR_MESSAGE);
             intentFilter.AddAction(CheckoutService.NOTIFICATION_CHECKED);
 
             // подписываемся на окончание обработки заявок

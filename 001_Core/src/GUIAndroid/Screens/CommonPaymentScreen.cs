@@ -75,7 +75,7 @@ namespace GUIAndroid.Screens
             base.OnSaveInstanceState(outState);
             // The payment system is stored as a binary-serialized byte array under "PaymentSystem"
             // so a restarted screen can restore the chosen method.
-            outState.PutByteArray("PaymentSystem", Core.Utils.Serializer.BinarySerializeObject(paymentSystem));
+            outState.PutByteArray("PaymentSystem", Core.Serializer.BinarySerializeObject(paymentSystem));
         }
 
 

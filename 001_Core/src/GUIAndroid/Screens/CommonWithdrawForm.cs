@@ -10,7 +10,6 @@ using Android.Text.Style;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using i = Core.Resources.Strings;
 using Core;
 using Core.BL;
 using static Core.BL.CommonForm;
@@ -27,6 +26,7 @@ using static Core.BL.Managers.PaymentSystemsManager;
 
 namespace GUIAndroid.Screens
 {
+    using i = Core.Resources.Strings;
     /// <summary>
     /// The activity handles orientation, keyboard and screen-size changes itself, so it is not
     /// recreated on rotation and the built form survives; AdjustResize keeps form fields visible

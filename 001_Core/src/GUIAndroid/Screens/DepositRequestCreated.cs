@@ -75,7 +75,7 @@ namespace GUIAndroid.Screens
             Utils.TryGetCurrencySymbolByCode(LanguageMapper.CurrentLanguage, AuthorizationManager.accountInfo.IdType,
                 out currency);
             amountTextView = FindViewById<TextView>(Resource.Id.info_text);
-            amountTextView.Text = string.Format(Localization.deposit_request_has_been_created, GetString(Resource.String.payment_deposit_success), amount, currency);
+            amountTextView.Text = string.Format(Localization.Localization.deposit_request_has_been_created, GetString(Resource.String.payment_deposit_success), amount, currency);
             var requestTag = FindViewById<TextView>(Resource.Id.requestTag);
             requestTag.Text = requestId;
         }

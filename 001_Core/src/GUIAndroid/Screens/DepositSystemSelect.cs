@@ -53,7 +53,7 @@ namespace GUIAndroid.Screens
 				Intent depositIntent = new Intent(this, typeof(CommonDepositForm));
 				// The form receives the chosen payment system as a binary-serialized copy, not as
 				// a shared reference.
-				depositIntent.PutExtra(i.a(7432), Core.Utils.Serializer.BinarySerializeObject(paymentSystem));
+				depositIntent.PutExtra(i.a(7432), Core.Serializer.BinarySerializeObject(paymentSystem));
 				this.StartActivity(depositIntent.AddFlags(ActivityFlags.ReorderToFront).AddFlags(ActivityFlags.ClearTop));
 				this.OverridePendingTransition(2130968595, 2130968597);
 			};

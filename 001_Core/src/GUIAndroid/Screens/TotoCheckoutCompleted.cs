@@ -41,12 +41,12 @@ namespace GUIAndroid.Screens
             // instead of the intent extras.
             if (bundle != null)
             {
-                mTotoItem = Core.Utils.Serializer.BinaryDeserializeObject<TotoItem>(bundle.GetByteArray(EXTRA_ITEMS));
+                mTotoItem = Core.Serializer.BinaryDeserializeObject<TotoItem>(bundle.GetByteArray(EXTRA_ITEMS));
                 mSum = bundle.GetDouble(EXTRA_SUM);
             }
             else
             {
-                mTotoItem = Core.Utils.Serializer.BinaryDeserializeObject<TotoItem>(this.Intent.GetByteArrayExtra(EXTRA_ITEMS));
+                mTotoItem = Core.Serializer.BinaryDeserializeObject<TotoItem>(this.Intent.GetByteArrayExtra(EXTRA_ITEMS));
                 // With no sum extra the amount shows as zero.
                 mSum = this.Intent.GetDoubleExtra(EXTRA_SUM, 0);
             }
@@ -74,7 +74,7 @@ namespace GUIAndroid.Screens
             base.OnSaveInstanceState(outState);
             // The same keys as the intent extras are reused, so OnCreate reads both sources the
             // same way.
-            outState.PutByteArray(EXTRA_ITEMS, Core.Utils.Serializer.BinarySerializeObject(mTotoItem));
+            outState.PutByteArray(EXTRA_ITEMS, Core.Serializer.BinarySerializeObject(mTotoItem));
             outState.PutDouble(EXTRA_SUM, mSum);
         }
         protected override void OnResume()

@@ -22,7 +22,11 @@ namespace Core.BL.HybridCart
 		{
 			Never = 0,
 			IncreasingOnly = 2,
-			Always = 6
+			Always = 6,
+			CheckoutAnyway = Always,
+			ErrorIfChangedCoefficient = Never,
+			WHEN_ANY = Always,
+			WHEN_GREATER = IncreasingOnly
 		}
 
 		#endregion sub classes and enums
@@ -117,6 +121,14 @@ namespace Core.BL.HybridCart
 					item.ClearUserInput();
 				}
 			}
+		}
+
+		/// <summary>
+		/// The cart's stakes were placed: the entered sums are cleared, the selections stay.
+		/// </summary>
+		public void Deposit()
+		{
+			ClearUserInput();
 		}
 
 		#endregion methods

@@ -180,6 +180,29 @@ namespace Core.BL.HybridCart
 			this.BetType = BetPamentTypes.Bet;
 			this.Sum = null;
 		}
+
+		/// <summary>
+		/// Takes over the entry mode and the figure the user entered on another item, as Merge does,
+		/// but keeps this item's own previous coefficient.
+		/// </summary>
+		public void CopyUserInputFrom(SumCalculations item)
+		{
+			this.BetType = item.BetType;
+			switch (BetType)
+			{
+				case BetPamentTypes.Bet:
+					this.Sum = item.Sum;
+					break;
+
+				case BetPamentTypes.Won:
+					this.PotentialWin = item.PotentialWin;
+					break;
+
+				case BetPamentTypes.Bonus:
+					this.Bonus = item.Bonus;
+					break;
+			}
+		}
 		#endregion methods
 	}
 }
