@@ -259,10 +259,10 @@ namespace GUIAndroid.Screens
         {
             var totoScreen = new Intent(this, typeof(CompletedTotoDistribution));
 
-            totoScreen.PutExtra(TotoSelect.EXTRA_ID, e.Id);
+            totoScreen.PutExtra(CompletedTotoDistribution.EXTRA_TOTO_ID, e.Id);
             // The item is serialized in full so the distribution screen can show it without
             // fetching it again; e.Id must be a key of the current totos.
-            totoScreen.PutExtra(EXTRA_DATA, Serializer.BinarySerializeObject(totos[e.Id]));
+            totoScreen.PutExtra(CompletedTotoDistribution.EXTRA_TOTO, Serializer.BinarySerializeObject(totos[e.Id]));
             StartActivity(totoScreen);
             OverridePendingTransition(Resource.Animation.anim_slide_right, Resource.Animation.anim_no_animation);
         }

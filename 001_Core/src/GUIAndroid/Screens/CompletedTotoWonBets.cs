@@ -112,13 +112,13 @@ namespace GUIAndroid.Screens
 			ctsList.Add(cts);
 			AdjustRefreshMenuItem();
 			ShowLoading();
-			var awaiter = BetsManager.GetTotoWinBetsTaskAsync(cts.Token, totoId, currentPage, ITEMS_PER_PAGE, LanguageMapper.CurrentLanguage).GetAwaiter();
+			var awaiter = BetsManager.GetTotoWinBetsTaskAsync(cts.Token, totoId, currentPage, ITEMS_PER_PAGE, LanguageMapper.CurrentLanguage);
 			if (!awaiter.IsCompleted)
 			{
 				await awaiter;
 			}
 
-			var result = awaiter.GetResult();
+			var result = awaiter.Result;
 
 			HideLoading();
 

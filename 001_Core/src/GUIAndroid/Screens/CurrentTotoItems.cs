@@ -27,6 +27,7 @@ using Java.Lang;
 using Math = System.Math;
 using Exception = System.Exception;
 using Console = System.Console;
+using TotoJackpot = Core.BL.TotoItem.JackpotTypeEnum;
 
 
 namespace GUIAndroid.Screens
@@ -59,6 +60,8 @@ namespace GUIAndroid.Screens
 		private RecyclerView mRecyclerView;
 		private long selectionLongPressEnabled;
 		private LinearLayout mTotoInfoSection;
+		private CancellationTokenSource cts;
+		private CancellationToken ct;
 		/// <summary>
 		/// Wraps each champ in a THEItem so the expandable adapter gets its events as child rows.
 		/// An empty dictionary gives an empty list.
