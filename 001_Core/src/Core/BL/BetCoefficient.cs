@@ -54,6 +54,9 @@ namespace Core.BL
 
     public bool IsDeleted { get; set; }
 
+    /// <summary> A deleted outcome can no longer be bet on. </summary>
+    public CoefficientStatus CoefStatus => IsDeleted ? CoefficientStatus.CS_OFF : CoefficientStatus.CS_ON;
+
     public long? NumPer { get; set; }
 
     public DateTime HighlightTimestamp { get; set; }
@@ -76,4 +79,6 @@ namespace Core.BL
     public int Order { get; set; }
 
   }
+
+  public enum CoefficientStatus { CS_ON, CS_OFF }
 }

@@ -308,6 +308,27 @@ namespace Core.BL
 
         }
 
+		/// <summary>
+		/// Copies the values that change during the match and the odds into target, which stays the
+		/// same object for whoever holds it.
+		/// </summary>
+		public void CopyValuesTo(SportEvent target)
+		{
+			target.Score = Score;
+			target.IntermediateScores = IntermediateScores;
+			target.AdditionalScore = AdditionalScore;
+			target.AdditionalTime = AdditionalTime;
+			target.CurrentMinute = CurrentMinute;
+			target.TimeType = TimeType;
+			target.Comment = Comment;
+			target.TvChannel = TvChannel;
+			target.IsOnline = IsOnline;
+			target.Status = Status;
+			target.BettingStatus = BettingStatus;
+			target.MainCoefficients = MainCoefficients;
+			target.ExtraCoefficients = ExtraCoefficients;
+		}
+
         public override bool Equals(object obj)
         {
             // Two events are equal when their Ids match, whatever their other data.

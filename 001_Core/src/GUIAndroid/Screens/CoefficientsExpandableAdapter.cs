@@ -32,6 +32,17 @@ namespace GUIAndroid.Screens
 
         }
 
+		/// <summary>
+		/// Shows these groups in place of the present ones; the list may be the one the adapter was
+		/// made with.
+		/// </summary>
+		public void SetData(List<IParentObject> groups)
+		{
+			var shown = new List<IParentObject>(groups);
+			_parentItemList.Clear();
+			_parentItemList.AddRange(shown);
+		}
+
 		public override ContainerViewHolder OnCreateParentViewHolder(ViewGroup parentViewGroup)
 		{
 			return new ContainerViewHolder(inflater.Inflate(Resource.Layout.CoefficientsContainerView, parentViewGroup, false));

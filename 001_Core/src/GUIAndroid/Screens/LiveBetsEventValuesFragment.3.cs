@@ -103,8 +103,8 @@ namespace GUIAndroid.Screens
                 case Resource.Id.action_refresh:
                     // Clearing this field before resubscribing makes the next data load start from
                     // nothing rather than reuse the previous value.
-                    bgn = null;
-                    Activity.RunOnUiThread(subscribeDataChangingAsync);
+                    Snapshot = null;
+                    Activity.RunOnUiThread(() => refreshEvents());
                     return true;
 
                 case Resource.Id.action_quickbet:
@@ -148,12 +148,12 @@ namespace GUIAndroid.Screens
         private void showFilterMenu()
         {
             var groupItemsDict = new Dictionary<VisualGroup, long>();
-            if (bfq is SportEvent a)
+            if (SportEvent is SportEvent a)
             {
                 var vgIDs = new List<long>();
                 var groupContainers = new List<SportEvent.GroupsContainer>();
-                groupContainers = bfq.MainCoefficients.Values.ToList();
-                groupContainers.AddRange(bfq.ExtraCoefficients.Values.ToList());
+                groupContainers = SportEvent.MainCoefficients.Values.ToList();
+                groupContainers.AddRange(SportEvent.ExtraCoefficients.Values.ToList());
                 foreach (var cvgid in groupContainers.Select(c => c.VisualGroupIdsList).ToList())
                     vgIDs.AddRange(cvgid);
                 // An id shared by several containers would make Dictionary.Add throw, so ids are
@@ -215,9 +215,9 @@ namespace GUIAndroid.Screens
         {
             if (isVisible)
             {
-                if (bfq != null)
+                if (SportEvent != null)
                 {
-                    bgj.Text = makeTopTextView(bfq);
+                    bgj.Text = GetClock(SportEvent);
                 }
                 else
                 {

@@ -21,7 +21,7 @@ namespace GUIAndroid.Screens
 {
 	public partial class LiveBetsEventValuesFragment : LiveFragment
 	{
-		private async Task RefreshData()
+		private async Task refreshEvents()
 		{
 			// If ClearAsyncOperations returns true, this refresh is skipped. Each refresh
 			// registers its own token source so it can be cancelled later.
@@ -104,7 +104,7 @@ namespace GUIAndroid.Screens
 			if (e.Error != null)
 			{
 				(Activity as SlidingMenuActivity).ShowErrorDetails(Resource.String.LiveEventsHelpOnError, e.Error,
-					() => RefreshData());
+					() => refreshEvents());
 			}
 			else
 			{

@@ -20,6 +20,9 @@ using System.Threading;
 using System.Collections.Generic;
 
 using Core.BL;
+using Core.BL.Lines;
+using Core.BL.Lines.LinesManager;
+using Core.BL.Lines.Lines;
 
 using Core.Utils;
 using Core.DL;
@@ -144,7 +147,7 @@ namespace GUIAndroid.Screens
         {
             if (Activity != null)
             {
-                Activity.RunOnUiThread(AnalyseLine);
+                Activity.RunOnUiThread(() => refreshCurrentTimeTimer_Tick(sender, args));
             }
         }
 
@@ -250,7 +253,7 @@ namespace GUIAndroid.Screens
         {
             if (Activity != null)
             {
-                Activity.RunOnUiThread(UpdateEventTime);
+                Activity.RunOnUiThread(updateTextTopTV);
             }
         }
 
@@ -289,11 +292,11 @@ namespace GUIAndroid.Screens
                 InstantBetCancel = new CancellationTokenSource();
                 // A minBet of zero disables the lower limit. The stored setting is rounded to two
                 // decimals before it gets here, so a stored 0.004 becomes 0 and also disables it.
-                if (minBet == (decimal)0 || clickedAt.value >= (decimal)minBet)
+                if (minBet == (decimal)0 || clickedAt.Value >= (decimal)minBet)
                 {
                     // Non-VIP users need confirmation above 150; a value of exactly 150 goes
                     // straight through. VIP users never see the dialog.
-                    if (!isVip && clickedAt.value > (decimal)150)
+                    if (!isVip && clickedAt.Value > (decimal)150)
                     {
                         // The dialog is built only when the host is a BetRootActivity with no
                         // QuickBetFragment open. In every other case a click above 150 does
@@ -313,7 +316,7 @@ namespace GUIAndroid.Screens
                                                                                            // read when the button is pressed, a later click
                                                                                            // that replaces the source changes which token this
                                                                                            // bet uses.
-                                                                                           Activity.ExecuteOnUiThread(() => Task.Run(() => OpenBetQuick(this.InstantBetCancel.Token, clickedAt), this.InstantBetCancel.Token));
+                                                                                           Activity.RunOnUiThread(() => Task.Run(() => makeBetQuickOnCoefficient(this.InstantBetCancel.Token, clickedAt), this.InstantBetCancel.Token));
                                                                                        })
                                                                                        .SetNegativeButton(Resource.String.QuickBetConfirmationButtonNo, delegate
                                                                                        {
@@ -326,7 +329,7 @@ namespace GUIAndroid.Screens
                     }
                     else
                     {
-                        Activity.ExecuteOnUiThread(() => Task.Run(() => OpenBetQuick(this.InstantBetCancel.Token, clickedAt), this.InstantBetCancel.Token));
+                        Activity.RunOnUiThread(() => Task.Run(() => makeBetQuickOnCoefficient(this.InstantBetCancel.Token, clickedAt), this.InstantBetCancel.Token));
                     }
                 }
                 else
@@ -364,7 +367,7 @@ namespace GUIAndroid.Screens
             // When no line is found for the event in the current interior type, the screen closes.
             if (_line == null)
             {
-                Dismiss();
+                Activity.Finish();
                 return;
             }
 
@@ -415,7 +418,7 @@ namespace GUIAndroid.Screens
                         // replacing it, so other holders of the same object also see the update.
                         refreshEvents.Result.CopyValuesTo(SportEvent);
                         if (Activity != null && Activity is BetRootActivity)
-                            (Activity as BetRootActivity).GetLiveLineFortAutoRefresh(SportEvent.LinkId);
+                            (Activity as BetRootActivity).GetLiveLineFortAutoRefresh(SportEvent.Id);
                     }
                 });
             }
@@ -470,7 +473,7 @@ namespace GUIAndroid.Screens
                 CheckoutType = HybridCart.BetType.QUICK,
                 VIP = false,
                 ClearCartAfterCheckout = true,
-                CoeffChangePolicy = preferences.GetBoolean("PrefCoeffAutoAccept", false) ? HybridCart.CoeffChangePolicyEnum.WHEN_GREATER : HybridCart.CoeffChangePolicyEnum.WHEN_ANY,
+                CoeffChangePolicy = preferences.GetBoolean("PrefCoeffAutoAccept", false) ? HybridCart.CoeffChangePolicyEnum.IncreasingOnly : HybridCart.CoeffChangePolicyEnum.Always,
             };
             checkoutServiceIntent.SetAction("MakeQuickBets");
             checkoutServiceIntent.PutExtra("CheckoutParameters", Serializer.BinarySerializeObject(checkoutParameters));

@@ -19,6 +19,11 @@ namespace Core.BL.Managers
 
 		#endregion
 
+		/// <summary>
+		/// Seconds the local clock runs ahead of the server's; live clocks subtract it from the local time.
+		/// </summary>
+		public static double TimeShift { get; set; }
+
 		#region private static EventHandlings
 
 		/// <summary>
