@@ -22,6 +22,8 @@ namespace GUIAndroid.Screens
 		IChampionshipSelectionListener, IEventSelectionListener
 	{
 		public static string EXTRA_SPORT_IDS = "SportIds";
+		/// <summary>The tag of the championships fragment in the details pane of the two-pane line.</summary>
+		public const string TAG_CHAMPIONSHIPS = "Championships";
 
 		bool _isTabletLayout;
 		long[] _sportIds;

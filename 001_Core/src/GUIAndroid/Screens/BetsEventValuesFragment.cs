@@ -56,7 +56,7 @@ namespace GUIAndroid.Screens
 				Arguments = new Bundle()
 			};
 
-			fragment.Arguments.PutByteArray(EXTRA_EVENT, Core.Utils.Serializer.BinarySerializeObject(sportEvent));
+			fragment.Arguments.PutByteArray(EXTRA_EVENT, Core.Serializer.BinarySerializeObject(sportEvent));
 
 			return fragment;
 		}
@@ -87,10 +87,10 @@ namespace GUIAndroid.Screens
 			{
 				var b = savedInstanceState.GetByteArray(EXTRA_EVENT);
                 if (b != null)
-                    _sportEvent = Core.Utils.Serializer.BinaryDeserializeObject<SportEvent>(b);
+                    _sportEvent = Core.Serializer.BinaryDeserializeObject<SportEvent>(b);
 			}
 			else if (_sportEvent == null)
-				_sportEvent = Core.Utils.Serializer.BinaryDeserializeObject<SportEvent>(Arguments.GetByteArray(EXTRA_EVENT));
+				_sportEvent = Core.Serializer.BinaryDeserializeObject<SportEvent>(Arguments.GetByteArray(EXTRA_EVENT));
 
 			statButton = view.FindViewById<ImageButton>(Resource.Id.ButtonStat);
 			statButton.Visibility = _sportEvent != null && !string.IsNullOrEmpty(_sportEvent.StatLink) ? ViewStates.Visible : ViewStates.Gone;
@@ -239,7 +239,7 @@ namespace GUIAndroid.Screens
 
 			if (_sportEvent != null)
 			{
-				var serializedEvent = Core.Utils.Serializer.BinarySerializeObject(_sportEvent);
+				var serializedEvent = Core.Serializer.BinarySerializeObject(_sportEvent);
 
 				// An event too large for a bundle is not saved; on recreation OnCreateView then
 				// gets no saved bytes and leaves _sportEvent as it is.
@@ -624,7 +624,7 @@ namespace GUIAndroid.Screens
 				return;
 
 			var intent = new Intent (Activity, typeof(StatisticsScreen));
-			intent.PutExtra ("STAT_LINK", _sportEvent.StatLink);
+			intent.PutExtra ("url", _sportEvent.StatLink);
 			StartActivity (intent);
 			Activity.OverridePendingTransition (0x7f040013, 0x7f040015);
 		}

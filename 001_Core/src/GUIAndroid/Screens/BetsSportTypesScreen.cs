@@ -62,7 +62,7 @@ namespace GUIAndroid.Screens
         void IFilterableByBeginDate.ShowFilterRequested(string[] filterItems, int selectedItem)
         {
             var filterByBeginDateFragment = FilterByBeginDateFragment.NewInstance(filterItems, selectedItem);
-            this.SwitchScreens(filterByBeginDateFragment, addToBackStack: true, showAnimations:false);
+            this.SwitchScreens(filterByBeginDateFragment, animated: false, isRoot: false);
             this.TriggerAnalyticsEvent(GAService.GAEventCategory.DataFiltering, "OpenLineFilter");
         }
 
@@ -70,7 +70,7 @@ namespace GUIAndroid.Screens
         {
             // The filter code is committed before the back press so the list shown next reads the
             // new value.
-            SettingsManager.localSettings.PutValue (ApiFields.TimeFilter, filterCode).Commit ();
+            SettingsManager.localSettings.PutValue ("DATE_FILTER_CODE", filterCode).Commit ();
             this.OnBackPressed();
         }
 

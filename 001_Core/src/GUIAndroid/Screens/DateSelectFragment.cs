@@ -39,8 +39,8 @@ namespace GUIAndroid.Screens
         {
             DateSelectFragment fragment = new DateSelectFragment();
             fragment.Arguments = new Bundle();
-            fragment.Arguments.PutByteArray(EXTRA_INITIAL_DATE, Core.Utils.Serializer.BinarySerializeObject(initialDate));
-            fragment.Arguments.PutByteArray(EXTRA_MAX_DATE, Core.Utils.Serializer.BinarySerializeObject(maxDate));
+            fragment.Arguments.PutByteArray(EXTRA_INITIAL_DATE, Core.Serializer.BinarySerializeObject(initialDate));
+            fragment.Arguments.PutByteArray(EXTRA_MAX_DATE, Core.Serializer.BinarySerializeObject(maxDate));
             
 
             return fragment;
@@ -69,8 +69,8 @@ namespace GUIAndroid.Screens
         {
             base.OnSaveInstanceState(outState);
 
-            outState.PutByteArray(EXTRA_INITIAL_DATE, Core.Utils.Serializer.BinarySerializeObject(initialDate));
-            outState.PutByteArray(EXTRA_MAX_DATE, Core.Utils.Serializer.BinarySerializeObject(maxDate));
+            outState.PutByteArray(EXTRA_INITIAL_DATE, Core.Serializer.BinarySerializeObject(initialDate));
+            outState.PutByteArray(EXTRA_MAX_DATE, Core.Serializer.BinarySerializeObject(maxDate));
 
             if (this.itemsCount != null)
             {
@@ -90,7 +90,7 @@ namespace GUIAndroid.Screens
             // reached.
             if (savedInstanceState != null)
             {
-                initialDate = Core.Utils.Serializer.BinaryDeserializeObject<DateTime>(savedInstanceState.GetByteArray(EXTRA_INITIAL_DATE));
+                initialDate = Core.Serializer.BinaryDeserializeObject<DateTime>(savedInstanceState.GetByteArray(EXTRA_INITIAL_DATE));
 
                 long[] itemsDates = savedInstanceState.GetLongArray(EXTRA_ITEMS_DATES);
                 int[] itemsCount = savedInstanceState.GetIntArray(EXTRA_ITEMS_COUNT);
@@ -106,11 +106,11 @@ namespace GUIAndroid.Screens
                         this.itemsCount.Add(Core.Utils.Utils.ConvertFromUnixTimestamp(itemsDates[i]), (long)itemsCount[i]);
                 }
 
-                this.maxDate = Core.Utils.Serializer.BinaryDeserializeObject<DateTime>(savedInstanceState.GetByteArray(EXTRA_MAX_DATE));
+                this.maxDate = Core.Serializer.BinaryDeserializeObject<DateTime>(savedInstanceState.GetByteArray(EXTRA_MAX_DATE));
             }
             else
             {
-                initialDate = Core.Utils.Serializer.BinaryDeserializeObject<DateTime>(Arguments.GetByteArray(EXTRA_INITIAL_DATE));
+                initialDate = Core.Serializer.BinaryDeserializeObject<DateTime>(Arguments.GetByteArray(EXTRA_INITIAL_DATE));
 
                 long[] itemsDates = Arguments.GetLongArray(EXTRA_ITEMS_DATES);
                 int[] itemsCount = Arguments.GetIntArray(EXTRA_ITEMS_COUNT);
@@ -123,7 +123,7 @@ namespace GUIAndroid.Screens
                         this.itemsCount.Add(Core.Utils.Utils.ConvertFromUnixTimestamp(itemsDates[i]), (long)itemsCount[i]);
                 }
 
-                this.maxDate = Core.Utils.Serializer.BinaryDeserializeObject<DateTime>(Arguments.GetByteArray(EXTRA_MAX_DATE));
+                this.maxDate = Core.Serializer.BinaryDeserializeObject<DateTime>(Arguments.GetByteArray(EXTRA_MAX_DATE));
             }
             
             mCalendarPicker = view.FindViewById<CalendarPickerView>(Resource.Id.calendar_view);

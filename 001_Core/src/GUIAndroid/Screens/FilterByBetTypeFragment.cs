@@ -40,8 +40,8 @@ namespace GUIAndroid.Screens
 				Arguments = new Android.OS.Bundle()
 			};
 			// The groups map goes into the arguments bundle as serialized bytes, so VisualGroup
-			// and its keys must survive Core.Utils.Serializer.BinarySerializeObject.
-			fragment.Arguments.PutByteArray (EXTRA_ITEMS, Core.Utils.Serializer.BinarySerializeObject (vGroups));
+			// and its keys must survive Core.Serializer.BinarySerializeObject.
+			fragment.Arguments.PutByteArray (EXTRA_ITEMS, Core.Serializer.BinarySerializeObject (vGroups));
 			// Null is allowed here; OnCreateView only applies the selection when the array is
 			// non-null.
 			fragment.Arguments.PutLongArray (EXTRA_SELECTED,  selectedItems);
@@ -53,7 +53,7 @@ namespace GUIAndroid.Screens
 			base.OnSaveInstanceState (outState);
 			// Saves the same map restored in OnCreateView, so a recreated fragment rebuilds an
 			// identical adapter.
-			outState.PutByteArray(EXTRA_ITEMS, Core.Utils.Serializer.BinarySerializeObject (startItems));
+			outState.PutByteArray(EXTRA_ITEMS, Core.Serializer.BinarySerializeObject (startItems));
 			outState.PutLongArray(EXTRA_SELECTED, checkedItemsFromSavedState);
 		}
 
@@ -65,12 +65,12 @@ namespace GUIAndroid.Screens
 			// After recreation the saved state is used in place of the original arguments.
 			if (savedInstanceState != null)
 			{
-				startItems = Core.Utils.Serializer.BinaryDeserializeObject<Dictionary<VisualGroup, long>> (savedInstanceState.GetByteArray(EXTRA_ITEMS));
+				startItems = Core.Serializer.BinaryDeserializeObject<Dictionary<VisualGroup, long>> (savedInstanceState.GetByteArray(EXTRA_ITEMS));
 				checkedItemsFromSavedState = savedInstanceState.GetLongArray (EXTRA_SELECTED);				        
 			}
 			else
 			{				
-				startItems = Core.Utils.Serializer.BinaryDeserializeObject<Dictionary<VisualGroup, long>> (Arguments.GetByteArray(EXTRA_ITEMS));
+				startItems = Core.Serializer.BinaryDeserializeObject<Dictionary<VisualGroup, long>> (Arguments.GetByteArray(EXTRA_ITEMS));
 				checkedItemsFromSavedState = Arguments.GetLongArray (EXTRA_SELECTED);				
 			}
 
@@ -101,19 +101,19 @@ namespace GUIAndroid.Screens
 			// The All row's id is VisualGroupsAdapter.ALL_EVENTS_ID. Tapping it sends an empty
 			// array, so an empty filter stands for all events.
 			if (args.Id != long.MinValue)
-				((Activity as IFilterableByBetTypes).OnFilterChanged(new long[] { args.Id }));
+				(Activity as IFilterableByBetTypes).OnFilterChanged(new long[] { args.Id });
 			else
-				((Activity as IFilterableByBetTypes).OnFilterChanged(new long[] { }));
+				(Activity as IFilterableByBetTypes).OnFilterChanged(new long[] { });
 		}
 
 		private void okButton_Click (object sender, EventArgs e)
 		{
-            ((Activity as IFilterableByBetTypes).OnFilterChanged(itemsAdapter.GetCheckedItemIds()));
+            (Activity as IFilterableByBetTypes).OnFilterChanged(itemsAdapter.GetCheckedItemIds());
 		}
 
 		private void cancelButton_Click (object sender, EventArgs e)
 		{
-            ((Activity as IFilterableByBetTypes).OnFilterCanceled());
+            (Activity as IFilterableByBetTypes).OnFilterCanceled();
 		}
 
 		public override void OnCreateOptionsMenu (IMenu menu, MenuInflater inflater)

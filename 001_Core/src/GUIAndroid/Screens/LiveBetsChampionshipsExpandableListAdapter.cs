@@ -36,11 +36,11 @@ namespace GUIAndroid.Screens
 		/// </summary>
 		private string GetEventTime(SportEvent se)
 		{
-			if (se.TimeType == SportEvent.TimeTypesEnum.NoTime)
+			if (se.TimeType == SportEvent.TimeTypesEnum.Hidden)
 				return "";
 			switch (se.TimeType)
 			{
-				case SportEvent.TimeTypesEnum.CurrentMinute:
+				case SportEvent.TimeTypesEnum.Fixed:
 					return se.CurrentMinute.ToString() + context.GetString(Resource.String.EventTimeMinuteName);
 				default:
 					DateTime actualTime = se.StartTimeStamp;
@@ -81,7 +81,7 @@ namespace GUIAndroid.Screens
 			tv = convertView.FindViewById<TextView>(Resource.Id.EventTimeNameTextView);
 			tv.Text = sportEvent.TimeName;
 
-			bool isShowAdditionalNameInLine = prefs.GetBoolean(SettingsScreen.ShowAdditionalTimesNameKey, true);
+			bool isShowAdditionalNameInLine = prefs.GetBoolean("SHOW_EN_LANG_2", true);
 
 			// The period name is hidden when it is blank or when the in-line setting is off, which
 			// defaults to on.

@@ -262,7 +262,7 @@ namespace GUIAndroid.Screens
             if (SportEvent != null && !String.IsNullOrEmpty(SportEvent.StatLink))
             {
                 Intent i = new Intent(Activity, typeof(StatisticsScreen));
-                i.PutExtra("StatLink", SportEvent.StatLink);
+                i.PutExtra("url", SportEvent.StatLink);
                 StartActivity(i);
                 Activity.OverridePendingTransition(Resource.Animation.slide_enter_to_left, Resource.Animation.slide_exit_to_left);
             }

@@ -26,7 +26,7 @@ namespace GUIAndroid.Screens
             {
                 // The event arrives as a serialized byte array; if it is missing or unreadable the
                 // screen has nothing to show, so it logs and closes.
-                _sportEvent = Serializer.BinaryDeserializeObject<SportEvent>(this.Intent.GetByteArrayExtra(Constants.ExtraNames.SPORT_EVENT));
+                _sportEvent = Serializer.BinaryDeserializeObject<SportEvent>(this.Intent.GetByteArrayExtra(EXRTA_EVENT));
             }
             catch (Exception exc)
             {

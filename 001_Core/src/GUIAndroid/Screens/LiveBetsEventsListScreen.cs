@@ -16,6 +16,7 @@ using Core.BL;
 using Core.DL;
 using Core.Utils;
 using Core.BL.Managers;
+using Environment = System.Environment;
 
 namespace GUIAndroid.Screens
 {
@@ -337,7 +338,7 @@ namespace GUIAndroid.Screens
                 {
                     var intent = new Intent(this, typeof(LiveBetsEventValuesScreen));
                     // The event is passed to the next screen as a binary-serialized extra.
-                    intent.PutExtra("MonstrousObject", Serializer.BinarySerializeObject(sportEvent));
+                    intent.PutExtra(LiveBetsEventValuesScreen.EXRTA_EVENT, Serializer.BinarySerializeObject(sportEvent));
                     StartActivity(intent);
                     OverridePendingTransition(Resource.Animation.anim_slide_in_up, Resource.Animation.anim_slide_out_down);
                 }

@@ -11,6 +11,7 @@ using Android.Content.PM;
 using Core;
 using Core.BL;
 using Core.Utils;
+using Serializer = Core.Serializer;
 using FragmentManager = Android.Support.V4.App.FragmentManager;
 
 
@@ -34,7 +35,7 @@ namespace GUIAndroid.Screens
             var fragment = new FilterBySportTypeFragment {Arguments = new Bundle()};
 
             fragment.Arguments.PutByteArray(EXTRA_ITEMS,
-                availableSportTypes.Select(x => (SportType) x.Clone()).OrderBy(x => x.Name).ToDictionary(x => x.Id).BinarySerializeObject());
+                Serializer.BinarySerializeObject(availableSportTypes.Select(x => (SportType) x.Clone()).OrderBy(x => x.Name).ToDictionary(x => x.Id)));
             fragment.Arguments.PutLongArray(EXTRA_SELECTED, checkedIds);
 
             return fragment;
@@ -45,7 +46,7 @@ namespace GUIAndroid.Screens
             base.OnSaveInstanceState(outState);
             // The current ticks are saved, not the ones passed in, so a recreated fragment
             // restores what the user had checked.
-            outState.PutByteArray(EXTRA_ITEMS, _availableSportTypes.BinarySerializeObject());
+            outState.PutByteArray(EXTRA_ITEMS, Serializer.BinarySerializeObject(_availableSportTypes));
             outState.PutLongArray(EXTRA_SELECTED, _adapter.GetCheckedItemIds());
         }
 
@@ -56,11 +57,11 @@ namespace GUIAndroid.Screens
 
             if (savedInstanceState == null)
             {
-                _availableSportTypes = Arguments.GetByteArray(EXTRA_ITEMS).BinaryDeserializeObject<Dictionary<long, SportType>>();
+                _availableSportTypes = Serializer.BinaryDeserializeObject<Dictionary<long, SportType>>(Arguments.GetByteArray(EXTRA_ITEMS));
             }
             else
             {
-                _availableSportTypes = savedInstanceState.GetByteArray(EXTRA_ITEMS).BinaryDeserializeObject<Dictionary<long, SportType>>();
+                _availableSportTypes = Serializer.BinaryDeserializeObject<Dictionary<long, SportType>>(savedInstanceState.GetByteArray(EXTRA_ITEMS));
             }
 
             _adapter = new SportTypesFilterAdapter(Activity, _availableSportTypes);

@@ -29,6 +29,11 @@ namespace GUIAndroid.Screens
         /// </summary>
         protected const long CACHE_TIMEOUT = 300;
 
+		/// <summary>
+		/// Seconds between two refreshes while the user has set no other.
+		/// </summary>
+		protected const string AUTOREFRESH_INTERVAL = "10";
+
         protected DateTime? dataTimestamp;
 
         protected Dictionary<long, SportType> cache;

@@ -44,7 +44,7 @@ namespace GUIAndroid.Screens
         {
         // The filter screen goes on the back stack so Back or cancel returns to the list.
         var filterScreen = FilterBySportTypeFragment.NewInstance(availableSportTypes, selectedIds);
-                SwitchScreens(filterScreen, enableback: true);
+                SwitchScreens(filterScreen, isRoot: false);
 
                 // Records each opening of the sport filter for analytics.
                 TriggerAnalyticsEvent(GAService.GAEventCategory.DataFiltering, "Choosing");
@@ -71,7 +71,7 @@ namespace GUIAndroid.Screens
             base.OnResume ();
 
             // Re-highlights the menu entry on every resume, including returns from other screens.
-            HighlightItem ( CommonFragmentScreen.MenuItemId.LiveScores );
+            HighlightItem ( MenuItemId.LiveScores );
         }
     }
 }

@@ -10,6 +10,7 @@ using Core.BL.Managers;
 using Core.Utils;
 using Core.Utils;
 using Core.DL;
+using Android.Content;
 using AlertDialog = Android.App.AlertDialog;
 using R = GUIAndroid.Resource;
 

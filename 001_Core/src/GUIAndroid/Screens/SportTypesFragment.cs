@@ -124,7 +124,7 @@ namespace GUIAndroid.Screens
 
             // The filter index is read from settings on every resume and overrides the value
             // restored from the saved state.
-            selectedBeginDate = (int)SettingsManager.localSettings.GetLong(Constants.StoreKeySelectedBeginDate, 0);
+            selectedBeginDate = (int)SettingsManager.localSettings.GetLong("DATE_FILTER_CODE", 0);
 
             HybridCartManager.CartChanged += HybridCartManager_CartChanged;
             HybridCartManager_CartChanged();
@@ -162,7 +162,7 @@ namespace GUIAndroid.Screens
 
             // The filter index is persisted here because OnSaveInstanceState stores only the
             // selection.
-            SettingsManager.localSettings.PutValue(Constants.StoreKeySelectedBeginDate, selectedBeginDate).Commit();
+            SettingsManager.localSettings.PutValue("DATE_FILTER_CODE", selectedBeginDate).Commit();
 
             await SaveSportTypesCache();
         }
