@@ -480,6 +480,11 @@ namespace Core.BL.Managers
                 set { _Hash = value; }
             }
 
+			/// <summary>
+			/// The text the screen shows for a status other than OK.
+			/// </summary>
+			public string StatusString { get; set; }
+
             public TotoCheckoutCompletedEventArgs(Status Status, string Hash, CallError error)
                 : base(error)
             {
