@@ -92,6 +92,9 @@ namespace GUIAndroid.Screens
 			bfr = new System.Threading.CancellationTokenSource();
 			eventTimer.Enabled = true;
 			base.OnResume();
+			// The load that .5's OnCreate ended with, here where the event id is known: the event
+			// is asked for on every return to the screen, as a refresh from the menu asks for it.
+			Activity.RunOnUiThread(() => refreshEvents());
 		}
 
 		public override void OnPause()
