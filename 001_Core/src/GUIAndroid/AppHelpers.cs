@@ -19,6 +19,32 @@ namespace GUIAndroid
 		}
 
 		/// <summary>
+		/// The text with its first letter in upper case.
+		/// </summary>
+		public static string UppercaseFirst(this string text)
+		{
+			return string.IsNullOrEmpty(text) ? text : char.ToUpper(text[0]) + text.Substring(1);
+		}
+
+		/// <summary>
+		/// The time span as Core's Utils.TimeSpanToString writes it with that format.
+		/// </summary>
+		public static string TimeSpanToString(this TimeSpan span, string format)
+		{
+			return Core.Utils.Utils.TimeSpanToString(span, format);
+		}
+
+		public static byte[] BinarySerializeObject(this object value)
+		{
+			return Core.Serializer.BinarySerializeObject(value);
+		}
+
+		public static T BinaryDeserializeObject<T>(this byte[] data)
+		{
+			return Core.Serializer.BinaryDeserializeObject<T>(data);
+		}
+
+		/// <summary>
 		/// Values the app keeps in the local settings.
 		/// </summary>
 		public static class Settings

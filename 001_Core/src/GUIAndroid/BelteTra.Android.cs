@@ -37,7 +37,7 @@ namespace GUIAndroid
             // Stays null for any operation other than deposit or withdrawal, so callers must
             // handle a null result.
             CommonMakeOperationEventArgs e = null;
-            if (_operation == OperationTypeEnum.Deposit || _operation == OperationTypeEnum.Withdrawal)
+            if (_operation == OperationTypeEnum.Deposit || _operation == OperationTypeEnum.Withdraw)
             {
                 e = await SubmitFormTaskAsync(token, LanguageMapper.CurrentLanguage, _commonForm, true, _operation);
             }

@@ -1221,6 +1221,8 @@ namespace GUIAndroid
             public const int withdrawalSumTextView = 2131494077;
             public const int yearsPicker = 2131494078;
 
+            public const int EventValuesClockTextView = 2131494079;
+
             static Id()
             {
                 Android.Runtime.ResourceIdManager.UpdateIdValues();

@@ -307,6 +307,12 @@ namespace Android.App
 				return this;
 			}
 
+			public Builder SetOnDismissListener(IDialogInterfaceOnDismissListener listener)
+			{
+				dismissHandler = (s, e) => listener.OnDismiss(s as IDialogInterface);
+				return this;
+			}
+
 			protected virtual AlertDialog NewDialog(Context c) => new AlertDialog(c);
 			public AlertDialog Create()
 			{

@@ -277,6 +277,7 @@ namespace Android.App
 		public int SmallIcon { get; internal set; }
 		public PendingIntent ContentIntent { get; internal set; }
 		public bool AutoCancel { get; internal set; }
+		public System.Collections.Generic.List<string> Actions { get; } = new System.Collections.Generic.List<string>();
 
 		public override string ToString() => "Notification \"" + ContentTitle + "\": " + ContentText;
 	}

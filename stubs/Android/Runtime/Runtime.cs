@@ -1,5 +1,6 @@
 // Stand-in for Android.Runtime of Mono.Android: the JNI plumbing names the app's code and designer files use.
 using System;
+using System.Linq;
 
 namespace Android.Runtime
 {
@@ -55,6 +56,12 @@ namespace Android.Runtime
 			if (instance is TResult r)
 				return r;
 			throw new InvalidCastException(instance.GetType().FullName + " is not " + typeof(TResult).FullName);
+		}
+
+		/// <summary>The elements of a Java array made by Java.Lang.Object.FromArray.</summary>
+		public static T[] ToArray<T>(this Java.Lang.Object value)
+		{
+			return ((System.Collections.IEnumerable)Java.Lang.Object.Unbox(value)).Cast<object>().Select(o => o is T t ? t : (T)(object)Java.Lang.Object.Box(o)).ToArray();
 		}
 	}
 }

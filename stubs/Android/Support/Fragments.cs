@@ -756,6 +756,12 @@ namespace Android.Support.V4.App
 				return this;
 			}
 
+			public Builder AddAction(int icon, string title, PendingIntent intent)
+			{
+				notification.Actions.Add(title);
+				return this;
+			}
+
 			public Builder SetAutoCancel(bool autoCancel)
 			{
 				notification.AutoCancel = autoCancel;

@@ -112,6 +112,14 @@ namespace Core.Utils
 		}
 
 		/// <summary>
+		/// An address on the main site: the host the settings name, the language and the path.
+		/// </summary>
+		public static string GetMainUrlFormatted(string path, string langIso3)
+		{
+			return string.Format("https://{0}/{1}/{2}", Core.BL.Managers.SettingsManager.CurrentUserSettings.HostMain, langIso3, path);
+		}
+
+		/// <summary>
 		/// Whether a text has the form of an e-mail address: name@domain.zone.
 		/// </summary>
 		public static bool IsEmailValid(string email)

@@ -243,7 +243,7 @@ namespace GUIAndroid.Screens
 
 			var jackpot = FindViewById<TextView>(Resource.Id.txtJackpot);
 			// Any jackpot type other than Regular gets the jackpot label in front of the amount.
-			var jackpotString = ((TotoJackpot.Regular != toto.JackpotType)
+			var jackpotString = ((TotoJackpot.NonCalculated != toto.JackpotType)
 				? GetString(Resource.String.msg_toto_jackpot) + " " + toto.Jackpot.ToString("n2")
 				: toto.Jackpot.ToString("n2"));
 			jackpot.Text = jackpotString + " " + GetString(Resource.String.kurus_symbol);

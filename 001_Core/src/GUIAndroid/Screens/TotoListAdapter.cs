@@ -58,7 +58,7 @@ namespace GUIAndroid.Screens
             var jackpot = item.Jackpot.ToString("0.00");
             switch (item.JackpotType)
             {
-                case TotoItem.JackpotTypeEnum.Jackpot:
+                case TotoItem.JackpotTypeEnum.Calculated:
                     // Only the Jackpot type gets a label prefix; every other type shows the bare
                     // amount, e.g. "12.50 / 300.00" for jackpot and pool.
                     jackpot = Android.App.Application.Context.GetString(Resource.String.total_toto_jackpot_name) + ": " + item.Jackpot.ToString("0.00");

@@ -140,7 +140,7 @@ namespace GUIAndroid.Screens {
 
         protected async override void OnResume() {
             base.OnResume();
-            SetAnalyticsScreen(AnalyticsScreens.WithdrawProviders);
+            SetAnalyticsScreen(GoogleAnalyticsScreenNames.WithdrawProviders);
             HighlightItem(MenuItemId.AccountOperations);
             // Without an authorized account there is nothing to load, so the screen is left as it
             // is.

@@ -4,6 +4,8 @@ using Android.Widget;
 using Core.BL.HybridCart;
 using Core.BL.Managers;
 using System.Collections.Generic;
+using MessageReceiver = Core.General.MessageReceiver;
+using ReceiverCommand = Core.General.ReceiverCommand;
 using System.Linq;
 
 namespace GUIAndroid.Screens.Cart.Fragments
