@@ -135,6 +135,16 @@ namespace GUIAndroidService
 		{
 			try
 			{
+				// The app's start begins the periodic jobs; a change of segment reloads its settings.
+				if (intent.Action == ACTION_APP_STARTED)
+				{
+					foreach (var action in new[] { ACTION_UPDATE_GENERAL_SETTINGS, ACTION_CHECK_VERSION, ACTION_CHECK_SOURCES, ACTION_CHECK_NOTIFICATIONS })
+						StartService(new Intent(this, typeof(PeriodicTasksService)).SetAction(action));
+				}
+
+				if (intent.Action == ACTION_CURRENT_SEGMENT_CHANGED)
+					StartService(new Intent(this, typeof(PeriodicTasksService)).SetAction(ACTION_UPDATE_GENERAL_SETTINGS));
+
 				if (intent.Action == ACTION_UPDATE_GENERAL_SETTINGS && updateGeneralSettingsCts == null)
 				{
 					updateGeneralSettingsCts = new CancellationTokenSource();
