@@ -27,6 +27,7 @@ using Java.Lang;
 using Math = System.Math;
 using Exception = System.Exception;
 using Console = System.Console;
+using TotoJackpot = Core.BL.TotoItem.JackpotTypeEnum;
 
 
 namespace GUIAndroid.Screens
@@ -59,6 +60,8 @@ namespace GUIAndroid.Screens
 		private RecyclerView mRecyclerView;
 		private long selectionLongPressEnabled;
 		private LinearLayout mTotoInfoSection;
+		private CancellationTokenSource cts;
+		private CancellationToken ct;
 		/// <summary>
 		/// Wraps each champ in a THEItem so the expandable adapter gets its events as child rows.
 		/// An empty dictionary gives an empty list.
@@ -240,7 +243,7 @@ namespace GUIAndroid.Screens
 
 			var jackpot = FindViewById<TextView>(Resource.Id.txtJackpot);
 			// Any jackpot type other than Regular gets the jackpot label in front of the amount.
-			var jackpotString = ((TotoJackpot.Regular != toto.JackpotType)
+			var jackpotString = ((TotoJackpot.NonCalculated != toto.JackpotType)
 				? GetString(Resource.String.msg_toto_jackpot) + " " + toto.Jackpot.ToString("n2")
 				: toto.Jackpot.ToString("n2"));
 			jackpot.Text = jackpotString + " " + GetString(Resource.String.kurus_symbol);
