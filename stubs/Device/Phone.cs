@@ -27,8 +27,28 @@ namespace Device
 			Directory.CreateDirectory(dataDirectory);
 			Droid.DataDirectory = dataDirectory;
 			Environment.SetEnvironmentVariable("HOME", dataDirectory);
-			Droid.ToastShown += text => _output.WriteLine("toast: " + text);
-			Droid.DialogShown += dialog => _output.WriteLine("dialog: " + Droid.Dump(dialog.Window.DecorView).Replace("\n", "\n  ").TrimEnd());
+			Droid.ToastShown += OnToast;
+			Droid.DialogShown += OnDialog;
+		}
+
+		private void OnToast(string text)
+		{
+			_output.WriteLine("toast: " + text);
+		}
+
+		private void OnDialog(Android.App.Dialog dialog)
+		{
+			_output.WriteLine("dialog: " + Droid.Dump(dialog.Window.DecorView).Replace("\n", "\n  ").TrimEnd());
+		}
+
+		/// <summary>
+		/// Closes the app and forgets what the phone recorded.
+		/// </summary>
+		public void Stop()
+		{
+			Droid.ToastShown -= OnToast;
+			Droid.DialogShown -= OnDialog;
+			Droid.Reset();
 		}
 
 		/// <summary>

@@ -51,6 +51,11 @@ namespace Server
 
 		public State State { get; }
 
+		/// <summary>
+		/// The paths of the API calls served, in order.
+		/// </summary>
+		public ConcurrentQueue<string> Calls { get; } = new ConcurrentQueue<string>();
+
 		public int Port { get; private set; }
 
 		/// <summary>
@@ -137,6 +142,7 @@ namespace Server
 				await context.Response.WriteAsync(EncryptedSources());
 				return;
 			}
+			Calls.Enqueue(request.Path);
 			if (!_routes.TryGetValue(request.Path, out var handler))
 			{
 				context.Response.StatusCode = 404;

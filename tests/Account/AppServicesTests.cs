@@ -18,6 +18,7 @@ namespace Tests.Account
 		{
 			await using (var standIn = await StandIn.StartAsync())
 			{
+				UpdateManager.InstalledVersion = "24431";
 				var result = await UpdateManager.GetUpdateInfoTaskAsync(CancellationToken.None, UpdateSource.AppType.Android, LanguageMapper.CurrentLanguage);
 
 				Assert.Null(result.Error);

@@ -1635,6 +1635,8 @@ namespace GUIAndroid {
 			public const int withdraw_request_created_title = 2131231711;
 			public const int withdraw_request_status_default = 2131231712;
 
+			public const int transparent = 2131231713;
+			
 			static String() {
 				Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}

@@ -1552,6 +1552,7 @@ namespace GUIAndroid
 			public const int refresher_scheme3 = 2131361809;
 			public const int refresher_scheme4 = 2131361810;
 			public const int text_lightBlue = 2131361811;
+			public const int event_values_background = 2131361904;
 			public const int text_lightGray = 2131361812;
 			public const int win = 2131361813;
 		}
@@ -1576,6 +1577,7 @@ namespace GUIAndroid
 
 		public class Xml
 		{
+			public const int file_paths = 2131755009;
 			public const int Preferences = 2131755008;
 		}
 	}

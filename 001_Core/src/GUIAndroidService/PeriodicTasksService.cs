@@ -388,7 +388,7 @@ namespace GUIAndroidService
 			try
 			{
 				isUpdateNeeded = Math.Abs((DateTime.UtcNow - Utils.ConvertFromUnixTimestamp(sharedPref.GetLong(SettingsManager.CACHE_PREV_UPDATE_TIMESTAMP, 0), 0)).TotalMilliseconds)
-							 < (2 * SettingsManager.UpdateSettingsInterval);
+							 > (2 * SettingsManager.UpdateSettingsInterval);
 			}
 			catch (System.Exception) { }
 
@@ -410,7 +410,7 @@ namespace GUIAndroidService
 			try
 			{
 				var updateAccountInfoInterval = SettingsManager.UpdateAccountInfoInterval;
-				isUpdateNeeded = Math.Abs((DateTime.UtcNow - Utils.ConvertFromUnixTimestamp(sharedPref.GetLong(SettingsManager.CACHE_PREV_UPDATE_TIMESTAMP, 0), 0)).TotalMilliseconds) < (2 * updateAccountInfoInterval);
+				isUpdateNeeded = Math.Abs((DateTime.UtcNow - Utils.ConvertFromUnixTimestamp(sharedPref.GetLong(SettingsManager.CACHE_PREV_UPDATE_TIMESTAMP, 0), 0)).TotalMilliseconds) > (2 * updateAccountInfoInterval);
 			}
 			catch (System.Exception) { }
 

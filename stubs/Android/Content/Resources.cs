@@ -50,11 +50,31 @@ namespace Android.Content.Res
 			return name;
 		}
 
+		/// <summary>
+		/// As on Android, the text of a file resource (a layout, a drawable...) is its path in the package.
+		/// </summary>
+		static string FilePathOf(int id)
+		{
+			foreach (var type in new[] { "layout", "drawable", "mipmap", "xml", "anim", "animator", "menu", "raw", "transition" })
+			{
+				var name = ResourceTable.GetName(type, id);
+				if (name == null)
+					continue;
+				var dir = System.IO.Path.Combine(ResourceTable.ResourceDirectory, type);
+				var found = System.IO.Directory.Exists(dir) ? System.IO.Directory.GetFiles(dir, name + ".*").FirstOrDefault() : null;
+				return "res/" + type + "/" + (found != null ? System.IO.Path.GetFileName(found) : name + ".xml");
+			}
+			return null;
+		}
+
 		public string GetString(int id)
 		{
 			var fw = ResourceTable.FrameworkString(id);
 			if (fw != null)
 				return fw;
+			var file = FilePathOf(id);
+			if (file != null)
+				return file;
 			var name = NameOf("string", id);
 			if (!ResourceTable.TryGetValue(v => v.Strings, name, out var s))
 				throw new NotFoundException("String resource ID #0x" + id.ToString("x") + " (" + name + ") is not in values/");
