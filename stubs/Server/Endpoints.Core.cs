@@ -23,6 +23,14 @@ namespace Server
 			RegisterAccountRoutes();
 			RegisterBetsRoutes();
 			RegisterCartRoutes();
+			RegisterSignInRoutes();
+			RegisterLineRoutes();
+			RegisterLiveRoutes();
+			RegisterSlipRoutes();
+			RegisterTotoRoutes();
+			RegisterMoneyRoutes();
+			RegisterHelpdeskRoutes();
+			RegisterInfoRoutes();
 		}
 
 		/// <summary>
@@ -39,6 +47,46 @@ namespace Server
 		/// Bet slip, checkout, account history, payments, cash desks, notifications and helpdesk (Endpoints.Cart.cs).
 		/// </summary>
 		partial void RegisterCartRoutes();
+
+		/// <summary>
+		/// The screens' own calls of issue 10 (Endpoints.SignIn.cs), where the Core groups' routes don't serve them.
+		/// </summary>
+		partial void RegisterSignInRoutes();
+
+		/// <summary>
+		/// The screens' own calls of issue 11 and 13 (Endpoints.Line.cs), where the Core groups' routes don't serve them.
+		/// </summary>
+		partial void RegisterLineRoutes();
+
+		/// <summary>
+		/// The screens' own calls of issue 12 (Endpoints.Live.cs), where the Core groups' routes don't serve them.
+		/// </summary>
+		partial void RegisterLiveRoutes();
+
+		/// <summary>
+		/// The screens' own calls of issue 14 (Endpoints.Slip.cs), where the Core groups' routes don't serve them.
+		/// </summary>
+		partial void RegisterSlipRoutes();
+
+		/// <summary>
+		/// The screens' own calls of issue 15 (Endpoints.Toto.cs), where the Core groups' routes don't serve them.
+		/// </summary>
+		partial void RegisterTotoRoutes();
+
+		/// <summary>
+		/// The screens' own calls of issue 16 (Endpoints.Money.cs), where the Core groups' routes don't serve them.
+		/// </summary>
+		partial void RegisterMoneyRoutes();
+
+		/// <summary>
+		/// The screens' own calls of issue 17 (Endpoints.Helpdesk.cs), where the Core groups' routes don't serve them.
+		/// </summary>
+		partial void RegisterHelpdeskRoutes();
+
+		/// <summary>
+		/// The screens' own calls of issue 18 (Endpoints.Info.cs), where the Core groups' routes don't serve them.
+		/// </summary>
+		partial void RegisterInfoRoutes();
 
 		/// <summary>
 		/// The server lists the app takes from this server: itself as the core server and the web socket
