@@ -244,6 +244,8 @@ namespace GUIAndroid
 			if (VcheckWindows == true)
 			{
 				serviceIntent.SetAction(GUIAndroidService.PeriodicTasksService.ACTION_ONCE_APP_INSTALLED);
+				// A sign-in begins the checks of the account's notifications.
+				this.StartService(new Intent(this.ApplicationContext, typeof(GUIAndroidService.PeriodicTasksService)).SetAction(GUIAndroidService.PeriodicTasksService.ACTION_CHECK_NOTIFICATIONS));
 			}
 			else
 			{

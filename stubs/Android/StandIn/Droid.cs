@@ -560,6 +560,9 @@ namespace Android.StandIn
 				item = new OptionsMenuItem(a, id);
 			if (item == null || !item.IsVisible || !item.IsEnabled)
 				return false;
+			// An item shown as an action view is tapped on that view, as on Android.
+			if (item.ActionView != null && item.ActionView.PerformClick())
+				return true;
 			return a.DispatchOptionsItemSelected(item);
 		}
 
