@@ -4,7 +4,7 @@ using Xunit;
 namespace Tests.App
 {
 	/// <summary>
-	/// The info jobs on the phone: the cash desks of a city, the account's notifications.
+	/// The info jobs on the phone: the cash desks of a city, the account's notifications, a request error and its report.
 	/// </summary>
 	public class InfoTests
 	{
@@ -38,6 +38,22 @@ namespace Tests.App
 				Assert.Contains("TextView #message \"Your account is open\"", screen);
 				Assert.Contains("TextView #date \"01.12.2026\"", screen);
 				Assert.DoesNotContain("error:", screen);
+			}
+		}
+
+		[Fact]
+		public async Task ARequestErrorShowsTheDialogWhoseReportReachesTheServer()
+		{
+			await using (var phone = await OnThePhone.StartAsync())
+			{
+				phone.StandIn.Server.State.Unavailable = true;
+				var shown = phone.Run("item drawerlistView 7");
+				phone.StandIn.Server.State.Unavailable = false;
+				phone.Run("tap android:button_3");
+
+				Assert.Contains("dialog:", shown);
+				Assert.Contains("566", shown);
+				Assert.NotEmpty(phone.StandIn.Server.State.Data["errorReports"]);
 			}
 		}
 	}
