@@ -148,7 +148,7 @@ namespace GUIAndroid.Screens
                     if (args.Succeeded)
                     {
                         Intent intentCreated = new Intent(this, typeof(WithdrawRequestCreated));
-                        intentCreated.PutExtra(i.paramAmount, builder.GetAmount());
+                        intentCreated.PutExtra(Constants.WITHDRAW_AMOUNT, builder.GetAmount());
                         intentCreated.PutExtra(i.paramCommonPaymentSystemName, commonPaymentSystem.Name);
                         StartActivityForResult(intentCreated, 0);
                     }

@@ -193,7 +193,7 @@ namespace GUIAndroid.Screens {
             intent.AddFlags(ActivityFlags.ClearTop);
             // The chosen system is passed as a binary-serialized object, so CommonPaymentSystem
             // must stay serializable.
-            intent.PutExtra(Constants.IntentKeys.PaymentSystem, Serializer.BinarySerializeObject(e));
+            intent.PutExtra(Core.Resources.Strings.paramCommonPaymentSystem, Serializer.BinarySerializeObject(e));
             StartActivity(intent);
             OverridePendingTransition(Resource.Animation.lefttoright, Resource.Animation.copyservershutohide);
         }
