@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using Android.StandIn;
 using Core.BL.Managers;
@@ -13,9 +14,24 @@ namespace Tests.App
 			await using (var phone = await OnThePhone.StartAsync())
 			{
 				await SignInAsync();
-				var screen = phone.Run("menu home", "screen");
+				var screen = phone.Run("menu home", "item drawerlistView 5", "screen", "item PaymentSystems 0", "screen");
+				System.Console.WriteLine(screen);
+				Fill("10", "1234567812345678");
+				screen = phone.Run("screen", "tap buttonNext", "screen");
 				System.Console.WriteLine(screen);
 			}
+		}
+
+		private static void Fill(params string[] values)
+		{
+			UiThread.Invoke(() =>
+			{
+				var fields = Droid.Walk(Droid.CurrentRootView).OfType<Android.Widget.EditText>().ToList();
+				for (int i = 0; i < values.Length; i++)
+				{
+					Droid.Type(fields[i], values[i]);
+				}
+			});
 		}
 
 		/// <summary>
