@@ -82,8 +82,8 @@ namespace GUIAndroid.Screens
 		{
 			try
 			{
-				// Nothing is fetched unless ClearAsyncOperations returns true.
-				if (ClearAsyncOperations())
+				// Earlier loads are cancelled before this one starts, so only the newest updates the list.
+				ClearAsyncOperations();
 				{
 					System.Threading.CancellationTokenSource cts;
 					ctsList.Add(cts = new System.Threading.CancellationTokenSource());
