@@ -27,6 +27,8 @@ namespace Device
 			Directory.CreateDirectory(dataDirectory);
 			Droid.DataDirectory = dataDirectory;
 			Environment.SetEnvironmentVariable("HOME", dataDirectory);
+			// The app keeps its settings file in the Personal folder, which .NET finds only where it exists ($HOME/Documents).
+			Directory.CreateDirectory(Path.Combine(dataDirectory, "Documents"));
 			Droid.ToastShown += OnToast;
 			Droid.DialogShown += OnDialog;
 		}
@@ -58,6 +60,16 @@ namespace Device
 		{
 			var file = Android.OS.Environment.ExternalStorageDirectory.Path + Core.DL.BaseSource.CONST_COREIP_FNAME;
 			File.WriteAllText(file, "[{\"I\":\"" + server.Host + "\",\"P\":" + server.Port + ",\"S\":\"" + server.Scheme + "\"}]");
+		}
+
+		/// <summary>
+		/// Names the helpdesk host ("host:port") in the app's settings file, where the helpdesk source reads it.
+		/// </summary>
+		public void UseHelpdesk(string host)
+		{
+			var settings = new Core.BL.Managers.LocalSettings();
+			settings.Initialize(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/.fmb30settings", true);
+			settings.PutValue(Core.Constants.PrefKeyHostHelpdesk, host).Commit();
 		}
 
 		/// <summary>

@@ -5,9 +5,11 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.WebSockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -66,12 +68,30 @@ namespace Server
 			get { return "http://127.0.0.1:" + Port; }
 		}
 
+		/// <summary>
+		/// The port of the TLS listener (certificate standin.crt for 127.0.0.1), which serves the same API
+		/// without the "/d" prefix: the helpdesk host, which the app reaches only over https.
+		/// </summary>
+		public int TlsPort { get; private set; }
+
+		/// <summary>
+		/// The helpdesk host as the app's setting names it, e.g. "127.0.0.1:5001".
+		/// </summary>
+		public string HelpdeskHost
+		{
+			get { return "127.0.0.1:" + TlsPort; }
+		}
+
 		private BackendServer(State state, int port)
 		{
 			State = state;
 			var builder = WebApplication.CreateBuilder();
 			builder.Logging.ClearProviders();
-			builder.WebHost.UseKestrel(options => options.Listen(IPAddress.Loopback, port));
+			builder.WebHost.UseKestrel(options =>
+			{
+				options.Listen(IPAddress.Loopback, port);
+				options.Listen(IPAddress.Loopback, 0, listen => listen.UseHttps(X509Certificate2.CreateFromPemFile(Path.Combine(AppContext.BaseDirectory, "standin.crt"), Path.Combine(AppContext.BaseDirectory, "standin.key"))));
+			});
 			_app = builder.Build();
 			_app.UseWebSockets();
 			_app.Run(HandleAsync);
@@ -82,8 +102,9 @@ namespace Server
 		{
 			var server = new BackendServer(State.Load(dataFile), port);
 			await server._app.StartAsync();
-			var address = server._app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First();
-			server.Port = new Uri(address).Port;
+			var addresses = server._app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses;
+			server.Port = new Uri(addresses.First(a => a.StartsWith("http:", StringComparison.Ordinal))).Port;
+			server.TlsPort = new Uri(addresses.First(a => a.StartsWith("https:", StringComparison.Ordinal))).Port;
 			return server;
 		}
 
@@ -130,7 +151,7 @@ namespace Server
 				return;
 			}
 
-			string target = context.Features.Get<IHttpRequestFeature>().RawTarget;
+			string target = (context.Request.IsHttps ? ApiPrefix : "") + context.Features.Get<IHttpRequestFeature>().RawTarget;
 			if (!target.StartsWith(ApiPrefix + "/", StringComparison.Ordinal))
 			{
 				context.Response.StatusCode = 404;

@@ -9,7 +9,7 @@ namespace Server
 	{
 		/// <summary>
 		/// Arguments: --port N (0 or none: a free port) and --data FILE (default: data.json beside the program).
-		/// Prints the address it listens on.
+		/// Prints the address it listens on, then the TLS one (the helpdesk host).
 		/// </summary>
 		public static async Task Main(string[] args)
 		{
@@ -29,6 +29,7 @@ namespace Server
 			await using (var server = await BackendServer.StartAsync(port, data))
 			{
 				Console.WriteLine(server.Address);
+				Console.WriteLine("https://" + server.HelpdeskHost);
 				await server.WaitForShutdownAsync();
 			}
 		}

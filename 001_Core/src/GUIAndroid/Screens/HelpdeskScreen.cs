@@ -13,7 +13,7 @@ namespace GUIAndroid.Screens {
             base.OnCreate (bundle);
             SetContentView (Resource.Layout.Screen_Fragment);
             SetSlidingMenuView (Resource.Layout.Screen_FragmentMenu);
-            CreateSlidingMenu (Resource.Id.Id_CasinoHeaderMenuButton);
+            CreateSlidingMenu (Resource.String.txt_HelpdeskScreen_Header);
             // Only an empty back stack gets the first fragment, so a recreated activity keeps its
             // restored fragments.
             if (SupportFragmentManager.BackStackEntryCount == 0) {
