@@ -94,8 +94,8 @@ namespace GUIAndroid.Screens
 		{
 			var act = this.Activity as SlidingMenuActivity;
 
-			// Nothing is sent when ClearAsyncOperations returns false.
-			if (act.ClearAsyncOperations())
+			// Nothing is sent while an earlier operation runs: ClearAsyncOperations cancels it instead.
+			if (!act.ClearAsyncOperations())
 			{
 				// Inputs stay locked while the request runs so the button cannot start a second
 				// send.

@@ -107,9 +107,9 @@ namespace GUIAndroid.Screens {
 
         private async Task<HelpdeskManager.AuthorizeCompletedEventArgs> DoAuthorizeTask()
         {
-            // Returns null when earlier operations could not be cleared; SendMessage then takes
-            // the success branch because e is null.
-            if ( this.ClearAsyncOperations() )
+            // Returns null when an earlier operation was still running (it is cancelled instead);
+            // SendMessage then takes the success branch because e is null.
+            if ( !this.ClearAsyncOperations() )
             {
                 var cts = new CancellationTokenSource();
                 var token = cts.Token;
