@@ -27,8 +27,6 @@ namespace Device
 			Directory.CreateDirectory(dataDirectory);
 			Droid.DataDirectory = dataDirectory;
 			Environment.SetEnvironmentVariable("HOME", dataDirectory);
-			// The app keeps its settings file in the Personal folder, which .NET finds only where it exists ($HOME/Documents).
-			Directory.CreateDirectory(Path.Combine(dataDirectory, "Documents"));
 			Droid.ToastShown += OnToast;
 			Droid.DialogShown += OnDialog;
 		}
@@ -63,7 +61,8 @@ namespace Device
 		}
 
 		/// <summary>
-		/// Names the helpdesk host ("host:port") in the app's settings file, where the helpdesk source reads it.
+		/// Names the helpdesk host ("host:port") in the app's settings file, where the helpdesk source reads it (the
+		/// file the app opens in its Personal folder, which .NET gives as "" while $HOME/Documents doesn't exist).
 		/// </summary>
 		public void UseHelpdesk(string host)
 		{

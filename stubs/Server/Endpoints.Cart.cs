@@ -550,7 +550,7 @@ namespace Server
 		{
 			return Ok(new Dictionary<string, object>
 			{
-				{ "result", true }, { "message", "" },
+				{ "result", Helpdesk["operators"].Any() }, { "message", HelpdeskBanMessage(request) },
 				{ "list", Helpdesk["groups"].Select(g => new Dictionary<string, object> { { "id", (long)g["id"] }, { "order", (long)g["order"] }, { "name", (string)g["name"] } }).ToList() }
 			});
 		}

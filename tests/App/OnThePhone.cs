@@ -7,7 +7,7 @@ namespace Tests.App
 {
 	/// <summary>
 	/// The app started on the device stand-in, pointed at the backend stand-in through the app's server-list
-	/// file, as the README's start command does.
+	/// file and helpdesk-host setting, as the README's start command does.
 	/// </summary>
 	public sealed class OnThePhone : IAsyncDisposable
 	{
@@ -22,6 +22,7 @@ namespace Tests.App
 			var run = new OnThePhone { StandIn = await StandIn.StartAsync() };
 			run.Phone = new Phone(Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N")), run._output);
 			run.Phone.UseServer(new Uri(run.StandIn.Server.Address));
+			run.Phone.UseHelpdesk(run.StandIn.Server.HelpdeskHost);
 			run.Phone.Start();
 			return run;
 		}

@@ -3,15 +3,13 @@ using System.Threading;
 using System.Threading.Tasks;
 using Core.BL;
 using Core.BL.Managers;
-using Core.DL;
 using Xunit;
 using static Tests.Cart.SignedIn;
 
 namespace Tests.Cart
 {
 	/// <summary>
-	/// The helpdesk chat, its host set to the app's core server (the stand-in) through the helpdesk
-	/// host setting.
+	/// The helpdesk chat, its host set to the stand-in's TLS port through the helpdesk host setting.
 	/// </summary>
 	[Collection("Slip")]
 	public class HelpdeskTests
@@ -22,7 +20,7 @@ namespace Tests.Cart
 			await using (var session = await SignedIn.StartAsync())
 			{
 				string host = SettingsManager.CurrentUserSettings.HostHelpdesk;
-				SettingsManager.CurrentUserSettings.HostHelpdesk = BaseSource.SERVER_IP_TAG + "/d";
+				SettingsManager.CurrentUserSettings.HostHelpdesk = session.StandIn.Server.HelpdeskHost;
 				HelpdeskManager.deviceId = "device-1";
 				try
 				{
