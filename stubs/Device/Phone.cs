@@ -61,6 +61,17 @@ namespace Device
 		}
 
 		/// <summary>
+		/// Names the helpdesk host ("host:port") in the app's settings file, where the helpdesk source reads it (the
+		/// file the app opens in its Personal folder, which .NET gives as "" while $HOME/Documents doesn't exist).
+		/// </summary>
+		public void UseHelpdesk(string host)
+		{
+			var settings = new Core.BL.Managers.LocalSettings();
+			settings.Initialize(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/.fmb30settings", true);
+			settings.PutValue(Core.Constants.PrefKeyHostHelpdesk, host).Commit();
+		}
+
+		/// <summary>
 		/// Starts the app: its [Application] class, then its launcher activity.
 		/// </summary>
 		public void Start()

@@ -37,6 +37,10 @@ namespace Tests.App
 		/// </summary>
 		private static void Fill(params string[] values)
 		{
+			for (int wait = 0; wait < 50 && UiThread.Invoke(() => Droid.Walk(Droid.CurrentRootView).OfType<Android.Widget.EditText>().Count()) < values.Length; wait++)
+			{
+				System.Threading.Thread.Sleep(100);
+			}
 			UiThread.Invoke(() =>
 			{
 				var fields = Droid.Walk(Droid.CurrentRootView).OfType<Android.Widget.EditText>().ToList();
