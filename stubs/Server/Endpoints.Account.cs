@@ -115,14 +115,13 @@ namespace Server
 		}
 
 		/// <summary>
-		/// A new token in place of the session's one, with the account info.
+		/// A new token beside the session's one (requests the app sent with the old one meanwhile still count), with the account info.
 		/// </summary>
 		private object RenewToken(ApiRequest request)
 		{
 			lock (State.Lock)
 			{
 				var account = SessionAccount(request);
-				State.Sessions.Remove(request.Token);
 				var reply = AccountInfoValue(account);
 				foreach (var pair in NewSession(account))
 				{

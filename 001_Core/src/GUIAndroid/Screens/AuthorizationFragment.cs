@@ -185,16 +185,16 @@ namespace GUIAndroid.Screens
                 // Three separate start requests to the same service, one per action; the first
                 // carries the credentials and the current token.
                 var i = new Intent(Activity.ApplicationContext, typeof(PeriodicTasksService));
-                i.SetAction("Login");
-                i.PutExtra("login", etLogin.Text);
-                i.PutExtra("password", etPassword.Text);
-                i.PutExtra("token", AuthorizationManager.authToken.Value);
+                i.SetAction(PeriodicTasksService.ACTION_RENEW_TOKEN);
+                i.PutExtra(PeriodicTasksService.EXTRA_LOGIN, etLogin.Text);
+                i.PutExtra(PeriodicTasksService.EXTRA_PASSWORD, etPassword.Text);
+                i.PutExtra(PeriodicTasksService.EXTRA_TOKEN, AuthorizationManager.authToken.Value);
                 Activity.StartService(i);
                 i = new Intent(Activity.ApplicationContext, typeof(PeriodicTasksService));
-                i.SetAction("Action2");
+                i.SetAction(PeriodicTasksService.ACTION_UPDATE_ACCOUNT_INFO);
                 Activity.StartService(i);
                 i = new Intent(Activity.ApplicationContext, typeof(PeriodicTasksService));
-                i.SetAction("Action3");
+                i.SetAction(PeriodicTasksService.ACTION_CHECK_NOTIFICATIONS);
                 Activity.StartService(i);
                 // Closes the sign-in screen once the background work has been requested.
                 Activity.OnBackPressed();
