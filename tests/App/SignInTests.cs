@@ -1,0 +1,45 @@
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Tests.App
+{
+	public class SignInTests
+	{
+		private static readonly string[] SignIn = { "tap IBtnMenuAuthorize", "type etLogin player1" };
+
+		[Fact]
+		public async Task ThePlayerSignsInSeesTheBalanceAndSignsOut()
+		{
+			await using (var phone = await OnThePhone.StartAsync())
+			{
+				phone.Run(SignIn);
+				phone.Run("type etPassword secret1", "tap bLogin");
+				var drawer = phone.Run("screen");
+				var account = phone.Run("tap IViewMenuAccountInfo", "screen");
+				var guest = phone.Run("tap IViewMenuExit", "tap button1", "screen");
+
+				Assert.Contains("TextView #txtUserName \"player1\"", drawer);
+				Assert.StartsWith("GUIAndroid.Screens.AccountInfo", account);
+				Assert.Contains("TextView #accountinfoAvailable \"" + 100.0.ToString(global::i.a(4309)) + " \"", account);
+				Assert.Contains("GUIAndroid.Screens.MainScreen", guest);
+				Assert.Contains("Button #IBtnMenuAuthorize", guest);
+				Assert.DoesNotContain("error:", drawer + account + guest);
+			}
+		}
+
+		[Fact]
+		public async Task AWrongPasswordShowsTheErrorAndKeepsTheLoginScreen()
+		{
+			await using (var phone = await OnThePhone.StartAsync())
+			{
+				phone.Run(SignIn);
+				var shown = phone.Run("type etPassword wrong", "tap bLogin");
+				var after = phone.Run("tap button2", "screen");
+
+				Assert.Contains("Wrong login or password", shown);
+				Assert.StartsWith("GUIAndroid.Screens.AuthorizationScreen", after);
+				Assert.Contains("EditText #etPassword \"\"", after);
+			}
+		}
+	}
+}
