@@ -169,9 +169,9 @@ namespace GUIAndroid.Screens
 		{
 			try
 			{
-				// Starts a load only when earlier async work could be cleared. Otherwise nothing
-				// is fetched, but refresh is still disabled at the end.
-				if (ClearAsyncOperations())
+				// A load still running is cancelled instead (a second tap stops it); otherwise a
+				// load starts. Refresh is disabled at the end either way.
+				if (!ClearAsyncOperations())
 				{
 					ctsList.Add(cts = new CancellationTokenSource());
 					ct = cts.Token;
