@@ -459,8 +459,8 @@ namespace GUIAndroid.Screens
 						{
 							case TotoCheckoutCompletedEventArgs.Status.OK:
 								var intent = new Intent(this, typeof(TotoCheckoutCompleted));
-								intent.PutExtra("Cost", (double)NetBalanceAmount);
-								intent.PutExtra("TOTO", Serializer.BinarySerializeObject(toto));
+								intent.PutExtra(TotoCheckoutCompleted.EXTRA_SUM, (double)NetBalanceAmount);
+								intent.PutExtra(TotoCheckoutCompleted.EXTRA_ITEMS, Serializer.BinarySerializeObject(toto));
 								OverridePendingTransition(Resource.Animation.anim_slide_out_request,
 									Resource.Animation.anim_slide_in_request);
 								// On OK it opens the confirmation screen with the stake and the
