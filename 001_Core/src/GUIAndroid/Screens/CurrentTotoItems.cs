@@ -169,9 +169,9 @@ namespace GUIAndroid.Screens
 		{
 			try
 			{
-				// Starts a load only when earlier async work could be cleared. Otherwise nothing
-				// is fetched, but refresh is still disabled at the end.
-				if (ClearAsyncOperations())
+				// A load still running is cancelled instead (a second tap stops it); otherwise a
+				// load starts. Refresh is disabled at the end either way.
+				if (!ClearAsyncOperations())
 				{
 					ctsList.Add(cts = new CancellationTokenSource());
 					ct = cts.Token;
@@ -459,8 +459,8 @@ namespace GUIAndroid.Screens
 						{
 							case TotoCheckoutCompletedEventArgs.Status.OK:
 								var intent = new Intent(this, typeof(TotoCheckoutCompleted));
-								intent.PutExtra("Cost", (double)NetBalanceAmount);
-								intent.PutExtra("TOTO", Serializer.BinarySerializeObject(toto));
+								intent.PutExtra(TotoCheckoutCompleted.EXTRA_SUM, (double)NetBalanceAmount);
+								intent.PutExtra(TotoCheckoutCompleted.EXTRA_ITEMS, Serializer.BinarySerializeObject(toto));
 								OverridePendingTransition(Resource.Animation.anim_slide_out_request,
 									Resource.Animation.anim_slide_in_request);
 								// On OK it opens the confirmation screen with the stake and the
