@@ -138,6 +138,7 @@ namespace Server
 				Out = new List<HybridCartItem>(),
 				OutBets = new List<HybridCardOutBet>()
 			};
+			slip.Items.ForEach(NameItem);
 			var coefficients = slip.Items.Select(item => item.Coefficient).ToList();
 			if (coefficients.Count >= 2)
 			{

@@ -63,8 +63,8 @@ namespace GUIAndroid.Screens
 
 		protected override string [] GetTabsTitles()
 		{
-			return new string[]{  GetString(Resource.String.cart_btn_express),
-			                      GetString(Resource.String.cart_btn_odinars),
+			return new string[]{  GetString(Resource.String.cart_btn_odinars),
+			                      GetString(Resource.String.cart_btn_express),
 			                      GetString(Resource.String.cart_btn_systems) }; 
 		}
 
