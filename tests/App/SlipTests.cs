@@ -16,7 +16,9 @@ namespace Tests.App
 				phone.Run("tap IBtnMenuAuthorize", "type etLogin player1", "type etPassword secret1", "tap bLogin");
 				AddToSlip(phone, 1001, 10011, 2.1m);
 				AddToSlip(phone, 1002, 10031, 1.5m);
-				var output = phone.Run("item drawerlistView 6", "item pager 0", "screen", "type twin 5", "tap btnCheckout", "screen");
+				var output = phone.Run("item drawerlistView 6", "item pager 0", "screen", "type twin 5", "tap btnCheckout");
+				await Task.Delay(3000);
+				output += phone.Run("screen");
 				System.IO.File.WriteAllText("/tmp/slip.out", output);
 			}
 		}

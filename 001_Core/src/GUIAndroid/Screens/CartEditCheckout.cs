@@ -77,10 +77,10 @@ namespace GUIAndroid.Screens
             checkoutParams.CoeffChangePolicy = (preferences.GetBoolean(AppPrefrences.Keys.IsConfirmCoeffChange, false)) ? Core.BL.HybridCart.HybridCart.CoeffChangePolicyEnum.CheckoutAnyway : Core.BL.HybridCart.HybridCart.CoeffChangePolicyEnum.ErrorIfChangedCoefficient;
 
             Intent popup = new Intent(this.ApplicationContext, typeof(GUIAndroidService.CheckoutService));
-            popup.SetAction("StartService");
+            popup.SetAction(CheckoutService.ACTION_CHECKOUT_HYBRID_CART);
             // The parameters travel binary-serialized in the extra, so the service must read them
             // back with the same serializer.
-            popup.PutExtra(Constants.EmitBeFieldName, Serializer.BinarySerializeObject(checkoutParams));
+            popup.PutExtra(CheckoutService.EXTRA_CHECKOUT_PARAMS, Serializer.BinarySerializeObject(checkoutParams));
 
             // The indeterminate wait dialog is shown before the service starts, so it is already
             // up when the service's callbacks arrive.
