@@ -55,11 +55,11 @@ namespace GUIAndroid.Screens
 
 			SetSupportProgressBarVisibility (false);
 
-			commonBetsList = FindViewById <ExpandableListView> (Resource.Id.CommonBetsRecyclerView);
-
 			commonBetsAdapter = new CommonBetsAdapter (this, new Dictionary<long, CommonBet> ());
             SetContentView (Resource.Layout.CurrentBets);
-            CreateSlidingMenu(Resource.Id.SlidingMenu);
+			commonBetsList = FindViewById <ExpandableListView> (Resource.Id.CommonBetsRecyclerView);
+
+            CreateSlidingMenu(Resource.String.txt_CurrentBets_Header);
             pagination = FindViewById<PaginationView>(Resource.Id.CurrentBetsPagination);
             pagination.PageClicked += Paging_OnPageClicked;
 
