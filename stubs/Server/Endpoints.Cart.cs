@@ -364,7 +364,7 @@ namespace Server
 					{
 						{ global::i.a(32374), (long)b["id"] }, { "Status", (long)b["status"] }, { global::i.a(30141), (long)b["id"] },
 						{ global::i.a(32337), (double)b["sum"] }, { global::i.a(18838), (double)b["coefficient"] }, { global::i.a(32313), (long)b["id"] },
-						{ global::i.a(32308), DateOf(b["date"]) }, { global::i.a(29949), (long)b["type"] },
+						{ global::i.a(32308), DateOf(b["date"]) }, { global::i.a(29949), (long)b["type"] }, { global::i.a(32356), BetName(b) },
 						{ global::i.a(32175), Math.Round((double)b["sum"] * (double)b["coefficient"], 2) },
 						{ global::i.a(18994), b["events"].Any(e => (long)e["live"] != 0) ? "live" : LineBetMark },
 						{ global::i.a(28959), b["events"].ToDictionary(e => (++order).ToString(), e => (object)new Dictionary<string, object>

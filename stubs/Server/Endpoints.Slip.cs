@@ -1,5 +1,5 @@
 // Part of the backend stand-in: what the bet slip's screens need beyond the cart's routes (the names
-// of a slip's selections, from the line).
+// of a slip's selections, from the line, and of placed bets).
 using System.Linq;
 using Core.BL.HybridCart;
 using Newtonsoft.Json.Linq;
@@ -22,6 +22,14 @@ namespace Server
 					.FirstOrDefault(o => (long)o.Value["id"] == item.PosId);
 				item.Symbol = outcome?.Name;
 			}
+		}
+
+		/// <summary>
+		/// The name the bets lists give a placed bet: its own, or its type's (Express, System).
+		/// </summary>
+		private static string BetName(JToken bet)
+		{
+			return (string)bet["name"] ?? ((Core.BL.CommonBet.BetTypes)(long)bet["type"]).ToString();
 		}
 	}
 }

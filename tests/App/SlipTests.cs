@@ -14,22 +14,46 @@ namespace Tests.App
 			await using (var phone = await OnThePhone.StartAsync())
 			{
 				phone.Run("tap IBtnMenuAuthorize", "type etLogin player1", "type etPassword secret1", "tap bLogin");
-				AddToSlip(phone, 1001, 10011, 2.1m);
-				AddToSlip(phone, 1002, 10031, 1.5m);
-				var output = phone.Run("item drawerlistView 6", "item pager 0", "screen", "type twin 5", "tap btnCheckout");
-				await Task.Delay(3000);
-				output += phone.Run("screen");
-				System.IO.File.WriteAllText("/tmp/slip.out", output);
+				AddToSlip(1001, 10011, 2.1m);
+				AddToSlip(1002, 10031, 1.5m);
+
+				var slip = phone.Run("item drawerlistView 6", "item pager 0", "screen");
+				Assert.Contains("#tvName \"Arsenal - Chelsea\"", slip);
+				Assert.Contains("#tvName \"Liverpool - Everton\"", slip);
+				phone.Run("type twin 5", "tap btnCheckout");
+				Assert.Contains("\"Bets placed: 1\"", await CheckedOut(phone));
+
+				phone.Run("tap btnBackToCart", "item pager 1", "type etSum 3", "tap btnCheckout");
+				Assert.Contains("\"Bets placed: 1\"", await CheckedOut(phone));
+
+				var bets = phone.Run("tap btnClose", "item drawerlistView 1", "screen");
+				Assert.StartsWith("GUIAndroid.Screens.CurrentBets", bets);
+				Assert.Contains("#txtBetTypes \"Single\"", bets);
+				Assert.Contains("#txtBetTypes \"Express\"", bets);
 			}
 		}
 
 		/// <summary>
-		/// Puts a selection into the slip as the line's coefficient screen does.
+		/// Puts a selection into the slip as the line's coefficient screen does (its screens have no layouts yet).
 		/// </summary>
-		private static void AddToSlip(OnThePhone phone, long id, long pos, decimal k)
+		private static void AddToSlip(long id, long pos, decimal k)
 		{
 			var reply = UiThread.Invoke(() => HybridCartManager.HybridCartAddTaskAsync(CancellationToken.None, id, pos, k, null, 0, "eng")).GetAwaiter().GetResult();
 			HybridCartManager.CurrentCart = reply.Reply;
+		}
+
+		/// <summary>
+		/// The screen once the checkout service has reported (it works on its own thread).
+		/// </summary>
+		private static async Task<string> CheckedOut(OnThePhone phone)
+		{
+			string screen = "";
+			for (int i = 0; i < 50 && !screen.StartsWith("GUIAndroid.Screens.CommonCartCheckoutCompleted"); i++)
+			{
+				await Task.Delay(100);
+				screen = phone.Run("screen");
+			}
+			return screen;
 		}
 	}
 }

@@ -311,7 +311,7 @@ namespace GUIAndroid.Screens
         {
             // The caller reads the BackToCart flag to decide whether to reopen the slip. The
             // result is always Ok.
-            var intent = new Intent(this, typeof(CartEditCheckout)).PutExtra("BackToCart", backToCart);
+            var intent = new Intent(this, typeof(CartEditCheckout)).PutExtra("back", backToCart);
             SetResult(Result.Ok, intent);
             this.Finish();
             // The transition override is placed right after Finish so the closing uses the custom
