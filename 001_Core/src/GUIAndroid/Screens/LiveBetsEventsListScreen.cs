@@ -60,7 +60,7 @@ namespace GUIAndroid.Screens
 			CreateSlidingMenu(SlidingMenuStringId);
 
 			// After a restore, the sport ids and collapsed group ids come from the saved bundle.
-			// The intent extra "SportIds" is read only on the first creation and must be present,
+			// The intent extra checked_sport_ids is read only on the first creation and must be present,
 			// or ToList throws.
 			if (bundle != null)
 			{
@@ -69,7 +69,7 @@ namespace GUIAndroid.Screens
 			}
 			else
 			{
-				SportIds = this.Intent.GetLongArrayExtra("SportIds").ToList();
+				SportIds = this.Intent.GetLongArrayExtra(GetString(Resource.String.checked_sport_ids)).ToList();
 				collapsedGroups = new List<long>();
 			}
 
