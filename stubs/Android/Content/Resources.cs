@@ -75,6 +75,9 @@ namespace Android.Content.Res
 			var file = FilePathOf(id);
 			if (file != null)
 				return file;
+			// An @+id entry is stored as the boolean false, and Android reads its text as "false".
+			if (ResourceTable.GetName("id", id) != null)
+				return "false";
 			var name = NameOf("string", id);
 			if (!ResourceTable.TryGetValue(v => v.Strings, name, out var s))
 				throw new NotFoundException("String resource ID #0x" + id.ToString("x") + " (" + name + ") is not in values/");
