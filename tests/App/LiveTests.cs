@@ -1,11 +1,20 @@
 using System.Linq;
 using System.Threading.Tasks;
-using Core.DL;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Tests.App
 {
+	/// <summary>
+	/// The app's managers and cache are static, shared with the Core tests: the live screens write the cache, so
+	/// these run alone.
+	/// </summary>
+	[CollectionDefinition("Phone alone", DisableParallelization = true)]
+	public class PhoneAlone
+	{
+	}
+
+	[Collection("Phone alone")]
 	public class LiveTests
 	{
 		[Fact]
