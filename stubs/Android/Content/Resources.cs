@@ -75,11 +75,7 @@ namespace Android.Content.Res
 			var file = FilePathOf(id);
 			if (file != null)
 				return file;
-<<<<<<< HEAD
 			// As on Android, an id's value is the boolean false, read as text "false".
-=======
-			// An @+id entry is stored as the boolean false, and Android reads its text as "false".
->>>>>>> j12
 			if (ResourceTable.GetName("id", id) != null)
 				return "false";
 			var name = NameOf("string", id);
