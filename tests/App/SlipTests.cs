@@ -4,9 +4,6 @@ using Android.StandIn;
 using Core.BL.Managers;
 using Xunit;
 
-// The app on the phone and the Core's tests share the Core's static state (language, session, cache): one test at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Tests.App
 {
 	public class SlipTests
