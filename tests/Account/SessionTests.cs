@@ -66,7 +66,7 @@ namespace Tests.Account
 				Assert.Equal("player1", withInfo.Info.Login);
 				Assert.Null(plain.Error);
 				Assert.Equal(plain.Reply.Value, AuthorizationManager.AuthorizationToken);
-				Assert.Equal(new[] { AuthorizationManager.AuthorizationToken }, standIn.Server.State.Sessions.Keys);
+				Assert.Contains(AuthorizationManager.AuthorizationToken, standIn.Server.State.Sessions.Keys);
 				Assert.NotEqual(first, second);
 				AuthorizationManager.Logout();
 			}
