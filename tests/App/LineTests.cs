@@ -11,6 +11,7 @@ namespace Tests.App
 		{
 			await using (var phone = await OnThePhone.StartAsync())
 			{
+				global::Core.BL.Managers.HybridCartManager.ClearCart();
 				// The sign-in screen is another job's: the session is opened as AuthorizationFragment does.
 				Assert.Null((await Account.SessionTests.SignInAsync()).Error);
 
