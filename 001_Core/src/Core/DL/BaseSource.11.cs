@@ -325,10 +325,14 @@ namespace Core.DL
 		protected static string ResolveServerUrl(string url)
 		{
 			var server = CurrentCoreServer;
-			if (server == null || !url.Contains(SERVER_IP_TAG))
-			{
-				return url;
-			}
+			return server == null ? url : ResolveServerUrl(url, server);
+		}
+
+		/// <summary>
+		/// Puts a server, with its scheme, in place of the server tag of a URL.
+		/// </summary>
+		private static string ResolveServerUrl(string url, CommonCoreServer server)
+		{
 			return url.Replace("https://" + SERVER_IP_TAG, server.BaseUrl).Replace(SERVER_IP_TAG, server.ToString());
 		}
 
@@ -442,7 +446,7 @@ namespace Core.DL
 			try
 			{
 				using (var client = new HttpClient(CreateHandler(null, false)) { Timeout = TimeSpan.FromMilliseconds(CurrTimeout) })
-				using (var message = new HttpRequestMessage(HttpMethod.Get, BASE_IP_URL.Replace("https://" + SERVER_IP_TAG, server.BaseUrl)))
+				using (var message = new HttpRequestMessage(HttpMethod.Get, ResolveServerUrl(BASE_IP_URL, server)))
 				{
 					SetDefaultMessageParams(message, DefaultRequestParams, login, password);
 					using (var response = await client.SendAsync(message, token))
