@@ -83,7 +83,7 @@ namespace Device
 		}
 
 		/// <summary>
-		/// Runs one command: screen, tap ID, type ID TEXT, item LIST-ID POSITION, menu ID, back, quit.
+		/// Runs one command: screen, tap ID, type ID TEXT, item LIST-ID POSITION, menu ID, back, open URL, home, return, quit.
 		/// Gives false for quit.
 		/// </summary>
 		public bool Run(string line)
@@ -115,6 +115,18 @@ namespace Device
 					break;
 				case "back":
 					UiThread.Invoke(Droid.Back);
+					done = true;
+					break;
+				case "open" when parts.Length > 1:
+					Droid.OpenUrl(parts[1]);
+					done = true;
+					break;
+				case "home":
+					Droid.Home();
+					done = true;
+					break;
+				case "return":
+					Droid.Return();
 					done = true;
 					break;
 				default:

@@ -155,6 +155,20 @@ namespace Android.StandIn
 			UiThread.Invoke(() => StartActivity(Application ?? SystemContext, intent, -1, null));
 		}
 
+		/// <summary>Opens a link as a browser or another app would: ACTION_VIEW with the link, in a new task.</summary>
+		public static void OpenUrl(string url)
+		{
+			var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(url));
+			intent.AddFlags(ActivityFlags.NewTask);
+			UiThread.Invoke(() => StartActivity(Application ?? SystemContext, intent, -1, null));
+		}
+
+		/// <summary>The home button: the top activity stops and the app is in the background.</summary>
+		public static void Home() => UiThread.Invoke(() => { if (CurrentActivity != null) StopActivity(CurrentActivity); });
+
+		/// <summary>Back from the recent apps: the top activity starts and resumes again.</summary>
+		public static void Return() => UiThread.Invoke(() => { if (CurrentActivity != null) BringUp(CurrentActivity); });
+
 		static IEnumerable<Type> AppTypes()
 		{
 			var asm = AppAssembly ?? ResourceTable.AppResourceType?.Assembly;
