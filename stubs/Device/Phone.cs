@@ -1,9 +1,12 @@
 // Stand-in for the phone: starts the app as Android would (the [Application] class, then the launcher activity) on
 // the Android stand-in, and takes the user's actions one command a line.
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Android.StandIn;
 using Android.Views;
 
@@ -17,6 +20,11 @@ namespace Device
 		private const int QuietMs = 400;
 
 		private readonly TextWriter _output;
+
+		static Phone()
+		{
+			DiagnosticListener.AllListeners.Subscribe(new RequestWatch());
+		}
 
 		/// <summary>
 		/// A phone whose storage is dataDirectory, that prints what the user sees to output.
@@ -146,7 +154,12 @@ namespace Device
 		/// </summary>
 		private void Settle()
 		{
-			UiThread.RunUntilIdle(QuietMs, 30000);
+			var end = Environment.TickCount64 + 30000;
+			do
+			{
+				UiThread.RunUntilIdle(QuietMs, 30000);
+			}
+			while (RequestWatch.WaitForReplies(end));
 			lock (UiThread.Errors)
 			{
 				foreach (var error in UiThread.Errors)
@@ -177,6 +190,57 @@ namespace Device
 				return (int)field.GetValue(null);
 			}
 			return ResourceTable.GetId("id", id);
+		}
+
+		/// <summary>
+		/// Counts the app's HTTP requests in flight (the events .NET's HttpClient reports), so a command is done only
+		/// once the replies it asked for have come back and the UI thread has handled them.
+		/// </summary>
+		private sealed class RequestWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+		{
+			private static int _inFlight;
+
+			/// <summary>
+			/// Waits until no request is in flight or the time is up; gives whether there was one to wait for.
+			/// </summary>
+			public static bool WaitForReplies(long end)
+			{
+				var waited = false;
+				while (Volatile.Read(ref _inFlight) > 0 && Environment.TickCount64 < end)
+				{
+					waited = true;
+					Thread.Sleep(5);
+				}
+				return waited && Environment.TickCount64 < end;
+			}
+
+			public void OnNext(DiagnosticListener listener)
+			{
+				if (listener.Name == "HttpHandlerDiagnosticListener")
+				{
+					listener.Subscribe(this);
+				}
+			}
+
+			public void OnNext(KeyValuePair<string, object> value)
+			{
+				if (value.Key == "System.Net.Http.HttpRequestOut.Start")
+				{
+					Interlocked.Increment(ref _inFlight);
+				}
+				else if (value.Key == "System.Net.Http.HttpRequestOut.Stop")
+				{
+					Interlocked.Decrement(ref _inFlight);
+				}
+			}
+
+			public void OnCompleted()
+			{
+			}
+
+			public void OnError(Exception error)
+			{
+			}
 		}
 	}
 }
