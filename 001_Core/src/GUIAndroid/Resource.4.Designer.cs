@@ -1458,6 +1458,7 @@ namespace GUIAndroid {
 			public const int couponnumber = 2131231534;
 			public const int dateTitle = 2131231535;
 			public const int deposit_to = 2131231536;
+			public const int deposit_request_has_been_created = 2131231761;
 			public const int dialogCancelExit = 2131231537;
 			public const int dialogSendAgain = 2131231538;
 			public const int dialogYesExit = 2131231539;
