@@ -31,6 +31,44 @@ namespace Tests.App
 			}
 		}
 
+		[Fact]
+		public async Task ThePaymentLinksLandOnTheCreatedDepositAndOnTheOperationsByDate()
+		{
+			await using (var phone = await OnThePhone.StartAsync())
+			{
+				await SignInAsync();
+				var created = phone.Run("home", "open bcapp://payment/success?Sum=25.00&RequestId=77", "screen");
+				var operations = phone.Run("open bcapp://payment/fail", "screen");
+				var date = (System.DateTime)phone.StandIn.Server.State.Data["operations"][0]["date"];
+
+				Assert.StartsWith("GUIAndroid.Screens.DepositRequestCreated", created);
+				Assert.Contains("TextView #info_text \"Deposit request created: 25.00 \"", created);
+				Assert.Contains("TextView #requestTag \"77\"", created);
+				Assert.StartsWith("GUIAndroid.Screens.AccountOperations", operations);
+				Assert.Contains("TextView #day \"" + date.ToString("dd.MM", System.Globalization.CultureInfo.InvariantCulture) + "\"", operations);
+				Assert.Contains("TextView #date \"" + date.ToString("HH:mm", System.Globalization.CultureInfo.InvariantCulture) + "\"", operations);
+				Assert.Contains("TextView #operationName \"Card\"", operations);
+				Assert.DoesNotContain("error:", created + operations);
+			}
+		}
+
+		[Fact]
+		public async Task AWithdrawalWithTheCardLeftEmptyIsNotSent()
+		{
+			await using (var phone = await OnThePhone.StartAsync())
+			{
+				await SignInAsync();
+				var form = phone.Run("menu home", "item drawerlistView 6", "item PaymentSystems 0", "type 0 10", "screen");
+				var tapped = phone.Run("tap buttonNext");
+				var filled = phone.Run("type 1 1234567812345678", "screen");
+
+				Assert.Contains("Button #buttonNext \"Next\" (disabled)", form);
+				Assert.Contains("nothing to tap: buttonNext", tapped);
+				Assert.DoesNotContain(phone.StandIn.Server.Calls, path => path.Contains(global::Core.DL.BaseSource.API_METHOD_MAKE_WITHDRAW));
+				Assert.Contains("Button #buttonNext \"Next\"\n", filled);
+			}
+		}
+
 		/// <summary>
 		/// Types the values into the form's fields in order (the form builder numbers its fields from 0, so they have no
 		/// id name the phone's type command could take).
