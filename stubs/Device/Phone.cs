@@ -32,7 +32,8 @@ namespace Device
 		public Phone(string dataDirectory, TextWriter output)
 		{
 			_output = output;
-			Directory.CreateDirectory(dataDirectory);
+			// The app's Personal folder (its settings file) is $HOME/Documents, the phone's own.
+			Directory.CreateDirectory(Path.Combine(dataDirectory, "Documents"));
 			Droid.DataDirectory = dataDirectory;
 			Environment.SetEnvironmentVariable("HOME", dataDirectory);
 			Droid.ToastShown += OnToast;
@@ -70,7 +71,7 @@ namespace Device
 
 		/// <summary>
 		/// Names the helpdesk host ("host:port") in the app's settings file, where the helpdesk source reads it (the
-		/// file the app opens in its Personal folder, which .NET gives as "" while $HOME/Documents doesn't exist).
+		/// file the app opens in its Personal folder).
 		/// </summary>
 		public void UseHelpdesk(string host)
 		{
@@ -91,7 +92,7 @@ namespace Device
 		}
 
 		/// <summary>
-		/// Runs one command: screen, tap ID, type ID TEXT, item LIST-ID POSITION, menu ID, back, open URL, home, return, quit.
+		/// Runs one command: screen, tap ID, type ID TEXT, item LIST-ID POSITION (or a row's text), menu ID, back, open URL, home, return, quit.
 		/// Gives false for quit.
 		/// </summary>
 		public bool Run(string line)
@@ -116,7 +117,7 @@ namespace Device
 					done = UiThread.Invoke(() => Droid.Type(Find(parts[1]), parts.Length > 2 ? parts[2] : ""));
 					break;
 				case "item" when parts.Length > 2:
-					done = UiThread.Invoke(() => Droid.PickItem(Find(parts[1]), int.Parse(parts[2])));
+					done = UiThread.Invoke(() => PositionOf(Find(parts[1]), parts[2]) is var position && position >= 0 && Droid.PickItem(Find(parts[1]), position));
 					break;
 				case "menu" when parts.Length > 1:
 					done = UiThread.Invoke(() => Droid.SelectMenuItem(parts[1] == "home" ? Android.Resource.Id.Home : IdOf(parts[1])));
@@ -176,6 +177,19 @@ namespace Device
 		private static View Find(string id)
 		{
 			return Droid.Walk(null).FirstOrDefault(v => v.Id == IdOf(id) && v.Id != 0) ?? Droid.FindView(IdOf(id));
+		}
+
+		/// <summary>
+		/// A position given as a number, or the position of the list's first shown row that holds a text view with that text.
+		/// </summary>
+		private static int PositionOf(View list, string position)
+		{
+			if (int.TryParse(position, out var number))
+			{
+				return number;
+			}
+			var rows = (list as ViewGroup)?.Children.ToList();
+			return rows?.FindIndex(row => Droid.Walk(row).Any(v => v.IsShown && v is Android.Widget.TextView text && text.Text == position)) ?? -1;
 		}
 
 		private static int IdOf(string id)

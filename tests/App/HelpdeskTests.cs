@@ -14,7 +14,7 @@ namespace Tests.App
 		{
 			await using (var phone = await OnThePhone.StartAsync())
 			{
-				phone.Run("item drawerlistView 6");
+				phone.Run("item drawerlistView Helpdesk");
 				Assert.True(WaitFor(phone, "#HelpdeskPhoneEdt"));
 				phone.Run("type HelpdeskPhoneEdt +375291234567", "type HelpdeskTextEdt Hello", "tap btnSend");
 				Assert.True(WaitFor(phone, "#helpdeskmessage"));

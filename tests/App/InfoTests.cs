@@ -13,7 +13,7 @@ namespace Tests.App
 		{
 			await using (var phone = await OnThePhone.StartAsync())
 			{
-				phone.Run("item drawerlistView 7");
+				phone.Run("item drawerlistView Cash desks");
 				var screen = phone.Run("item recyclerView 0", "screen");
 
 				Assert.StartsWith("GUIAndroid.Screens.CashboxesActivity", screen);
@@ -47,7 +47,7 @@ namespace Tests.App
 			await using (var phone = await OnThePhone.StartAsync())
 			{
 				phone.StandIn.Server.State.Unavailable = true;
-				var shown = phone.Run("item drawerlistView 7");
+				var shown = phone.Run("item drawerlistView Cash desks");
 				phone.StandIn.Server.State.Unavailable = false;
 				phone.Run("tap android:button_3");
 

@@ -14,10 +14,10 @@ namespace Tests.App
 			await using (var phone = await OnThePhone.StartAsync())
 			{
 				await SignInAsync();
-				var form = phone.Run("menu home", "item drawerlistView 6", "item PaymentSystems 0", "screen");
+				var form = phone.Run("menu home", "item drawerlistView Withdraw", "item PaymentSystems 0", "screen");
 				Fill("10", "1234567812345678");
 				var created = phone.Run("tap buttonNext", "screen");
-				var listed = phone.Run("tap btnOk", "back", "menu home", "item drawerlistView 4", "screen");
+				var listed = phone.Run("tap btnOk", "back", "menu home", "item drawerlistView Withdrawals", "screen");
 				var cancelled = phone.Run("tap cancelBtn", "screen");
 
 				Assert.StartsWith("GUIAndroid.Screens.CommonWithdrawForm", form);
@@ -58,7 +58,7 @@ namespace Tests.App
 			await using (var phone = await OnThePhone.StartAsync())
 			{
 				await SignInAsync();
-				var form = phone.Run("menu home", "item drawerlistView 6", "item PaymentSystems 0", "type 0 10", "screen");
+				var form = phone.Run("menu home", "item drawerlistView Withdraw", "item PaymentSystems 0", "type 0 10", "screen");
 				var tapped = phone.Run("tap buttonNext");
 				var filled = phone.Run("type 1 1234567812345678", "screen");
 

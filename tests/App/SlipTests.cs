@@ -17,7 +17,7 @@ namespace Tests.App
 				AddToSlip(1001, 10011, 2.1m);
 				AddToSlip(1002, 10031, 1.5m);
 
-				var slip = phone.Run("item drawerlistView 7", "item pager 0", "screen");
+				var slip = phone.Run("item drawerlistView Cart", "item pager 0", "screen");
 				Assert.Contains("#tvName \"Arsenal - Chelsea\"", slip);
 				Assert.Contains("#tvName \"Liverpool - Everton\"", slip);
 				phone.Run("type twin 5", "tap btnCheckout");
@@ -26,7 +26,7 @@ namespace Tests.App
 				phone.Run("tap btnBackToCart", "item pager 1", "type etSum 3", "tap btnCheckout");
 				Assert.Contains("\"Bets placed: 1\"", await CheckedOut(phone));
 
-				var bets = phone.Run("tap btnClose", "item drawerlistView 2", "screen");
+				var bets = phone.Run("tap btnClose", "item drawerlistView Current bets", "screen");
 				Assert.StartsWith("GUIAndroid.Screens.CurrentBets", bets);
 				Assert.Contains("#txtBetTypes \"Single\"", bets);
 				Assert.Contains("#txtBetTypes \"Express\"", bets);

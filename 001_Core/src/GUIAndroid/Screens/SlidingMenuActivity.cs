@@ -1120,6 +1120,7 @@ namespace GUIAndroid.Screens
 				// dereferenced here without the null check used above.
 				if (AuthorizationManager.accountInfo.IdType != -1)
 				{
+					menuItem.subItems.Add(MenuItemId.AccountOperations, new IconMenuItem(MenuItemId.AccountOperations, GetString(Resource.String.AccountOperations), Resource.Drawable.icon_list_white));
 					menuItem.subItems.Add(MenuItemId.AccountWithdrawals, new IconMenuItem(MenuItemId.AccountWithdrawals, GetString(Resource.String.txt_MenuCategory_Account_Withdrawals), Resource.Drawable.dev_eye_off_in_text));
 					menuItem.subItems.Add(MenuItemId.Deposit, new IconMenuItem(MenuItemId.Deposit, GetString(Resource.String.txt_MenuCategory_Account_Deposits), Resource.Drawable.icon_cashin_white));
 					menuItem.subItems.Add(MenuItemId.Withdraw, new IconMenuItem(MenuItemId.Withdraw, GetString(Resource.String.txt_MenuCategory_Account_Withdraw), Resource.Drawable.icon_cashout_white));
