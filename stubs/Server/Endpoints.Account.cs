@@ -46,6 +46,11 @@ namespace Server
 		private static readonly string[] FavoriteReplyKeys = { global::i.a(31705), global::i.a(31686), global::i.a(31663) };
 		private static readonly string[] FavoriteSentKeys = { Constants.FavoritesSum1, Constants.FavoritesSum2, Constants.FavoritesSum3 };
 
+		/// <summary>
+		/// Where the registration form is submitted (the form names it, the app has no path of its own for it).
+		/// </summary>
+		private const string RegisterPath = "/register";
+
 		partial void RegisterAccountRoutes()
 		{
 			Route(BaseSource.API_METHOD_GET_TOKEN, GetToken);
@@ -59,6 +64,7 @@ namespace Server
 			Route(BaseSource.API_METHOD_RESET_PAYPASS, request => Paypass(request, AuthorizationManager.PaypassStatus.ResetPending, AuthorizationManager.PaypassStatus.CreateNeeded, AuthorizationManager.PaypassStatus.NA));
 			Route(BaseSource.API_METHOD_CHECK_PAYPASS_STATUS, CheckPaypass);
 			Route(BaseSource.API_METHOD_GET_REGISTRATION_FORM, RegistrationForm);
+			Route(RegisterPath, Register);
 			Route(BaseSource.API_METHOD_GET_ADDITIONAL_MENU_CONTENT, request => Ok(((JObject)State.Data["additionalMenu"]).Properties().ToDictionary(p => p.Name, p => (object)new Dictionary<string, object> { { "name", (string)p.Value["name"] }, { "order", (long)p.Value["order"] } })));
 			Route(BaseSource.API_METHOD_GET_ADDITIONAL_MENU_PAGE, AdditionalMenuPage);
 			Route(BaseSource.API_METHOD_GET_USER_SETTINGS, UserSettings);
@@ -336,12 +342,56 @@ namespace Server
 		private object RegistrationForm(ApiRequest request)
 		{
 			var form = (JObject)State.Data["registrationForm"].DeepClone();
+			form["SubmitUrl"] = RegisterPath;
 			if (request["reg_uid"] != null)
 			{
 				var item = new JObject { { "Type", "hidden" }, { "Param", "reg_uid" }, { "DefaultValue", request.Long("reg_uid") } };
 				((JArray)form["Rows"]).Add(new JObject { { "Items", new JArray(item) } });
 			}
 			return Ok(form);
+		}
+
+		/// <summary>
+		/// A registration: every field of the form given, a login no account has and the rules accepted, else
+		/// the fields' messages; a new account without money (the data's "newAccount"), which can then sign in.
+		/// </summary>
+		private object Register(ApiRequest request)
+		{
+			lock (State.Lock)
+			{
+				var form = State.Data["registrationForm"];
+				string prefix = (string)form["Prefix"] + ".";
+				var errors = new Dictionary<string, object>();
+				foreach (var param in form.SelectTokens("Rows[*].Items[*].Param").Select(p => (string)p).Where(p => string.IsNullOrEmpty(request[prefix + p])))
+				{
+					errors[param] = "Required";
+				}
+				string login = request[prefix + "login"];
+				if (login != null && AccountByLogin(login) != null)
+				{
+					errors["login"] = "The login is taken";
+				}
+				if (request[prefix + "rules"] != bool.TrueString)
+				{
+					errors["rules"] = "Accept the rules";
+				}
+				if (errors.Count > 0)
+				{
+					return Ok(new Dictionary<string, object> { { "validationParams", errors } });
+				}
+				var account = (JObject)State.Data["newAccount"].DeepClone();
+				long id = State.Data["accounts"].Max(a => (long)a["id"]) + 1;
+				account["login"] = login;
+				account["password"] = request[prefix + "password"];
+				account["id"] = id;
+				account["currency"] = request[prefix + "currency"];
+				account["upl"] = "docs-" + id;
+				account["details"][Constants.CONTROLLER_API_METHOD_PARAM_ACCOUNT_DETAIL_EMAIL] = request[prefix + "email"];
+				account["details"][Constants.CONTROLLER_API_METHOD_PARAM_ACCOUNT_DETAIL_PHONE] = request[prefix + "phone"];
+				((JArray)State.Data["accounts"]).Add(account);
+				State.Changed();
+				return Ok(null);
+			}
 		}
 
 		/// <summary>

@@ -672,5 +672,8 @@ namespace Android.Support.Design.Widget
 		public string Hint { get; set; }
 
 		public EditText EditText => Droid.Walk(this).OfType<EditText>().FirstOrDefault();
+
+		/// <summary>The shown error is printed with the view, as the user sees it under the field.</summary>
+		public override string ToString() => base.ToString() + (ErrorEnabled && !string.IsNullOrEmpty(Error) ? " error \"" + Error + "\"" : "");
 	}
 }
