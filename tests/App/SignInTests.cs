@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -24,6 +25,36 @@ namespace Tests.App
 				Assert.Contains("GUIAndroid.Screens.MainScreen", guest);
 				Assert.Contains("Button #IBtnMenuAuthorize", guest);
 				Assert.DoesNotContain("error:", drawer + account + guest);
+			}
+		}
+
+		[Fact]
+		public async Task ANewPlayerRegistersAndSignsInWithTheNewAccount()
+		{
+			await using (var phone = await OnThePhone.StartAsync())
+			{
+				phone.Run("tap IBtnMenuAuthorize", "tap tvHaveNoAccount");
+				phone.Run("type 0 newbie", "type 1 pass123", "type 2 new@example.com", "type 3 +375290000000", "item 4 1", "tap 5");
+				var done = phone.Run("tap nameEditText", "tap button1", "screen");
+				phone.Run("type etLogin newbie", "type etPassword pass123", "tap bLogin");
+				var drawer = phone.Run("screen");
+
+				Assert.Contains("Registration completed", done);
+				Assert.Contains("Button #bLogin", done);
+				Assert.Contains("TextView #txtUserName \"newbie\"", drawer);
+				Assert.Equal("USD", (string)phone.StandIn.Server.State.Data["accounts"].Last()["currency"]);
+				Assert.DoesNotContain("error:", done + drawer);
+			}
+		}
+
+		[Fact]
+		public async Task ForgotPasswordShowsTheServersHelpPage()
+		{
+			await using (var phone = await OnThePhone.StartAsync())
+			{
+				var shown = phone.Run("tap IBtnMenuAuthorize", "tap tvForgotPassword", "screen");
+
+				Assert.Contains("WebView #ForgotPasswordFragment_WebView \"Call the cash desk.\"", shown);
 			}
 		}
 

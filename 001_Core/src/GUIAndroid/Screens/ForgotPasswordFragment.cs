@@ -91,9 +91,9 @@ namespace GUIAndroid.Screens
         {
             try
             {
-                // When this returns false, the load is abandoned before any token is created or
-                // the menu is touched.
-                if (!ClearAsyncOperations())
+                // When this cancels a pending load (returns true), the load is abandoned before any
+                // token is created or the menu is touched.
+                if (ClearAsyncOperations())
                     return;
 
                 var ct = new System.Threading.CancellationTokenSource();
