@@ -15,8 +15,8 @@ namespace Tests.Account
 	public class FormsAndPagesTests
 	{
 		[Theory]
-		[InlineData(null, 3)]
-		[InlineData(77L, 4)]
+		[InlineData(null, 6)]
+		[InlineData(77L, 7)]
 		public async Task RegistrationFormIsACommonForm(long? uid, int rows)
 		{
 			await using (var standIn = await StandIn.StartAsync())
