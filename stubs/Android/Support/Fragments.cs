@@ -221,7 +221,8 @@ namespace Android.Support.V4.App
 		public IList<Fragment> Fragments => added.ToList();
 		public int BackStackEntryCount => backStack.Count;
 		public Fragment FindFragmentById(int id) => added.LastOrDefault(f => f.containerId == id || f.View?.Id == id);
-		public Fragment FindFragmentByTag(string tag) => tag == null ? null : added.LastOrDefault(f => f.Tag == tag);
+		/// <summary>An added fragment with the tag, else one the back stack keeps (as Android, which looks among all its active fragments).</summary>
+		public Fragment FindFragmentByTag(string tag) => tag == null ? null : added.LastOrDefault(f => f.Tag == tag) ?? backStack.SelectMany(r => r.Ops).SelectMany(o => o.Removed.Prepend(o.Fragment)).LastOrDefault(f => f.Tag == tag);
 		public bool IsDestroyed => hostState == Fragment.Initializing && HostActivity?.IsDestroyed == true;
 
 		/// <summary>Every added fragment and the fragments of their child managers.</summary>
