@@ -276,6 +276,13 @@ namespace MonoDroid.TimesSquare
 		}
 
 		public void ClickTitle() => OnTitleClicked?.Invoke(this, EventArgs.Empty);
+
+		/// <summary>A tap on the calendar itself (not on a day) is a tap on its month title.</summary>
+		public override bool PerformClick()
+		{
+			ClickTitle();
+			return OnTitleClicked != null;
+		}
 		public override string ToString() => base.ToString() + " " + ActiveMonth.ToString("yyyy-MM") + (SelectedDate.HasValue ? " selected " + SelectedDate.Value.ToString("yyyy-MM-dd") : "");
 	}
 }

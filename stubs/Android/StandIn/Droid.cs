@@ -529,7 +529,7 @@ namespace Android.StandIn
 			return true;
 		}
 
-		/// <summary>Picks the item at a position of a list, spinner, grid, expandable list or recycler view.</summary>
+		/// <summary>Picks the item at a position of a list, spinner, grid, expandable list or recycler view, a calendar's day or a number picker's value.</summary>
 		public static bool PickItem(View list, int position)
 		{
 			switch (list)
@@ -545,6 +545,13 @@ namespace Android.StandIn
 					return holderView != null && Tap(holderView);
 				case Android.Support.V4.View.ViewPager pager:
 					pager.CurrentItem = position;
+					return true;
+				case MonoDroid.TimesSquare.CalendarPickerView calendar:
+					// A day cell, counted from the 1st of the month shown (past its end, the next month's first days).
+					calendar.SelectDate(calendar.ActiveMonth.AddDays(position));
+					return true;
+				case NumberPicker picker:
+					picker.PickValue(position);
 					return true;
 			}
 			return false;
