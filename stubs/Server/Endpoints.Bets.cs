@@ -276,12 +276,20 @@ namespace Server
 		#region Scores and statistics
 
 		/// <summary>
-		/// The finished and running events of a date, in the keys of the scores parser.
+		/// The finished and running events of a date, in the keys of the scores parser. A date with no entry of its
+		/// own is looked up by its distance in days from today ("0", "1"), whose begin times count from its midnight.
 		/// </summary>
 		private object Scores(ApiRequest request)
 		{
 			var sports = new Dictionary<string, object>();
-			foreach (var sport in State.Data["scores"][request["date"] ?? ""] ?? new JArray())
+			JToken day = State.Data["scores"][request["date"] ?? ""];
+			long midnight = 0;
+			if (day == null && DateTime.TryParseExact(request["date"], "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date))
+			{
+				day = State.Data["scores"][(date - DateTime.Today).Days.ToString(CultureInfo.InvariantCulture)];
+				midnight = new DateTimeOffset(date).ToUnixTimeSeconds();
+			}
+			foreach (var sport in day ?? new JArray())
 			{
 				var championships = sport["championships"].ToDictionary(c => (string)c["id"], c => (object)new Dictionary<string, object>
 				{
@@ -293,7 +301,7 @@ namespace Server
 							{ OldScoresParseHelper.BackendSportEventT1Attribute, (string)e["team1"] },
 							{ OldScoresParseHelper.BackendSportEventT2Attribute, (string)e["team2"] },
 							{ OldScoresParseHelper.BackendSportEventScoreAttribute, (string)e["score"] },
-							{ OldScoresParseHelper.BackendSportEventBeginTimeAttribute, DateTimeOffset.FromUnixTimeSeconds((long)e["begin"]).ToString("yyyy-MM-dd'T'HH:mm:sszzz", CultureInfo.InvariantCulture) }
+							{ OldScoresParseHelper.BackendSportEventBeginTimeAttribute, DateTimeOffset.FromUnixTimeSeconds(midnight + (long)e["begin"]).ToString("yyyy-MM-dd'T'HH:mm:sszzz", CultureInfo.InvariantCulture) }
 						}) }
 				});
 				sports[(string)sport["id"]] = new Dictionary<string, object>
