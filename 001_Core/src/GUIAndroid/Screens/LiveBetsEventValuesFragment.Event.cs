@@ -29,7 +29,7 @@ namespace GUIAndroid.Screens
 		IMenuItem bgg;
 		/// <summary>The event clock.</summary>
 		TextView bgj;
-		/// <summary>Whether quick bets are on, and the odds difference they accept.</summary>
+		/// <summary>Whether quick bets are on, and the sum the quick bet dialog set, which a quick bet stakes.</summary>
 		bool bgl;
 		decimal bgm;
 		/// <summary>The first payload of the event, into which the later ones are merged.</summary>

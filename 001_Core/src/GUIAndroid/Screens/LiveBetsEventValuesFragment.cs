@@ -475,9 +475,9 @@ namespace GUIAndroid.Screens
                 ClearCartAfterCheckout = true,
                 CoeffChangePolicy = preferences.GetBoolean("PrefCoeffAutoAccept", false) ? HybridCart.CoeffChangePolicyEnum.IncreasingOnly : HybridCart.CoeffChangePolicyEnum.Always,
             };
-            checkoutServiceIntent.SetAction("MakeQuickBets");
-            checkoutServiceIntent.PutExtra("CheckoutParameters", Serializer.BinarySerializeObject(checkoutParameters));
-            checkoutServiceIntent.PutExtra("QuickBetRequest", Serializer.BinarySerializeObject(new GUIAndroidService.CheckoutService.QuickBetRequest(betCoefficient, minBet)));
+            checkoutServiceIntent.SetAction(GUIAndroidService.CheckoutService.ACTION_CHECKOUT_QUICK_BET);
+            checkoutServiceIntent.PutExtra(GUIAndroidService.CheckoutService.EXTRA_CHECKOUT_PARAMS, Serializer.BinarySerializeObject(checkoutParameters));
+            checkoutServiceIntent.PutExtra(GUIAndroidService.CheckoutService.EXTRA_QUICK_PARAMS, Serializer.BinarySerializeObject(new GUIAndroidService.CheckoutService.QuickBetRequest(betCoefficient, bgm)));
 
             // The progress dialog is shown before the service starts, because the checkout
             // callbacks dismiss it. Those callbacks assume this method has already run.
