@@ -221,7 +221,9 @@ namespace Android.Support.V4.App
 		public IList<Fragment> Fragments => added.ToList();
 		public int BackStackEntryCount => backStack.Count;
 		public Fragment FindFragmentById(int id) => added.LastOrDefault(f => f.containerId == id || f.View?.Id == id);
-		public Fragment FindFragmentByTag(string tag) => tag == null ? null : added.LastOrDefault(f => f.Tag == tag);
+		/// <summary>An added fragment by its tag, else one that a back stack entry replaced or removed (Android keeps those active).</summary>
+		public Fragment FindFragmentByTag(string tag) => tag == null ? null : added.LastOrDefault(f => f.Tag == tag)
+			?? backStack.SelectMany(r => r.Ops).SelectMany(o => o.Cmd == "remove" || o.Cmd == "detach" ? new List<Fragment> { o.Fragment } : o.Removed).LastOrDefault(f => f.Tag == tag);
 		public bool IsDestroyed => hostState == Fragment.Initializing && HostActivity?.IsDestroyed == true;
 
 		/// <summary>Every added fragment and the fragments of their child managers.</summary>
