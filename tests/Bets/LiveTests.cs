@@ -36,7 +36,7 @@ namespace Tests.Bets
 			{
 				var calendar = await BetsManager.GetFutureLiveEventsTaskAsync(CancellationToken.None, true, new System.DateTime(2026, 12, 14), LanguageMapper.CurrentLanguage);
 
-				Assert.Equal(new[] { 1001L }, calendar.Reply.Values.SelectMany(s => s.Championships.Values).SelectMany(c => c.Events.Keys));
+				Assert.Equal(new[] { 1001L, 4002L }, calendar.Reply.Values.SelectMany(s => s.Championships.Values).SelectMany(c => c.Events.Keys));
 			}
 		}
 
