@@ -47,5 +47,67 @@ namespace Tests.App
 				Assert.DoesNotContain("error:", screen);
 			}
 		}
+
+		[Fact]
+		public async Task AQuickBetOnALiveCoefficientLowersTheBalance()
+		{
+			await using (var phone = await OnThePhone.StartAsync())
+			{
+				phone.Run("tap IBtnMenuAuthorize", "type etLogin player1", "type etPassword secret1", "tap bLogin");
+				phone.Run("tap live", "item gcTypes 0", "item ExpandableListView 1", "menu action_quickbet");
+				var placing = phone.Run("tap CheckBox_shortcutBet_IsEnabled", "type EditText_Sum 5", "tap button1", "tap Coefficient");
+				// The checkout service places it on its own thread; nothing tells the screen, so its progress
+				// dialog stays until the user goes back.
+				for (int i = 0; i < 50 && !phone.StandIn.Server.Calls.Contains("/hybrid_cart_quick", System.StringComparer.Ordinal); i++)
+				{
+					await Task.Delay(100);
+				}
+				var account = phone.Run("back", "menu home", "tap IViewMenuAccountInfo", "screen");
+
+				Assert.Contains("\"Placing the bet\"", placing);
+				Assert.Contains("TextView #accountinfoAvailable \"" + 95.0.ToString(global::i.a(4309)) + " \"", account);
+				Assert.DoesNotContain("error:", placing + account);
+			}
+		}
+
+		[Fact]
+		public async Task AScoreTheStandInChangesShowsOnTheLiveScoresAfterARefresh()
+		{
+			await using (var phone = await OnThePhone.StartAsync())
+			{
+				var before = phone.Run("tap live_scores_button", "screen");
+				var server = phone.StandIn.Server;
+				lock (server.State.Lock)
+				{
+					server.State.Data.SelectToken("sports[0].championships[1].events[0]")["score"] = "1:0";
+					server.State.Changed();
+				}
+				string after = "";
+				for (int i = 0; i < 20 && !after.Contains("#Scores \"1:0\""); i++)
+				{
+					await Task.Delay(500);
+					after = phone.Run("menu eventsListRefresh", "screen");
+				}
+
+				Assert.Contains("#Name \"Sevilla Valencia\"", before);
+				Assert.Contains("#Scores \"0:0\"", before);
+				Assert.Contains("#Scores \"1:0\"", after);
+				Assert.DoesNotContain("error:", before + after);
+			}
+		}
+
+		[Fact]
+		public async Task TheLiveCalendarFilteredToOneSportShowsOnlyItsEvents()
+		{
+			await using (var phone = await OnThePhone.StartAsync())
+			{
+				var all = phone.Run("tap live_calendar_button", "screen");
+				var hockey = phone.Run("menu filter", "item SportTypesListView 1", "screen");
+
+				Assert.Contains("#ItemTextEventName \"Arsenal Chelsea\"", all);
+				Assert.True(hockey.Contains("#ItemTextEventName \"Rangers Devils\""), hockey);
+				Assert.DoesNotContain("Arsenal Chelsea", hockey);
+			}
+		}
 	}
 }
