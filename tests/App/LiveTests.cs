@@ -55,16 +55,11 @@ namespace Tests.App
 			{
 				phone.Run("tap IBtnMenuAuthorize", "type etLogin player1", "type etPassword secret1", "tap bLogin");
 				phone.Run("tap live", "item gcTypes 0", "item ExpandableListView 1", "menu action_quickbet");
-				var placing = phone.Run("tap CheckBox_shortcutBet_IsEnabled", "type EditText_Sum 5", "tap button1", "tap Coefficient");
-				// The checkout service places it on its own thread; nothing tells the screen, so its progress
-				// dialog stays until the user goes back.
-				for (int i = 0; i < 50 && !phone.StandIn.Server.Calls.Contains("/hybrid_cart_quick", System.StringComparer.Ordinal); i++)
-				{
-					await Task.Delay(100);
-				}
+				var placing = phone.Run("tap CheckBox_shortcutBet_IsEnabled", "type EditText_Sum 5", "tap button1", "tap Coefficient", "screen");
 				var account = phone.Run("back", "menu home", "tap IViewMenuAccountInfo", "screen");
 
 				Assert.Contains("\"Placing the bet\"", placing);
+				Assert.Contains("GUIAndroid.Screens.CommonCartCheckoutCompleted", placing);
 				Assert.Contains("TextView #accountinfoAvailable \"" + 95.0.ToString(global::i.a(4309)) + " \"", account);
 				Assert.DoesNotContain("error:", placing + account);
 			}

@@ -29,7 +29,7 @@ namespace GUIAndroid.Screens
                 var notificationManager = (NotificationManager)context.GetSystemService(Context.NotificationService);
                 notificationManager.Cancel(notificationId);
             }
-            if (intent.Action == AppConstants.ACTION_CHECKOUTINGCOMPLETED ||
+            if (intent.Action == AppConstants.ACTION_CHECKOUTINGCOMPLETED || intent.Action == GUIAndroidService.CheckoutService.ACTION_CHECKOUT_QUICK_BET_COMPLETED ||
                 intent.Action == AppConstants.ACTION_WEBPAGECHECKOUTINGCOMPLETED)
             {
                 var isAnonymous = intent.GetBooleanExtra(AppConstants.SHAREDCHECKOUTDATA_ISANONYMOUS, false);

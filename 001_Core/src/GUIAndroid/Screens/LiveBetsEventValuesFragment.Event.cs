@@ -92,6 +92,10 @@ namespace GUIAndroid.Screens
 			bfr = new System.Threading.CancellationTokenSource();
 			eventTimer.Enabled = true;
 			base.OnResume();
+			// The quick bet's result and error reach the screen while it shows (OnPause unregisters).
+			var filter = new IntentFilter(GUIAndroidService.CheckoutService.ACTION_CHECKOUT_QUICK_BET_COMPLETED);
+			filter.AddAction(GUIAndroidService.CheckoutService.ACTION_SHOW_ERROR_MESSAGE);
+			Android.Support.V4.Content.LocalBroadcastManager.GetInstance(Android.App.Application.Context).RegisterReceiver(checkoutResultReceiver, filter);
 			// The load that .5's OnCreate ended with, here where the event id is known: the event
 			// is asked for on every return to the screen, as a refresh from the menu asks for it.
 			Activity.RunOnUiThread(() => refreshEvents());

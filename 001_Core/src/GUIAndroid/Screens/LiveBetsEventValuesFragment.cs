@@ -97,7 +97,7 @@ namespace GUIAndroid.Screens
             if (result)
             {
                 var intent = new Intent(Activity, typeof(Screens.CommonCartCheckoutCompleted));
-                intent.PutExtra("CheckedOutItems", Newtonsoft.Json.JsonConvert.SerializeObject(items));
+                intent.PutExtra("CheckoutedItems", Newtonsoft.Json.JsonConvert.SerializeObject(items));
                 intent.PutExtra("CheckoutParameters", Serializer.BinarySerializeObject(checkoutParameters));
                 StartActivity(intent);
                 Activity.OverridePendingTransition(Resource.Animation.slide_enter_to_left, Resource.Animation.slide_exit_to_left);
