@@ -24,7 +24,9 @@ namespace Device
 		public Phone(string dataDirectory, TextWriter output)
 		{
 			_output = output;
-			Directory.CreateDirectory(dataDirectory);
+			// The app's Personal folder ($HOME/Documents), so its settings file is the phone's own and not "/.fmb30settings",
+			// which every run on the machine would share.
+			Directory.CreateDirectory(Path.Combine(dataDirectory, "Documents"));
 			Droid.DataDirectory = dataDirectory;
 			Environment.SetEnvironmentVariable("HOME", dataDirectory);
 			Droid.ToastShown += OnToast;
@@ -62,7 +64,7 @@ namespace Device
 
 		/// <summary>
 		/// Names the helpdesk host ("host:port") in the app's settings file, where the helpdesk source reads it (the
-		/// file the app opens in its Personal folder, which .NET gives as "" while $HOME/Documents doesn't exist).
+		/// file the app opens in its Personal folder, $HOME/Documents).
 		/// </summary>
 		public void UseHelpdesk(string host)
 		{
