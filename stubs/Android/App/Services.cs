@@ -278,6 +278,8 @@ namespace Android.App
 		public PendingIntent ContentIntent { get; internal set; }
 		public bool AutoCancel { get; internal set; }
 		public System.Collections.Generic.List<string> Actions { get; } = new System.Collections.Generic.List<string>();
+		/// <summary>What each action's button does, in the order of Actions.</summary>
+		public System.Collections.Generic.List<PendingIntent> ActionIntents { get; } = new System.Collections.Generic.List<PendingIntent>();
 
 		public override string ToString() => "Notification \"" + ContentTitle + "\": " + ContentText;
 	}

@@ -759,6 +759,7 @@ namespace Android.Support.V4.App
 			public Builder AddAction(int icon, string title, PendingIntent intent)
 			{
 				notification.Actions.Add(title);
+				notification.ActionIntents.Add(intent);
 				return this;
 			}
 
