@@ -187,6 +187,8 @@ namespace Android.Preferences
 		internal void Refresh()
 		{
 			ListView.RemoveAllViews();
+			ListView.ItemClick -= OnRowClick;
+			ListView.ItemClick += OnRowClick;
 			foreach (var p in Flatten(PreferenceScreen))
 			{
 				if (p is CheckBoxPreference cb)
@@ -199,6 +201,13 @@ namespace Android.Preferences
 				else
 					ListView.AddView(new TextView(this) { Text = p.Title + (p is ListPreference lp && lp.Entry != null ? ": " + lp.Entry : "") });
 			}
+		}
+
+		/// <summary>A tap on a check box's row turns it over, as on Android.</summary>
+		void OnRowClick(object sender, AdapterView.ItemClickEventArgs e)
+		{
+			if (e.View is CheckBox box && box.Enabled)
+				box.Checked = !box.Checked;
 		}
 
 		static IEnumerable<Preference> Flatten(PreferenceGroup g)
