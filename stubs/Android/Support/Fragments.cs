@@ -297,7 +297,9 @@ namespace Android.Support.V4.App
 							op.Removed.Add(old);
 							RemoveFragment(old);
 						}
-						AddFragment(f, op.ContainerId, null, op.Tag);
+						// A fragment already added stays as it is, as Android's replace leaves it.
+						if (!added.Contains(f))
+							AddFragment(f, op.ContainerId, null, op.Tag);
 					}
 					break;
 				case "remove":
