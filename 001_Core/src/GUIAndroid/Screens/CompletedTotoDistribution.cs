@@ -120,9 +120,9 @@ namespace GUIAndroid.Screens
 		{
 			try
 			{
-				// A false result from ClearAsyncOperations stops this reload before any token is
-				// created, so nothing is shown or fetched.
-				if (ClearAsyncOperations() == false)
+				// A true result from ClearAsyncOperations (a load was running and is cancelled) stops
+				// this reload before any token is created, so nothing is shown or fetched.
+				if (ClearAsyncOperations() == true)
 				{
 					return;
 				}

@@ -101,9 +101,9 @@ namespace GUIAndroid.Screens
 
 		async Task GetTotoBetsInPageAsync()
 		{
-			// When ClearAsyncOperations returns false the request is skipped entirely, with no
-			// spinner and no menu change.
-			if (!ClearAsyncOperations())
+			// When ClearAsyncOperations returns true (a load was running and is cancelled) the
+			// request is skipped entirely, with no spinner and no menu change.
+			if (ClearAsyncOperations())
 				return;
 
 			var cts = new CancellationTokenSource();
