@@ -404,8 +404,34 @@ namespace Server
 					{ "jackpot", (double)toto["jackpot"] }, { "jackpotType", (long)toto["jackpotType"] }, { "bets", (long)bets.Count() },
 					{ "vcount", bets.Sum(b => Variants(b["choices"])) }, { "events", events }
 				};
+				if (!(bool)toto["open"])
+				{
+					item["tirages"] = TotoTirages(toto);
+				}
 				return new Dictionary<string, object> { { "items", item }, { "message", TotoHash(toto) }, { "baseMinBet", (double)toto["baseMinBet"] } };
 			}
+		}
+
+		/// <summary>
+		/// The prize distribution of a played draw: one tier per number of events guessed right, from all of them
+		/// down to five missed, with its bets, their stakes and what the tier wins (the pool goes to the bets that
+		/// guessed every event, as in the winnings by bet mark).
+		/// </summary>
+		private static List<object> TotoTirages(JObject toto)
+		{
+			long events = toto["events"].Count();
+			var tiers = new List<object>();
+			for (long right = events; right >= Math.Max(events - 5, 1); right--)
+			{
+				var bets = toto["bets"].Where(b => RightCount(toto, b) == right).ToList();
+				double stakes = bets.Sum(b => (double)b["sum"]);
+				double winning = right == events && bets.Count > 0 ? (double)toto["pool"] : 0.0;
+				tiers.Add(new Dictionary<string, object>
+				{
+					{ "winners", right }, { "winning", winning }, { "bets", (long)bets.Count }, { "bet", stakes }, { "rate", stakes == 0 ? 0.0 : winning / stakes }
+				});
+			}
+			return tiers;
 		}
 
 		private static long Variants(JToken choices)
