@@ -1,5 +1,5 @@
 // Part of the backend stand-in: the line, live, scores, statistics and toto endpoints, computed from the
-// "sports", "templates", "scores", "statistics" and "toto" keys of the data file.
+// "sports", "templates", "visualGroups", "scores", "statistics" and "toto" keys of the data file.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -266,9 +266,15 @@ namespace Server
 		{
 			var templates = State.Data["templates"].ToDictionary(t => (string)t["id"], t => (object)new Dictionary<string, object>
 			{
-				{ "items", t["items"] }, { "groups", t["groups"] }
+				{ "items", t["items"] }, { "groups", t["groups"] }, { "sports", t["sports"] ?? new JObject() }
 			});
-			return new Dictionary<string, object> { { "ntime", TemplatesTime }, { "templates", templates } };
+			// The visual groups: the bet types the coefficients filter offers; each template names, by
+			// sport (0 for any), those its coefficient groups fall under.
+			var visualGroups = (State.Data["visualGroups"] as JObject ?? new JObject()).Properties().ToDictionary(g => g.Name, g => (object)new Dictionary<string, object>
+			{
+				{ "VisualGroupName", (string)g.Value["name"] }, { "NumberOfRow", (long)g.Value["row"] }
+			});
+			return new Dictionary<string, object> { { "ntime", TemplatesTime }, { "templates", templates }, { "VisualGroups", visualGroups } };
 		}
 
 		#endregion

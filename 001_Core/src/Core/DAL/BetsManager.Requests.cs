@@ -150,6 +150,27 @@ namespace Core.DAL
 				ApiCallCompletedEventArgs t = await src.GetApiRequestTask(BaseSource.BASE_URL + HELPDESK_URI + src.GetLangUrlParam(LangIso3, true), token);
 				if (t.Error != null)
 					return;
+				// The visual groups (bet types of the coefficients filter) come first: a template
+				// keeps only the visual group ids VisualGroupsData holds when it is built.
+				if (BaseParser.HasOptionalAttribute(t.Reply, "VisualGroups", typeof(Dictionary<string, object>), "templates"))
+				{
+					Template.VisualGroupsData.Clear();
+					foreach (var item in t.Reply["VisualGroups"] as Dictionary<string, object>)
+					{
+						try
+						{
+							string key = string.Format("VisualGroups {0}", item.Key);
+							BaseParser.CheckAttribute(item.Value, "VisualGroupName", typeof(string), key);
+							BaseParser.CheckAttribute(item.Value, "NumberOfRow", typeof(long), key);
+							long vgId = long.Parse(item.Key);
+							Template.VisualGroupsData.Add(vgId, new VisualGroup(vgId, Convert.ToString((item.Value as Dictionary<string, object>)["VisualGroupName"]), (long)(item.Value as Dictionary<string, object>)["NumberOfRow"]));
+						}
+						catch (Exception ex)
+						{
+							CallError.ProcessNotification(t.Url, ex.Message);
+						}
+					}
+				}
 				var templates = new Dictionary<long, Template>();
 				if (BaseParser.HasOptionalAttribute(t.Reply, "templates", typeof(Dictionary<string, object>), "templates"))
 				{
@@ -208,6 +229,19 @@ namespace Core.DAL
 				Template template;
 				if (!_templates.TryGetValue(idTemplate, out template))
 					throw new Exception(string.Format("{0}: no template {1}", errorData, item.Key));
+
+				// The container's visual groups are the template's for the sport of the event (or
+				// those under 0), as the odds parser sets them.
+				try
+				{
+					var visualGroups = template.VisualGroupsDictionary;
+					long sportId = container.Parent.Parent.Parent.Id;
+					container.VisualGroupIdsList = visualGroups.ContainsKey(sportId) && visualGroups[sportId].Count > 0 ? visualGroups[sportId] : visualGroups[0];
+				}
+				catch (Exception)
+				{
+					container.VisualGroupIdsList = new List<long>() { 8 };
+				}
 
 				SportEvent.GroupsRow row = container.Rows.ContainsKey(rowId)
 					? container.Rows[rowId]
