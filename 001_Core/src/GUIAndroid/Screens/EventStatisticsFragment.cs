@@ -78,9 +78,9 @@ namespace GUIAndroid.Screens
         {
             try
             {
-                // A false result from ClearAsyncOperations ends the load before anything is shown
-                // or registered.
-                if (!ClearAsyncOperations()) return;
+                // A true result from ClearAsyncOperations (a load was pending and is now cancelled)
+                // ends the load before anything is shown or registered.
+                if (ClearAsyncOperations()) return;
 
                 var cts = new CancellationTokenSource();
 
