@@ -165,8 +165,20 @@ namespace Server
 		{
 			DateTime date = DateTime.ParseExact(request["date"], "yyyy-MM-dd", CultureInfo.InvariantCulture);
 			bool after = request["mode"] == "1";
-			return Ok(EventsTree((s, c, e) => !Live(e) && ((bool?)e["liveLater"] ?? false)
-				&& (after ? Start((long)e["start"]).Date >= date : Start((long)e["start"]).Date == date), false));
+			var tree = EventsTree((s, c, e) => !Live(e) && ((bool?)e["liveLater"] ?? false)
+				&& (after ? Start((long)e["start"]).Date >= date : Start((long)e["start"]).Date == date), false);
+			// Each event of the calendar is still a line event (not live yet), so it is marked as one.
+			foreach (Dictionary<string, object> sport in ((Dictionary<string, object>)tree["Sports"]).Values)
+			{
+				foreach (Dictionary<string, object> championship in ((Dictionary<string, object>)sport["Championships"]).Values)
+				{
+					foreach (Dictionary<string, object> sportEvent in ((Dictionary<string, object>)championship["Events"]).Values)
+					{
+						sportEvent["IsExistsInOfflineEvents"] = 1L;
+					}
+				}
+			}
+			return Ok(tree);
 		}
 
 		private static DateTime Start(long unixTime)

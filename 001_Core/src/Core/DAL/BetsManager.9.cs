@@ -198,6 +198,13 @@ namespace Core.DAL
 															Event.IsOdinarsOnly = ((long)(EItem.Value as Dictionary<string, object>)["OnlyOrdinar"] == 1);
 														}
 
+														// The live calendar marks the events that are on the line
+														// too (1): only those open the line's event screen.
+														if (BaseParser.HasOptionalAttribute(EItem.Value, "IsExistsInOfflineEvents", typeof(long), EventPlace))
+														{
+															Event.IsExistsInOfflineEvents = ((long)(EItem.Value as Dictionary<string, object>)["IsExistsInOfflineEvents"] == 1);
+														}
+
 														Event.Parent = Championship;
 
 														// A Groups value sent as a JSON list stands for an

@@ -96,6 +96,8 @@ namespace Core.DAL
 		static async Task<ManagerEvents.GetFutureLiveEventsCompletedEventArgs> GetFutureLiveEventsTask(CancellationToken token, bool ShowEventsAfterDate, DateTime date, string LangIso3)
 		{
 			ApiCallCompletedEventArgs e = await _me.src.GetFutureLiveEventsTask(token, ShowEventsAfterDate, date, LangIso3);
+			// The calendar's events carry their coefficient groups too, which need the templates.
+			await _me.UpdateTemplatesAsync(token, LangIso3, e);
 			return await _me.CreateFutureLiveEventsResultAsync(e);
 		}
 

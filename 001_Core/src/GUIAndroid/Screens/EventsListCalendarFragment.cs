@@ -62,7 +62,7 @@ namespace GUIAndroid.Screens {
         protected void OnEventClicked(SportEvent Event) {
             var intent = new Intent(Activity, typeof(BetsEventValuesScreen));
     
-            intent.PutExtra("event", Serializer.BinarySerializeObject(Event));
+            intent.PutExtra(BetsEventValuesScreen.EXTRA_EVENT, Serializer.BinarySerializeObject(Event));
             Activity.StartActivity(intent);
             Activity.OverridePendingTransition(Resource.Transition.pull_up_from_bottom, Resource.Transition.push_down_from_top);
         }
