@@ -406,9 +406,9 @@ namespace GUIAndroid.Screens
 
                 count.Text = HybridCartManager.CurrentCart?.Items?.Count.ToString();
 
-                // The cart icon is shown only to signed-out users who hold at least one item; a
-                // null cart or item list hides it.
-                cartMenuItem.SetVisible(!AuthorizationManager.IsAuthorized && (HybridCartManager.CurrentCart?.Items?.Count > 0));
+                // The cart icon is shown only to signed-in users who hold at least one item, as on
+                // the other line screens; a null cart or item list hides it.
+                cartMenuItem.SetVisible(AuthorizationManager.IsAuthorized && (HybridCartManager.CurrentCart?.Items?.Count > 0));
 
             }
             catch (Exception ex)
