@@ -46,23 +46,30 @@ namespace Tests.App
 		[Fact]
 		public async Task ThePeriodFilterLeavesTheSportsWhoseEventsBeginWithinIt()
 		{
-			await using (var phone = await OnThePhone.StartAsync())
+			try
 			{
-				lock (phone.StandIn.Server.State.Lock)
+				await using (var phone = await OnThePhone.StartAsync())
 				{
-					foreach (var sportEvent in phone.StandIn.Server.State.Data["sports"].SelectMany(s => s["championships"]).SelectMany(c => c["events"]))
+					lock (phone.StandIn.Server.State.Lock)
 					{
-						bool hockey = (long)sportEvent["id"] == 4002;
-						sportEvent["start"] = DateTimeOffset.UtcNow.Add(hockey ? TimeSpan.FromMinutes(90) : TimeSpan.FromDays(3)).ToUnixTimeSeconds();
+						foreach (var sportEvent in phone.StandIn.Server.State.Data["sports"].SelectMany(s => s["championships"]).SelectMany(c => c["events"]))
+						{
+							bool hockey = (long)sportEvent["id"] == 4002;
+							sportEvent["start"] = DateTimeOffset.UtcNow.Add(hockey ? TimeSpan.FromMinutes(90) : TimeSpan.FromDays(3)).ToUnixTimeSeconds();
+						}
 					}
-				}
-				Until(phone, "Hockey", "tap line");
+					Until(phone, "Hockey", "tap line");
 
-				// "1 day"; the period is kept in the app's settings, so it is set back to "All" for the other tests.
-				var filtered = phone.Run("menu menu_peak_hour_filter", "item lvFilter 6", "screen");
-				phone.Run("menu menu_peak_hour_filter", "item lvFilter 0");
-				Assert.Contains("#tv_title \"Hockey\"", filtered);
-				Assert.DoesNotContain("Football", filtered);
+					// "1 day"
+					var filtered = phone.Run("menu menu_peak_hour_filter", "item lvFilter 6", "screen");
+					Assert.Contains("#tv_title \"Hockey\"", filtered);
+					Assert.DoesNotContain("Football", filtered);
+				}
+			}
+			finally
+			{
+				// The app keeps the period in its settings file, which outlives the run: "All" again for the others.
+				global::Core.BL.Managers.SettingsManager.localSettings.PutValue("DATE_FILTER_CODE", 0).Commit();
 			}
 		}
 
