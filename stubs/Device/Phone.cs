@@ -42,6 +42,29 @@ namespace Device
 		}
 
 		/// <summary>
+		/// The current activity's options-menu items that are shown (id and title), each with the views of its action
+		/// view (such as a cart icon with its counter).
+		/// </summary>
+		private static string Toolbar()
+		{
+			var shown = new System.Text.StringBuilder();
+			foreach (var item in Droid.CurrentActivity?.OptionsMenu?.Items ?? new OptionsMenuItem[0])
+			{
+				if (!item.IsVisible)
+				{
+					continue;
+				}
+				shown.Append("MenuItem #").Append(ResourceTable.GetName("id", item.ItemId) ?? item.ItemId.ToString());
+				shown.Append(item.Title != null ? " \"" + item.Title + "\"" : "").Append('\n');
+				if (item.ActionView != null)
+				{
+					shown.Append(("  " + Droid.Dump(item.ActionView).TrimEnd().Replace("\n", "\n  ")).TrimEnd()).Append('\n');
+				}
+			}
+			return shown.ToString();
+		}
+
+		/// <summary>
 		/// Closes the app and forgets what the phone recorded.
 		/// </summary>
 		public void Stop()
@@ -83,7 +106,7 @@ namespace Device
 		}
 
 		/// <summary>
-		/// Runs one command: screen, toolbar, tap ID, type ID TEXT, item LIST-ID POSITION, menu ID, back, open URL, home, return, quit.
+		/// Runs one command: screen, tap ID, type ID TEXT, item LIST-ID POSITION, menu ID, back, open URL, home, return, quit.
 		/// Gives false for quit.
 		/// </summary>
 		public bool Run(string line)
@@ -142,29 +165,6 @@ namespace Device
 				_output.WriteLine("nothing to " + parts[0] + ": " + string.Join(" ", parts.Skip(1)));
 			}
 			return true;
-		}
-
-		/// <summary>
-		/// The current activity's options-menu items that are shown (id and title), each with the views of its action
-		/// view (such as a cart icon with its counter).
-		/// </summary>
-		private static string Toolbar()
-		{
-			var shown = new System.Text.StringBuilder();
-			foreach (var item in Droid.CurrentActivity?.OptionsMenu?.Items ?? new OptionsMenuItem[0])
-			{
-				if (!item.IsVisible)
-				{
-					continue;
-				}
-				shown.Append("MenuItem #").Append(ResourceTable.GetName("id", item.ItemId) ?? item.ItemId.ToString());
-				shown.Append(item.Title != null ? " \"" + item.Title + "\"" : "").Append('\n');
-				if (item.ActionView != null)
-				{
-					shown.Append(("  " + Droid.Dump(item.ActionView).TrimEnd().Replace("\n", "\n  ")).TrimEnd()).Append('\n');
-				}
-			}
-			return shown.ToString();
 		}
 
 		/// <summary>
