@@ -51,6 +51,29 @@ namespace Device
 		}
 
 		/// <summary>
+		/// The current activity's options-menu items that are shown (id and title), each with the views of its action
+		/// view (such as a cart icon with its counter).
+		/// </summary>
+		private static string Toolbar()
+		{
+			var shown = new System.Text.StringBuilder();
+			foreach (var item in Droid.CurrentActivity?.OptionsMenu?.Items ?? new OptionsMenuItem[0])
+			{
+				if (!item.IsVisible)
+				{
+					continue;
+				}
+				shown.Append("MenuItem #").Append(ResourceTable.GetName("id", item.ItemId) ?? item.ItemId.ToString());
+				shown.Append(item.Title != null ? " \"" + item.Title + "\"" : "").Append('\n');
+				if (item.ActionView != null)
+				{
+					shown.Append(("  " + Droid.Dump(item.ActionView).TrimEnd().Replace("\n", "\n  ")).TrimEnd()).Append('\n');
+				}
+			}
+			return shown.ToString();
+		}
+
+		/// <summary>
 		/// Closes the app and forgets what the phone recorded.
 		/// </summary>
 		public void Stop()
@@ -109,6 +132,9 @@ namespace Device
 					return false;
 				case "screen":
 					_output.Write(UiThread.Invoke(() => (Droid.CurrentActivity?.GetType().FullName ?? "(no activity)") + "\n" + Droid.Dump(Droid.CurrentRootView)));
+					return true;
+				case "toolbar":
+					_output.Write(UiThread.Invoke(Toolbar));
 					return true;
 				case "tap" when parts.Length > 1:
 					done = UiThread.Invoke(() => Droid.Tap(Find(parts[1])));

@@ -1,5 +1,5 @@
 // Part of the backend stand-in: the line, live, scores, statistics and toto endpoints, computed from the
-// "sports", "templates", "scores", "statistics" and "toto" keys of the data file.
+// "sports", "templates", "visualGroups", "scores", "statistics" and "toto" keys of the data file.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -165,8 +165,20 @@ namespace Server
 		{
 			DateTime date = DateTime.ParseExact(request["date"], "yyyy-MM-dd", CultureInfo.InvariantCulture);
 			bool after = request["mode"] == "1";
-			return Ok(EventsTree((s, c, e) => !Live(e) && ((bool?)e["liveLater"] ?? false)
-				&& (after ? Start((long)e["start"]).Date >= date : Start((long)e["start"]).Date == date), false));
+			var tree = EventsTree((s, c, e) => !Live(e) && ((bool?)e["liveLater"] ?? false)
+				&& (after ? Start((long)e["start"]).Date >= date : Start((long)e["start"]).Date == date), false);
+			// Each event of the calendar is still a line event (not live yet), so it is marked as one.
+			foreach (Dictionary<string, object> sport in ((Dictionary<string, object>)tree["Sports"]).Values)
+			{
+				foreach (Dictionary<string, object> championship in ((Dictionary<string, object>)sport["Championships"]).Values)
+				{
+					foreach (Dictionary<string, object> sportEvent in ((Dictionary<string, object>)championship["Events"]).Values)
+					{
+						sportEvent["IsExistsInOfflineEvents"] = 1L;
+					}
+				}
+			}
+			return Ok(tree);
 		}
 
 		private static DateTime Start(long unixTime)
@@ -266,9 +278,15 @@ namespace Server
 		{
 			var templates = State.Data["templates"].ToDictionary(t => (string)t["id"], t => (object)new Dictionary<string, object>
 			{
-				{ "items", t["items"] }, { "groups", t["groups"] }
+				{ "items", t["items"] }, { "groups", t["groups"] }, { "sports", t["sports"] ?? new JObject() }
 			});
-			return new Dictionary<string, object> { { "ntime", TemplatesTime }, { "templates", templates } };
+			// The visual groups: the bet types the coefficients filter offers; each template names, by
+			// sport (0 for any), those its coefficient groups fall under.
+			var visualGroups = (State.Data["visualGroups"] as JObject ?? new JObject()).Properties().ToDictionary(g => g.Name, g => (object)new Dictionary<string, object>
+			{
+				{ "VisualGroupName", (string)g.Value["name"] }, { "NumberOfRow", (long)g.Value["row"] }
+			});
+			return new Dictionary<string, object> { { "ntime", TemplatesTime }, { "templates", templates }, { "VisualGroups", visualGroups } };
 		}
 
 		#endregion
