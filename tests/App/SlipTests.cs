@@ -1,45 +1,48 @@
-using System.Threading;
+using System.Linq;
 using System.Threading.Tasks;
-using Android.StandIn;
-using Core.BL.Managers;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Tests.App
 {
 	public class SlipTests
 	{
+		/// <summary>
+		/// Signs in, taps the first coefficient of both Premier League events on the line into the slip and goes
+		/// back to the main screen.
+		/// </summary>
+		private static readonly string[] SignInAndAddTwoFromTheLine =
+		{
+			"tap IBtnMenuAuthorize", "type etLogin player1", "type etPassword secret1", "tap bLogin",
+			"tap line", "item lvSelectableItems 0", "item listview_championships 1",
+			"item expandableListView 1", "tap Coefficient", "back", "item expandableListView 2", "tap Coefficient",
+			"back", "back", "back", "back"
+		};
+
 		[Fact]
-		public async Task ASingleAndAnExpressArePlacedFromTheSlipAndListedInTheCurrentBets()
+		public async Task ASingleAndAnExpressTappedOnTheLineArePlacedAndListedInTheCurrentBets()
 		{
 			await using (var phone = await OnThePhone.StartAsync())
 			{
-				phone.Run("tap IBtnMenuAuthorize", "type etLogin player1", "type etPassword secret1", "tap bLogin");
-				AddToSlip(1001, 10011, 2.1m);
-				AddToSlip(1002, 10031, 1.5m);
-
+				var added = phone.Run(SignInAndAddTwoFromTheLine);
 				var slip = phone.Run("item drawerlistView 7", "item pager 0", "screen");
+				Assert.Contains("1 (2.1) added to the cart", added);
 				Assert.Contains("#tvName \"Arsenal - Chelsea\"", slip);
 				Assert.Contains("#tvName \"Liverpool - Everton\"", slip);
 				phone.Run("type twin 5", "tap btnCheckout");
 				Assert.Contains("\"Bets placed: 1\"", await CheckedOut(phone));
 
-				phone.Run("tap btnBackToCart", "item pager 1", "type etSum 3", "tap btnCheckout");
+				var closed = phone.Run("tap btnClose", "item drawerlistView 7", "item pager 1", "type etSum 3", "tap btnCheckout");
 				Assert.Contains("\"Bets placed: 1\"", await CheckedOut(phone));
 
 				var bets = phone.Run("tap btnClose", "item drawerlistView 2", "screen");
-				Assert.StartsWith("GUIAndroid.Screens.CurrentBets", bets);
+				var account = phone.Run("menu home", "tap IViewMenuAccountInfo", "screen");
+				Assert.Contains("GUIAndroid.Screens.CurrentBets", bets);
 				Assert.Contains("#txtBetTypes \"Single\"", bets);
 				Assert.Contains("#txtBetTypes \"Express\"", bets);
+				Assert.Contains("#accountinfoAvailable \"" + 92.0.ToString(global::i.a(4309)) + " \"", account);
+				Assert.DoesNotContain("error:", added + slip + closed + bets + account);
 			}
-		}
-
-		/// <summary>
-		/// Puts a selection into the slip as the line's coefficient screen does (its screens have no layouts yet).
-		/// </summary>
-		private static void AddToSlip(long id, long pos, decimal k)
-		{
-			var reply = UiThread.Invoke(() => HybridCartManager.HybridCartAddTaskAsync(CancellationToken.None, id, pos, k, null, 0, "eng")).GetAwaiter().GetResult();
-			HybridCartManager.CurrentCart = reply.Reply;
 		}
 
 		/// <summary>

@@ -341,6 +341,9 @@ namespace Android.Widget
 			UiThread.Post(() =>
 			{
 				layoutPending = false;
+				// A destroyed activity's window is gone: its views get no more layout passes, as on Android.
+				if ((Context as Android.App.Activity)?.State == ActivityState.Destroyed)
+					return;
 				Populate();
 			});
 		}
