@@ -244,8 +244,9 @@ namespace GUIAndroid.Screens
 			SumCalculations sumItem = (SumCalculations)description.CartItem;
 
 			// MaximumBet takes precedence over both the VIP hint and the bet-type hint; the VIP
-			// and bet-type branches are reached only when it is zero, negative or null.
-			var isMaximumBet = description.CartItem.MaximumBet > 0;
+			// and bet-type branches are reached only when it is zero, negative or the item null (a
+			// systems page before its system is picked).
+			var isMaximumBet = description.CartItem?.MaximumBet > 0;
 			if (isMaximumBet == true)
 			{
 				hint = Html.FromHtml(string.Format(Localization.Localization.GetString(null), context.GetString(Resource.String.maximum_bet), description.CartItem.MaximumBet, description.Currency));
