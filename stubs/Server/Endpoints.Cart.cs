@@ -271,7 +271,8 @@ namespace Server
 				{
 					stake.Item2[0].RequestInfo = id;
 				}
-				slip.OutBets.Add(new HybridCardOutBet { Id = id, Sum = stake.Item1, Item = stake.Item5 });
+				// An express or system bet is told by its system's id, as the result screen and the cart parser match it.
+				slip.OutBets.Add(new HybridCardOutBet { Id = stake.Item4 == CommonBet.BetTypes.Ordinar ? id : long.Parse(stake.Item5), Sum = stake.Item1, Item = stake.Item5 });
 			}
 			State.Changed();
 			slip.TimeStamp = State.ModifyDate;
