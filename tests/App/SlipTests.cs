@@ -1,39 +1,29 @@
 using System.Linq;
 using System.Threading.Tasks;
-using Newtonsoft.Json.Linq;
 using Xunit;
+using static Tests.App.LineTests;
 
 namespace Tests.App
 {
 	public class SlipTests
 	{
-		/// <summary>
-		/// Signs in, taps the first coefficient of both Premier League events on the line into the slip and goes
-		/// back to the main screen.
-		/// </summary>
-		private static readonly string[] SignInAndAddTwoFromTheLine =
-		{
-			"tap IBtnMenuAuthorize", "type etLogin player1", "type etPassword secret1", "tap bLogin",
-			"tap line", "item lvSelectableItems 0", "item listview_championships 1",
-			"item expandableListView 1", "tap Coefficient", "back", "item expandableListView 2", "tap Coefficient",
-			"back", "back", "back", "back"
-		};
-
 		[Fact]
 		public async Task ASingleAndAnExpressTappedOnTheLineArePlacedAndListedInTheCurrentBets()
 		{
 			await using (var phone = await OnThePhone.StartAsync())
 			{
-				var added = phone.Run(SignInAndAddTwoFromTheLine);
-				var slip = phone.Run("item drawerlistView 7", "item pager 0", "screen");
-				Assert.Contains("1 (2.1) added to the cart", added);
+				var added = AddTwoFromTheLine(phone);
+				// The slip is kept while the app is in the background (GuiApp saves it on stop, loads it on start).
+				var slip = phone.Run("item drawerlistView 7", "item pager 0", "home", "return", "screen");
 				Assert.Contains("#tvName \"Arsenal - Chelsea\"", slip);
 				Assert.Contains("#tvName \"Liverpool - Everton\"", slip);
 				phone.Run("type twin 5", "tap btnCheckout");
 				Assert.Contains("\"Bets placed: 1\"", await CheckedOut(phone));
 
 				var closed = phone.Run("tap btnClose", "item drawerlistView 7", "item pager 1", "type etSum 3", "tap btnCheckout");
-				Assert.Contains("\"Bets placed: 1\"", await CheckedOut(phone));
+				var express = await CheckedOut(phone);
+				Assert.Contains("#txtCartCheckoutTitle \"Express\"", express);
+				Assert.Contains("#txtCartCheckoutOdd \"3.15\"", express);
 
 				var bets = phone.Run("tap btnClose", "item drawerlistView 2", "screen");
 				var account = phone.Run("menu home", "tap IViewMenuAccountInfo", "screen");
@@ -43,6 +33,41 @@ namespace Tests.App
 				Assert.Contains("#accountinfoAvailable \"" + 92.0.ToString(global::i.a(4309)) + " \"", account);
 				Assert.DoesNotContain("error:", added + slip + closed + bets + account);
 			}
+		}
+
+		[Fact]
+		public async Task AnEmptyStakeOrOneOverTheBalanceIsRefused()
+		{
+			await using (var phone = await OnThePhone.StartAsync())
+			{
+				AddTwoFromTheLine(phone);
+				var empty = phone.Run("item drawerlistView 7", "item pager 2", "item pager 1", "screen");
+				var over = phone.Run("type etSum 101", "screen");
+				phone.Run("item pager 0", "type twin 60", "tap btnCheckout");
+				await CheckedOut(phone);
+				// The slip still offers the express up to the balance it was listed with; the server has 40 left.
+				phone.Run("tap btnBackToCart", "item pager 1", "type etSum 50");
+				var refused = Until(phone, "The stakes exceed the balance", "tap btnCheckout");
+
+				Assert.Contains("Button #btnCheckout \"Checkout\" (disabled)", empty);
+				Assert.Contains("Button #btnCheckout \"Checkout\" (disabled)", over);
+				Assert.Contains("TextView #android:message \"The stakes exceed the balance\"", refused);
+				Assert.Equal(40m, (decimal)phone.StandIn.Server.State.Data["accounts"].First(a => (string)a["login"] == "player1")["balance"]);
+			}
+		}
+
+		/// <summary>
+		/// Signs in, taps the first coefficient of both Premier League events on the line into the slip and goes
+		/// back to the main screen.
+		/// </summary>
+		private static string AddTwoFromTheLine(OnThePhone phone)
+		{
+			return phone.Run("tap IBtnMenuAuthorize", "type etLogin player1", "type etPassword secret1", "tap bLogin")
+				+ Until(phone, "Premier League", "tap line") + Until(phone, "Premier League", "item lvSelectableItems 0")
+				+ Until(phone, "Arsenal", "item listview_championships 1") + Until(phone, "#Coefficient", "item expandableListView 1")
+				+ Until(phone, "(2.1) added", "tap Coefficient") + Until(phone, "Liverpool", "back")
+				+ Until(phone, "#Coefficient", "item expandableListView 2") + Until(phone, "(1.5) added", "tap Coefficient")
+				+ phone.Run("back", "back", "back", "back");
 		}
 
 		/// <summary>
