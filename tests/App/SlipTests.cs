@@ -8,7 +8,7 @@ namespace Tests.App
 	public class SlipTests
 	{
 		[Fact]
-		public async Task ASingleAndAnExpressTappedOnTheLineArePlacedAndListedInTheCurrentBets()
+		public async Task ASingleAndAnExpressTappedOnTheLineArePlacedAndListedInTheCurrentBetsBesideTheSettledOne()
 		{
 			await using (var phone = await OnThePhone.StartAsync())
 			{
@@ -26,12 +26,14 @@ namespace Tests.App
 				Assert.Contains("#txtCartCheckoutOdd \"3.15\"", express);
 
 				var bets = phone.Run("tap btnClose", "item drawerlistView 2", "screen");
+				var settled = phone.Run("back") + Until(phone, "Coupon No. 1", "item drawerlistView 3");
 				var account = phone.Run("menu home", "tap IViewMenuAccountInfo", "screen");
 				Assert.Contains("GUIAndroid.Screens.CurrentBets", bets);
 				Assert.Contains("#txtBetTypes \"Single\"", bets);
 				Assert.Contains("#txtBetTypes \"Express\"", bets);
+				Assert.Contains("#txbCouponNumber \"Coupon No. 1\"", settled);
 				Assert.Contains("#accountinfoAvailable \"" + 92.0.ToString(global::i.a(4309)) + " \"", account);
-				Assert.DoesNotContain("error:", added + slip + closed + bets + account);
+				Assert.DoesNotContain("error:", added + slip + closed + bets + settled + account);
 			}
 		}
 
