@@ -1,45 +1,75 @@
-using System.Threading;
+using System.Linq;
 using System.Threading.Tasks;
-using Android.StandIn;
-using Core.BL.Managers;
 using Xunit;
+using static Tests.App.LineTests;
 
 namespace Tests.App
 {
 	public class SlipTests
 	{
 		[Fact]
-		public async Task ASingleAndAnExpressArePlacedFromTheSlipAndListedInTheCurrentBets()
+		public async Task ASingleAndAnExpressTappedOnTheLineArePlacedAndListedInTheCurrentBetsBesideTheSettledOne()
 		{
 			await using (var phone = await OnThePhone.StartAsync())
 			{
-				phone.Run("tap IBtnMenuAuthorize", "type etLogin player1", "type etPassword secret1", "tap bLogin");
-				AddToSlip(1001, 10011, 2.1m);
-				AddToSlip(1002, 10031, 1.5m);
-
-				var slip = phone.Run("item drawerlistView Cart", "item pager 0", "screen");
+				var added = AddTwoFromTheLine(phone);
+				// The slip is kept while the app is in the background (GuiApp saves it on stop, loads it on start).
+				var slip = phone.Run("item drawerlistView Cart", "item pager 0", "home", "return", "screen");
 				Assert.Contains("#tvName \"Arsenal - Chelsea\"", slip);
 				Assert.Contains("#tvName \"Liverpool - Everton\"", slip);
 				phone.Run("type twin 5", "tap btnCheckout");
 				Assert.Contains("\"Bets placed: 1\"", await CheckedOut(phone));
 
-				phone.Run("tap btnBackToCart", "item pager 1", "type etSum 3", "tap btnCheckout");
-				Assert.Contains("\"Bets placed: 1\"", await CheckedOut(phone));
+				var closed = phone.Run("tap btnClose", "item drawerlistView Cart", "item pager 1", "type etSum 3", "tap btnCheckout");
+				var express = await CheckedOut(phone);
+				Assert.Contains("#txtCartCheckoutTitle \"Express\"", express);
+				Assert.Contains("#txtCartCheckoutOdd \"3.15\"", express);
 
 				var bets = phone.Run("tap btnClose", "item drawerlistView Current bets", "screen");
-				Assert.StartsWith("GUIAndroid.Screens.CurrentBets", bets);
+				var settled = phone.Run("back") + Until(phone, "Coupon No. 1", "item drawerlistView Calculated bets");
+				var account = phone.Run("menu home", "tap IViewMenuAccountInfo", "screen");
+				Assert.Contains("GUIAndroid.Screens.CurrentBets", bets);
 				Assert.Contains("#txtBetTypes \"Single\"", bets);
 				Assert.Contains("#txtBetTypes \"Express\"", bets);
+				Assert.Contains("#txbCouponNumber \"Coupon No. 1\"", settled);
+				Assert.Contains("#accountinfoAvailable \"" + 92.0.ToString(global::i.a(4309)) + " \"", account);
+				Assert.DoesNotContain("error:", added + slip + closed + bets + settled + account);
+			}
+		}
+
+		[Fact]
+		public async Task AnEmptyStakeOrOneOverTheBalanceIsRefused()
+		{
+			await using (var phone = await OnThePhone.StartAsync())
+			{
+				AddTwoFromTheLine(phone);
+				var empty = phone.Run("item drawerlistView Cart", "item pager 2", "item pager 1", "screen");
+				var over = phone.Run("type etSum 101", "screen");
+				phone.Run("item pager 0", "type twin 60", "tap btnCheckout");
+				await CheckedOut(phone);
+				// The slip still offers the express up to the balance it was listed with; the server has 40 left.
+				phone.Run("tap btnBackToCart", "item pager 1", "type etSum 50");
+				var refused = Until(phone, "The stakes exceed the balance", "tap btnCheckout");
+
+				Assert.Contains("Button #btnCheckout \"Checkout\" (disabled)", empty);
+				Assert.Contains("Button #btnCheckout \"Checkout\" (disabled)", over);
+				Assert.Contains("TextView #android:message \"The stakes exceed the balance\"", refused);
+				Assert.Equal(40m, (decimal)phone.StandIn.Server.State.Data["accounts"].First(a => (string)a["login"] == "player1")["balance"]);
 			}
 		}
 
 		/// <summary>
-		/// Puts a selection into the slip as the line's coefficient screen does (its screens have no layouts yet).
+		/// Signs in, taps the first coefficient of both Premier League events on the line into the slip and goes
+		/// back to the main screen.
 		/// </summary>
-		private static void AddToSlip(long id, long pos, decimal k)
+		private static string AddTwoFromTheLine(OnThePhone phone)
 		{
-			var reply = UiThread.Invoke(() => HybridCartManager.HybridCartAddTaskAsync(CancellationToken.None, id, pos, k, null, 0, "eng")).GetAwaiter().GetResult();
-			HybridCartManager.CurrentCart = reply.Reply;
+			return phone.Run("tap IBtnMenuAuthorize", "type etLogin player1", "type etPassword secret1", "tap bLogin")
+				+ Until(phone, "Premier League", "tap line") + Until(phone, "Premier League", "item lvSelectableItems 0")
+				+ Until(phone, "Arsenal", "item listview_championships 1") + Until(phone, "#Coefficient", "item expandableListView 1")
+				+ Until(phone, "(2.1) added", "tap Coefficient") + Until(phone, "Liverpool", "back")
+				+ Until(phone, "#Coefficient", "item expandableListView 2") + Until(phone, "(1.5) added", "tap Coefficient")
+				+ phone.Run("back", "back", "back", "back");
 		}
 
 		/// <summary>
