@@ -732,7 +732,8 @@ namespace Android.Widget
 			var f = flat[position];
 			if (f.child < 0)
 			{
-				var e = new GroupClickEventArgs(false, this, f.view, f.group, expandable.GetGroupId(f.group));
+				// As Xamarin's listener, a handler takes the click unless it sets Handled to false.
+				var e = new GroupClickEventArgs(true, this, f.view, f.group, expandable.GetGroupId(f.group));
 				if (GroupClick != null)
 				{
 					GroupClick(this, e);
