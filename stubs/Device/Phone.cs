@@ -143,7 +143,7 @@ namespace Device
 					done = UiThread.Invoke(() => Droid.Type(Find(parts[1]), parts.Length > 2 ? parts[2] : ""));
 					break;
 				case "item" when parts.Length > 2:
-					done = UiThread.Invoke(() => PositionOf(Find(parts[1]), parts[2]) is var position && position >= 0 && Droid.PickItem(Find(parts[1]), position));
+					done = UiThread.Invoke(() => Find(parts[1]) is var list && PositionOf(list, parts[2]) is var position && position >= 0 && Droid.PickItem(list, position));
 					break;
 				case "menu" when parts.Length > 1:
 					done = UiThread.Invoke(() => Droid.SelectMenuItem(parts[1] == "home" ? Android.Resource.Id.Home : IdOf(parts[1])));
