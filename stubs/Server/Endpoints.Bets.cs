@@ -85,7 +85,15 @@ namespace Server
 		}
 
 		/// <summary>
-		/// The championships of the given sports that have line events, with their counts.
+		/// The period keys of the championships' counts, with their hours from now.
+		/// </summary>
+		private static readonly Dictionary<string, int> Periods = new Dictionary<string, int>
+		{
+			{ "PERIOD_1H", 1 }, { "PERIOD_2H", 2 }, { "PERIOD_4H", 4 }, { "PERIOD_6H", 6 }, { "PERIOD_12H", 12 }, { "PERIOD_24H", 24 }, { "PERIOD_48H", 48 }
+		};
+
+		/// <summary>
+		/// The championships of the given sports that have line events, with their counts (all, and by period).
 		/// </summary>
 		private object Championships(long[] sportIds)
 		{
@@ -97,7 +105,8 @@ namespace Server
 					{ "Id", (long)c.Key["id"] },
 					{ "Name", (string)c.Key["name"] },
 					{ "EventsCount", (long)c.Count() },
-					{ "ClosestEvent", Start(c.Min(e => (long)e.Event["start"])).ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) }
+					{ "ClosestEvent", Start(c.Min(e => (long)e.Event["start"])).ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) },
+					{ "EventCountByPeriodType", Periods.ToDictionary(p => p.Key, p => (object)c.LongCount(e => (long)e.Event["start"] < DateTimeOffset.UtcNow.AddHours(p.Value).ToUnixTimeSeconds())) }
 				});
 				sports[(string)sport.Key["id"]] = new Dictionary<string, object>
 				{

@@ -44,7 +44,7 @@ namespace Tests.App
 		}
 
 		[Fact]
-		public async Task ThePeriodFilterLeavesTheSportsWhoseEventsBeginWithinIt()
+		public async Task ThePeriodFilterLeavesTheSportsChampionshipsAndEventsThatBeginWithinIt()
 		{
 			try
 			{
@@ -54,16 +54,22 @@ namespace Tests.App
 					{
 						foreach (var sportEvent in phone.StandIn.Server.State.Data["sports"].SelectMany(s => s["championships"]).SelectMany(c => c["events"]))
 						{
-							bool hockey = (long)sportEvent["id"] == 4002;
-							sportEvent["start"] = DateTimeOffset.UtcNow.Add(hockey ? TimeSpan.FromMinutes(90) : TimeSpan.FromDays(3)).ToUnixTimeSeconds();
+							bool arsenal = (long)sportEvent["id"] == 1001;
+							sportEvent["start"] = DateTimeOffset.UtcNow.Add(arsenal ? TimeSpan.FromMinutes(90) : TimeSpan.FromDays(3)).ToUnixTimeSeconds();
 						}
 					}
 					Until(phone, "Hockey", "tap line");
 
-					// "1 day"
-					var filtered = phone.Run("menu menu_peak_hour_filter", "item lvFilter 6", "screen");
-					Assert.Contains("#tv_title \"Hockey\"", filtered);
-					Assert.DoesNotContain("Football", filtered);
+					// "4 hours", picked on the sports screen
+					var filtered = phone.Run("menu menu_peak_hour_filter", "item lvFilter 3", "screen");
+					Assert.Contains("#tv_title \"Football\"", filtered);
+					Assert.DoesNotContain("Hockey", filtered);
+					Assert.Contains("#childItemsCountLabel \"1\"", Until(phone, "Premier League", "item lvSelectableItems 0"));
+					var events = Until(phone, "Arsenal", "item listview_championships 1");
+					Assert.DoesNotContain("Liverpool", events);
+
+					// "All", picked on the events screen
+					Assert.Contains("#HomeName \"Liverpool\"", phone.Run("menu calendarItem", "item lvFilter 0", "screen"));
 				}
 			}
 			finally

@@ -424,7 +424,7 @@ namespace GUIAndroid.Screens
             SetAnalyticsScreen("Events List");
             // The filter index is reread on every resume so a choice made elsewhere takes effect
             // when the screen returns.
-            historyTimeFilter = (int)SettingsManager.localSettings.GetLong("HISTORY_TIME_FILTER", 0);
+            historyTimeFilter = (int)SettingsManager.localSettings.GetLong("DATE_FILTER_CODE", 0);
 
             HybridCartManager.CartChanged += OnCartChanged;
             OnCartChanged();

@@ -29,7 +29,7 @@ namespace GUIAndroid.Screens
 		private const string collapsed_groups = "COLLAPSED_GROUPS";
 		private const string selected_champs = "SELECTED_CHAMPS";
 		private const string long_filter_pressed = "LONG_FILTER_PRESSED";
-		private const string period_filter_setting = "CHAMPIONSHIPS_PERIOD_FILTER";
+		private const string period_filter_setting = "DATE_FILTER_CODE";
 		private const string championships_cache_key = "CHAMPIONSHIPS";
 
 		private Button btnAddTo;
