@@ -265,14 +265,15 @@ namespace Server
 					{ "date", Now() },
 					{ "status", (long)CommonBet.BetStatus.Current },
 					{ "checkout", (long)CheckoutState.Accepted },
-					{ "events", new JArray(stake.Item2.Select(item => new JObject { { "id", item.EventId }, { "position", item.PosId }, { "coefficient", item.Coefficient }, { "live", item.IsLive } })) }
+					{ "events", new JArray(stake.Item2.Select(item => new JObject { { "id", item.EventId }, { "position", item.PosId }, { "coefficient", item.Coefficient }, { "live", item.IsLive }, { "name", item.EventName }, { "championship", item.ChampName } })) }
 				});
 				if (stake.Item4 == CommonBet.BetTypes.Ordinar)
 				{
 					stake.Item2[0].RequestInfo = id;
 				}
-				// An express or system bet is told by its system's id, as the result screen and the cart parser match it.
-				slip.OutBets.Add(new HybridCardOutBet { Id = stake.Item4 == CommonBet.BetTypes.Ordinar ? id : long.Parse(stake.Item5), Sum = stake.Item1, Item = stake.Item5 });
+				// A single is told by its "EventId-PosId", an express or system bet by its system's id, as the result screen and the cart parser match them.
+				bool single = stake.Item4 == CommonBet.BetTypes.Ordinar;
+				slip.OutBets.Add(new HybridCardOutBet { Id = single ? id : long.Parse(stake.Item5), Sum = stake.Item1, Item = single ? stake.Item2[0].EventId + "-" + stake.Item2[0].PosId : stake.Item5 });
 			}
 			State.Changed();
 			slip.TimeStamp = State.ModifyDate;

@@ -18,19 +18,24 @@ namespace Tests.App
 				Assert.Contains("#tvName \"Arsenal - Chelsea\"", slip);
 				Assert.Contains("#tvName \"Liverpool - Everton\"", slip);
 				phone.Run("type twin 5", "tap btnCheckout");
-				Assert.Contains("\"Bets placed: 1\"", await CheckedOut(phone));
+				var single = await CheckedOut(phone);
+				Assert.Contains("\"Bets placed: 1\"", single);
+				// The single's row shows its stake (its text is a hidden format).
+				Assert.Contains("#checkedCashTextView", single);
 
 				var closed = phone.Run("tap btnClose", "item drawerlistView Cart", "item pager 1", "type etSum 3", "tap btnCheckout");
 				var express = await CheckedOut(phone);
 				Assert.Contains("#txtCartCheckoutTitle \"Express\"", express);
 				Assert.Contains("#txtCartCheckoutOdd \"3.15\"", express);
 
-				var bets = phone.Run("tap btnClose", "item drawerlistView Current bets", "screen");
+				var bets = phone.Run("tap btnClose", "item drawerlistView Current bets", "item CommonBetsRecyclerView 0", "screen");
 				var settled = phone.Run("back") + Until(phone, "Coupon No. 1", "item drawerlistView Calculated bets");
 				var account = phone.Run("menu home", "tap IViewMenuAccountInfo", "screen");
 				Assert.Contains("GUIAndroid.Screens.CurrentBets", bets);
 				Assert.Contains("#txtBetTypes \"Single\"", bets);
 				Assert.Contains("#txtBetTypes \"Express\"", bets);
+				Assert.Contains("#txtEventName \"Liverpool - Everton\"", bets);
+				Assert.Contains("#txtChampionship \"Premier League\"", bets);
 				Assert.Contains("#txbCouponNumber \"Coupon No. 1\"", settled);
 				Assert.Contains("#accountinfoAvailable \"" + 92.0.ToString(global::i.a(4309)) + " \"", account);
 				Assert.DoesNotContain("error:", added + slip + closed + bets + settled + account);
