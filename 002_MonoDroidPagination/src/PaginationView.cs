@@ -1,7 +1,6 @@
 // The paging library's view: a row of page buttons (previous, up to five page numbers around the current page,
 // next) and a spinner of all pages; a tap on any of them raises PageClicked with the 1-based page number.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Android.Content;
 using Android.Util;
@@ -18,13 +17,6 @@ namespace MonoDroid.Pagination
 		Unavailable,
 	}
 
-	/// <summary>A page request: how many items, after which one.</summary>
-	public class PagingInfo
-	{
-		public int Volume { get; set; }
-		public long Last { get; set; }
-	}
-
 	public class PaginationView : LinearLayout
 	{
 		const int VisiblePages = 5;
@@ -33,7 +25,6 @@ namespace MonoDroid.Pagination
 		readonly Button next;
 		readonly Button[] pageButtons;
 		readonly Spinner pages;
-		readonly Dictionary<Button, PageNumberState> states = new Dictionary<Button, PageNumberState>();
 		bool filling;
 
 		public PaginationView(Context context) : this(context, null) { }
@@ -73,9 +64,6 @@ namespace MonoDroid.Pagination
 		public int PagesCount { get; private set; }
 
 		public int CurrentPage { get; private set; }
-
-		/// <summary>The state a button shows (for the page buttons and the arrows).</summary>
-		public PageNumberState GetState(View button) => button is Button b && states.TryGetValue(b, out var s) ? s : PageNumberState.Unavailable;
 
 		Button AddButton(int id, string text)
 		{
@@ -121,7 +109,6 @@ namespace MonoDroid.Pagination
 
 		void SetState(Button b, PageNumberState state)
 		{
-			states[b] = state;
 			b.Enabled = state != PageNumberState.Unavailable;
 			b.Selected = state == PageNumberState.Active;
 		}

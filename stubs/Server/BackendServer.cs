@@ -1,17 +1,13 @@
 // Stand-in for the betting backend: ASP.NET Core on 127.0.0.1. It speaks what the app's DL sources send
 // (GET with a query, POST form-urlencoded or multipart under /d/<path>), answers in the envelope
-// {"Success":..,"Value":..,"ActionCode":..}, and pushes web socket messages. Its state is in memory,
-// loaded from one data file (see State).
+// {"Success":..,"Value":..,"ActionCode":..}. Its state is in memory, loaded from one data file (see State).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.WebSockets;
 using System.Security.Cryptography.X509Certificates;
-using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using Core.DL;
 using Microsoft.AspNetCore.Builder;
@@ -48,8 +44,6 @@ namespace Server
 
 		private readonly WebApplication _app;
 		private readonly Dictionary<string, Func<ApiRequest, Task<object>>> _routes = new Dictionary<string, Func<ApiRequest, Task<object>>>();
-		private readonly ConcurrentDictionary<WebSocketType, ConcurrentDictionary<WebSocket, SemaphoreSlim>> _sockets = new ConcurrentDictionary<WebSocketType, ConcurrentDictionary<WebSocket, SemaphoreSlim>>();
-		private long _messageCounter;
 
 		public State State { get; }
 
@@ -93,7 +87,6 @@ namespace Server
 				options.Listen(IPAddress.Loopback, 0, listen => listen.UseHttps(X509Certificate2.CreateFromPemFile(Path.Combine(AppContext.BaseDirectory, "standin.crt"), Path.Combine(AppContext.BaseDirectory, "standin.key"))));
 			});
 			_app = builder.Build();
-			_app.UseWebSockets();
 			_app.Run(HandleAsync);
 			RegisterRoutes();
 		}
@@ -145,12 +138,6 @@ namespace Server
 
 		private async Task HandleAsync(HttpContext context)
 		{
-			if (context.WebSockets.IsWebSocketRequest)
-			{
-				await AcceptWebSocketAsync(context);
-				return;
-			}
-
 			string target = (context.Request.IsHttps ? ApiPrefix : "") + context.Features.Get<IHttpRequestFeature>().RawTarget;
 			if (!target.StartsWith(ApiPrefix + "/", StringComparison.Ordinal))
 			{
@@ -202,89 +189,6 @@ namespace Server
 				{ "ActionCode", action }
 			};
 		}
-
-		#region Web sockets
-
-		private async Task AcceptWebSocketAsync(HttpContext context)
-		{
-			string path = context.Request.Path.Value.Trim('/');
-			var type = BaseSource.ar.Where(p => path.StartsWith(p.Value, StringComparison.Ordinal)).Select(p => p.Key).FirstOrDefault();
-			if (type == WebSocketType.Unknown)
-			{
-				context.Response.StatusCode = 404;
-				return;
-			}
-			using (var socket = await context.WebSockets.AcceptWebSocketAsync())
-			{
-				var sockets = _sockets.GetOrAdd(type, t => new ConcurrentDictionary<WebSocket, SemaphoreSlim>());
-				sockets[socket] = new SemaphoreSlim(1, 1);
-				var buffer = new byte[1024];
-				try
-				{
-					while (socket.State == WebSocketState.Open)
-					{
-						var received = await socket.ReceiveAsync(buffer, CancellationToken.None);
-						if (received.MessageType == WebSocketMessageType.Close)
-						{
-							await socket.CloseAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None);
-						}
-					}
-				}
-				catch (WebSocketException)
-				{
-				}
-				finally
-				{
-					sockets.TryRemove(socket, out _);
-				}
-			}
-		}
-
-		/// <summary>
-		/// Sends one message to every socket of a feed: {CorrelationId, ServiceId, Message, TransactionData},
-		/// with the modify date as the correlation id and a running counter as the service id.
-		/// </summary>
-		public async Task PushAsync(WebSocketType type, WebSocketMessageRawDataReceivedEventArgs.WebSocketMessageType messageType, object transactionData)
-		{
-			long counter = Interlocked.Increment(ref _messageCounter);
-			var message = new Dictionary<string, object>
-			{
-				{ BaseParserKeys.CorrelationId, State.ModifyDate },
-				{ BaseParserKeys.ServiceId, counter },
-				{ BaseParserKeys.Message, (long)messageType },
-				{ BaseParserKeys.TransactionData, transactionData }
-			};
-			var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(message));
-			if (!_sockets.TryGetValue(type, out var sockets))
-			{
-				return;
-			}
-			foreach (var pair in sockets)
-			{
-				await pair.Value.WaitAsync();
-				try
-				{
-					await pair.Key.SendAsync(bytes, WebSocketMessageType.Text, true, CancellationToken.None);
-				}
-				catch (WebSocketException)
-				{
-				}
-				finally
-				{
-					pair.Value.Release();
-				}
-			}
-		}
-
-		private static class BaseParserKeys
-		{
-			public static readonly string CorrelationId = Core.DAL.BaseParser.KnownAttributes.CorrelationId.ToString();
-			public static readonly string ServiceId = Core.DAL.BaseParser.KnownAttributes.ServiceId.ToString();
-			public static readonly string Message = Core.DAL.BaseParser.KnownAttributes.Message.ToString();
-			public static readonly string TransactionData = Core.DAL.BaseParser.KnownAttributes.TransactionData.ToString();
-		}
-
-		#endregion
 	}
 
 	/// <summary>

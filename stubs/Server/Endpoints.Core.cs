@@ -23,14 +23,9 @@ namespace Server
 			RegisterAccountRoutes();
 			RegisterBetsRoutes();
 			RegisterCartRoutes();
-			RegisterSignInRoutes();
-			RegisterLineRoutes();
 			RegisterLiveRoutes();
-			RegisterSlipRoutes();
-			RegisterTotoRoutes();
 			RegisterMoneyRoutes();
 			RegisterHelpdeskRoutes();
-			RegisterInfoRoutes();
 		}
 
 		/// <summary>
@@ -49,44 +44,19 @@ namespace Server
 		partial void RegisterCartRoutes();
 
 		/// <summary>
-		/// The screens' own calls of issue 10 (Endpoints.SignIn.cs), where the Core groups' routes don't serve them.
-		/// </summary>
-		partial void RegisterSignInRoutes();
-
-		/// <summary>
-		/// The screens' own calls of issue 11 and 13 (Endpoints.Line.cs), where the Core groups' routes don't serve them.
-		/// </summary>
-		partial void RegisterLineRoutes();
-
-		/// <summary>
-		/// The screens' own calls of issue 12 (Endpoints.Live.cs), where the Core groups' routes don't serve them.
+		/// Live scores (Endpoints.Live.cs).
 		/// </summary>
 		partial void RegisterLiveRoutes();
 
 		/// <summary>
-		/// The screens' own calls of issue 14 (Endpoints.Slip.cs), where the Core groups' routes don't serve them.
-		/// </summary>
-		partial void RegisterSlipRoutes();
-
-		/// <summary>
-		/// The screens' own calls of issue 15 (Endpoints.Toto.cs), where the Core groups' routes don't serve them.
-		/// </summary>
-		partial void RegisterTotoRoutes();
-
-		/// <summary>
-		/// The screens' own calls of issue 16 (Endpoints.Money.cs), where the Core groups' routes don't serve them.
+		/// Deposits (Endpoints.Money.cs).
 		/// </summary>
 		partial void RegisterMoneyRoutes();
 
 		/// <summary>
-		/// The screens' own calls of issue 17 (Endpoints.Helpdesk.cs), where the Core groups' routes don't serve them.
+		/// The helpdesk's offline message and chat history by mail (Endpoints.Helpdesk.cs).
 		/// </summary>
 		partial void RegisterHelpdeskRoutes();
-
-		/// <summary>
-		/// The screens' own calls of issue 18 (Endpoints.Info.cs), where the Core groups' routes don't serve them.
-		/// </summary>
-		partial void RegisterInfoRoutes();
 
 		/// <summary>
 		/// The server lists the app takes from this server: itself as the core server and the web socket

@@ -1,5 +1,5 @@
-// Part of the backend stand-in: the live screens' own calls (issue 12), where the Core groups' routes don't
-// serve them. Live scores are the live events of the "sports" key, with their "score" and "status".
+// Part of the backend stand-in: the live scores screen's call. Live scores are the live events of the "sports"
+// key, with their "score" and "status".
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;

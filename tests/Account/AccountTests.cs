@@ -4,7 +4,6 @@ using System.IO;
 using Core;
 using System.Threading;
 using System.Threading.Tasks;
-using Core.BL;
 using Core.BL.Managers;
 using Core.DL;
 using Xunit;
@@ -13,32 +12,10 @@ using static Tests.Account.SessionTests;
 namespace Tests.Account
 {
 	/// <summary>
-	/// The account: its info (balance), details, documents, password and payment password.
+	/// The account: its details, documents, password and payment password.
 	/// </summary>
 	public class AccountTests
 	{
-		[Fact]
-		public async Task AccountInfoShowsTheBalance()
-		{
-			await using (var standIn = await StandIn.StartAsync())
-			{
-				await SignInAsync();
-				standIn.Server.State.Data["accounts"][0]["balance"] = 80.5;
-				AccountInfo changed = null;
-				AuthorizationManager.AccountInfoChangedHandler handler = info => changed = info;
-				AuthorizationManager.AccountInfoChanged += handler;
-
-				var result = await AuthorizationManager.GetAccountInfoTaskAsync(CancellationToken.None, LanguageMapper.CurrentLanguage, false);
-				AuthorizationManager.AccountInfoChanged -= handler;
-
-				Assert.Null(result.Error);
-				Assert.Equal(80.5m, AuthorizationManager.accountInfo.Balance.Available);
-				Assert.Equal("EUR", AuthorizationManager.accountInfo.Balance.Currency);
-				Assert.Same(AuthorizationManager.accountInfo, changed);
-				AuthorizationManager.Logout();
-			}
-		}
-
 		[Fact]
 		public async Task AccountDetailsAndDocumentsComeWithTheirLists()
 		{

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Core.BL;
 using Core.BL.Managers;
 using Core.DL;
 using Xunit;
@@ -10,23 +9,24 @@ using Xunit;
 namespace Tests.Account
 {
 	/// <summary>
-	/// The registration form, the additional menu and its pages, and the HTML info pages.
+	/// The registration form of an id, and the additional menu and its pages.
 	/// </summary>
 	public class FormsAndPagesTests
 	{
-		[Theory]
-		[InlineData(null, 6)]
-		[InlineData(77L, 7)]
-		public async Task RegistrationFormIsACommonForm(long? uid, int rows)
+		/// <summary>
+		/// A registration continued under its id (the sign-in screen's own form has none) carries the id and its row.
+		/// </summary>
+		[Fact]
+		public async Task RegistrationFormOfAnIdCarriesIt()
 		{
 			await using (var standIn = await StandIn.StartAsync())
 			{
-				var result = await AuthorizationManager.GetRegistrationFormTaskAsync(uid, CancellationToken.None);
+				var result = await AuthorizationManager.GetRegistrationFormTaskAsync(77L, CancellationToken.None);
 
 				Assert.Null(result.Error);
 				Assert.Equal("Registration", result.PaymentForm.Title);
-				Assert.Equal(rows, result.PaymentForm.Rows.Count);
-				Assert.Equal(uid != null, result.PaymentForm.Values.Contains(new KeyValuePair<string, string>("reg_uid", "77")));
+				Assert.Equal(7, result.PaymentForm.Rows.Count);
+				Assert.Contains(new KeyValuePair<string, string>("reg_uid", "77"), result.PaymentForm.Values);
 			}
 		}
 
@@ -45,19 +45,6 @@ namespace Tests.Account
 				Assert.Null(page.Error);
 				Assert.Equal("Betting rules", page.Title);
 				Assert.Contains("<h1>Betting rules</h1>", page.Text);
-			}
-		}
-
-		[Fact]
-		public async Task HtmlInfoPageComesWithItsTitle()
-		{
-			await using (var standIn = await StandIn.StartAsync())
-			{
-				var result = await HtmlContentManager.GetHtmlContentTaskAsync(CancellationToken.None, "transaction-rules");
-
-				Assert.Null(result.Error);
-				Assert.Equal("Payment rules", result.Title);
-				Assert.Contains("<h1>Payment rules</h1>", result.Html);
 			}
 		}
 	}

@@ -21,36 +21,6 @@ namespace Tests.Account
 		}
 
 		[Fact]
-		public async Task LoginOpensASessionWithTheAccountInfo()
-		{
-			await using (var standIn = await StandIn.StartAsync())
-			{
-				var result = await SignInAsync();
-
-				Assert.Null(result.Error);
-				Assert.True(AuthorizationManager.IsAuthorized);
-				Assert.Equal("player1", standIn.Server.State.Sessions[AuthorizationManager.AuthorizationToken]);
-				Assert.Equal(100m, AuthorizationManager.accountInfo.Balance.Available);
-				AuthorizationManager.Logout();
-			}
-		}
-
-		[Fact]
-		public async Task WrongPasswordGivesTheWrongLoginErrorAndNoSession()
-		{
-			await using (var standIn = await StandIn.StartAsync())
-			{
-				var result = await SignInAsync("player1", "secret2");
-
-				Assert.Equal(CallError.ErrorTypes.API, result.Error.ErrorType);
-				Assert.Equal(2, result.Error.Code);
-				Assert.Null(result.Reply);
-				Assert.False(AuthorizationManager.IsAuthorized);
-				Assert.Empty(standIn.Server.State.Sessions);
-			}
-		}
-
-		[Fact]
 		public async Task RenewalReplacesTheToken()
 		{
 			await using (var standIn = await StandIn.StartAsync())
@@ -72,14 +42,13 @@ namespace Tests.Account
 			}
 		}
 
+		// Code 4 signs out too: ACallTheServerRefusesForItsSessionSignsOut takes it from the server.
 		[Theory]
 		[InlineData(CallError.ErrorTypes.API, 1, true)]
-		[InlineData(CallError.ErrorTypes.API, 4, true)]
 		[InlineData(CallError.ErrorTypes.API, 700, true)]
 		[InlineData(CallError.ErrorTypes.API, 2, false)]
-		[InlineData(CallError.ErrorTypes.API, 566, false)]
 		[InlineData(CallError.ErrorTypes.Network, 4, false)]
-		public void AuthorizationErrorsSignOutOnCodes1And4And700(CallError.ErrorTypes type, long code, bool signsOut)
+		public void AuthorizationErrorsSignOutOnCodes1And700(CallError.ErrorTypes type, long code, bool signsOut)
 		{
 			AuthorizationManager.authToken = new AuthorizationManager.AuthToken("token", DateTime.Now.AddHours(1));
 

@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Threading.Tasks;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Tests.App
@@ -70,23 +69,28 @@ namespace Tests.App
 		{
 			await using (var phone = await OnThePhone.StartAsync())
 			{
-				var before = phone.Run("tap live_scores_button", "screen");
 				var server = phone.StandIn.Server;
+				var sevilla = server.State.Data.SelectToken("sports[0].championships[1].events[0]");
 				lock (server.State.Lock)
 				{
-					server.State.Data.SelectToken("sports[0].championships[1].events[0]")["score"] = "1:0";
+					sevilla["score"] = "2:1";
+				}
+				var before = phone.Run("tap live_scores_button", "screen");
+				lock (server.State.Lock)
+				{
+					sevilla["score"] = "2:2";
 					server.State.Changed();
 				}
 				string after = "";
-				for (int i = 0; i < 20 && !after.Contains("#Scores \"1:0\""); i++)
+				for (int i = 0; i < 20 && !after.Contains("#Scores \"2:2\""); i++)
 				{
 					await Task.Delay(500);
 					after = phone.Run("menu eventsListRefresh", "screen");
 				}
 
 				Assert.Contains("#Name \"Sevilla Valencia\"", before);
-				Assert.Contains("#Scores \"0:0\"", before);
-				Assert.Contains("#Scores \"1:0\"", after);
+				Assert.Contains("#Scores \"2:1\"", before);
+				Assert.Contains("#Scores \"2:2\"", after);
 				Assert.DoesNotContain("error:", before + after);
 			}
 		}

@@ -5,76 +5,26 @@ using System.Threading.Tasks;
 using Core.BL;
 using Core.BL.Managers;
 using Core.DL;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Tests.Bets
 {
 	public class LiveTests
 	{
-		[Fact]
-		public async Task LiveSportsLeadToTheirEventsWithCoefficients()
-		{
-			await using (var standIn = await StandIn.StartAsync())
-			{
-				var sports = await BetsManager.GetLiveSportsTaskAsync(CancellationToken.None, LanguageMapper.CurrentLanguage);
-				var all = await BetsManager.GetLiveEventsTaskAsync(CancellationToken.None, LanguageMapper.CurrentLanguage);
-				var hockey = await BetsManager.GetLiveEventsBySportTaskAsync(CancellationToken.None, new[] { 4L }, 0L, LanguageMapper.CurrentLanguage);
-				var detailed = await BetsManager.GetLiveEventsDetailedTaskAsync(CancellationToken.None, 0, new long[] { 1003 }, LanguageMapper.CurrentLanguage);
-
-				Assert.Equal(1, sports.Reply[4].EventsCount);
-				Assert.Equal(new[] { 1003L, 4001L }, all.Reply.Values.SelectMany(s => s.Championships.Values).SelectMany(c => c.Events.Keys).OrderBy(k => k));
-				Assert.Equal(2.2m, LineTests.Coefficient(hockey.NewOrModifiedItems[4].Championships[401].Events[4001].MainCoefficients, "b1.p1").Value);
-				Assert.Equal(2.0m, LineTests.Coefficient(detailed.NewOrModifiedItems[1].Championships[102].Events[1003].ExtraCoefficients, "b1.u").Value);
-			}
-		}
-
-		[Fact]
-		public async Task TheCalendarListsTheEventsToBeShownLive()
-		{
-			await using (var standIn = await StandIn.StartAsync())
-			{
-				var calendar = await BetsManager.GetFutureLiveEventsTaskAsync(CancellationToken.None, true, new System.DateTime(2026, 12, 14), LanguageMapper.CurrentLanguage);
-
-				Assert.Equal(new[] { 1001L, 4002L }, calendar.Reply.Values.SelectMany(s => s.Championships.Values).SelectMany(c => c.Events.Keys));
-			}
-		}
-
 		/// <summary>
-		/// The live event screen refreshes over HTTP with the modify date of its snapshot; the stand-in,
-		/// whose data changed, asks for a snapshot (error 17), the client takes it with md=0 and merges it.
+		/// The live screens refresh over HTTP with the modify date of their snapshot; the stand-in, whose data
+		/// changed, asks for a snapshot (error 17), and the client's retry with md=0 replaces its own: a changed
+		/// coefficient reaches it and a live event the server ended is gone from it.
 		/// </summary>
 		[Fact]
-		public async Task AChangedCoefficientReachesTheSnapshotThroughTheSnapshotRetry()
-		{
-			await using (var standIn = await StandIn.StartAsync())
-			{
-				var snapshot = await BetsManager.GetLiveEventsDetailedTaskAsync(CancellationToken.None, 0, new long[] { 1003 }, LanguageMapper.CurrentLanguage);
-				lock (standIn.Server.State.Lock)
-				{
-					standIn.Server.State.Data.SelectToken("sports[0].championships[1].events[0].groups[0].outcomes.p1")["value"] = 2.75;
-					standIn.Server.State.Changed();
-				}
-				var delta = await BetsManager.GetLiveEventsDetailedTaskAsync(CancellationToken.None, snapshot.HttpModifyDate, new long[] { 1003 }, LanguageMapper.CurrentLanguage);
-				await snapshot.ApplyChanges(delta, null, false);
-
-				Assert.Null(delta.Error);
-				Assert.Equal(2.75m, LineTests.Coefficient(snapshot.NewOrModifiedItems[1].Championships[102].Events[1003].MainCoefficients, "b1.p1").Value);
-			}
-		}
-
-		/// <summary>
-		/// The answer of the retry is a snapshot: it replaces the client's, so a live event the server
-		/// dropped is gone from it.
-		/// </summary>
-		[Fact]
-		public async Task TheSnapshotTakenOnRetryDropsTheEventsTheServerEnded()
+		public async Task TheSnapshotTakenOnRetryCarriesTheChangesAndDropsTheEventsTheServerEnded()
 		{
 			await using (var standIn = await StandIn.StartAsync())
 			{
 				var snapshot = await BetsManager.GetLiveEventsDetailedTaskAsync(CancellationToken.None, 0, LanguageMapper.CurrentLanguage, false);
 				lock (standIn.Server.State.Lock)
 				{
+					standIn.Server.State.Data.SelectToken("sports[0].championships[1].events[0].groups[0].outcomes.p1")["value"] = 2.75;
 					standIn.Server.State.Data.SelectToken("sports[1].championships[0].events[0]")["live"] = false;
 					standIn.Server.State.Changed();
 				}
@@ -83,6 +33,7 @@ namespace Tests.Bets
 
 				Assert.True(retried.IsSnapshot);
 				Assert.Equal(new[] { 1L }, snapshot.NewOrModifiedItems.Keys);
+				Assert.Equal(2.75m, Coefficient(snapshot.NewOrModifiedItems[1].Championships[102].Events[1003].MainCoefficients, "b1.p1").Value);
 			}
 		}
 
@@ -104,7 +55,7 @@ namespace Tests.Bets
 
 				var events = snapshot.NewOrModifiedItems[1].Championships[101].Events;
 				Assert.Equal(new[] { 1001L }, events.Keys);
-				Assert.Equal(3.6m, LineTests.Coefficient(events[1001].MainCoefficients, "b1.px").Value);
+				Assert.Equal(3.6m, Coefficient(events[1001].MainCoefficients, "b1.px").Value);
 			}
 		}
 
@@ -120,7 +71,15 @@ namespace Tests.Bets
 
 			BetsManager.DetermineChanges(oldGroups, newGroups);
 
-			Assert.Equal(expected, LineTests.Coefficient(newGroups, "b1.p1").IsChanged);
+			Assert.Equal(expected, Coefficient(newGroups, "b1.p1").IsChanged);
+		}
+
+		/// <summary>
+		/// The coefficient of an event under its value path (e.g. "b1.p1"), in its main groups or its extras.
+		/// </summary>
+		internal static BetCoefficient Coefficient(Dictionary<long, SportEvent.GroupsContainer> groups, string key)
+		{
+			return groups.Values.SelectMany(g => g.Rows.Values).SelectMany(r => r.Groups.Values).SelectMany(g => g.Coefficients.Values).FirstOrDefault(c => c.Key == key);
 		}
 
 		/// <summary>

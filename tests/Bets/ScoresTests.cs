@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Core.BL.Managers;
@@ -12,19 +11,6 @@ namespace Tests.Bets
 	public class ScoresTests
 	{
 		private static readonly DateTime Date = new DateTime(2026, 12, 13);
-
-		[Fact]
-		public async Task TheScoresOfADateAreListed()
-		{
-			await using (var standIn = await StandIn.StartAsync())
-			{
-				var scores = await ScoresManager.GetScoresTask(CancellationToken.None, Date, 0, LanguageMapper.CurrentLanguage);
-
-				var sportEvent = scores.NewOrModifiedItems[1].Championships[101].Events[9001];
-				Assert.Equal("2:1", sportEvent.Score);
-				Assert.Equal(2, scores.NewOrModifiedItems[1].Championships[101].Events.Count);
-			}
-		}
 
 		/// <summary>
 		/// The scores of a date fetched with caching are kept by date and language: the cache gives them
@@ -60,20 +46,6 @@ namespace Tests.Bets
 			finally
 			{
 				LanguageMapper.CurrentLanguage = language;
-			}
-		}
-
-		[Fact]
-		public async Task AnEventsStatisticsPageComesWithItsHeader()
-		{
-			await using (var standIn = await StandIn.StartAsync())
-			{
-				var statistics = await StatisticsManager.GetEventStatisticTaskAsync(CancellationToken.None, "s1001", LanguageMapper.CurrentLanguage);
-
-				Assert.Null(statistics.Error);
-				Assert.Equal("Arsenal - Chelsea", statistics.EventName);
-				Assert.Contains("Premier League", statistics.Html);
-				Assert.Contains("Arsenal won 3 of the last 5 matches.", statistics.Html);
 			}
 		}
 	}

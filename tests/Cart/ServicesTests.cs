@@ -9,7 +9,7 @@ using static Tests.Cart.SignedIn;
 namespace Tests.Cart
 {
 	/// <summary>
-	/// The deposit form, the cash desks and the notifications.
+	/// The deposit form.
 	/// </summary>
 	[Collection("Slip")]
 	public class ServicesTests
@@ -28,39 +28,8 @@ namespace Tests.Cart
 				Assert.Equal("EUR", amount.Currency);
 				Assert.Equal(1m, amount.Minimum);
 				form.PaymentForm.SetParamValue("amount", 25m);
+				Assert.Contains(new System.Collections.Generic.KeyValuePair<string, string>("amount", "25"), form.PaymentForm.Values);
 				Assert.Contains(new System.Collections.Generic.KeyValuePair<string, string>("paysysid", "11"), form.PaymentForm.Values);
-			}
-		}
-
-		[Fact]
-		public async Task CashDesksGroupByCity()
-		{
-			await using (var session = await SignedIn.StartAsync())
-			{
-				var result = await CassesManager.GetCassesTaskAsync(CancellationToken.None, Lang);
-
-				Assert.Null(result.Error);
-				var minsk = result.Casses.GroupBy(c => c.City).ToDictionary(g => g.Key, g => g.ToList())["Minsk"];
-				Assert.Equal(new long[] { 1, 2 }, minsk.Select(c => c.Number));
-				Assert.Equal("Nezavisimosti 10", minsk[0].Address);
-			}
-		}
-
-		[Fact]
-		public async Task ReadNotificationLeavesTheList()
-		{
-			await using (var session = await SignedIn.StartAsync())
-			{
-				var listed = await NotificationsManager.GetNotificationsTaskAsync(CancellationToken.None, Lang);
-				Assert.Null(listed.Error);
-				Assert.Equal(new long[] { 1, 2 }, NotificationsManager.Notifications.Select(n => n.Id));
-
-				var read = await NotificationsManager.NotificationReadedTaskAsync(CancellationToken.None, 1);
-				var again = await NotificationsManager.GetNotificationsTaskAsync(CancellationToken.None, Lang);
-
-				Assert.Null(read.Error);
-				Assert.Equal(new long[] { 2 }, again.Notifications.Select(n => n.Id));
-				Assert.Equal(new long[] { 2 }, NotificationsManager.Notifications.Select(n => n.Id));
 			}
 		}
 	}

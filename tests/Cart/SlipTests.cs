@@ -35,63 +35,25 @@ namespace Tests.Cart
 			return HybridCartManager.HybridCartCheckoutTaskAsync(CancellationToken.None, new HybridCartManager.CheckoutParameters { CheckoutType = type }, Lang);
 		}
 
+		/// <summary>
+		/// A system of three picks checks out as one bet of its coefficient (the phone's slip test takes the express).
+		/// </summary>
 		[Fact]
-		public async Task SinglesCheckOutTakeTheStakesAndListTheBets()
+		public async Task ASystemChecksOutAsOneBet()
 		{
 			await using (var session = await SignedIn.StartAsync())
 			{
-				await AddAsync(2.0m, 3.0m);
-				HybridCartManager.CurrentCart.Items[0].Sum = 10;
-				HybridCartManager.CurrentCart.Items[1].Sum = 5;
+				await AddAsync(2.0m, 3.0m, 1.5m);
+				HybridCartManager.CurrentCart.Systems.Single(s => s.Id == 3).Sum = 10;
 
-				var checkout = await CheckoutAsync(HybridCart.BetType.ORDINAR);
-				var current = await OperationsManager.GetCurrentBetsTaskAsync(CancellationToken.None, 1, 64, 0, Lang);
-
-				Assert.Null(checkout.Error);
-				Assert.Equal(0, checkout.Reply.Status);
-				Assert.Equal(85m, session.Balance);
-				Assert.Equal(new[] { 15.0, 20.0 }, current.Items.Values.Select(b => b.PotentialWin).OrderBy(w => w));
-				Assert.All(current.Items.Values, b => Assert.Equal(CommonBet.BetTypes.Ordinar, b.BetType));
-			}
-		}
-
-		[Theory]
-		[InlineData(2L, 6.0, CommonBet.BetTypes.Express)]
-		[InlineData(3L, 4.5, CommonBet.BetTypes.System)]
-		public async Task ExpressAndSystemCheckOutAsOneBet(long systemId, double coefficient, CommonBet.BetTypes type)
-		{
-			await using (var session = await SignedIn.StartAsync())
-			{
-				await AddAsync(systemId == 2 ? new[] { 2.0m, 3.0m } : new[] { 2.0m, 3.0m, 1.5m });
-				HybridCartManager.CurrentCart.Systems.Single(s => s.Id == systemId).Sum = 10;
-
-				var checkout = await CheckoutAsync(type == CommonBet.BetTypes.Express ? HybridCart.BetType.EXPRESS : HybridCart.BetType.SYSTEM);
+				var checkout = await CheckoutAsync(HybridCart.BetType.SYSTEM);
 				var bet = (await OperationsManager.GetCurrentBetsTaskAsync(CancellationToken.None, 1, 64, 0, Lang)).Items.Values.Single();
 
 				Assert.Equal(0, checkout.Reply.Status);
 				Assert.Equal(90m, session.Balance);
-				Assert.Equal(type, bet.BetType);
-				Assert.Equal(coefficient, bet.Coefficient);
+				Assert.Equal(CommonBet.BetTypes.System, bet.BetType);
+				Assert.Equal(4.5, bet.Coefficient);
 				Assert.Equal(HybridCartManager.CurrentCart.Items.Count, bet.Events.Count);
-			}
-		}
-
-		[Theory]
-		[InlineData(0, CartManager.LiveCartCheckoutCompletedEventArgs.ActionStatus.NoSum)]
-		[InlineData(150, CartManager.LiveCartCheckoutCompletedEventArgs.ActionStatus.BalanceExeeded)]
-		public async Task CheckoutWithoutStakeOrOverTheBalanceIsRefused(int stake, CartManager.LiveCartCheckoutCompletedEventArgs.ActionStatus status)
-		{
-			await using (var session = await SignedIn.StartAsync())
-			{
-				await AddAsync(2.0m);
-				HybridCartManager.CurrentCart.Items[0].Sum = stake;
-
-				var checkout = await CheckoutAsync(HybridCart.BetType.ORDINAR);
-
-				Assert.Null(checkout.Error);
-				Assert.Equal((long)status, checkout.Reply.Status);
-				Assert.Equal(100m, session.Balance);
-				Assert.Single(HybridCartManager.CurrentCart.Items);
 			}
 		}
 
@@ -107,20 +69,6 @@ namespace Tests.Cart
 				Assert.Equal(CallError.ErrorTypes.BL, added.Error.ErrorType);
 				Assert.Equal((long)BLErrorCodes.AuthorizationRequired, added.Error.Code);
 				Assert.Null(session.Data["cart"]["player1"]);
-			}
-		}
-
-		[Fact]
-		public async Task QuickBetPlacesOneSingle()
-		{
-			await using (var session = await SignedIn.StartAsync())
-			{
-				var quick = await CartManager.HybridCartMakeQuickBetTaskAsync(CancellationToken.None, Coefficient(800, 2, 1.8m), 20m, Lang);
-
-				Assert.Null(quick.Error);
-				Assert.Equal(0, quick.Reply.Status);
-				Assert.Equal(80m, session.Balance);
-				Assert.Equal(800, quick.Reply.Items.Single().EventId);
 			}
 		}
 

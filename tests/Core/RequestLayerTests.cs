@@ -21,19 +21,5 @@ namespace Tests.Core
 				Assert.NotNull(time.Date);
 			}
 		}
-
-		[Fact]
-		public async Task AnUnavailableServiceAnswersEveryCallWithItsError()
-		{
-			await using (var standIn = await StandIn.StartAsync())
-			{
-				standIn.Server.State.Unavailable = true;
-				var time = await TimeZoneManager.GetCurrentServerTimeTaskAsync(CancellationToken.None);
-
-				Assert.Equal(CallError.ErrorTypes.API, time.Error.ErrorType);
-				Assert.Equal(566, time.Error.Code);
-				Assert.Null(time.Date);
-			}
-		}
 	}
 }

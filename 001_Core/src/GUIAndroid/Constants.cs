@@ -30,14 +30,6 @@ namespace GUIAndroid
 		public const string EmitBeFieldName = "CheckoutParameters";
 		public const string EmitCartFieldName = "CheckoutedItems";
 
-		public static class ExtraNames
-		{
-			/// <summary>
-			/// The same key as BetsEventValuesScreen.EXTRA_EVENT.
-			/// </summary>
-			public const string SPORT_EVENT = "EVENT";
-		}
-
 		public static class IntentKeys
 		{
 			public const string PaymentSystem = "PaymentSystem";
@@ -65,8 +57,6 @@ namespace GUIAndroid
 		#endregion
 
 		#region Local settings
-
-		public const string StoreKeySelectedBeginDate = "SelectedBeginDate";
 
 		public static class Keys
 		{

@@ -8,7 +8,6 @@ namespace Core.Resources
 		public const string commonColon = ": ";
 		public const string commonScreenClose = "Screen closed";
 		public const string financesBalance = "F2";
-		public const string paramAmount = "Amount";
 		public const string paramCommonPaymentSystem = "CommonPaymentSystem";
 		public const string paramCommonPaymentSystemName = "CommonPaymentSystemName";
 		public const string paramWithdrawOpsLimit = "WithdrawOpsLimit";
