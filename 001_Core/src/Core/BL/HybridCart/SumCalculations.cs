@@ -187,21 +187,9 @@ namespace Core.BL.HybridCart
 		/// </summary>
 		public void CopyUserInputFrom(SumCalculations item)
 		{
-			this.BetType = item.BetType;
-			switch (BetType)
-			{
-				case BetPamentTypes.Bet:
-					this.Sum = item.Sum;
-					break;
-
-				case BetPamentTypes.Won:
-					this.PotentialWin = item.PotentialWin;
-					break;
-
-				case BetPamentTypes.Bonus:
-					this.Bonus = item.Bonus;
-					break;
-			}
+			var previous = this.PreviousCoefficientValue;
+			Merge(item);
+			this.PreviousCoefficientValue = previous;
 		}
 		#endregion methods
 	}
