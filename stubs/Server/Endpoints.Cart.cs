@@ -450,6 +450,34 @@ namespace Server
 		}
 
 		/// <summary>
+		/// A payment form sent to a system of this kind ("deposit", "withdraw"): the system, the prefix of the
+		/// form's fields, the amount, and the messages of an amount below the system's minimum (or over max, if
+		/// given) and of each field left empty.
+		/// </summary>
+		private (JToken System, string Prefix, decimal Amount, Dictionary<string, object> Errors) SentForm(ApiRequest request, string kind, decimal? max)
+		{
+			string prefix = request.Parameters.Keys.Where(k => k.EndsWith("paysysid", StringComparison.Ordinal)).Select(k => k.Substring(0, k.Length - "paysysid".Length)).FirstOrDefault() ?? "";
+			var system = State.Data["paymentSystems"][kind][request[prefix + "paysysid"] ?? ""];
+			if (system == null)
+			{
+				throw new ApiException(3, "No payment system");
+			}
+			var errors = new Dictionary<string, object>();
+			decimal amount = Stake(request, prefix + "amount");
+			if (amount < (decimal)system["min"] || amount > max)
+			{
+				errors["amount"] = max == null
+					? string.Format(CultureInfo.InvariantCulture, "From {0}", (decimal)system["min"])
+					: string.Format(CultureInfo.InvariantCulture, "From {0} to {1}", (decimal)system["min"], max);
+			}
+			foreach (var param in system["form"].SelectTokens("Rows[*].Items[*].Param").Select(p => (string)p).Where(p => string.IsNullOrEmpty(request[prefix + p])))
+			{
+				errors[param] = "Required";
+			}
+			return (system, prefix, amount, errors);
+		}
+
+		/// <summary>
 		/// A withdrawal request: the amount within the balance and the system's minimum and every
 		/// field of the form given, else the fields' messages; it holds the sum from the balance and
 		/// shows in the withdrawals and operations.
@@ -459,29 +487,14 @@ namespace Server
 			lock (State.Lock)
 			{
 				var account = CartAccount(request);
-				string prefix = request.Parameters.Keys.Where(k => k.EndsWith("paysysid", StringComparison.Ordinal)).Select(k => k.Substring(0, k.Length - "paysysid".Length)).FirstOrDefault() ?? "";
-				var system = State.Data["paymentSystems"]["withdraw"][request[prefix + "paysysid"] ?? ""];
-				if (system == null)
+				var form = SentForm(request, "withdraw", Balance(account));
+				if (form.Errors.Count > 0)
 				{
-					throw new ApiException(3, "No payment system");
+					return Ok(new Dictionary<string, object> { { "validationParams", form.Errors } });
 				}
-				var errors = new Dictionary<string, object>();
-				decimal amount = Stake(request, prefix + "amount");
-				if (amount < (decimal)system["min"] || amount > Balance(account))
-				{
-					errors["amount"] = string.Format(CultureInfo.InvariantCulture, "From {0} to {1}", (decimal)system["min"], Balance(account));
-				}
-				foreach (var param in system["form"].SelectTokens("Rows[*].Items[*].Param").Select(p => (string)p).Where(p => string.IsNullOrEmpty(request[prefix + p])))
-				{
-					errors[param] = "Required";
-				}
-				if (errors.Count > 0)
-				{
-					return Ok(new Dictionary<string, object> { { "validationParams", errors } });
-				}
-				account["balance"] = Balance(account) - amount;
-				Table("withdrawals").Add(new JObject { { "id", NextId("withdrawals") }, { "login", account["login"] }, { "system", system["name"] }, { "amount", amount }, { "details", request[prefix + "card"] ?? "" }, { "status", (long)Withdrawal.WithdrawalStatus.Pending }, { "date", Now() } });
-				Table("operations").Add(new JObject { { "id", NextId("operations") }, { "login", account["login"] }, { "type", (long)Operation.OperationTypeEnum.Withdraw }, { "name", system["name"] }, { "amount", -amount }, { "comment", "Withdrawal request" }, { "status", 0L }, { "date", Now() } });
+				account["balance"] = Balance(account) - form.Amount;
+				Table("withdrawals").Add(new JObject { { "id", NextId("withdrawals") }, { "login", account["login"] }, { "system", form.System["name"] }, { "amount", form.Amount }, { "details", request[form.Prefix + "card"] ?? "" }, { "status", (long)Withdrawal.WithdrawalStatus.Pending }, { "date", Now() } });
+				Table("operations").Add(new JObject { { "id", NextId("operations") }, { "login", account["login"] }, { "type", (long)Operation.OperationTypeEnum.Withdraw }, { "name", form.System["name"] }, { "amount", -form.Amount }, { "comment", "Withdrawal request" }, { "status", 0L }, { "date", Now() } });
 				State.Changed();
 				return Ok(null);
 			}

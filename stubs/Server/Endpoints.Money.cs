@@ -1,7 +1,5 @@
 // Part of the backend stand-in: the money job's calls (deposits).
-using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using Core.BL;
 using Core.DL;
@@ -25,28 +23,13 @@ namespace Server
 			lock (State.Lock)
 			{
 				var account = CartAccount(request);
-				string prefix = request.Parameters.Keys.Where(k => k.EndsWith("paysysid", StringComparison.Ordinal)).Select(k => k.Substring(0, k.Length - "paysysid".Length)).FirstOrDefault() ?? "";
-				var system = State.Data["paymentSystems"]["deposit"][request[prefix + "paysysid"] ?? ""];
-				if (system == null)
+				var form = SentForm(request, "deposit", null);
+				if (form.Errors.Count > 0)
 				{
-					throw new ApiException(3, "No payment system");
+					return Ok(new Dictionary<string, object> { { "validationParams", form.Errors } });
 				}
-				var errors = new Dictionary<string, object>();
-				decimal amount = Stake(request, prefix + "amount");
-				if (amount < (decimal)system["min"])
-				{
-					errors["amount"] = string.Format(CultureInfo.InvariantCulture, "From {0}", (decimal)system["min"]);
-				}
-				foreach (var param in system["form"].SelectTokens("Rows[*].Items[*].Param").Select(p => (string)p).Where(p => string.IsNullOrEmpty(request[prefix + p])))
-				{
-					errors[param] = "Required";
-				}
-				if (errors.Count > 0)
-				{
-					return Ok(new Dictionary<string, object> { { "validationParams", errors } });
-				}
-				account["balance"] = Balance(account) + amount;
-				Table("operations").Add(new JObject { { "id", NextId("operations") }, { "login", account["login"] }, { "type", (long)Operation.OperationTypeEnum.Deposit }, { "name", system["name"] }, { "amount", amount }, { "comment", "Deposit" }, { "status", 0L }, { "date", Now() } });
+				account["balance"] = Balance(account) + form.Amount;
+				Table("operations").Add(new JObject { { "id", NextId("operations") }, { "login", account["login"] }, { "type", (long)Operation.OperationTypeEnum.Deposit }, { "name", form.System["name"] }, { "amount", form.Amount }, { "comment", "Deposit" }, { "status", 0L }, { "date", Now() } });
 				State.Changed();
 				return Ok(null);
 			}
