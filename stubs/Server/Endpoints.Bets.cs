@@ -97,6 +97,7 @@ namespace Server
 		/// </summary>
 		private object Championships(long[] sportIds)
 		{
+			long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 			var sports = new Dictionary<string, object>();
 			foreach (var sport in Events().Where(e => !Live(e.Event) && sportIds.Contains((long)e.Sport["id"])).GroupBy(e => e.Sport))
 			{
@@ -106,7 +107,7 @@ namespace Server
 					{ "Name", (string)c.Key["name"] },
 					{ "EventsCount", (long)c.Count() },
 					{ "ClosestEvent", Start(c.Min(e => (long)e.Event["start"])).ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture) },
-					{ "EventCountByPeriodType", Periods.ToDictionary(p => p.Key, p => (object)c.LongCount(e => (long)e.Event["start"] < DateTimeOffset.UtcNow.AddHours(p.Value).ToUnixTimeSeconds())) }
+					{ "EventCountByPeriodType", Periods.ToDictionary(p => p.Key, p => (object)c.LongCount(e => (long)e.Event["start"] < now + p.Value * 3600L)) }
 				});
 				sports[(string)sport.Key["id"]] = new Dictionary<string, object>
 				{
