@@ -276,12 +276,15 @@ namespace Core.BL
 		}
 
 		/// <summary>
-		/// First, second and last names are not checked here, because their setters already refuse
-		/// blank values.
+		/// First, second and last names are checked here too, because their setters never run
+		/// while the names are still unassigned.
 		/// </summary>
 		public bool AreAllFieldsValid()
 		{
-			return IsCityValid() &&
+			return !string.IsNullOrWhiteSpace(FirstName) &&
+				!string.IsNullOrWhiteSpace(SecondName) &&
+				!string.IsNullOrWhiteSpace(LastName) &&
+				IsCityValid() &&
 				IsAdressValid() &&
 				IsEmailValid() &&
 				IsLoginValid();
