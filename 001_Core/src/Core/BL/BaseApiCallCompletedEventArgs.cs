@@ -122,13 +122,14 @@ namespace Core.BL
             bool result = false;
             if (HasUnsentNotifications)
             {
+                var pending = UnsentNotifications.ToArray();
                 // No cancellation is possible. Each report is sent as its ToString text.
-                result = await Managers.ErrorReportingManager.SendErrorReport(CancellationToken.None, UnsentNotifications.Select(a => a.ToString()).ToArray());
+                result = await Managers.ErrorReportingManager.SendErrorReport(CancellationToken.None, pending.Select(a => a.ToString()).ToArray());
                 if (result)
                 {
-                    // UnsentNotifications is queried again, so a report added during the send is
-                    // also marked sent without having been sent.
-                    ProcessSendedNotifications(UnsentNotifications.ToArray());
+                    // Only the reports in this batch are marked; ones added during the send
+                    // wait for the next cycle.
+                    ProcessSendedNotifications(pending);
                 }
             }
 
