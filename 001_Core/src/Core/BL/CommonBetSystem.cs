@@ -204,7 +204,11 @@ namespace Core.BL
                 {
                     isBonusEnabled = value;
                     if (CommonCart.IsRaiseItemChangesEnabled)
+                    {
                         RaisePropertyChanged("IsBonusEnabled"); 
+                        RaisePropertyChanged("TotalSum");
+                        RaisePropertyChanged("PotentialWin");
+                    }
                 }
             }
         }
@@ -359,6 +363,7 @@ namespace Core.BL
             this.RaisePropertyChanged("Id");
             this.RaisePropertyChanged("MaximumBet");
             this.RaisePropertyChanged("FirstCoefficientValue");
+            this.RaisePropertyChanged("OverallCoefficientValue");
             this.RaisePropertyChanged("Name");
             this.RaisePropertyChanged("IsCurrentValueEqualsToFirst");
             this.RaisePropertyChanged("PotentialWin");
