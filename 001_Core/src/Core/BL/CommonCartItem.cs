@@ -397,7 +397,11 @@ namespace Core.BL
                     this.isBonusEnabled = value;
 
                     if (CommonCart.IsRaiseItemChangesEnabled)
+                    {
                         RaisePropertyChanged("IsBonusEnabled");
+                        RaisePropertyChanged("TotalSum");
+                        RaisePropertyChanged("PotentialWin");
+                    }
                 }
             }
         }
