@@ -640,22 +640,22 @@ namespace Core.BL.Managers
                 try
                 {
                     bool res;
-                    // The page request still runs when sResult is non-empty on a connection
-                    // failure; the cached HTML for this param replaces it, and with no cached
-                    // entry the result becomes CacheAdditionalMenuPageContent so the caller gets a
-                    // failure instead of the placeholder text.
+                    // On a connection failure the cached HTML for this param replaces sResult, and
+                    // with no cached entry the result becomes CacheAdditionalMenuPageContent so the
+                    // caller gets a failure instead of the placeholder text.
                     string error;
 
                     //Получаем информацию с сервера
                     string sResult = null;
                     ExecuteRequestResult executeResult = GetAdditionalMenuPageRequest(token, param, langIso3, out sResult);
-                    // The fallback is tried only when the response body is non-empty; an empty or
-                    // null body on a connection failure skips the cache and goes straight to the
-                    // failure branch below.
-                    if (!string.IsNullOrEmpty(sResult) && (executeResult == ExecuteRequestResult.HasInterner || executeResult == ExecuteRequestResult.NoInternet || executeResult == ExecuteRequestResult.RequestFailed))
+                    // The fallback is tried on a connection failure whatever the response body is.
+                    if (executeResult == ExecuteRequestResult.HasInterner || executeResult == ExecuteRequestResult.NoInternet || executeResult == ExecuteRequestResult.RequestFailed)
                     {
                         if (CachedDataForIOS.HasAdditionalMenuPageValue(param))
+                        {
                             sResult = CachedDataForIOS.GetAdditionalMenuPageHTMLValue(param);
+                            executeResult = ExecuteRequestResult.Success;
+                        }
                         else
                         {
                             // CacheAdditionalMenuPageContent is in the failure list of the next
@@ -666,9 +666,8 @@ namespace Core.BL.Managers
                         }
                     }
 
-                    // A cached page read above keeps its network-failure code, so it also lands in
-                    // the failure branch and the cached HTML is not returned; only a result
-                    // outside these five codes reaches the caller with its text.
+                    // A cached page read above is marked Success, so it reaches the caller; only a
+                    // result outside these five codes reaches the caller with its text.
                     if (executeResult != ExecuteRequestResult.HasInterner &&
                         executeResult != ExecuteRequestResult.NoInternet &&
                         executeResult != ExecuteRequestResult.RequestFailed &&
