@@ -271,9 +271,9 @@ namespace Core.BL.Managers
             TaskCompletionSource<TotoCheckoutCompletedEventArgs> tcs = new TaskCompletionSource<TotoCheckoutCompletedEventArgs>();
             TotoCheckoutCompleted += (object sender, TotoCheckoutCompletedEventArgs e) =>
             {
-                // Even when the bet was processed, a cancelled token replaces the service reply
-                // with the cancelled args, so callers cannot see the checkout outcome.
-                if (token.IsCancellationRequested)
+                // A cancelled token replaces the service reply with the cancelled args only when
+                // the reply carries an error or no result, so a processed checkout is passed on.
+                if (token.IsCancellationRequested && (e.Error != null || e.Result == null))
                     tcs.TrySetResult(new TotoCheckoutCompletedEventArgs(null, new OperationCanceledException(token), false, null, false));
                 if (e.Error != null)
                     tcs.TrySetResult(null);
