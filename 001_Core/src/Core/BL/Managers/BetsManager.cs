@@ -73,8 +73,9 @@ namespace Core.BL.Managers
 					{
 						// For a handicap the outcome's own name is replaced by the formatted
 						// handicap entry. If the name was blank nothing was added at line 39, so
-						// the list is empty and RemoveAt(0) throws.
-						symbolicRepresentation.RemoveAt(0);
+						// there is nothing to remove.
+						if (symbolicRepresentation.Count > 0)
+							symbolicRepresentation.RemoveAt(0);
 						if (valueCoefficient.Value > 0)
 							symbolicRepresentation.Add(String.Format("", valueCoefficient.Name, valueCoefficient.Value.ToString()));
 						else
