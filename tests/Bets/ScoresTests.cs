@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Core.BL.Managers;
@@ -47,6 +48,20 @@ namespace Tests.Bets
 			{
 				LanguageMapper.CurrentLanguage = language;
 			}
+		}
+
+		/// <summary>
+		/// The scores screen keeps its map of a day as a persistent section; storing the day again replaces it. The
+		/// score is new to each run, as the cache outlives it.
+		/// </summary>
+		[Fact]
+		public async Task AStoredDayIsReplacedByTheNextStoreOfThatDay()
+		{
+			string score = DateTime.Now.Ticks % 1000 + ":1";
+			await CachingManager.PutPersistentData(new Dictionary<long, string> { { 1, "0:0" } }, "ScoresCache", Date);
+			await CachingManager.PutPersistentData(new Dictionary<long, string> { { 1, score } }, "ScoresCache", Date);
+
+			Assert.Equal(score, (await CachingManager.GetPersistentData<Dictionary<long, string>>("ScoresCache", Date))[1]);
 		}
 	}
 }

@@ -68,7 +68,7 @@ namespace Core.BL.Managers
         /// </summary>
         public static void ReInitializeDb()
         {
-            string dbPath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "/Resources/app.db3";
+            string dbPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), dbName);
             try
             {
                 // The connection is closed before deletion and reopened by InitDb; any exception
@@ -187,7 +187,7 @@ namespace Core.BL.Managers
                 return;
             if (scores == null)
                 return;
-            var task = new Task(async () =>
+            var task = new Task<Task>(async () =>
             {
                 GetScoresCompletedEventArgsCover t = new GetScoresCompletedEventArgsCover(scores, Date.Value, LangIso3);
                 // At most one cover per date and language is kept: an existing one is removed
@@ -198,7 +198,7 @@ namespace Core.BL.Managers
                 db.Insert(t);
             });
             task.Start();
-            await task;
+            await task.Unwrap();
         }
 
         /// <summary>
@@ -231,7 +231,7 @@ namespace Core.BL.Managers
         {
             if (!EnableCaching || db == null || Section == null || Data == null)
                 return;
-            var task = new Task(async () =>
+            var task = new Task<Task>(async () =>
             {
                 SectionCover<T> record = new SectionCover<T>(Data, Section, Timestamp);
                 // Lookup is by section and exact timestamp, so records with other timestamps in
@@ -239,7 +239,9 @@ namespace Core.BL.Managers
                 var existing = await GetPersistentData<T>(Section, Timestamp);
                 if (existing != null)
                 {
-                    db.Update(record);
+                    foreach (var el in db.Table<SectionCover<T>>().Where(x => x.Section == Section && x.Timestamp == Timestamp).ToList())
+                        db.Delete(el);
+                    db.Insert(record);
                 }
                 else
                 {
@@ -247,7 +249,7 @@ namespace Core.BL.Managers
                 }
             });
             task.Start();
-            await task;
+            await task.Unwrap();
         }
 
         /// <summary>
