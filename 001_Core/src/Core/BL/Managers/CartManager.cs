@@ -104,7 +104,7 @@ namespace Core.BL.Managers
             if ((SettingsManager.IsSettingEnabled(LocalAreaQualityKey.MinimizedModeEnabled) && (OldCart == liveCart)) ||
                 (SettingsManager.IsSettingEnabled(LocalAreaQualityKey.TiledModeEnabled) && (OldCart == cart)))
             {
-                if (NewCart.Items.Count > 0)
+                if ((NewCart != null) && (NewCart.Items.Count > 0))
                 {
                     var item = NewCart.Items.Values.Where(t => (t.EventId == EventId) && (t.Position == Possition)).FirstOrDefault();
 
