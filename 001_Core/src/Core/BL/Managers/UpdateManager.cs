@@ -284,6 +284,7 @@ namespace Core.BL.Managers
 						using (var response 										= await httpClient.GetAsync(fullURL, HttpCompletionOption.ResponseHeadersRead, token))
 						using (Stream contentStream 								= await response.Content.ReadAsStreamAsync())
 						{
+							response.EnsureSuccessStatusCode();
 							// A response with no Content-Length header makes this cast throw, so
 							// the download ends in the catch block as an error before any file is
 							// touched.
