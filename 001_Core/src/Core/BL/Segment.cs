@@ -46,6 +46,11 @@ namespace Core.BL
 			return (obj is Segment) && (obj as Segment).Id == this.Id;
 		}
 
+		public override int GetHashCode()
+		{
+			return Id.GetHashCode();
+		}
+
 		public string ToJSON()
 		{
 			return fastJSON.JSON.ToJSON (new Dictionary<string, object> () {
