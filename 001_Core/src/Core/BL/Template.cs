@@ -479,11 +479,11 @@ namespace Core.BL
                 // into the first.
                 if (currentGroup == null || currentGroup.Key != item.GroupKey)
                 {
-                    // GroupNames lookup with a null GroupKey would throw, since
+                    // A null GroupKey is not looked up in GroupNames, since
                     // Dictionary.ContainsKey rejects null keys; items without a dotted value path
                     // or label tag leave GroupKey null.
                     currentGroup = new BetsGroup(groupsId, 
-                        GroupNames.ContainsKey(item.GroupKey) ? GroupNames[item.GroupKey] : (item.IsHead ? coefficient.Name : ""),
+                        item.GroupKey != null && GroupNames.ContainsKey(item.GroupKey) ? GroupNames[item.GroupKey] : (item.IsHead ? coefficient.Name : ""),
                         item.GroupKey, null) { VisualGroupId = item.VisualGroupId, Order = groupsOrder };
                     results.Add(currentGroup);
                 }
