@@ -15,6 +15,7 @@ namespace Tests.Bets
 		[Theory]
 		[InlineData(10.0, "1X,1,1X2", 60.0, 6)]
 		[InlineData(10.0, "1,,2", 10.0, 0)]
+		[InlineData(10.0, "1X2,,", 30.0, 0)]
 		[InlineData(0.333, "1X2,1X,1", 2.0, 6)]
 		public void TheLeastStakeFollowsThePicks(double baseMinBet, string picks, double minBet, int variants)
 		{

@@ -302,9 +302,8 @@ namespace Core.BL
                 }
             }
 
-            // The count is reported only when the pick total reaches the match count; with one
-            // pick per match at least this means every match is covered, otherwise it is 0.
-            SelectedVariantsCount = (selectedVariants > 0 && selectedVariants >= bets.Count) ? (int)variantsMultiplicity : 0;
+            // The count is reported only when every match has at least one pick; otherwise it is 0.
+            SelectedVariantsCount = (selectedVariants > 0 && bets.All(b => b.IsFirstChecked || b.IsDrawChecked || b.IsSecondChecked)) ? (int)variantsMultiplicity : 0;
 
             // Rounded up to whole hundredths: base 0.333 times 6 gives 1.998, then 199.8 is ceiled
             // to 200 and divided to 2.00.
