@@ -191,8 +191,8 @@ namespace Core.DAL
         }
 
         /// <summary>
-        /// Transport exceptions are logged and swallowed, so apiRes reaches the parser as null and
-        /// the parser must cope with a null reply.
+        /// Transport exceptions are logged and returned as an error result, as the parser cannot read
+        /// a null reply.
         /// </summary>
         public static async Task<Core.BL.Managers.AuthorizationManager.CheckTranslationAvailableCompletedEventArgs>
             CheckTranslationAvailableTaskAsync(CancellationToken token, string sOldToken, long idTranslation,
@@ -209,9 +209,11 @@ namespace Core.DAL
             {
                 CustDataManager.GetInstance().LogMessage("AuthorizationManager.CheckTranslationAvailableTaskAsync",
                     ex.Message, true);
+                return new Core.BL.Managers.AuthorizationManager.CheckTranslationAvailableCompletedEventArgs(null, null, null,
+                    Core.BL.Managers.AuthorizationManager.CheckTranslationAvailableCompletedEventArgs.ResponseType.UNKNOWN,
+                    new CallError(CallError.ErrorTypes.Parse, 2L, null, ex.Message));
             }
 
-            // Also runs after a caught exception, with apiRes still null.
             Core.BL.Managers.AuthorizationManager.CheckTranslationAvailableCompletedEventArgs args = _me.ParseCheckTranslationAvailableCompleted(apiRes);
 
             return args;
@@ -233,8 +235,9 @@ namespace Core.DAL
             {
                 CustDataManager.GetInstance().LogMessage("AuthorizationManager.CheckTranslationProcessTaskAsync",
                     ex.Message, true);
-                // Set explicitly so the variable is definitely assigned before it is parsed below.
-                apiRes = null;
+                return new Core.BL.Managers.AuthorizationManager.CheckTranslationProcessCompletedEventArgs(
+                    Core.BL.Managers.AuthorizationManager.CheckTranslationProcessCompletedEventArgs.ResponseStatus.UNKNOWN,
+                    new CallError(CallError.ErrorTypes.Parse, 2L, null, ex.Message));
             }
 
             Core.BL.Managers.AuthorizationManager.CheckTranslationProcessCompletedEventArgs args = _me.ParseCheckTranslationProcessCompleted(apiRes);
@@ -255,11 +258,12 @@ namespace Core.DAL
             {
                 CustDataManager.GetInstance().LogMessage("AuthorizationManager.GetAccountDocsDetailsTaskAsync",
                     ex.Message, true);
+                return new Core.BL.Managers.AuthorizationManager.GetAccountDocsDetailsCompletedEventArgs(null,
+                    new CallError(CallError.ErrorTypes.Parse, 2L, null, ex.Message));
             }
 
             // Parse methods here are instance members, so a throwaway instance is created; if the
-            // call threw, apiRes is null and dereferencing args.Error would throw outside any
-            // catch.
+            // call threw, an error result was already returned above.
             Core.BL.Managers.AuthorizationManager.GetAccountDocsDetailsCompletedEventArgs args = new AuthorizationManager().ParseGetAccountDocsDetailsCompleted(apiRes);
 
             return args;
