@@ -67,8 +67,9 @@ namespace Core.DAL
                             num2 = 1;
                         if (num2 == 0)
                             idCurrency = (long)apiCallCompletedEventArgs.Reply["IdCurrency"];
-                        BaseParser.HasOptionalAttribute(apiCallCompletedEventArgs.Reply, "AvailableCurrencies", typeof(Dictionary<string, object>), "GetTotoBetsCompleted");
-                        object availableCurrencies = apiCallCompletedEventArgs.Reply["AvailableCurrencies"];
+                        object availableCurrencies = BaseParser.HasOptionalAttribute(apiCallCompletedEventArgs.Reply, "AvailableCurrencies", typeof(Dictionary<string, object>), "GetTotoBetsCompleted")
+                            ? apiCallCompletedEventArgs.Reply["AvailableCurrencies"]
+                            : new Dictionary<string, object>();
                         // Maps a currency Id to its Symbol. It stays empty when CurrencyList is
                         // absent, and then every pick keeps a null mark.
                         Dictionary<long, string> dictionary = new Dictionary<long, string>();
