@@ -77,6 +77,32 @@ namespace Tests.App
 			}
 		}
 
+		[Fact]
+		public async Task ADrawWhoseChampionshipComesBackAfterAnotherShowsAllItsEvents()
+		{
+			await using (var phone = await OnThePhone.StartAsync())
+			{
+				var state = phone.StandIn.Server.State;
+				lock (state.Lock)
+				{
+					// In the events' order the championships run Premier League, La Liga, Premier League.
+					var events = state.Data["toto"][0]["events"];
+					events[1]["champ"] = "La Liga";
+					events[1]["champId"] = 102;
+					events[2]["champ"] = "Premier League";
+					events[2]["champId"] = 101;
+				}
+				phone.Run("tap IBtnMenuAuthorize", "type etLogin player1", "type etPassword secret1", "tap bLogin");
+				await Until(phone, "#txtUserName \"player1\"");
+				phone.Run("tap MyToto", "item lvTotos 0");
+				var screen = await Until(phone, "\"Sevilla - Valencia\"");
+
+				Assert.Contains("\"Arsenal - Chelsea\"", screen);
+				Assert.Contains("\"Liverpool - Everton\"", screen);
+				Assert.Contains("\"Sevilla - Valencia\"", screen);
+			}
+		}
+
 		/// <summary>
 		/// The screen once it shows the text (the app loads on its own time), within a few seconds.
 		/// </summary>

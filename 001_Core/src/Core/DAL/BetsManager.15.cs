@@ -174,14 +174,13 @@ namespace Core.DAL
                                     if (BaseParser.HasOptionalAttribute(v2, "pw1", typeof (double),
                                         string.Format("items item id={0}", ttItem.Id)))
                                         tdItem.PSecond = Convert.ToDouble((v2 as Dictionary<string, object>)["pw1"]);
-                                    // "choice" is required here even though it was read as
-                                    // optional above, so an event without it is dropped at this
-                                    // point. The optional branch only changes the tick flags.
+                                    // "choice" is optional here as above, so an event without it
+                                    // is kept and its Win is left unset.
                                     // Values other than 1 to 3 set no flag but are still stored in
                                     // Win.
-                                    BaseParser.CheckAttribute(v2, "choice", typeof (long),
-                                        string.Format("items item id={0}", ttItem.Id));
-                                    tdItem.Win = (Int64) (v2 as Dictionary<string, object>)["choice"];
+                                    if (BaseParser.HasOptionalAttribute(v2, "choice", typeof (long),
+                                        string.Format("items item id={0}", ttItem.Id)))
+                                        tdItem.Win = (Int64) (v2 as Dictionary<string, object>)["choice"];
                                     BaseParser.CheckAttribute(v2, "sport", typeof (long),
                                         string.Format("items item id={0}", ttItem.Id));
                                     tdItem.IdSport = (Int64) (v2 as Dictionary<string, object>)["sport"];
@@ -206,22 +205,18 @@ namespace Core.DAL
                                     CallError.ProcessNotification(aia.Url, ex.Message);
                                 }
                             }
-                            // Events are re-sorted by event id and grouped by runs of equal
-                            // championship id, so one championship's events must be contiguous in
-                            // id order. If a championship id comes back after another one, the Add
-                            // on the championship dictionary throws a duplicate-key error and the
-                            // outer catch discards the whole draw.
+                            // Events are re-sorted by event id and grouped by championship id, in
+                            // the order each championship first appears. A championship id that
+                            // comes back after another one joins its existing group.
                             tmpChampList = tmpChampList.OrderBy(pair => pair.Key).
                                 ToDictionary(pair => pair.Key, pair => pair.Value);
                             ttItem.BetChampsList = new Dictionary<long, TotoChampItem>();
-                            // The first event always opens a group because no real championship id
-                            // is expected to be 0. An event whose championship id is 0 and comes
-                            // first in the run gets no TotoChampItem, and the lookup below then
-                            // throws, which fails the whole draw.
+                            // A group is opened for each championship id not yet in the
+                            // dictionary, including 0.
                             long curChampId = 0;
                             foreach (var bd in tmpChampList.Values)
                             {
-                                if (bd.IdChamp != curChampId)
+                                if (!ttItem.BetChampsList.ContainsKey(bd.IdChamp))
                                 {
                                     curChampId = bd.IdChamp;
                                     var champItem = new TotoChampItem(bd.IdChamp);
