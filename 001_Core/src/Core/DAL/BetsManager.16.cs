@@ -110,7 +110,7 @@ namespace Core.DAL
 
                     if (BaseParser.HasOptionalAttribute(keyValuePair.Value, "v", typeof (string), key))
                     {
-                        customDateTime = new long?((long) (keyValuePair.Value as Dictionary<string, object>)["v"]);
+                        customDateTime = new long?(Convert.ToInt64((keyValuePair.Value as Dictionary<string, object>)["v"]));
                     }
 
                     long id;
