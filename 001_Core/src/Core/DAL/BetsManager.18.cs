@@ -24,6 +24,7 @@ namespace Core.DAL
 
         public async Task DoAsyncLiveStart(string token, ApiCallCompletedEventArgs res)
         {
+            bool handedOff = false;
             if (!b_)
                 return;
 
@@ -39,12 +40,19 @@ namespace Core.DAL
 
                 // Checked again after taking agc because the state may have changed while waiting.
                 if (!b_)
+                {
+                    agc.Release();
                     return;
+                }
 
                 if (!y(token, res))
+                {
+                    agc.Release();
                     return;
+                }
 
                 bool hasTimer = Template.ntime > 0;
+                handedOff = true;
                 // StartNew with an async lambda yields a Task<Task>; the outer await stores the
                 // inner task, which ends only after the refresh and pause.
                 agb = await Task.Factory.StartNew(async () =>
@@ -73,7 +81,8 @@ namespace Core.DAL
             }
             catch
             {
-                agc.Release();
+                if (!handedOff)
+                    agc.Release();
             }
         }
 
