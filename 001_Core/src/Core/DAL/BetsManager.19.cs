@@ -63,7 +63,8 @@ namespace Core.DAL
 
 	    public async Task<SportTypePayloadCompletedEventArgs> GetLivePayloadBySport(CancellationToken ct, long[] sportIds, long champId, string client)
 		{
-			ApiCallCompletedEventArgs offlineEventsTask = await BetsManager._me.src.GetLiveEventsBySportTask(ct, sportIds, client, null);
+			ApiCallCompletedEventArgs offlineEventsTask = await BetsManager._me.src.GetLiveEventsBySportTask(ct, sportIds, client, champId);
+			await BetsManager.HandleResponse(client, offlineEventsTask);
 			SportTypePayloadCompletedEventArgs result = await BetsManager._me.ParsePayloadLiveEventsDetailed(offlineEventsTask, true);
 			return result;
 		}
