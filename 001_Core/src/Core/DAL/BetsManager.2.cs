@@ -19,7 +19,7 @@ using Result = Core.DL.Result;
 
 namespace Core.DAL
 {
-	public class BetsManager
+	public partial class BetsManager
 	{
 		private async Task<BL.Managers.BetsManager.GetSportsCompletedEventArgs> ParseGetLiveSportsApiCallCompletedEventArgs(BaseApiCallCompletedEventArgs a, bool isSnapshot)
 		{
