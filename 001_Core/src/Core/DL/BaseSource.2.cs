@@ -55,7 +55,7 @@ namespace Core.DL
                 }
                 // Any change of proxy is followed by a rebuild of the persistent connection so
                 // later requests go through the new route.
-                torProxy = new WebProxy("socks5://localhost", port);
+                torProxy = new WebProxy(new Uri("socks5://localhost:" + port));
                 //делаем переинициализацию постоянного подключения
                 ResetProxy(torProxy, false);
             }
