@@ -21,5 +21,17 @@ namespace Tests.Core
 				Assert.NotNull(time.Date);
 			}
 		}
+
+		[Fact]
+		public async Task ASourcesRefreshCancelledWhileItWaitsLeavesTheNextOneToRun()
+		{
+			await using (var standIn = await StandIn.StartAsync())
+			{
+				await Assert.ThrowsAnyAsync<System.OperationCanceledException>(() => BaseSource.GetInstance().GetSources(new CancellationToken(true)));
+				await BaseSource.GetInstance().GetSources(CancellationToken.None);
+
+				Assert.Contains("/sources", standIn.Server.Calls);
+			}
+		}
 	}
 }

@@ -31,13 +31,22 @@ namespace Core.DL
 					return;
 
 				getSourcesAllowed = false;
-				await getSourcesSemaphore.WaitAsync(cancellationToken);
+				try
+				{
+					await getSourcesSemaphore.WaitAsync(cancellationToken);
+				}
+				catch
+				{
+					getSourcesAllowed = true;
+					throw;
+				}
 
 				// Stays false when a fetch succeeds but UpdateSources reports nothing new, so
 				// SourcesUpdated is raised only on real changes.
 				var gettingSourcesIsSuccessed = false;
 				try
 				{
+					success = false;
 					var uri = $"{API_METHOD_GET_SOURCES}?accessToken={Uri.EscapeDataString(Core.BL.Managers.AuthorizationManager.AuthorizationToken)}";
 
 					var responseEntity = await GetApiRequestTask(uri, cancellationToken);
