@@ -202,8 +202,8 @@ namespace Core.DL
         }
         public Task<ApiCallCompletedEventArgs> GetOfflineEventsWithExtrasTask(CancellationToken token, long[] eventIds, long md, string langIso3)
         {
-            // Forms only the query tail starting "&ids=...", and the base is prefixed at 192 with
-            // "&" between, so the URL has no "?" at all. champOnly is 1 when any ids are given and
+            // Forms only the query tail starting "&ids=...", and the base is prefixed below with
+            // "?" between. champOnly is 1 when any ids are given and
             // 0 for an empty array. An empty array still yields "ids=" with nothing after it, and
             // a null array throws.
             string url = string.Format(@"&ids={0}&champOnly={1}", string.Join(IDS_DELIMITER, eventIds.OrderBy(i => i).ToArray()), eventIds.Count() > 0 ? 1 : 0);
@@ -214,17 +214,17 @@ namespace Core.DL
             }
             // Runs after the TEST append, so TestString lands before the language parameter here.
             // In every other method of this class it is appended last.
-            url = string.Format(@"{0}{1}&{2}", ApiUrl, API_METHOD_OFFLINE_EVENTS_DETAILED, url);
+            url = string.Format(@"{0}{1}?{2}", ApiUrl, API_METHOD_OFFLINE_EVENTS_DETAILED, url);
             url += GetLangUrlParam(langIso3, false);
             return GetApiRequestTask(url, token);
         }
         public Task<ApiCallCompletedEventArgs> GetOfflineEventsWithExtrasByEventTask(CancellationToken token, long[] eventIds, long md, string langIso3)
         {
-            // Unlike the method above, champOnly is fixed at 0 whatever the ids. The URL is also
-            // built without "?", with the base joined by "&" at 200.
+            // Unlike the method above, champOnly is fixed at 0 whatever the ids. The base is
+            // joined by "?" below.
             string url = string.Format(@"&champOnly=0&ids={0}", string.Join(IDS_DELIMITER, eventIds.OrderBy(i => i).ToArray()));
             url += GetModifyDateParam(md, false);
-            url = string.Format(@"{0}{1}&{2}", ApiUrl, API_METHOD_OFFLINE_EVENTS_DETAILED, url);
+            url = string.Format(@"{0}{1}?{2}", ApiUrl, API_METHOD_OFFLINE_EVENTS_DETAILED, url);
             url += GetLangUrlParam(langIso3, false);
             if (TEST)
             {
