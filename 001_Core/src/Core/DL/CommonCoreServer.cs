@@ -106,12 +106,12 @@ namespace Core.DL
 		}
 
 		/// <summary>
-		/// This always builds the base type. The subclasses hide it with new, so a call through a
-		/// CommonCoreServer or ICloneable reference returns a CommonCoreServer.
+		/// This keeps the runtime type. The subclasses hide it with new, and a call through a
+		/// CommonCoreServer or ICloneable reference returns a copy of the same subtype.
 		/// </summary>
 		public object Clone()
 		{
-			return new CommonCoreServer(Ip, Scheme, Port, Weight, Priority);
+			return MemberwiseClone();
 		}
 
 		/// <summary>
