@@ -268,6 +268,8 @@ namespace GUIAndroid
 				}
 			}
 			_errorViews.Clear();
+			_rows.Clear();
+			_capthcas.Clear();
 
 			int rowIndex = 0;
 
