@@ -84,11 +84,13 @@ namespace Device
 		}
 
 		/// <summary>
-		/// Puts the server list on the phone's external storage, where the app reads it at its start.
+		/// Puts the server list in the app's files folder, where the app reads it at its start.
 		/// </summary>
 		public void UseServer(Uri server)
 		{
-			var file = Android.OS.Environment.ExternalStorageDirectory.Path + Core.DL.BaseSource.CONST_COREIP_FNAME;
+			var dir = Path.Combine(Droid.DataDirectory, "files");
+			Directory.CreateDirectory(dir);
+			var file = dir + Core.DL.BaseSource.CONST_COREIP_FNAME;
 			File.WriteAllText(file, "[{\"I\":\"" + server.Host + "\",\"P\":" + server.Port + ",\"S\":\"" + server.Scheme + "\"}]");
 		}
 

@@ -162,13 +162,13 @@ namespace GUIAndroid
 
 			SetCud();
 
-			string path = Android.OS.Environment.ExternalStorageDirectory.Path + Core.DL.BaseSource.CONST_COREIP_FNAME;
+			string path = FilesDir.Path + Core.DL.BaseSource.CONST_COREIP_FNAME;
 			if (File.Exists(path))
 			{
 				List<CoreServer> sv;
 				var list = JSON.Parse(File.ReadAllText(path));
 				sv = new List<CoreServer>();
-				foreach (object item in (list as List<object>))
+				foreach (object item in (list as List<object> ?? new List<object>()))
 				{
 					Core.DL.CoreServer srv = Core.DL.CoreServer.FromJSON(item);
 					if (srv != null)
