@@ -36,7 +36,7 @@ namespace GUIAndroid.Screens
 			// values fragment needs an event.
 			try
 			{
-				if (bundle != null)
+				if (bundle != null && bundle.ContainsKey(EXTRA_EVENT))
 				{
 					_event = Serializer.BinaryDeserializeObject<SportEvent>(bundle.GetByteArray(EXTRA_EVENT));
 				}
