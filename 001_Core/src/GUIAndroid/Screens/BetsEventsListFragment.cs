@@ -35,6 +35,8 @@ namespace GUIAndroid.Screens
 
         private Dictionary<long, Championship> filteredChampionships = new Dictionary<long, Championship>();
         private DateTime? lastUpdateTime;
+        // The time of the last reply; unlike lastUpdateTime it is not cleared when the cache is written.
+        private DateTime? fetchedTime;
         private int historyTimeFilter = 0;
         private OfflineBetsChampionshipsExpandableListAdapter eventsListAdapter;
         private ExpandableListView championshipsExpandableListView;
@@ -157,7 +159,7 @@ namespace GUIAndroid.Screens
                     if (res.Error == null)
                     {
                         sports = res.Reply;
-                        lastUpdateTime = DateTime.UtcNow;
+                        lastUpdateTime = fetchedTime = DateTime.UtcNow;
                     }
                     AdjustRefreshMenuItem();
                     // A cancelled request still updates sports and lastUpdateTime above, but does
@@ -260,7 +262,7 @@ namespace GUIAndroid.Screens
                 var filteredSport = (SportType)sport.Clone();
                 if (historyTimeFilter > 0)
                 {
-                    var champsWithEvents = sport.Championships.Values.Where(ch => ch.Events.Values.Where(se => se.BeginTime < filterDate).Count() > 0).ToDictionary(ch => ch.Id);
+                    var champsWithEvents = sport.Championships.Values.Where(ch => championshipIds.Contains(ch.Id) && ch.Events.Values.Where(se => se.BeginTime < filterDate).Count() > 0).ToDictionary(ch => ch.Id);
                     foreach (var champ in champsWithEvents.Values)
                     {
                         var filteredChampionship = (Championship)champ.Clone();
@@ -277,15 +279,13 @@ namespace GUIAndroid.Screens
                 }
                 else
                 {
-                    foreach (var champ in sport.Championships)
+                    foreach (var champ in sport.Championships.Where(ch => championshipIds.Contains(ch.Key)))
                     {
                         championships.Add(champ.Key, champ.Value);
                     }
                 }
             }
-            // The adapter is given championships, but OnEventSelected indexes
-            // filteredChampionships; the two dictionaries must be kept in mind when changing
-            // either side.
+            // The adapter is given championships, which OnEventSelected indexes as well.
             eventsListAdapter.SetData(championships);
             eventsListAdapter.NotifyDataSetChanged();
 
@@ -397,7 +397,7 @@ namespace GUIAndroid.Screens
             {
                 // ElementAt relies on dictionary enumeration order matching the order of groups
                 // and children in the adapter; any exception is logged instead of crashing.
-                var clickedChampionship = filteredChampionships.ElementAt(e.GroupPosition);
+                var clickedChampionship = championships.ElementAt(e.GroupPosition);
                 var championship = clickedChampionship.Value;
                 var clickedEvent = championship.Events.ElementAt(e.ChildPosition);
                 var evt = clickedEvent.Value;
@@ -429,11 +429,11 @@ namespace GUIAndroid.Screens
             HybridCartManager.CartChanged += OnCartChanged;
             OnCartChanged();
 
-            // Data is reloaded when nothing is held or when it is older than CACHING_TIME (600
-            // seconds); otherwise the held data is shown without a request.
+            // Data is reloaded when nothing is held, when no reply came yet or when the last reply is
+            // older than CACHING_TIME (600 seconds); otherwise the held data is shown without a request.
             if (sports.Count < 1 ||
-                (lastUpdateTime.HasValue &&
-                 lastUpdateTime.Value < DateTime.UtcNow.AddSeconds(-CACHING_TIME)))
+                (!fetchedTime.HasValue ||
+                 fetchedTime.Value < DateTime.UtcNow.AddSeconds(-CACHING_TIME)))
             {
                 // Cached events are shown first, only if they contain a requested championship,
                 // and then refreshed from the server.
