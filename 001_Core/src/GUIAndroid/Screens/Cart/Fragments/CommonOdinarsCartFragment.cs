@@ -127,7 +127,7 @@ namespace GUIAndroid.Screens.Cart.Fragments
                             break;
                     }
 
-                    spType.SetSelection(typeId);
+                    spType.SetSelection(typeId < items.Count ? typeId : 0);
 
                     spType.ItemSelected += (a, d) =>
                     {
