@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 using static Tests.App.LineTests;
@@ -60,6 +61,33 @@ namespace Tests.App
 				Assert.Contains("Button #btnCheckout \"Checkout\" (disabled)", over);
 				Assert.Contains("TextView #android:message \"The stakes exceed the balance\"", refused);
 				Assert.Equal(40m, (decimal)phone.StandIn.Server.State.Data["accounts"].First(a => (string)a["login"] == "player1")["balance"]);
+			}
+		}
+
+		[Fact]
+		public async Task TheSystemPickedInTheSlipIsTheOneCheckedOut()
+		{
+			await using (var phone = await OnThePhone.StartAsync())
+			{
+				global::Core.BL.Managers.HybridCartManager.ClearCart();
+				Assert.Null((await Account.SessionTests.SignInAsync()).Error);
+				// Four picks give the systems 2/4 (six bets) and 3/4 (four bets); the spinner lists them by their bets.
+				foreach (long eventId in new long[] { 1001, 1002, 1003, 4002 })
+				{
+					var coefficient = new global::Core.BL.BetCoefficient(eventId + "_1", "W1", 1, 2m, 0) { IdEvent = eventId };
+					Assert.Null((await global::Core.BL.Managers.CartManager.HybridCartAddItemTaskAsync(CancellationToken.None, coefficient, 0, global::Core.DL.LanguageMapper.CurrentLanguage)).Error);
+				}
+				var picked = phone.Run("item drawerlistView Cart", "item pager 2", "item spComplexKind 0", "screen");
+				phone.Run("type etSum 4", "tap btnCheckout");
+				var placed = await CheckedOut(phone);
+
+				// The slip and the session are the process's, not the phone's: the next tests start without them.
+				global::Core.BL.Managers.HybridCartManager.ClearCart();
+				global::Core.BL.Managers.AuthorizationManager.Logout();
+
+				Assert.Contains("TextView \"System 17\"", picked);
+				Assert.Contains("TextView #txtCartCheckoutTitle \"System 17\"", placed);
+				Assert.Contains("\"Bets placed: 1\"", placed);
 			}
 		}
 

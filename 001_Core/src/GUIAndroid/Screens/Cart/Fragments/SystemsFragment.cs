@@ -76,7 +76,7 @@ namespace GUIAndroid.Screens.Cart.Fragments
             spSystems = view.FindViewById<Spinner>(Resource.Id.spComplexKind);
             spSystems.ItemSelected += (a, d) =>
             {
-                var systems = GetSystemsToCheckout();
+                var systems = GetSystemsToCheckout()?.OrderBy(s => s.BetsCount)?.ToArray();
                 if (systems != null)
                 {
                     var tmp = systems[d.Position];
