@@ -105,13 +105,14 @@ namespace GUIAndroid.Screens
 
             using (var betAmountTextView = view.FindViewById<TextView>(Resource.Id.betAmountTextView))
             {
-                // The amount label and the cash and bonus fields all show only when Sum is set.
-                betAmountTextView.Visibility = item.Sum != null ? ViewStates.Visible : ViewStates.Gone;
+                // The amount label and the cash field show when Sum or a positive Bonus is set; the
+                // bonus field only when Sum is set.
+                betAmountTextView.Visibility = item.Sum != null || item.Bonus > 0 ? ViewStates.Visible : ViewStates.Gone;
             }
 
             using (var cashTextView = view.FindViewById<TextView>(Resource.Id.checkedCashTextView))
             {
-                cashTextView.Visibility = item.Sum != null ? ViewStates.Visible : ViewStates.Gone;
+                cashTextView.Visibility = item.Sum != null || item.Bonus > 0 ? ViewStates.Visible : ViewStates.Gone;
                 // A positive Bonus is shown instead of Sum; if Bonus is null or zero the cash
                 // stake is shown with the currency symbol.
                 cashTextView.Text = item != null && item.Bonus > 0
