@@ -95,7 +95,7 @@ namespace GUIAndroid.Screens
                         // The system shown is the one whose Id matches the first processed out
                         // bet. Only the first out bet drives the odds, winnings and bonus shown in
                         // the header.
-                        HybridCartSystem cartSystem = cartCheckoutedItems.Systems?.FirstOrDefault(a => a.Id == (cartCheckoutedItems.OutBets?.FirstOrDefault().Id));
+                        HybridCartSystem cartSystem = cartCheckoutedItems.Systems?.FirstOrDefault(a => a.Id == (cartCheckoutedItems.OutBets?.FirstOrDefault()?.Id));
                         decimal? systemCoef = cartSystem?.Coefficient;
 
                         var outBet = cartCheckoutedItems.OutBets?.FirstOrDefault();
@@ -272,6 +272,7 @@ namespace GUIAndroid.Screens
             base.OnSaveInstanceState(outState);
             // The cart is saved as JSON under the same key OnCreate reads back.
             outState.PutString("CheckoutedItems", Newtonsoft.Json.JsonConvert.SerializeObject(this.cartCheckoutedItems));
+            outState.PutByteArray("CheckoutParameters", this.Intent.GetByteArrayExtra("CheckoutParameters"));
         }
 
         public virtual void OnCheckoutCompleted(bool result, string message, HybridCart items, HybridCartManager.CheckoutParameters checkoutParameters)
