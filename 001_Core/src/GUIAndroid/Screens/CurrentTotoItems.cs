@@ -449,8 +449,8 @@ namespace GUIAndroid.Screens
 						LanguageMapper.CurrentLanguage
 					);
 
-					// Dismissed only on a normal return. If the call throws, the catch below only
-					// writes to the console and the dialog stays open.
+					// Dismissed here on a normal return. If the call throws, the catch below
+					// dismisses it and shows an error.
 					progressDialog.Dismiss();
 
 					if (data.Error == null)
@@ -504,6 +504,8 @@ namespace GUIAndroid.Screens
 				catch (Exception ex)
 				{
 					Console.WriteLine(ex);
+					progressDialog.Dismiss();
+					ShowErrorDetails(Resource.String.msg_toto_account_screen_title, GetString(Resource.String.host_error));
 				}
 			}
 			catch (Exception ex)
