@@ -101,9 +101,10 @@ namespace GUIAndroid.Screens
 				builder.SetTitle(errorTitleId).SetPositiveButton("OK", (sender, e) => { });
 
 				alertDialog = builder.Create();
-				// Clearing the field on dismiss keeps alertDialog null whenever no dialog is
-				// visible, which the duplicate check in ShowErrorDetails relies on.
-				alertDialog.DismissEvent += (sender, e) => alertDialog = null;
+				AlertDialog shownDialog = alertDialog;
+				// Clearing the field on dismiss, while it still holds this dialog, keeps alertDialog
+				// null whenever no dialog is visible, which the duplicate check in ShowErrorDetails relies on.
+				alertDialog.DismissEvent += (sender, e) => { if (alertDialog == shownDialog) alertDialog = null; };
 
 				alertDialog.Show();
 			}
@@ -152,12 +153,14 @@ namespace GUIAndroid.Screens
 							});
 
 					alertDialog = builder.Create();
+					AlertDialog shownDialog = alertDialog;
 					alertDialog.Show();
-					// The handler is attached after Show, and clears the field so the next call to
-					// ShowErrorDetails treats the dialog as gone and builds a new one.
+					// The handler is attached after Show, and clears the field while it still holds
+					// this dialog so the next call to ShowErrorDetails treats it as gone and builds a new one.
 					alertDialog.DismissEvent += (sender, e) =>
 						{
-							alertDialog = null;
+							if (alertDialog == shownDialog)
+								alertDialog = null;
 							TriggerAnalyticsEvent(GAService.GAEventCategory.ErrorMessage, "OK with error report");
 						};
 					TriggerAnalyticsEvent(GAService.GAEventCategory.ErrorMessage, "Send error report");
