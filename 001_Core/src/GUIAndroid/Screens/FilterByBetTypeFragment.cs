@@ -54,7 +54,7 @@ namespace GUIAndroid.Screens
 			// Saves the same map restored in OnCreateView, so a recreated fragment rebuilds an
 			// identical adapter.
 			outState.PutByteArray(EXTRA_ITEMS, Core.Serializer.BinarySerializeObject (startItems));
-			outState.PutLongArray(EXTRA_SELECTED, checkedItemsFromSavedState);
+			outState.PutLongArray(EXTRA_SELECTED, itemsAdapter != null ? itemsAdapter.GetCheckedItemIds () : checkedItemsFromSavedState);
 		}
 
 		public override View OnCreateView (LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
