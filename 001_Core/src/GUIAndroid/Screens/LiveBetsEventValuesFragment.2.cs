@@ -79,10 +79,10 @@ namespace GUIAndroid.Screens
         {
             this.Activity.RunOnUiThread(() => {
                 // Prefers the matching event from the displayed data; when none matches, the
-                // previously held event keeps receiving the update.
+                // previously held event receives the update only if it has the same id.
                 bfq = DataSourceToDisplay.SelectMany(a => a).OfType<SportEvent>().FirstOrDefault(a => a.Id == args.eventId) ?? bfq;
                 
-                if (bfq != null)
+                if (bfq != null && bfq.Id == args.eventId)
                 {
                     bfq.TimeType = args.timeType;
                     bfq.TvChannel = args.tvChannel;
