@@ -102,6 +102,7 @@ namespace GUIAndroid.Screens
             base.OnResume();
             SetAnalyticsScreen("Events_list");
 			cartAutorefreshTimer.Enabled = true;
+			HybridCartManager.CartChanged -= Face_OnCartChanged;
 			HybridCartManager.CartChanged += Face_OnCartChanged;
             Face_OnCartChanged();
             // This preference is stored as a string. A non-numeric value makes int.Parse throw
@@ -301,11 +302,11 @@ namespace GUIAndroid.Screens
                     if (!t.IsCancellationRequested)
                     {
                         // When eventsOutput already exists the reply is merged here, and
-                        // OnEventsReceived then merges it again.
+                        // OnEventsReceived is told not to merge it again.
                         if (eventsOutput != null)
                             await eventsOutput.ApplyChanges(reply, null, false);
 
-                        await OnEventsReceived(reply, false);
+                        await OnEventsReceived(reply, eventsOutput != null);
                     }
 
                     ToggleWebsocketIfNecesary();
