@@ -125,6 +125,7 @@ namespace GUIAndroid.Screens
             HighlightItem(MenuItemId.LiveBets);
             SetAnalyticsScreen(Resources.GetString(Resource.String.analytics_screen_live_bets));
 
+            HybridCartManager.CartChanged -= RequestCartUpdate;
             HybridCartManager.CartChanged += RequestCartUpdate;
             RequestCartUpdate();
 
