@@ -32,6 +32,7 @@ namespace GUIAndroid.Screens
 		private ExpandableListView _list;
 		private LiveBetsChampionshipsExpandableListAdapter _adapter;
 		private long[] _selectedSports;
+		private System.Timers.Timer _champsTimesTimer;
 
 		public LiveEventSelectFragment()
 		{
@@ -64,13 +65,26 @@ namespace GUIAndroid.Screens
 
 			// The adapter is notified every second so shown championship times keep ticking
 			// between server refreshes.
-			new System.Timers.Timer
+			_champsTimesTimer = new System.Timers.Timer
 			{
 				Interval = 1000,
 				Enabled = true
-			}.Elapsed += UpdateShownChampsTimes;
+			};
+			_champsTimesTimer.Elapsed += UpdateShownChampsTimes;
 			
 			_list.ChildClick += ListOnChildClick;
+		}
+
+		public override void OnDestroyView()
+		{
+			if (_champsTimesTimer != null)
+			{
+				_champsTimesTimer.Elapsed -= UpdateShownChampsTimes;
+				_champsTimesTimer.Stop();
+				_champsTimesTimer.Dispose();
+				_champsTimesTimer = null;
+			}
+			base.OnDestroyView();
 		}
 
 		private async Task SaveDataToCache()
@@ -321,7 +335,12 @@ namespace GUIAndroid.Screens
 
 		private void UpdateShownChampsTimes(object sender, System.Timers.ElapsedEventArgs e)
 		{
-			Activity.RunOnUiThread(() =>
+			var activity = Activity;
+			if (activity == null)
+			{
+				return;
+			}
+			activity.RunOnUiThread(() =>
 			{
 				if (isVisible)
 				{
