@@ -265,7 +265,8 @@ namespace GUIAndroid.Screens
 			{
 				// On error the cached scores are dropped, so the filter item is disabled and
 				// nothing stale is saved on stop.
-				sportTypes.Clear();
+				sportTypes = new Dictionary<long, SportType>();
+				liveTypesServedTime = null;
 
 				((SlidingMenuActivity) Activity).ShowErrorDetails(Resource.String.connectionError, error, async () => await refreshScores());
 				adapter.SetData(new Dictionary<long, Championship>());
