@@ -118,8 +118,8 @@ namespace GUIAndroid.Screens
 
 		protected override async void HandleRefresh(object sender, EventArgs e)
 		{
-			// Clickable doubles as the "no fetch running" flag; while a fetch holds it, a pull
-			// only resets the spinner instead of starting a second request.
+			// Clickable marks the refresher locked after a reply; while it is locked, a pull only
+			// resets the spinner instead of starting a second request.
 			if (!refresher.Clickable)
 			{
 				await getSportsTask();
@@ -194,9 +194,9 @@ namespace GUIAndroid.Screens
             try
             {
                 var activity = Activity as SlidingMenuActivity;
-                // Proceeds only if the activity could clear pending operations; otherwise this
+                // Proceeds only if the activity had no pending operations to clear; otherwise this
                 // refresh is skipped silently.
-                if (activity.ClearAsyncOperations())
+                if (!activity.ClearAsyncOperations())
                 {
                     var cts = new CancellationTokenSource();
                     activity.AddCts(cts);
