@@ -20,6 +20,9 @@ namespace Tests.App
 				var guest = phone.Run("tap IViewMenuExit", "tap button1", "screen");
 
 				Assert.Contains("TextView #txtUserName \"player1\"", drawer);
+				// The main screen offers the slip to the signed-in player only.
+				Assert.Contains("#shoppingCart", drawer);
+				Assert.DoesNotContain("#shoppingCart", guest);
 				Assert.StartsWith("GUIAndroid.Screens.AccountInfo", account);
 				Assert.Contains("TextView #accountinfoAvailable \"" + 100.0.ToString(global::i.a(4309)) + " \"", account);
 				Assert.Contains("GUIAndroid.Screens.MainScreen", guest);

@@ -734,7 +734,7 @@ namespace GUIAndroid.Screens
 
         private void AdjustShoppingCartCounter()
         {
-            var cartLayout = _viewContent.FindViewById<LinearLayout>(Resource.Id.progressBarLoader);
+            var cartLayout = FindViewById<RelativeLayout>(Resource.Id.shoppingCart);
 
             if (AuthorizationManager.IsAuthorized)
             {
