@@ -155,7 +155,9 @@ namespace GUIAndroid.Screens
                 {
                     // Rebuilds the displayed dictionary keyed by championship Id; a repeated Id
                     // would throw here.
-                    rcbListAdapter.championships = championshipsList.ToArray<Java.Lang.Object>().Select(a => a.ToNetObject<Championship>()).ToDictionary(a => a.Id);
+                    rcbListAdapter.championships = championshipsList == null
+                        ? rcbListAdapter.fltchampionships
+                        : championshipsList.ToArray<Java.Lang.Object>().Select(a => a.ToNetObject<Championship>()).ToDictionary(a => a.Id);
                 }
                 finally
                 {
@@ -167,7 +169,8 @@ namespace GUIAndroid.Screens
 
                 rcbListAdapter.NotifyDataSetChanged();
 
-                constraint.Dispose();
+                if (constraint != null)
+                    constraint.Dispose();
                 results.Dispose();
             }           
         }
