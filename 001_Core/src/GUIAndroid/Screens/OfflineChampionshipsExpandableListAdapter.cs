@@ -159,7 +159,7 @@ namespace GUIAndroid.Screens
 
                             if (hasValue)
                             {
-                                builder.Remove(builder.Length - 2, 2);
+                                builder.Remove(builder.Length - 10, 10);
                                 hasValue = false;
                             }
                             builder.Append(string.Format(" {0} ", es.Name));
@@ -183,13 +183,13 @@ namespace GUIAndroid.Screens
 
                             if (hasValue)
                             {
-                                builder.Remove(builder.Length - 2, 2);
+                                builder.Remove(builder.Length - 10, 10);
                                 hasValue = false;
                             }
                         }
                         if (hasValue)
                         {
-                            builder.Remove(builder.Length - 2, 2);
+                            builder.Remove(builder.Length - 10, 10);
                             hasValue = false;
                         }
 
@@ -221,10 +221,8 @@ namespace GUIAndroid.Screens
                 convertView.SetBackgroundResource(Resource.Drawable.ExpandableListDarkBackground);
             }
 
-            // These release the managed wrappers after binding. The handlers read the views from
-            // the click sender, not from these wrappers.
-            scorelayout.Dispose();
-            eventLayout.Dispose();
+            // These managed wrappers are kept alive because the click handlers receive them as
+            // the click sender.
 
             return convertView;
         }
