@@ -607,6 +607,7 @@ namespace Android.Support.V4.App
 		}
 
 		public virtual void Dismiss() => DismissInternal();
+		public void DismissAllowingStateLoss() => DismissInternal();
 
 		void DismissInternal()
 		{

@@ -21,10 +21,25 @@ namespace GUIAndroid.Screens
 		AlertDialog dialog;
 		private List<WinList> winList;
 		
+		public PrizeDistributionDialogFragment()
+		{
+		}
+		
 		public PrizeDistributionDialogFragment(string title, List<WinList> items)
 		{
 			this.title = title;
 			winList = items;
+		}
+		
+		public override void OnCreate(Bundle savedInstanceState)
+		{
+			base.OnCreate(savedInstanceState);
+			// When recreated by the framework the tier list is not available, so close instead.
+			if (winList == null)
+			{
+				ShowsDialog = false;
+				DismissAllowingStateLoss();
+			}
 		}
 		
 		public override Dialog OnCreateDialog(Bundle savedInstanceState)
