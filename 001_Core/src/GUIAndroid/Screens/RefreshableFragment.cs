@@ -96,9 +96,9 @@ namespace GUIAndroid.Screens
             // Ставим на блокировку refresh меню итем
             if (refreshMenuItem != null) {
                 refreshMenuItem.SetEnabled(!doLock);
-                if (doLock) {
-                    // Only the lock path fades the button; unlocking re-enables the menu item but
-                    // leaves the button's alpha and Enabled as they were.
+                {
+                    // Locking fades and disables the button; unlocking restores its alpha and
+                    // Enabled.
                     ImageButton ib = (ImageButton)refreshMenuItem.ActionView.FindViewById(Resource.Id.ibRefresh);
                     //animation
                     var newalpha = !doLock ? 1.0f : 0.25f;
