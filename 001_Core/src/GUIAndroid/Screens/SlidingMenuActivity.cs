@@ -1191,17 +1191,24 @@ namespace GUIAndroid.Screens
 
 			if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
 			{
+				if (imgSlidingRightAnimator != null)
+					imgSlidingRightAnimator.Cancel();
+				if (imgSlidingLeftAnimator != null)
+					imgSlidingLeftAnimator.Cancel();
+
 				var _imgSlidingRightAnimator = ObjectAnimator.OfFloat(imgSlidingRight, i.a(4257), new float[] { 1f, 0.75f });
 				_imgSlidingRightAnimator.SetDuration(1000);
 				_imgSlidingRightAnimator.RepeatCount = ValueAnimator.Infinite;
 				_imgSlidingRightAnimator.RepeatMode = ValueAnimatorRepeatMode.Reverse;
 				_imgSlidingRightAnimator.Start();
+				imgSlidingRightAnimator = _imgSlidingRightAnimator;
 
 				var _imgSlidingLeftAnimator = ObjectAnimator.OfFloat(imgSlidingLeft, i.a(4257), new float[] { 1f, 0.25f });
 				_imgSlidingLeftAnimator.SetDuration(1000);
 				_imgSlidingLeftAnimator.RepeatCount = ValueAnimator.Infinite;
 				_imgSlidingLeftAnimator.RepeatMode = ValueAnimatorRepeatMode.Restart;
 				_imgSlidingLeftAnimator.Start();
+				imgSlidingLeftAnimator = _imgSlidingLeftAnimator;
 			}
 
 			// The login panel is hidden on the authorization screen itself so it cannot open
@@ -1210,6 +1217,18 @@ namespace GUIAndroid.Screens
 				_viewMenu.FindViewById(Resource.Id.pnlMenuAuthorize).Visibility = ViewStates.Gone;
 
 			ShowPaypassWarningIfNeeded();
+		}
+
+		private ObjectAnimator imgSlidingRightAnimator;
+		private ObjectAnimator imgSlidingLeftAnimator;
+
+		protected override void OnDestroy()
+		{
+			if (imgSlidingRightAnimator != null)
+				imgSlidingRightAnimator.Cancel();
+			if (imgSlidingLeftAnimator != null)
+				imgSlidingLeftAnimator.Cancel();
+			base.OnDestroy();
 		}
 
 		protected override void OnPostCreate(Bundle savedInstanceState)
