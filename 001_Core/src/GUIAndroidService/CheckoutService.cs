@@ -91,19 +91,19 @@ namespace GUIAndroidService
         #endregion
         #region Protected Methods
 
-        // async void means OnHandleIntent returns at the first await, so the IntentService may
-        // treat the intent as handled and stop while the checkout is still running; the empty
-        // catch keeps an exception from the awaited work from reaching the thread pool.
-        protected override async void OnHandleIntent(Intent intent)
+        // OnHandleIntent waits until the checkout has finished, so the IntentService does not
+        // treat the intent as handled while the checkout is still running; the empty catch keeps
+        // an exception from the awaited work from leaving the handler.
+        protected override void OnHandleIntent(Intent intent)
 		{
             try {
                 if (intent.Action == ACTION_CHECKOUT_HYBRID_CART)
                 {
-                    await CheckoutHybridCart(intent);
+                    Task.Run(() => CheckoutHybridCart(intent)).GetAwaiter().GetResult();
                 }
                 else if (intent.Action == ACTION_CHECKOUT_QUICK_BET)
                 {
-                    await CheckoutQuickBet(intent);
+                    Task.Run(() => CheckoutQuickBet(intent)).GetAwaiter().GetResult();
                 }
             } catch (Exception)
             {
