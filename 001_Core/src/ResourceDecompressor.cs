@@ -408,7 +408,12 @@ internal sealed class ResourceDecompressor
 
 		internal void ReadBytes(byte[] target, int offset, int count)
 		{
-			int read = stream.Read(target, offset, count);
+			int read = 0;
+			int chunk;
+			while (read < count && (chunk = stream.Read(target, offset + read, count - read)) > 0)
+			{
+				read += chunk;
+			}
 			// The stream count is in bytes, so it is shifted left by 3 to count bits.
 			Position += read << 3;
 		}
