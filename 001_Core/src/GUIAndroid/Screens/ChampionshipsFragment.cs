@@ -112,8 +112,8 @@ namespace GUIAndroid.Screens
 		public override void OnStop()
 		{
 			base.OnStop();
-			// Unsubscribing in OnStop pairs with the subscription in OnResume, so the handler is
-			// never registered twice.
+			// Unsubscribing in OnStop pairs with the subscription in OnResume, which first drops an
+			// earlier one, as a resume can come without a stop.
 			HybridCartManager.CartChanged -= handleCartChanged;
 		}
 
@@ -217,6 +217,7 @@ namespace GUIAndroid.Screens
 			// The period filter is reread from settings on every resume, so a value chosen
 			// elsewhere applies when the screen returns.
 			periodFilter = (int)SettingsManager.localSettings.GetLong(period_filter_setting, 0L);
+			HybridCartManager.CartChanged -= handleCartChanged;
 			HybridCartManager.CartChanged += handleCartChanged;
 			handleCartChanged();
 
