@@ -120,11 +120,11 @@ namespace GUIAndroid.Screens
                 // Locked and unlocked states differ by colour scheme as well as Clickable, so the
                 // state is visible on the spinner.
                 if (!doLock) {
-                    refresher.Clickable = true;
+                    refresher.Clickable = false;
                     refresher.SetColorSchemeResources(Android.Resource.Color.HoloRedLight,
                                             Android.Resource.Color.HoloOrangeLight);
                 } else {
-                    refresher.Clickable = false;
+                    refresher.Clickable = true;
                     refresher.SetColorSchemeResources(Android.Resource.Color.HoloBlueDark,
                                             Android.Resource.Color.HoloBlueLight);
                 }

@@ -432,12 +432,12 @@ namespace GUIAndroid.Screens
 				{
 					if (doLock == false)
 					{
-						refresher.Clickable = true;
+						refresher.Clickable = false;
 						refresher.SetColorSchemeResources(Android.Resource.Color.HoloRedLight, Android.Resource.Color.HoloOrangeLight);
 					}
 					else
 					{ 
-						refresher.Clickable = false;
+						refresher.Clickable = true;
 						refresher.SetColorSchemeResources(Android.Resource.Color.HoloBlueDark, Android.Resource.Color.HoloBlueLight);
 					}
 				}
