@@ -69,7 +69,7 @@ namespace Core.DL
 			API_METHOD_CHECK_VIDEO_TRANSLATION_AVAILABILITY = "/translation_available?token={0}&translation_id={1}&event_id={2}";
 			API_METHOD_CHECK_VIDEO_TRANSLATION_STATE = "/translation_state?token={0}&event_id={1}&key={2}&hash={3}&watch_status={4}&translation_id={5}";
 			API_METHOD_GET_ADDITIONAL_MENU_CONTENT = "/additional_menu_content";
-			API_METHOD_GET_ADDITIONAL_MENU_PAGE = "/additional_menu_page";
+			API_METHOD_GET_ADDITIONAL_MENU_PAGE = "/additional_menu_page?";
 			API_METHOD_GET_SOURCES = BASE_URL + "/sources";
 			API_METHOD_OFFLINE_SPORT_TYPES = "/offline_sport_types";
 			API_METHOD_LIVE_SPORT_TYPES = "/live_sport_types";
