@@ -13,8 +13,8 @@ using ManagerEvents = Core.BL.Managers.BetsManager;
 namespace Core.DAL
 {
 	/// <summary>
-	/// The requests of the line, live and toto that the other pieces call and no piece holds:
-	/// each one calls its BetsSource request, then the parser that fills the result type.
+	/// The requests of the line, live and toto: each one calls its BetsSource request, then the
+	/// parser that fills the result type.
 	/// </summary>
 	public partial class BetsManager
 	{

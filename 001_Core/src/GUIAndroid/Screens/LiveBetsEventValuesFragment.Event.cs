@@ -14,10 +14,9 @@ using XamDroid.ExpandableRecyclerView;
 namespace GUIAndroid.Screens
 {
 	/// <summary>
-	/// The members of LiveBetsEventValuesFragment that the other built pieces use: its fields, the
-	/// event header and clock and the lifecycle brought back from the .2 piece (left out of the build
-	/// for its foreign copies of the snapshot members that .6 holds), and the list built from the event
-	/// that .6 finds in the snapshot.
+	/// The members of LiveBetsEventValuesFragment that the other pieces use: its fields, the event
+	/// header and clock, its lifecycle, and the list built from the event that the Snapshot piece
+	/// finds in the snapshot.
 	/// </summary>
 	public partial class LiveBetsEventValuesFragment : LiveFragment
 	{
@@ -96,8 +95,8 @@ namespace GUIAndroid.Screens
 			var filter = new IntentFilter(GUIAndroidService.CheckoutService.ACTION_CHECKOUT_QUICK_BET_COMPLETED);
 			filter.AddAction(GUIAndroidService.CheckoutService.ACTION_SHOW_ERROR_MESSAGE);
 			Android.Support.V4.Content.LocalBroadcastManager.GetInstance(Android.App.Application.Context).RegisterReceiver(checkoutResultReceiver, filter);
-			// The load that .5's OnCreate ended with, here where the event id is known: the event
-			// is asked for on every return to the screen, as a refresh from the menu asks for it.
+			// The event is asked for here, where its id is known, on every return to the screen, as a
+			// refresh from the menu asks for it.
 			Activity.RunOnUiThread(() => refreshEvents());
 		}
 

@@ -6,8 +6,8 @@ using static Core.BL.Managers.AuthorizationManager;
 namespace Core.DAL
 {
 	/// <summary>
-	/// The two entry points the BL manager calls that no part of the first commit declares,
-	/// written after their twins: the source call, then the parser of the reply.
+	/// The entry points for the account details and the registration form: the source call, then
+	/// the parser of the reply.
 	/// </summary>
 	public partial class AuthorizationManager
 	{

@@ -14,8 +14,7 @@ using Timer = System.Timers.Timer;
 namespace Core.DL
 {
 	/// <summary>
-	/// The state of the request layer that the other pieces use and none declares: URL bases, request
-	/// paths, locks, timers and the HTTP plumbing.
+	/// The state of the request layer: URL bases, request paths, locks, timers and the HTTP plumbing.
 	/// </summary>
 	public partial class BaseSource
 	{

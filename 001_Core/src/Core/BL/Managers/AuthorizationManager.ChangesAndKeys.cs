@@ -1,7 +1,8 @@
 namespace Core.BL.Managers
 {
 	/// <summary>
-	/// Members of the manager that the other parts use and no part of the first commit declares.
+	/// The handler that hands each change of the sign-in state on as a token change, and the keys of
+	/// the cached payment-password status.
 	/// </summary>
 	public static partial class AuthorizationManager
 	{
