@@ -40,9 +40,9 @@ namespace Core.DL
 				{
 					bool bExecuted = false;
 
-					lock (ade)
+					lock (clientSettingsLock)
 					{
-						CoreServer server = f(0, CoreWebsocketIPs, ref adi).With(srv => CoreWebsocketServer.GetFromHostString(out srv, srv.ToString()));
+						CoreServer server = f(0, CoreWebsocketIPs, ref currentWebsocketServerIndex).With(srv => CoreWebsocketServer.GetFromHostString(out srv, srv.ToString()));
 
 						if (server is CoreWebsocketServer csServer)
 						{

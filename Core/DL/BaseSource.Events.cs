@@ -12,51 +12,51 @@ namespace Core.DL
     {
         public static event EventHandler NetworkTroubles
         {
-            add { adv += value; }
-            remove { adv -= value; }
+            add { networkTroublesHandler += value; }
+            remove { networkTroublesHandler -= value; }
         }
 
         public static event EventHandler SourcesSyncronized
         {
-            add { adw += value; }
-            remove { adw -= value; }
+            add { sourcesSynchronizedHandler += value; }
+            remove { sourcesSynchronizedHandler -= value; }
         }
 
         public static event EventHandler ReSelectSegmentNeedeEvent
         {
-            add { adx += value; }
-            remove { adx -= value; }
+            add { reSelectSegmentNeededHandler += value; }
+            remove { reSelectSegmentNeededHandler -= value; }
         }
 
         public static event WebSocketMessageReceivedEventHandler WebSocketMessageReceivedEvent
         {
-            add { ab += value; }
-            remove { ab -= value; }
+            add { webSocketMessageReceivedHandler += value; }
+            remove { webSocketMessageReceivedHandler -= value; }
         }
 
         public static event WebSocketEventHandler WebSocketConnectionLostEvent
         {
-            add { ac += value; }
-            remove { ac -= value; }
+            add { webSocketConnectionLostHandler += value; }
+            remove { webSocketConnectionLostHandler -= value; }
         }
 
         public static event WebSocketEventHandler WebSocketConnectionSetEvent
         {
-            add { ad += value; }
-            remove { ad -= value; }
+            add { webSocketConnectionSetHandler += value; }
+            remove { webSocketConnectionSetHandler -= value; }
         }
 
         public static event EventHandler<CudEventArgs> CudValueReceived
         {
-            add { ah += value; }
-            remove { ah -= value; }
+            add { cudValueReceivedHandler += value; }
+            remove { cudValueReceivedHandler -= value; }
         }
 
         public static string CUD
         {
             get
             {
-                return ag;
+                return cud;
             }
             set
             {
@@ -69,9 +69,9 @@ namespace Core.DL
 
                 // Writes are serialized through the shared lock object; reads return the field
                 // without taking it.
-                lock (ade)
+                lock (clientSettingsLock)
                 {
-                    ag = value;
+                    cud = value;
                 }
             }
         }

@@ -157,21 +157,21 @@ namespace Core.DL
 
 		#region State
 
-		private static readonly object adj = new object();
-		private static readonly object adl = new object();
+		private static readonly object serverIndexLock = new object();
+		private static readonly object websocketServerLock = new object();
 		private static readonly object lockLIVEupdate = new object();
 
-		private static string adq;
+		private static string userAgent;
 		private static string userAgentFamily;
 		private static string userAgentVersion;
-		private static string ag;
-		private static string ak;
-		private static bool ax;
+		private static string cud;
+		private static string term;
+		private static bool proxyOn;
 
-		private static EventHandler adv = IgnoreEventA;
-		private static EventHandler adw = IgnoreEventB;
-		private static EventHandler adx = IgnoreEventC;
-		private static EventHandler aw = IgnoreEventD;
+		private static EventHandler networkTroublesHandler = IgnoreNetworkTroubles;
+		private static EventHandler sourcesSynchronizedHandler = IgnoreSourcesSynchronized;
+		private static EventHandler reSelectSegmentNeededHandler = IgnoreReSelectSegment;
+		private static EventHandler processLogHandler = IgnoreProcessLog;
 
 		public static event EventHandler ApiErrorReceived;
 
@@ -200,11 +200,11 @@ namespace Core.DL
 
 		#region Web sockets
 
-		private static CoreWebsocketServer adk;
-		private static int adm;
-		private static int adi;
+		private static CoreWebsocketServer currentWebsocketServer;
+		private static int websocketReconnectCount;
+		private static int currentWebsocketServerIndex;
 
-		internal static readonly Dictionary<WebSocketType, string> ar = new Dictionary<WebSocketType, string>
+		internal static readonly Dictionary<WebSocketType, string> webSocketPaths = new Dictionary<WebSocketType, string>
 		{
 			{ WebSocketType.LiveBets, "live" },
 			{ WebSocketType.LineBets, "line" },
@@ -228,8 +228,8 @@ namespace Core.DL
 		/// <summary>
 		/// Reconnect timers: each runs out when its feed has been silent for a minute.
 		/// </summary>
-		private static readonly Timer an = CreateReconnectTimer(ZLiveBetsTimedEvent);
-		private static readonly Timer ap = CreateReconnectTimer(ZLiveScoresTimedEvent);
+		private static readonly Timer liveBetsReconnectTimer = CreateReconnectTimer(LiveBetsReconnectTimer_Elapsed);
+		private static readonly Timer liveScoresReconnectTimer = CreateReconnectTimer(LiveScoresReconnectTimer_Elapsed);
 
 		private static readonly Timer webSocketCheckTimer = new Timer(30000);
 		private static readonly Timer webSocketPingTimer = new Timer(10000);
@@ -246,7 +246,7 @@ namespace Core.DL
 		/// </summary>
 		private static void WebSocketCheckTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
-			foreach (WebSocketType type in ar.Keys)
+			foreach (WebSocketType type in webSocketPaths.Keys)
 			{
 				if (GetWebSocketByType(type) != null && !IsWsActive(type))
 				{
@@ -260,7 +260,7 @@ namespace Core.DL
 		/// </summary>
 		private static void WebSocketPingTimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
 		{
-			foreach (WebSocketType type in ar.Keys)
+			foreach (WebSocketType type in webSocketPaths.Keys)
 			{
 				if (IsWsActive(type))
 				{
@@ -286,11 +286,11 @@ namespace Core.DL
 			}
 			if (connected)
 			{
-				ad.Invoke(socket, type);
+				webSocketConnectionSetHandler.Invoke(socket, type);
 			}
 			else
 			{
-				ac.Invoke(socket, type);
+				webSocketConnectionLostHandler.Invoke(socket, type);
 				await ReconnectWebSocketAsync(socket);
 			}
 		}
@@ -420,7 +420,7 @@ namespace Core.DL
 			}
 			else if (args.ApiAction == APIActionCodes.ReSelectSegment)
 			{
-				adx.Invoke(this, EventArgs.Empty);
+				reSelectSegmentNeededHandler.Invoke(this, EventArgs.Empty);
 			}
 			return args;
 		}

@@ -22,7 +22,7 @@ namespace Core.DL
 		#region private-static-methods
 		static void _OverrideAuthorizationHeader(HttpClient client)
 		{
-			lock (ade)
+			lock (clientSettingsLock)
 			{
 				string username = null;
 				string password = null;
@@ -37,13 +37,13 @@ namespace Core.DL
 
 		public static string IsTerm
 		{
-			get { return ak; }
-			set { ak = value; }
+			get { return term; }
+			set { term = value; }
 		}
 
 		static void _RefreshBaseSource(HttpClient client, bool isTerm)
 		{
-			lock (ade)
+			lock (clientSettingsLock)
 			{
 				client.Timeout = new TimeSpan(0, 0, (isTerm ? 1 : 0) == 1 ? 25 : 8);
 
@@ -58,13 +58,13 @@ namespace Core.DL
 				client.DefaultRequestHeaders.Remove(global::i.a(17191) /* client-version */);
 				client.DefaultRequestHeaders.Add(global::i.a(17191) /* client-version */, ClientVersion);
 
-				_UpdateUserPrefsSegmentRequestHeaders(ae);
+				_UpdateUserPrefsSegmentRequestHeaders(apiClient);
 			}
 		}
 
 		static void _UpdateUserPrefsSegmentRequestHeaders(HttpClient client)
 		{
-			lock (ade)
+			lock (clientSettingsLock)
 			{
 				client.DefaultRequestHeaders.Remove(global::i.a(17168) /* fromSegment */);
 				client.DefaultRequestHeaders.Add(global::i.a(17168) /* fromSegment */, SegmentsManager.ActiveSegment.Id.ToString());
@@ -88,7 +88,7 @@ namespace Core.DL
 
 		void _SetPrimaryAddress(HttpResponseMessage response)
 		{
-			if (!string.IsNullOrWhiteSpace(ag)) return;
+			if (!string.IsNullOrWhiteSpace(cud)) return;
 
 			if (response.Headers.TryGetValues(global::i.a(17147) /* X-BC-PA */, out var cookieValues))
 			{
@@ -96,9 +96,9 @@ namespace Core.DL
 				{
 					if (!cookieValue.StartsWith(global::i.a(17132))) continue;
 
-					ag = cookieValue.Split(new[] { ';' }).First();
+					cud = cookieValue.Split(new[] { ';' }).First();
 
-					ah.Invoke(this, new CudEventArgs(ag));
+					cudValueReceivedHandler.Invoke(this, new CudEventArgs(cud));
 				}
 			}
 		}
@@ -141,7 +141,7 @@ namespace Core.DL
 			{
 				if (LineBetsWebSocketInstance != null && LineBetsWebSocketInstance.State == WebSocketState.Open)
 				{
-					return an.Enabled;
+					return liveBetsReconnectTimer.Enabled;
 				}
 				return false;
 			}
@@ -153,7 +153,7 @@ namespace Core.DL
 			{
 				if (LiveBetsWebSocketInstance != null && LiveBetsWebSocketInstance.State == WebSocketState.Open)
 				{
-					return an.Enabled;
+					return liveBetsReconnectTimer.Enabled;
 				}
 				return false;
 			}
@@ -165,7 +165,7 @@ namespace Core.DL
 			{
 				if (LiveScoresWebSocketInstance != null && LiveScoresWebSocketInstance.State == WebSocketState.Open)
 				{
-					return ap.Enabled;
+					return liveScoresReconnectTimer.Enabled;
 				}
 				return false;
 			}
@@ -190,18 +190,18 @@ namespace Core.DL
 
 		static string _GetWebSocketUrl(WebSocketType socketType, long[] eventIds, long[] sportIds)
 		{
-			string path = ar.ContainsKey(socketType) ? ar[socketType] : "";
+			string path = webSocketPaths.ContainsKey(socketType) ? webSocketPaths[socketType] : "";
 
-			lock (adl)
+			lock (websocketServerLock)
 			{
-				if (adk == null)
+				if (currentWebsocketServer == null)
 				{
-					adm = 0;
-					adk = (CoreWebsocketServer)CyclicSourceSelector(adm, CoreWebsocketIPs, ref adi);
+					websocketReconnectCount = 0;
+					currentWebsocketServer = (CoreWebsocketServer)CyclicSourceSelector(websocketReconnectCount, CoreWebsocketIPs, ref currentWebsocketServerIndex);
 				}
 			}
 
-			string url = string.Format(global::i.a(17093), string.IsNullOrEmpty(adk.Scheme) ? adk.DefaultScheme : adk.Scheme, adk.ToString(), path);
+			string url = string.Format(global::i.a(17093), string.IsNullOrEmpty(currentWebsocketServer.Scheme) ? currentWebsocketServer.DefaultScheme : currentWebsocketServer.Scheme, currentWebsocketServer.ToString(), path);
 
 			int languageId = LanguageMapper.GetLanguageId(LanguageMapper.CurrentLanguage);
 			if (languageId != 0)
@@ -239,19 +239,19 @@ namespace Core.DL
 		{
 			WebSocketType e = WebSocketType.Unknown;
 
-			adm = 0;
+			websocketReconnectCount = 0;
 
 			if (sender == LiveBetsWebSocketInstance)
 			{
 				e = WebSocketType.LiveBets;
-				an.Stop();
-				an.Start();
+				liveBetsReconnectTimer.Stop();
+				liveBetsReconnectTimer.Start();
 			}
 			else if (sender == LiveScoresWebSocketInstance)
 			{
 				e = WebSocketType.LiveScores;
-				ap.Stop();
-				ap.Start();
+				liveScoresReconnectTimer.Stop();
+				liveScoresReconnectTimer.Start();
 			}
 			else if (sender == LineBetsWebSocketInstance)
 			{
@@ -266,7 +266,7 @@ namespace Core.DL
 				}
 			}
 
-			ad.Invoke(sender, e);
+			webSocketConnectionSetHandler.Invoke(sender, e);
 		}
 		#endregion
 	}

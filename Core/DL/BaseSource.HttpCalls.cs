@@ -21,8 +21,7 @@ namespace Core.DL
         /// Runs one API call end to end: waits for the API to be ready unless forced, takes a
         /// waitingCode slot, takes a RequestSemaphore slot, then tries the current server and moves
         /// to the next ones on failure. Errors come back inside the result instead of being thrown,
-        /// except the exceptions raised by CheckIsAvailable, CheckBalancingCode or
-        /// ParseAndHandleCallResult, and the user agent check.
+        /// except the exceptions raised by CheckIsAvailable and the user agent check.
         /// </summary>
         private async Task<ApiCallCompletedEventArgs> Administer_call(string url, CancellationToken ctoken, HttpMethod method, string login, string password, int waitingCode = 0, List<KeyValuePair<string, string>> containtList = null, List<string> files = null, bool forced = false)
         {
@@ -130,7 +129,7 @@ namespace Core.DL
                     {
                         string ex_message = "";
                         i++;
-                        // PlaceHolderUrl in the url is replaced by the text of the current server
+                        // SERVER_IP_TAG in the url is replaced by the text of the current server
                         // for each try.
                         string requestUrl = url.Replace(BaseSource.SERVER_IP_TAG, currentCoreServer.ToString());
                         exceptionUrl = requestUrl;
@@ -144,7 +143,7 @@ namespace Core.DL
                                 // server.
                                 request_message.Content = content;
                             }
-                            var httpResponseMessage = await BaseSource.ae.SendAsync(request_message, ctoken);
+                            var httpResponseMessage = await BaseSource.apiClient.SendAsync(request_message, ctoken);
                             using (httpResponseMessage)
                             {
                                 if (!httpResponseMessage.IsSuccessStatusCode)
@@ -198,8 +197,8 @@ namespace Core.DL
                                     {
                                         // This event is invoked without a null check and throws if
                                         // no handler is attached. The same holds for
-                                        // ServerAvailabilityChanged below.
-                                        BaseSource.adx.Invoke(source, null);
+                                        // NetworkTroubles below.
+                                        BaseSource.reSelectSegmentNeededHandler.Invoke(source, null);
                                     }
                                 }
                                 result = apiCallCompletedEventArgs;
@@ -238,7 +237,7 @@ namespace Core.DL
                         }
                         // After the last server fails, a failed check returns network error 3 with
                         // the check result. If the check passes, the last error is returned and
-                        // ServerAvailabilityChanged is raised.
+                        // NetworkTroubles is raised.
                         HttpServerCheckResult httpServerCheckResult = await source.CheckCanHttpRequest(Ips, ctoken, login, password);
                         bool flag14 = httpServerCheckResult.Result != CoreServer.Availabiltity.Available;
                         if (flag14)
@@ -256,12 +255,12 @@ namespace Core.DL
                         {
                             lastError2 = lastError;
                         }
-                        BaseSource.adv.Invoke(source, null);
+                        BaseSource.networkTroublesHandler.Invoke(source, null);
                         result = new ApiCallCompletedEventArgs(null, lastError2, APIActionCodes.NoAction);
                         return result;
                     }
                     // This is reached only when the loop never runs, for example with an empty
-                    // CoreIPs or no server returned by GetCoreIpServer.
+                    // CoreIPs or no current core server.
                     bool flag16 = lastError == null;
                     CallError lastError3;
                     if (flag16)
@@ -272,7 +271,7 @@ namespace Core.DL
                     {
                         lastError3 = lastError;
                     }
-                    BaseSource.adv.Invoke(source, null);
+                    BaseSource.networkTroublesHandler.Invoke(source, null);
                     result = new ApiCallCompletedEventArgs(null, lastError3, APIActionCodes.NoAction);
                     return result;
                 }

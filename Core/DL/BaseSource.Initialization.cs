@@ -100,36 +100,36 @@ namespace Core.DL {
         /// until ApiClient exists.
         /// </summary>
         private static void OnSegmentChanged(Segment segment) {
-            if (ae != null) {
-                _UpdateUserPrefsSegmentRequestHeaders(ae);
+            if (apiClient != null) {
+                _UpdateUserPrefsSegmentRequestHeaders(apiClient);
             }
         }
 
         private static void IgnoreModalUserMessage(object a, ModalUserMessageEventArgs e) {
         }
 
-        private static void IgnoreEventA(object a, EventArgs e) {
+        private static void IgnoreNetworkTroubles(object a, EventArgs e) {
         }
 
-        private static void IgnoreEventB(object a, EventArgs e) {
+        private static void IgnoreSourcesSynchronized(object a, EventArgs e) {
         }
 
-        private static void IgnoreEventC(object a, EventArgs e) {
+        private static void IgnoreReSelectSegment(object a, EventArgs e) {
         }
 
         private static void IgnoreRawDataReceived(object a, WebSocketMessageRawDataReceivedEventArgs e) {
         }
 
-        private static void IgnoreWebSocketTypeA(object a, WebSocketType e) {
+        private static void IgnoreConnectionSet(object a, WebSocketType e) {
         }
 
-        private static void IgnoreWebSocketTypeB(object a, WebSocketType e) {
+        private static void IgnoreConnectionLost(object a, WebSocketType e) {
         }
 
         private static void IgnoreCud(object a, CudEventArgs e) {
         }
 
-        private static void IgnoreEventD(object a, EventArgs e) {
+        private static void IgnoreProcessLog(object a, EventArgs e) {
         }
 
         private static void ZStop() {
@@ -144,23 +144,23 @@ namespace Core.DL {
         /// Stop the timer that fired before switching servers, so the same elapsed timer does not
         /// start a second reconnect.
         /// </summary>
-        private static async void ZLiveBetsTimedEvent(object a, ElapsedEventArgs e) {
-            ac(LiveBetsWebSocketInstance, WebSocketType.LiveBets);
+        private static async void LiveBetsReconnectTimer_Elapsed(object a, ElapsedEventArgs e) {
+            webSocketConnectionLostHandler(LiveBetsWebSocketInstance, WebSocketType.LiveBets);
             (a as System.Timers.Timer)!.Stop();
             // The counter is shared by the live bets and live scores handlers, so a reconnect on
             // either socket moves both to the next priority.
-            adm++;
-            adk =
-                (CoreWebsocketServer)CyclicSourceSelector(adm, CoreWebsocketIPs, ref adi)!;
+            websocketReconnectCount++;
+            currentWebsocketServer =
+                (CoreWebsocketServer)CyclicSourceSelector(websocketReconnectCount, CoreWebsocketIPs, ref currentWebsocketServerIndex)!;
             InitializeWebSocket(WebSocketType.LiveBets, null, null);
         }
 
-        private static async void ZLiveScoresTimedEvent(object a, ElapsedEventArgs e) {
-            ac(LiveScoresWebSocketInstance, WebSocketType.LiveScores);
+        private static async void LiveScoresReconnectTimer_Elapsed(object a, ElapsedEventArgs e) {
+            webSocketConnectionLostHandler(LiveScoresWebSocketInstance, WebSocketType.LiveScores);
             (a as System.Timers.Timer)!.Stop();
-            adm++;
-            adk =
-                (CoreWebsocketServer)CyclicSourceSelector(adm, CoreWebsocketIPs, ref adi)!;
+            websocketReconnectCount++;
+            currentWebsocketServer =
+                (CoreWebsocketServer)CyclicSourceSelector(websocketReconnectCount, CoreWebsocketIPs, ref currentWebsocketServerIndex)!;
             InitializeWebSocket(WebSocketType.LiveScores, null, null);
         }
 

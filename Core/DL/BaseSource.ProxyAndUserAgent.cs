@@ -42,7 +42,7 @@ namespace Core.DL
         }
         public static void EnableTorProxy(int port)
         {
-            lock (ade)
+            lock (clientSettingsLock)
             {
                 if (torProxy != null)
                 {
@@ -63,7 +63,7 @@ namespace Core.DL
 
         public static void DisableTorProxy()
         {
-            lock (ade)
+            lock (clientSettingsLock)
             {
                 if (torProxy != null)
                 {
@@ -102,12 +102,12 @@ namespace Core.DL
                 throw new InvalidDataException("Parameter UserAgent 'version' is mandatory");
             // All three user-agent fields change under the same lock as the proxy, so a rebuilt
             // connection never sees a half-updated agent.
-            lock (ade)
+            lock (clientSettingsLock)
             {
                 userAgentFamily = family;
                 // The combined agent string has no separator, so family "A" with version "1.2"
                 // gives "A1.2".
-                adq = family + version;
+                userAgent = family + version;
                 userAgentVersion = version;
                 //при смене User Agent закрываем все установленные соединения, т.к. при одном открытом соединении можно передавать без User Agent
                 ResetProxy(torProxy, false);
@@ -118,7 +118,7 @@ namespace Core.DL
         {
             get
             {
-                return adq;
+                return userAgent;
             }
         }
 

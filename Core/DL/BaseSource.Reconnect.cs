@@ -103,7 +103,7 @@ namespace Core.DL
       {
         // The counter is pre-incremented on every rotation. CurrentWebsocketServerIndex is passed
         // by ref, so the rotation can move it to the next server.
-        adk = (CoreWebsocketServer)CyclicSourceSelector(++adm, CoreWebsocketIPs, ref adi);
+        currentWebsocketServer = (CoreWebsocketServer)CyclicSourceSelector(++websocketReconnectCount, CoreWebsocketIPs, ref currentWebsocketServerIndex);
       }
     }
 
@@ -111,7 +111,7 @@ namespace Core.DL
     {
       if (CanUseWebSocket)
       {
-        ac.Invoke(websocketInstance, GetWebSocketTypebyInstance(websocketInstance));
+        webSocketConnectionLostHandler.Invoke(websocketInstance, GetWebSocketTypebyInstance(websocketInstance));
       }
     }
     
@@ -127,7 +127,7 @@ namespace Core.DL
             case WebSocketType.LiveBets:
               {
                 LiveBetsWsMessageReceived = false;
-                an.Stop();
+                liveBetsReconnectTimer.Stop();
                 break;
               }
             case WebSocketType.LineBets:
@@ -138,7 +138,7 @@ namespace Core.DL
             case WebSocketType.LiveScores:
               {
                 LineBetsWsMessageReceived = false;
-                ap.Stop();
+                liveScoresReconnectTimer.Stop();
                 break;
               }
             case WebSocketType.Unknown:
@@ -192,25 +192,25 @@ namespace Core.DL
           {
             LiveBetsWsMessageReceived = true;
             var wsData = await ParseWebSocketDataAsync((wsccsArgs as WebSocket4Net.MessageReceivedEventArgs).Message, WebSocketType.LiveBets);
-            ab.Invoke(sender, wsData);
+            webSocketMessageReceivedHandler.Invoke(sender, wsData);
             // Restarting the timer on each message pushes back the live-bets reconnect timeout.
             // The line-bets branch has no such timer.
-            an.Stop();
-            an.Start();
+            liveBetsReconnectTimer.Stop();
+            liveBetsReconnectTimer.Start();
           }
           else if (sender == (object)LiveScoresWebSocketInstance)
           {
             LiveScoresWsMessageReceived = true;
             var wsData = await ParseWebSocketDataAsync((wsccsArgs as WebSocket4Net.MessageReceivedEventArgs).Message, WebSocketType.LiveScores);
-            ab.Invoke(sender, wsData);
-            ap.Stop();
-            ap.Start();
+            webSocketMessageReceivedHandler.Invoke(sender, wsData);
+            liveScoresReconnectTimer.Stop();
+            liveScoresReconnectTimer.Start();
           }
           else if (sender == (object)LineBetsWebSocketInstance)
           {
             LineBetsWsMessageReceived = true;
             var wsData = await ParseWebSocketDataAsync((wsccsArgs as WebSocket4Net.MessageReceivedEventArgs).Message, WebSocketType.LineBets);
-            ab.Invoke(sender, wsData);
+            webSocketMessageReceivedHandler.Invoke(sender, wsData);
           }
         }
         catch (OperationCanceledException)

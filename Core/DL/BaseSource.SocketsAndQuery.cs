@@ -22,14 +22,14 @@ namespace Core.DL
                 // removed before the new one replaces the stored reference.
                 CloseWebSocket(SocketType);
 
-                // The address is picked once under the adl lock so concurrent opens of different
-                // socket types agree on one server; adm restarts at 0 for that first pick.
-                lock (adl)
+                // The address is picked once under the websocketServerLock lock so concurrent opens of different
+                // socket types agree on one server; websocketReconnectCount restarts at 0 for that first pick.
+                lock (websocketServerLock)
                 {
-                    if (adk == null)
+                    if (currentWebsocketServer == null)
                     {
-                        adm = 0;
-                        adk = (CoreWebsocketServer)CyclicSourceSelector(adm, CoreWebsocketIPs, ref adi);
+                        websocketReconnectCount = 0;
+                        currentWebsocketServer = (CoreWebsocketServer)CyclicSourceSelector(websocketReconnectCount, CoreWebsocketIPs, ref currentWebsocketServerIndex);
                     }
                 }
 
@@ -37,15 +37,15 @@ namespace Core.DL
                 switch (SocketType)
                 {
                     case WebSocketType.LiveBets:
-                        Socket = new WebSocket(_GetWebSocketUrl(SocketType, EventIds, SportIds), String.Empty, (List<KeyValuePair<string, string>>)null, (List<KeyValuePair<string, string>>)null, adq, "", WebSocketVersion.None, (System.Net.EndPoint)null);
+                        Socket = new WebSocket(_GetWebSocketUrl(SocketType, EventIds, SportIds), String.Empty, (List<KeyValuePair<string, string>>)null, (List<KeyValuePair<string, string>>)null, userAgent, "", WebSocketVersion.None, (System.Net.EndPoint)null);
                         LiveBetsWebSocketInstance = Socket;
                         break;
                     case WebSocketType.LineBets:
-                        Socket = new WebSocket(_GetWebSocketUrl(SocketType, EventIds, SportIds), String.Empty, (List<KeyValuePair<string, string>>)null, (List<KeyValuePair<string, string>>)null, adq, "", WebSocketVersion.None, (System.Net.EndPoint)null);
+                        Socket = new WebSocket(_GetWebSocketUrl(SocketType, EventIds, SportIds), String.Empty, (List<KeyValuePair<string, string>>)null, (List<KeyValuePair<string, string>>)null, userAgent, "", WebSocketVersion.None, (System.Net.EndPoint)null);
                         LineBetsWebSocketInstance = Socket;
                         break;
                     case WebSocketType.LiveScores:
-                        Socket = new WebSocket(_GetWebSocketUrl(SocketType, EventIds, SportIds), String.Empty, (List<KeyValuePair<string, string>>)null, (List<KeyValuePair<string, string>>)null, adq, "", WebSocketVersion.None, (System.Net.EndPoint)null);
+                        Socket = new WebSocket(_GetWebSocketUrl(SocketType, EventIds, SportIds), String.Empty, (List<KeyValuePair<string, string>>)null, (List<KeyValuePair<string, string>>)null, userAgent, "", WebSocketVersion.None, (System.Net.EndPoint)null);
                         LiveScoresWebSocketInstance = Socket;
                         break;
                 }
@@ -62,16 +62,16 @@ namespace Core.DL
                 Socket.AutoSendPingInterval = 10;
                 Socket.Open();
                 // Only the live-bets and live-scores feeds restart a timer here; line bets get
-                // none, matching CloseWebSocketInternal, which stops only an and ap.
+                // none, matching CloseWebSocketInternal, which stops only liveBetsReconnectTimer and liveScoresReconnectTimer.
                 if (SocketType == WebSocketType.LiveBets)
                 {
-                    an.Stop();
-                    an.Start();
+                    liveBetsReconnectTimer.Stop();
+                    liveBetsReconnectTimer.Start();
                 }
                 else if (SocketType == WebSocketType.LiveScores)
                 {
-                    ap.Stop();
-                    ap.Start();
+                    liveScoresReconnectTimer.Stop();
+                    liveScoresReconnectTimer.Start();
                 }
             }
             catch (Exception Ex)
@@ -109,10 +109,10 @@ namespace Core.DL
                 switch (SocketType)
                 {
                     case WebSocketType.LiveBets:
-                        an.Stop();
+                        liveBetsReconnectTimer.Stop();
                         break;
                     case WebSocketType.LiveScores:
-                        ap.Stop();
+                        liveScoresReconnectTimer.Stop();
                         break;
                 }
 
@@ -136,8 +136,8 @@ namespace Core.DL
 
         public static event EventHandler ProcessLogEvent
         {
-            add { aw += value; }
-            remove { aw -= value; }
+            add { processLogHandler += value; }
+            remove { processLogHandler -= value; }
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace Core.DL
 
                 // The handler is copied to a local first so a subscriber removed between the null
                 // check and the call cannot cause a null dereference.
-                EventHandler currentHandler = aw;
+                EventHandler currentHandler = processLogHandler;
                 if (currentHandler != null)
                 {
                     currentHandler(w, EventArgs.Empty);
@@ -213,16 +213,16 @@ namespace Core.DL
 
         static bool isProxyOn
         {
-            get { return ax; }
+            get { return proxyOn; }
             set
             {
                 // Setting the same value does nothing; the proxy is applied only on a switch to
                 // on, and switching off only clears the flag.
-                if (ax == value) return;
+                if (proxyOn == value) return;
                 if (value)
                     ResetProxy(torProxy, true);
 
-                ax = value;
+                proxyOn = value;
             }
         }
 
@@ -237,7 +237,7 @@ namespace Core.DL
             using (var client = new HttpClientWrap(RequestType == 0 ? VersionUpInfo.CustomCookies : null))
             {
                 client.AllowAutoRedirect = false;
-                client.UserAgent = adq;
+                client.UserAgent = userAgent;
                 // CurrTimeout is in milliseconds; integer division drops the remainder, so 2500
                 // becomes 2 seconds.
                 client.Timeout = TimeSpan.FromSeconds(this.CurrTimeout / 1000);
@@ -251,10 +251,10 @@ namespace Core.DL
                     client.DefaultRequestHeaders.Add(InternetApiUrls.ClientUserAgentKey, tcua);
                 }
 
-                // Each API request restarts timer ap, the same timer that is restarted when the
+                // Each API request restarts liveScoresReconnectTimer, the same timer that is restarted when the
                 // live-scores socket opens.
-                ap.Stop();
-                ap.Start();
+                liveScoresReconnectTimer.Stop();
+                liveScoresReconnectTimer.Start();
 
                 // 첨부 파일 확인
                 if (Files != null && Files.Count > 0) {

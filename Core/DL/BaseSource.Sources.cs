@@ -24,11 +24,11 @@ namespace Core.DL
 		/// <returns></returns>
 		static CommonCoreServer CyclicSourceSelector(int DgpIdleServersDiscoverySecs, IEnumerable<CommonCoreServer> response, ref int LastIpIndex)
 		{
-			// Locks the list first and then adj, so any other path that takes both locks has to
+			// Locks the list first and then serverIndexLock, so any other path that takes both locks has to
 			// take them in the same order to avoid a deadlock.
 			lock (response)
 			{
-				lock (adj)
+				lock (serverIndexLock)
 				{
 					int cyclicItemIndex = LastIpIndex;
 
@@ -151,7 +151,7 @@ namespace Core.DL
 				// Listeners are notified once, after all three lists are updated, so the handler
 				// sees a consistent state.
 				if (triggerEventOnChanges && result)
-					adw.Invoke(null, null);
+					sourcesSynchronizedHandler.Invoke(null, null);
 				return result;
 			}
 
@@ -283,9 +283,9 @@ namespace Core.DL
 		/// <param name="proxy">Proxy.</param>
 		static void ResetProxy(IWebProxy proxy, bool discardHalfOpenConnections = false)
 		{
-			// The handler and client are swapped together under ade so other threads never pair a
+			// The handler and client are swapped together under clientSettingsLock so other threads never pair a
 			// new handler with an old client.
-			lock (ade)
+			lock (clientSettingsLock)
 			{
 				var newHttpHandler = new HttpClientHandler
 				{
@@ -294,15 +294,15 @@ namespace Core.DL
 					UseCookies = false
 				};
 
-				af = newHttpHandler;
+				apiClientHandler = newHttpHandler;
 
-				if (af.SupportsAutomaticDecompression)
-					af.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
+				if (apiClientHandler.SupportsAutomaticDecompression)
+					apiClientHandler.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
 
-				ae = new HttpClient(af);
+				apiClient = new HttpClient(apiClientHandler);
 
-				GetRequestHeaders(ae);
-				ResetSource(ae, discardHalfOpenConnections);
+				GetRequestHeaders(apiClient);
+				ResetSource(apiClient, discardHalfOpenConnections);
 			}
 		}
 	}

@@ -42,7 +42,7 @@ namespace Core.DL
 				}
 
 				// Stays false when a fetch succeeds but UpdateSources reports nothing new, so
-				// SourcesUpdated is raised only on real changes.
+				// SourcesSyncronized is raised only on real changes.
 				var gettingSourcesIsSuccessed = false;
 				try
 				{
@@ -88,7 +88,7 @@ namespace Core.DL
 					// Raised with a null sender and null arguments; handlers must not rely on
 					// either.
 					if (gettingSourcesIsSuccessed)
-						adw?.Invoke(null, null);
+						sourcesSynchronizedHandler?.Invoke(null, null);
 				}
 				catch (Exception)
 				{

@@ -64,7 +64,7 @@ namespace Core.DL
 		protected static string TestString;
 		private const int REQ_TYPE_ANY = 3;
 
-		private static readonly object ade = new object();
+		private static readonly object clientSettingsLock = new object();
 		private static SemaphoreSlim IpSemaphore = new SemaphoreSlim(0, 1);
 		private static SemaphoreSlim IpWsSemaphore = new SemaphoreSlim(0, 1);
 		private static int ConnectCompletedCounter = 0;
@@ -128,21 +128,21 @@ namespace Core.DL
 		/// <summary>
 		/// Обработчик сообщений WS
 		/// </summary>
-		private static WebSocketMessageReceivedEventHandler ab = IgnoreRawDataReceived;
+		private static WebSocketMessageReceivedEventHandler webSocketMessageReceivedHandler = IgnoreRawDataReceived;
 		/// <summary>
 		/// Обработчик коннекта WS
 		/// </summary>
-		private static WebSocketEventHandler ad = IgnoreWebSocketTypeA;
+		private static WebSocketEventHandler webSocketConnectionSetHandler = IgnoreConnectionSet;
 		/// <summary>
 		/// Обработчик дисконнекта WS
 		/// </summary>
-		private static WebSocketEventHandler ac = IgnoreWebSocketTypeB;
+		private static WebSocketEventHandler webSocketConnectionLostHandler = IgnoreConnectionLost;
 
 		/// <summary>
 		/// HTTP-клиент для запросов к серверам.
 		/// </summary>
-		private static HttpClient ae;
-		private static HttpClientHandler af;
+		private static HttpClient apiClient;
+		private static HttpClientHandler apiClientHandler;
 
 		/// <summary>
 		/// Token identifying user session
@@ -152,7 +152,7 @@ namespace Core.DL
 		/// <summary>
 		/// CUD EventHandler, implenchted from CUD
 		/// </summary>
-		private static EventHandler<CudEventArgs> ah = IgnoreCud;
+		private static EventHandler<CudEventArgs> cudValueReceivedHandler = IgnoreCud;
 
 		/// <summary>
 		/// CUD flag determines whether it is in service or not
@@ -610,7 +610,7 @@ namespace Core.DL
 				return _webProxy;
 			}
 			set {
-				lock (ade) {
+				lock (clientSettingsLock) {
 					if (_webProxy != value) {
 						_webProxy = value;
 						ResetProxy(torProxy, false);
