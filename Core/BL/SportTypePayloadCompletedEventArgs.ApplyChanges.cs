@@ -7,7 +7,7 @@ namespace Core.BL
   public partial class SportTypePayloadCompletedEventArgs : BasePayloadCompletedEventArgs<SportType>
   {
     /// <summary>
-    /// Messages are handled one at a time under _sl, so the counter check, the apply step and the
+    /// Messages are handled one at a time under socketMessageLock, so the counter check, the apply step and the
     /// counter update never interleave between two messages.
     /// </summary>
     public override async Task ApplyWebSocketChanges(BetsManager.WebSocketMessageReceivedEventArgs obj)
@@ -16,7 +16,7 @@ namespace Core.BL
       // work, not just for its start.
       await await Task.Factory.StartNew(async () =>
       {
-        _sl.Wait();
+        socketMessageLock.Wait();
         try
         {
           try
@@ -59,7 +59,7 @@ namespace Core.BL
         }
         finally
         {
-          _sl.Release();
+          socketMessageLock.Release();
         }
       });
     }

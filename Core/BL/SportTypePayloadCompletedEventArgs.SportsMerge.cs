@@ -7,7 +7,7 @@ namespace Core.BL
 {
     public partial class SportTypePayloadCompletedEventArgs : BasePayloadCompletedEventArgs<SportType>
     {
-        private void c(Dictionary<long, SportType> sports, bool keepCoefficients)
+        private void MergeSportsIntoItems(Dictionary<long, SportType> sports, bool keepCoefficients)
         {
             try
             {

@@ -53,7 +53,7 @@ namespace Core.BL
 
         private static DateTime? LastSnapshotRequested;
 
-        private static readonly SemaphoreSlim _sl;
+        private static readonly SemaphoreSlim socketMessageLock;
 
         private List<long> UnknownEventsIds;
 
@@ -88,7 +88,7 @@ namespace Core.BL
 
         private void InitializeMergeActions()
         {
-            MergeSports = c;
+            MergeSports = MergeSportsIntoItems;
             MergeMains = FillMainCoefs;
             MergeExtras = FillExtraCoefs;
         }

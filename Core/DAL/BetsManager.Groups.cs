@@ -64,7 +64,7 @@ namespace Core.DAL
                                 {
                                     subOrder = (long)(subGroup.Value as Dictionary<string, object>)[global::i.a(32045)];
                                 }
-                                await v(groupsContainer, subEventId, subGroup.Key, name, subOrder, (subGroup.Value as Dictionary<string, object>)[global::i.a(18789)] as Dictionary<string, object>, errorData);
+                                await FillGroupRowsAsync(groupsContainer, subEventId, subGroup.Key, name, subOrder, (subGroup.Value as Dictionary<string, object>)[global::i.a(18789)] as Dictionary<string, object>, errorData);
                             }
                         }
                         else
@@ -72,7 +72,7 @@ namespace Core.DAL
                             BaseParser.CheckAttribute(group.Value, global::i.a(18789), typeof(Dictionary<string, object>), errorData);
                             // A non-tabular group passes its own id and null sub-key, name and
                             // order.
-                            await v(groupsContainer, groupsContainer.Id, null, null, null, (group.Value as Dictionary<string, object>)[global::i.a(18789)] as Dictionary<string, object>, errorData);
+                            await FillGroupRowsAsync(groupsContainer, groupsContainer.Id, null, null, null, (group.Value as Dictionary<string, object>)[global::i.a(18789)] as Dictionary<string, object>, errorData);
                         }
                     }
                     catch (Exception exc)

@@ -222,7 +222,7 @@ namespace Core.DAL
 		/// ({"tid": {"b1": {...}, "b2": {...}}}). Each template gives one row (the row of key
 		/// rowKey when one is given) whose bet groups are those the template fills.
 		/// </summary>
-		async Task v(SportEvent.GroupsContainer container, long subEventId, string rowKey, string name, long? order, Dictionary<string, object> data, string errorData)
+		async Task FillGroupRowsAsync(SportEvent.GroupsContainer container, long subEventId, string rowKey, string name, long? order, Dictionary<string, object> data, string errorData)
 		{
 			foreach (var item in data)
 			{

@@ -19,7 +19,7 @@ namespace Core.DAL
         /// dictionary holds at most one draw, keyed by its id. sum and userStatus are never set
         /// here and are always passed on as 0.
         /// </summary>
-        public async Task<Core.BL.Managers.BetsManager.GetTotoListCompletedEventArgs> GetTotoListAsync(ApiCallCompletedEventArgs aia)
+        public async Task<Core.BL.Managers.BetsManager.GetTotoListCompletedEventArgs> GetTotoListAsync(ApiCallCompletedEventArgs args)
 		{
             Dictionary<long, TotoItem> list = null;
             double sum = 0;
@@ -31,7 +31,7 @@ namespace Core.DAL
             {
                 // When the call itself already failed, nothing is parsed. The list stays null and
                 // the original error is passed through.
-                if (aia.Error == null)
+                if (args.Error == null)
                 {
                     // Dates are parsed with an exact day-first pattern under the invariant
                     // culture, so the device locale cannot change how they are read. Any other
@@ -43,8 +43,8 @@ namespace Core.DAL
 
                     try
                     {
-                        BaseParser.CheckAttribute(aia.Reply, "items", typeof(Dictionary<string, object>), "");
-                        var v = aia.Reply["items"];
+                        BaseParser.CheckAttribute(args.Reply, "items", typeof(Dictionary<string, object>), "");
+                        var v = args.Reply["items"];
 
                         // The draw id is read first because every later error context string
                         // includes it.
@@ -53,11 +53,11 @@ namespace Core.DAL
 
                         // The top-level "message" value is stored as the draw's hash, not shown as
                         // text.
-                        BaseParser.CheckAttribute(aia.Reply, "message", typeof (string), "");
-                        ttItem.Hash = Convert.ToString(aia.Reply["message"]);
+                        BaseParser.CheckAttribute(args.Reply, "message", typeof (string), "");
+                        ttItem.Hash = Convert.ToString(args.Reply["message"]);
 
-                        BaseParser.CheckAttribute(aia.Reply, "baseMinBet", typeof (double), "");
-                        ttItem.BaseMinBet = Convert.ToDecimal(aia.Reply["baseMinBet"]);
+                        BaseParser.CheckAttribute(args.Reply, "baseMinBet", typeof (double), "");
+                        ttItem.BaseMinBet = Convert.ToDecimal(args.Reply["baseMinBet"]);
 
                         if (BaseParser.HasOptionalAttribute(v, "vjStatus", typeof (long)))
                             ttItem.VjStatus = (Int64) (v as Dictionary<string, object>)["vjStatus"];
@@ -202,7 +202,7 @@ namespace Core.DAL
                                 }
                                 catch (Exception ex)
                                 {
-                                    CallError.ProcessNotification(aia.Url, ex.Message);
+                                    CallError.ProcessNotification(args.Url, ex.Message);
                                 }
                             }
                             // Events are re-sorted by event id and grouped by championship id, in
@@ -261,13 +261,13 @@ namespace Core.DAL
                         // so callers see either a full draw or none.
                         Logging.Error(ex.Message);
                         list = null;
-                        aia.Error = new CallError(CallError.ErrorTypes.Parse, 2, aia.Url,
+                        args.Error = new CallError(CallError.ErrorTypes.Parse, 2, args.Url,
                             ex.Message, null, null);
                     }
                 }
             });
 
-            return new Core.BL.Managers.BetsManager.GetTotoListCompletedEventArgs(list, sum, userStatus, aia.Error);
+            return new Core.BL.Managers.BetsManager.GetTotoListCompletedEventArgs(list, sum, userStatus, args.Error);
         }
 
         #endregion
@@ -276,9 +276,9 @@ namespace Core.DAL
 
         /// <summary>
         /// Reads the server's status code and message after a toto bet is submitted. Both fields
-        /// are required. A missing or mistyped field becomes a parse error on aia.
+        /// are required. A missing or mistyped field becomes a parse error on args.
         /// </summary>
-        public async Task<Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs> GetTotoCheckoutAsync(ApiCallCompletedEventArgs aia)
+        public async Task<Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs> GetTotoCheckoutAsync(ApiCallCompletedEventArgs args)
         {
             // If the call failed or parsing throws, status keeps the enum's default value and
             // message stays empty. Callers must check the error before trusting them.
@@ -287,26 +287,26 @@ namespace Core.DAL
 
             await Task.Factory.StartNew(() =>
             {
-                if (aia.Error == null)
+                if (args.Error == null)
                 {
                     try
                     {
-                        BaseParser.CheckAttribute(aia.Reply, "status", typeof (Int64), string.Empty);
+                        BaseParser.CheckAttribute(args.Reply, "status", typeof (Int64), string.Empty);
                         // The status number is cast straight to the enum, so a code the enum does
                         // not define still passes through unchanged.
-                        status = (Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs.Status) (Int64) aia.Reply["status"];
-                        BaseParser.CheckAttribute(aia.Reply, "message", typeof (string), string.Empty);
-                        message = Convert.ToString(aia.Reply["message"]);
+                        status = (Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs.Status) (Int64) args.Reply["status"];
+                        BaseParser.CheckAttribute(args.Reply, "message", typeof (string), string.Empty);
+                        message = Convert.ToString(args.Reply["message"]);
                     }
                     catch (Exception ex)
                     {
                         Logging.Error(ex.Message);
-                        aia.Error = new CallError(CallError.ErrorTypes.Parse, 2, aia.Url,
+                        args.Error = new CallError(CallError.ErrorTypes.Parse, 2, args.Url,
                             ex.Message, null, null);
                     }
                 }
             });
-            return new Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs(status, message, aia.Error);
+            return new Core.BL.Managers.BetsManager.TotoCheckoutCompletedEventArgs(status, message, args.Error);
         }
 
         #endregion

@@ -28,20 +28,20 @@ namespace Core.DAL {
 
         /// <summary>
         /// Turns an add-message reply into event args. On a parse failure, messages is set to null,
-        /// te.Error is replaced by a Parse error, and any result or message read before the failure
+        /// args.Error is replaced by a Parse error, and any result or message read before the failure
         /// is kept.
         /// </summary>
-        private BL.Managers.HelpdeskManager.AddMessageCompletedEventArgs HandleAddMessage(ApiCallCompletedEventArgs te) {
+        private BL.Managers.HelpdeskManager.AddMessageCompletedEventArgs HandleAddMessage(ApiCallCompletedEventArgs args) {
 
             Dictionary<long, BL.HelpdeskMessage> messages = null;
             bool result = false;
             string message = "";
-            if (te.Error == null) {
+            if (args.Error == null) {
                 try {
                     messages = new Dictionary<long, BL.HelpdeskMessage>();
-                    ParseResult(te, out result, out message);
-                    if (BaseParser.HasOptionalAttribute(te.Reply, "messages", typeof(Dictionary<string, object>), "message")) {
-                        foreach (var message_pair in (te.Reply["messages"] as Dictionary<string, object>)) {
+                    ParseResult(args, out result, out message);
+                    if (BaseParser.HasOptionalAttribute(args.Reply, "messages", typeof(Dictionary<string, object>), "message")) {
+                        foreach (var message_pair in (args.Reply["messages"] as Dictionary<string, object>)) {
                             var context = String.Format("message.{0}", message_pair.Key);
                             long key;
                             if (!long.TryParse(message_pair.Key, out key)) {
@@ -62,11 +62,11 @@ namespace Core.DAL {
                     messages = null;
                     // Any failure while reading the reply is reported as a Parse error with code
                     // 2, in the same way in every handler.
-                    te.Error = new Core.DL.CallError(Core.DL.CallError.ErrorTypes.Parse, 2L, te.Url, ex.Message, null,
+                    args.Error = new Core.DL.CallError(Core.DL.CallError.ErrorTypes.Parse, 2L, args.Url, ex.Message, null,
                        null);
                 }
             }
-            return new BL.Managers.HelpdeskManager.AddMessageCompletedEventArgs(messages, result, message, te.Error);
+            return new BL.Managers.HelpdeskManager.AddMessageCompletedEventArgs(messages, result, message, args.Error);
         }
 
         private BL.HelpdeskMessage ParseHelpdeskMessage(Dictionary<string, object> data, string context) {
@@ -98,21 +98,21 @@ namespace Core.DAL {
         }
 
 
-        private BL.Managers.HelpdeskManager.ListMessagesCompletedEventArgs HandleListMessages(Core.DL.ApiCallCompletedEventArgs te) {
+        private BL.Managers.HelpdeskManager.ListMessagesCompletedEventArgs HandleListMessages(Core.DL.ApiCallCompletedEventArgs args) {
             Dictionary<long, BL.HelpdeskMessage> messages = null;
             bool result = false;
             BL.UserInfo userinfo = null;
             string radio = "";
-            if (te.Error == null) {
+            if (args.Error == null) {
                 try {
                     messages = new Dictionary<long, BL.HelpdeskMessage>();
-                    ParseResult(te, out result, out radio);
-                    BaseParser.CheckAttribute(te.Reply, "uid", typeof(long), "message");
+                    ParseResult(args, out result, out radio);
+                    BaseParser.CheckAttribute(args.Reply, "uid", typeof(long), "message");
                     // "user_uname" is not checked; if it is absent, the indexer throws and the
                     // reply becomes a parse error.
-                    userinfo = new BL.UserInfo((long)te.Reply["uid"], Convert.ToString(te.Reply["user_uname"]), -1);
-                    if (BaseParser.HasOptionalAttribute(te.Reply, "messages", typeof(Dictionary<string, object>), "message")) {
-                        foreach (var message_pair in (te.Reply["messages"] as Dictionary<string, object>)) {
+                    userinfo = new BL.UserInfo((long)args.Reply["uid"], Convert.ToString(args.Reply["user_uname"]), -1);
+                    if (BaseParser.HasOptionalAttribute(args.Reply, "messages", typeof(Dictionary<string, object>), "message")) {
+                        foreach (var message_pair in (args.Reply["messages"] as Dictionary<string, object>)) {
                             var context = String.Format("message.{0}", message_pair.Key);
                             long key;
                             if (!long.TryParse(message_pair.Key, out key)) {
@@ -130,17 +130,17 @@ namespace Core.DAL {
                 } catch (Exception ex) {
                     Logging.Error(ex.Message);
                     messages = null;
-                    te.Error = new Core.DL.CallError(Core.DL.CallError.ErrorTypes.Parse, 2L, te.Url, ex.Message, null,
+                    args.Error = new Core.DL.CallError(Core.DL.CallError.ErrorTypes.Parse, 2L, args.Url, ex.Message, null,
                        null);
                     // On a parse failure, the caller gets no messages and no user, but keeps the
                     // result and text that were already parsed.
                     userinfo = null;
                 }
             }
-            return new BL.Managers.HelpdeskManager.ListMessagesCompletedEventArgs(messages, userinfo, result, radio, te.Error);
+            return new BL.Managers.HelpdeskManager.ListMessagesCompletedEventArgs(messages, userinfo, result, radio, args.Error);
         }
 
-        private BL.Managers.HelpdeskManager.AuthorizeCompletedEventArgs HandleAuthorize(Core.DL.ApiCallCompletedEventArgs te) {
+        private BL.Managers.HelpdeskManager.AuthorizeCompletedEventArgs HandleAuthorize(Core.DL.ApiCallCompletedEventArgs args) {
             bool authorized = false;
             long uid = -1;
             long group = -1;
@@ -148,23 +148,23 @@ namespace Core.DAL {
             Dictionary<long, BL.HelpdeskMessage> messages = null;
             bool result = false;
             string message = "";
-            if (te.Error == null) {
+            if (args.Error == null) {
                 try {
-                    ParseResult(te, out result, out message);
-                    BaseParser.CheckAttribute(te.Reply, "result", typeof(bool), "message");
-                    BaseParser.CheckAttribute(te.Reply, "uid", typeof(long), "message");
-                    BaseParser.CheckAttribute(te.Reply, "user_group", typeof(long), "message");
-                    BaseParser.CheckAttribute(te.Reply, "code", typeof(long), "message");
-                    authorized = (bool)te.Reply["result"];
-                    uid = (long)te.Reply["uid"];
-                    group = (long)te.Reply["user_group"];
-                    code = (long)te.Reply["code"];
+                    ParseResult(args, out result, out message);
+                    BaseParser.CheckAttribute(args.Reply, "result", typeof(bool), "message");
+                    BaseParser.CheckAttribute(args.Reply, "uid", typeof(long), "message");
+                    BaseParser.CheckAttribute(args.Reply, "user_group", typeof(long), "message");
+                    BaseParser.CheckAttribute(args.Reply, "code", typeof(long), "message");
+                    authorized = (bool)args.Reply["result"];
+                    uid = (long)args.Reply["uid"];
+                    group = (long)args.Reply["user_group"];
+                    code = (long)args.Reply["code"];
                     // Unlike the other handlers, the dictionary is created only when "messages" is
                     // present, so a reply without it leaves messages null rather than empty. The
                     // order is also left as the server sent it.
-                    if (BaseParser.HasOptionalAttribute(te.Reply, "messages", typeof(Dictionary<string, object>), "message")) {
+                    if (BaseParser.HasOptionalAttribute(args.Reply, "messages", typeof(Dictionary<string, object>), "message")) {
                         messages = new Dictionary<long, BL.HelpdeskMessage>();
-                        foreach (var message_pair in te.Reply["messages"] as Dictionary<string, object>) {
+                        foreach (var message_pair in args.Reply["messages"] as Dictionary<string, object>) {
                             var context = String.Format("message.{0}", message_pair.Key);
                             long key;
                             if (!long.TryParse(message_pair.Key, out key)) {
@@ -182,11 +182,11 @@ namespace Core.DAL {
                     // authorized and uid are reset.
                     authorized = false;
                     uid = -1;
-                    te.Error = new Core.DL.CallError(Core.DL.CallError.ErrorTypes.Parse, 2L, te.Url, ex.Message, null,
+                    args.Error = new Core.DL.CallError(Core.DL.CallError.ErrorTypes.Parse, 2L, args.Url, ex.Message, null,
                        null);
                 }
             }
-            return new BL.Managers.HelpdeskManager.AuthorizeCompletedEventArgs(authorized, uid, group, code, messages, result, message, te.Error);
+            return new BL.Managers.HelpdeskManager.AuthorizeCompletedEventArgs(authorized, uid, group, code, messages, result, message, args.Error);
         }
 
 
@@ -195,42 +195,42 @@ namespace Core.DAL {
         /// Both values are optional: a missing or wrongly typed "result" gives false, and a missing
         /// "message" gives "".
         /// </summary>
-        private void ParseResult(ApiCallCompletedEventArgs te, out bool result, out string message) {
+        private void ParseResult(ApiCallCompletedEventArgs args, out bool result, out string message) {
             result = false;
             message = "";
-            if (BaseParser.HasOptionalAttribute(te.Reply, "result", typeof(bool), "message")) {
-                result = (bool)te.Reply["result"];
+            if (BaseParser.HasOptionalAttribute(args.Reply, "result", typeof(bool), "message")) {
+                result = (bool)args.Reply["result"];
             }
-            if (BaseParser.HasOptionalAttribute(te.Reply, "message", typeof(string), "message")) {
-                message = Convert.ToString(te.Reply["message"]);
+            if (BaseParser.HasOptionalAttribute(args.Reply, "message", typeof(string), "message")) {
+                message = Convert.ToString(args.Reply["message"]);
             }
         }
 
 
-        private BL.Managers.HelpdeskManager.CallOperatorsCompletedEventArgs HandleCallOperatorsComplete(Core.DL.ApiCallCompletedEventArgs te) {
+        private BL.Managers.HelpdeskManager.CallOperatorsCompletedEventArgs HandleCallOperatorsComplete(Core.DL.ApiCallCompletedEventArgs args) {
             bool success = false;
             string message = "";
             bool result = false;
             List<BL.HelpdeskMessageGroup> groups = null;
-            if (te.Error == null) {
+            if (args.Error == null) {
                 try {
-                    ParseResult(te, out result, out message);
+                    ParseResult(args, out result, out message);
                     // "result" is optional in ParseResult but required here, so a reply without it
                     // is a parse error.
-                    BaseParser.CheckAttribute(te.Reply, "result", typeof(bool), "message");
-                    success = (bool)te.Reply["result"];
-                    if (BaseParser.HasOptionalAttribute(te.Reply, "list", typeof(List<object>), "message")) {
-                        groups = ParseGroups(te.Reply["list"] as List<object>);
+                    BaseParser.CheckAttribute(args.Reply, "result", typeof(bool), "message");
+                    success = (bool)args.Reply["result"];
+                    if (BaseParser.HasOptionalAttribute(args.Reply, "list", typeof(List<object>), "message")) {
+                        groups = ParseGroups(args.Reply["list"] as List<object>);
                     }
                 } catch (Exception ex) {
                     Logging.Error(ex.Message);
                     success = false;
                     message = "";
-                    te.Error = new Core.DL.CallError(Core.DL.CallError.ErrorTypes.Parse, 2L, te.Url,
+                    args.Error = new Core.DL.CallError(Core.DL.CallError.ErrorTypes.Parse, 2L, args.Url,
                        ex.Message, null, null);
                 }
             }
-            return new BL.Managers.HelpdeskManager.CallOperatorsCompletedEventArgs(success, result, message, te.Error) { Groups = groups };
+            return new BL.Managers.HelpdeskManager.CallOperatorsCompletedEventArgs(success, result, message, args.Error) { Groups = groups };
         }
 
         private List<BL.HelpdeskMessageGroup> ParseGroups(List<object> list) {
@@ -254,63 +254,63 @@ namespace Core.DAL {
         }
 
 
-        private BL.Managers.HelpdeskManager.SendMailCompletedEventArgs HandleSendMailComplete(Core.DL.ApiCallCompletedEventArgs te) {
+        private BL.Managers.HelpdeskManager.SendMailCompletedEventArgs HandleSendMailComplete(Core.DL.ApiCallCompletedEventArgs args) {
             bool success = false;
             bool result = false;
             bool parsedResult = false;
             string message = "";
             string debugMessage = "";
-            if (te.Error == null) {
+            if (args.Error == null) {
                 try {
                     // This check makes "result" required, so the optional check that follows
                     // always finds it.
-                    BaseParser.CheckAttribute(te.Reply, "result", typeof(bool), "message");
-                    if (BaseParser.HasOptionalAttribute(te.Reply, "result", typeof(bool), "message")) {
-                        success = (bool)te.Reply["result"];
+                    BaseParser.CheckAttribute(args.Reply, "result", typeof(bool), "message");
+                    if (BaseParser.HasOptionalAttribute(args.Reply, "result", typeof(bool), "message")) {
+                        success = (bool)args.Reply["result"];
                     }
-                    if (BaseParser.HasOptionalAttribute(te.Reply, "message", typeof(string), "message")) {
-                        debugMessage = Convert.ToString(te.Reply["message"]);
+                    if (BaseParser.HasOptionalAttribute(args.Reply, "message", typeof(string), "message")) {
+                        debugMessage = Convert.ToString(args.Reply["message"]);
                     }
                     // result and success hold the same value. debugMessage and message both come
                     // from the reply's "message" when it is present.
-                    result = (bool)te.Reply["result"];
-                    this.ParseResult(te, out parsedResult, out message);
+                    result = (bool)args.Reply["result"];
+                    this.ParseResult(args, out parsedResult, out message);
                 } catch (Exception ex) {
                     Logging.Error(ex.Message);
                     success = false;
                     result = false;
                     message = "";
-                    te.Error = new Core.DL.CallError(Core.DL.CallError.ErrorTypes.Parse, 2L, te.Url,
+                    args.Error = new Core.DL.CallError(Core.DL.CallError.ErrorTypes.Parse, 2L, args.Url,
                        ex.Message, null, null);
                 }
             }
-            return new BL.Managers.HelpdeskManager.SendMailCompletedEventArgs(result, success, debugMessage, parsedResult, message, te.Error);
+            return new BL.Managers.HelpdeskManager.SendMailCompletedEventArgs(result, success, debugMessage, parsedResult, message, args.Error);
         }
 
         /// <summary>
         /// The reply body is not read; only the transport error is passed on.
         /// </summary>
-        private BL.Managers.HelpdeskManager.CloseDialogCompletedEventArgs HandleStopDialog(Core.DL.ApiCallCompletedEventArgs te) {
-            return new BL.Managers.HelpdeskManager.CloseDialogCompletedEventArgs(te.Error);
+        private BL.Managers.HelpdeskManager.CloseDialogCompletedEventArgs HandleStopDialog(Core.DL.ApiCallCompletedEventArgs args) {
+            return new BL.Managers.HelpdeskManager.CloseDialogCompletedEventArgs(args.Error);
         }
 
         /// <summary>
         /// Only the optional "result" and "message" fields are read, so a reply missing both still
         /// succeeds with false and "".
         /// </summary>
-        private BL.Managers.HelpdeskManager.HistoryRequestCompletedEventArgs HandleHistoryRequest(Core.DL.ApiCallCompletedEventArgs te) {
+        private BL.Managers.HelpdeskManager.HistoryRequestCompletedEventArgs HandleHistoryRequest(Core.DL.ApiCallCompletedEventArgs args) {
             string message = "";
             bool result = false;
-            if (te.Error == null) {
+            if (args.Error == null) {
                 try {
-                    this.ParseResult(te, out result, out message);
+                    this.ParseResult(args, out result, out message);
                 } catch (Exception ex) {
                     Logging.Error(ex.Message);
-                    te.Error = new Core.DL.CallError(Core.DL.CallError.ErrorTypes.Parse, 2L, te.Url, ex.Message, null,
+                    args.Error = new Core.DL.CallError(Core.DL.CallError.ErrorTypes.Parse, 2L, args.Url, ex.Message, null,
                        null);
                 }
             }
-            return new BL.Managers.HelpdeskManager.HistoryRequestCompletedEventArgs(result, message, te.Error);
+            return new BL.Managers.HelpdeskManager.HistoryRequestCompletedEventArgs(result, message, args.Error);
         }
 
 

@@ -295,17 +295,17 @@ namespace Core.DL
         /// <summary>
         /// The optional arguments are passed on unchanged. See Administer_call for their rules.
         /// </summary>
-        public async Task<ApiCallCompletedEventArgs> POSTMethodAsync(string url, CancellationToken k, string login, string password, int waitingCode = 0, List<KeyValuePair<string, string>> containtList = null, List<string> files = null, bool forced = false)
+        public async Task<ApiCallCompletedEventArgs> POSTMethodAsync(string url, CancellationToken cancellationToken, string login, string password, int waitingCode = 0, List<KeyValuePair<string, string>> containtList = null, List<string> files = null, bool forced = false)
         {
-            ApiCallCompletedEventArgs result = await this.Administer_call(url, k, HttpMethod.Post, login, password, waitingCode, containtList, files, forced);
+            ApiCallCompletedEventArgs result = await this.Administer_call(url, cancellationToken, HttpMethod.Post, login, password, waitingCode, containtList, files, forced);
             return result;
         }
         /// <summary>
         /// GET never sends a body: form fields and files are always null.
         /// </summary>
-        public async Task<ApiCallCompletedEventArgs> GETMethodAsync(string url, CancellationToken k, string login, string password, int waitingCode = 0, bool forced = false)
+        public async Task<ApiCallCompletedEventArgs> GETMethodAsync(string url, CancellationToken cancellationToken, string login, string password, int waitingCode = 0, bool forced = false)
         {
-            ApiCallCompletedEventArgs result = await this.Administer_call(url, k, HttpMethod.Get, login, password, waitingCode, null, null, forced);
+            ApiCallCompletedEventArgs result = await this.Administer_call(url, cancellationToken, HttpMethod.Get, login, password, waitingCode, null, null, forced);
             return result;
         }
 

@@ -226,7 +226,7 @@ namespace Core.DL
             }
         }
 
-        async Task<ApiCallCompletedEventArgs> _query(string sUrl, CancellationToken ExternalToken, HttpMethod method, string tcua, string tch,
+        async Task<ApiCallCompletedEventArgs> _query(string sUrl, CancellationToken ExternalToken, HttpMethod method, string clientUserAgent, string clientHash,
             int RequestType, List<KeyValuePair<string, string>> PostData = null, List<string> Files = null, bool sources = false)
         {
             // Post, Get 공용 함수이다. 변경시 동시에 살펴보도록 한다.
@@ -242,13 +242,13 @@ namespace Core.DL
                 // becomes 2 seconds.
                 client.Timeout = TimeSpan.FromSeconds(this.CurrTimeout / 1000);
 
-                if (!String.IsNullOrWhiteSpace(tch))
+                if (!String.IsNullOrWhiteSpace(clientHash))
                 {
-                    client.DefaultRequestHeaders.Add(InternetApiUrls.ClientHashKey, tch);
+                    client.DefaultRequestHeaders.Add(InternetApiUrls.ClientHashKey, clientHash);
                 }
-                if (!String.IsNullOrEmpty(tcua))
+                if (!String.IsNullOrEmpty(clientUserAgent))
                 {
-                    client.DefaultRequestHeaders.Add(InternetApiUrls.ClientUserAgentKey, tcua);
+                    client.DefaultRequestHeaders.Add(InternetApiUrls.ClientUserAgentKey, clientUserAgent);
                 }
 
                 // Each API request restarts liveScoresReconnectTimer, the same timer that is restarted when the
@@ -397,23 +397,23 @@ namespace Core.DL
         }
 
         async public Task<ApiCallCompletedEventArgs> GetApiRequestTask(string sUrl, CancellationToken ExternalToken,
-                                                                         string tcua = null, string tch = null,
+                                                                         string clientUserAgent = null, string clientHash = null,
                                                                          int RequestType = 0, bool forced = false, bool sources = false)
         {
             // StartNew with an async delegate yields a Task<Task<...>>; .Result takes the inner
             // task, which is awaited, so the thread is not blocked on the request itself.
             return await Task.Factory.StartNew(async delegate
             {
-                return await _query(sUrl, ExternalToken, HttpMethod.Get, tcua, tch, RequestType, null, null, sources);
+                return await _query(sUrl, ExternalToken, HttpMethod.Get, clientUserAgent, clientHash, RequestType, null, null, sources);
             }, ExternalToken).Result;
         }
 
         async public Task<ApiCallCompletedEventArgs> PostApiRequestTask(string sUrl, List<KeyValuePair<string, string>> postData,
-            CancellationToken ExternalToken, List<string> files = null, string tcua = null, string tch = null, int RequestType = 0, bool sources = false)
+            CancellationToken ExternalToken, List<string> files = null, string clientUserAgent = null, string clientHash = null, int RequestType = 0, bool sources = false)
         {
             return await Task.Factory.StartNew(async delegate
             {
-                return await _query(sUrl, ExternalToken, HttpMethod.Post, tcua, tch, RequestType, postData, files, sources);
+                return await _query(sUrl, ExternalToken, HttpMethod.Post, clientUserAgent, clientHash, RequestType, postData, files, sources);
 
             }, ExternalToken).Result;
         }

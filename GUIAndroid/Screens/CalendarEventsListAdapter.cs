@@ -179,24 +179,24 @@ namespace GUIAndroid.Screens
 			tv.Text = item.Comment;
 			tv.Visibility = !string.IsNullOrWhiteSpace(tv.Text) ? ViewStates.Visible : ViewStates.Gone;
 
-			var dllll = itemView.FindViewById<LinearLayout>(Resource.Id.dividerCalendarEvent);
+			var divider = itemView.FindViewById<LinearLayout>(Resource.Id.dividerCalendarEvent);
 
-			bool lod;
+			bool sameChampionshipAsNext;
 
 			// A divider is drawn only when the next entry belongs to the same championship. The
 			// last entry of a day never gets one.
 			if (childPosition + 1 != g.Value.Count)
-				lod = g.Value[childPosition + 1].Parent == item.Parent;
+				sameChampionshipAsNext = g.Value[childPosition + 1].Parent == item.Parent;
 			else
-				lod = false;
+				sameChampionshipAsNext = false;
 
-			if (lod)
+			if (sameChampionshipAsNext)
 			{
-				dllll.SetBackgroundResource(Resource.Drawable.divider);
+				divider.SetBackgroundResource(Resource.Drawable.divider);
 			}
 			else
 			{
-				dllll.SetBackgroundColor(Color.Transparent);
+				divider.SetBackgroundColor(Color.Transparent);
 			}
 
 			return itemView;

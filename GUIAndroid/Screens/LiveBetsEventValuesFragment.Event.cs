@@ -21,13 +21,13 @@ namespace GUIAndroid.Screens
 	public partial class LiveBetsEventValuesFragment : LiveFragment
 	{
 		/// <summary>The token source of the refreshes queued by a pull; a new one on every resume.</summary>
-		System.Threading.CancellationTokenSource bfr;
+		System.Threading.CancellationTokenSource refreshCancellation;
 		/// <summary>The cart, quick bet and filter menu items.</summary>
-		IMenuItem bge;
-		IMenuItem bgf;
-		IMenuItem bgg;
+		IMenuItem cartMenuItem;
+		IMenuItem quickBetMenuItem;
+		IMenuItem filterMenuItem;
 		/// <summary>The event clock.</summary>
-		TextView bgj;
+		TextView clockTextView;
 		/// <summary>Whether quick bets are on, and the sum the quick bet dialog set, which a quick bet stakes.</summary>
 		bool bgl;
 		decimal bgm;
@@ -38,7 +38,7 @@ namespace GUIAndroid.Screens
 		public override void OnViewCreated(View view, Bundle savedInstanceState)
 		{
 			base.OnViewCreated(view, savedInstanceState);
-			bgj = view.FindViewById<TextView>(Resource.Id.EventValuesClockTextView);
+			clockTextView = view.FindViewById<TextView>(Resource.Id.EventValuesClockTextView);
 		}
 
 		private String GetClock(SportEvent ev)
@@ -79,8 +79,8 @@ namespace GUIAndroid.Screens
 		{
 			// Both tasks use the same token, so a stop that cancels it prevents queued refreshes
 			// from starting.
-			Task.Factory.StartNew(() => refreshEvents(), bfr.Token);
-			Task.Factory.StartNew(() => eventTimer.Enabled = true, bfr.Token);
+			Task.Factory.StartNew(() => refreshEvents(), refreshCancellation.Token);
+			Task.Factory.StartNew(() => eventTimer.Enabled = true, refreshCancellation.Token);
 			FindEventDataInSnapshot();
 		}
 
@@ -88,7 +88,7 @@ namespace GUIAndroid.Screens
 		{
 			// A fresh token source is needed on each resume because stopping cancels and drops the
 			// previous one.
-			bfr = new System.Threading.CancellationTokenSource();
+			refreshCancellation = new System.Threading.CancellationTokenSource();
 			eventTimer.Enabled = true;
 			base.OnResume();
 			// The quick bet's result and error reach the screen while it shows (OnPause unregisters).
@@ -111,11 +111,11 @@ namespace GUIAndroid.Screens
 
 		public override void OnStop()
 		{
-			if (bfr != null)
+			if (refreshCancellation != null)
 			{
 				// Cancelling before clearing lets pending refresh tasks see the cancellation.
-				bfr.Cancel();
-				bfr = null;
+				refreshCancellation.Cancel();
+				refreshCancellation = null;
 			}
 			if (quickBetConfirmation != null)
 			{
@@ -297,8 +297,8 @@ namespace GUIAndroid.Screens
 			var tvdatetimetop = View.FindViewById<TextView>(Resource.Id.textView_dateTime);
 			tvdatetimetop.Text = string.Format(Activity.GetString(Resource.String.LiveBetsEventDateTimeFormat), ev.BeginTime.Hour.ToString(Activity.GetString(Resource.String.LessThenTenNumberFormat)), ev.BeginTime.Minute.ToString(Activity.GetString(Resource.String.LessThenTenNumberFormat)));
 
-			bgj.Text = GetClock(ev);
-			bgj.Visibility = !string.IsNullOrWhiteSpace(bgj.Text) ? ViewStates.Visible : ViewStates.Gone;
+			clockTextView.Text = GetClock(ev);
+			clockTextView.Visibility = !string.IsNullOrWhiteSpace(clockTextView.Text) ? ViewStates.Visible : ViewStates.Gone;
 
 			TextView tvEventComment = View.FindViewById<TextView>(Resource.Id.textView_liveBets_eventComment);
 			// Comment and TV channel are joined with " - ", skipping blank parts, so either may be

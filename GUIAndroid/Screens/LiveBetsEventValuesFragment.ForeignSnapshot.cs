@@ -119,8 +119,8 @@ namespace GUIAndroid.Screens
         {
             // Both tasks use the same token, so a stop that cancels it prevents queued refreshes
             // from starting.
-            Task.Factory.StartNew(() => refreshEvents(), bfr.Token);
-            Task.Factory.StartNew(() => bgh.Enabled = true, bfr.Token);
+            Task.Factory.StartNew(() => refreshEvents(), refreshCancellation.Token);
+            Task.Factory.StartNew(() => bgh.Enabled = true, refreshCancellation.Token);
             FindEventDataInSnapshot();
         }
 
@@ -128,7 +128,7 @@ namespace GUIAndroid.Screens
         {
             // A fresh token source is needed on each resume because stopping cancels and drops the
             // previous one.
-            bfr = new System.Threading.CancellationTokenSource();
+            refreshCancellation = new System.Threading.CancellationTokenSource();
             bgh.Enabled = true;
             base.OnResume();
         }
@@ -144,11 +144,11 @@ namespace GUIAndroid.Screens
 
         public override void OnStop()
         {
-            if (bfr != null)
+            if (refreshCancellation != null)
             {
                 // Cancelling before clearing lets pending refresh tasks see the cancellation.
-                bfr.Cancel();
-                bfr = null;
+                refreshCancellation.Cancel();
+                refreshCancellation = null;
             }
             if (quickBetConfirmation != null)
             {
@@ -343,8 +343,8 @@ namespace GUIAndroid.Screens
             var tvdatetimetop = View.FindViewById<TextView>(Resource.Id.textView_dateTime);
             tvdatetimetop.Text = string.Format(Activity.GetString(Resource.String.LiveBetsEventDateTimeFormat), ev.BeginTime.Hour.ToString(Activity.GetString(Resource.String.LessThenTenNumberFormat)), ev.BeginTime.Minute.ToString(Activity.GetString(Resource.String.LessThenTenNumberFormat)));
 
-            bgj.Text = GetClock(ev);
-            bgj.Visibility = !string.IsNullOrWhiteSpace(bgj.Text) ? ViewStates.Visible : ViewStates.Gone;
+            clockTextView.Text = GetClock(ev);
+            clockTextView.Visibility = !string.IsNullOrWhiteSpace(clockTextView.Text) ? ViewStates.Visible : ViewStates.Gone;
 
             TextView tvEventComment = View.FindViewById<TextView>(Resource.Id.textView_liveBets_eventComment);
             // Comment and TV channel are joined with " - ", skipping blank parts, so either may be

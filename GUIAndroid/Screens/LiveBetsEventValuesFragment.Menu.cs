@@ -37,21 +37,21 @@ namespace GUIAndroid.Screens
             inflater.Inflate(Resource.Menu.menu_live_event, menu);
 
             refreshMenuItem = menu.FindItem(Resource.Id.action_refresh);
-            bgf = menu.FindItem(Resource.Id.action_quickbet);
-            bgg = menu.FindItem(Resource.Id.action_filter);
+            quickBetMenuItem = menu.FindItem(Resource.Id.action_quickbet);
+            filterMenuItem = menu.FindItem(Resource.Id.action_filter);
 
             //hard-coded cart icon
-            bge = menu.FindItem(Resource.Id.action_cart);
+            cartMenuItem = menu.FindItem(Resource.Id.action_cart);
             // The cart item uses a custom action view, so clicks are handled on the view itself
             // rather than through OnOptionsItemSelected.
-            bge.SetActionView(Resource.Layout.mycarticon);
+            cartMenuItem.SetActionView(Resource.Layout.mycarticon);
 
-            ((RelativeLayout)bge.ActionView).FindViewById<ImageView>(Resource.Id.cart_view_btn_ImageView).SetImageResource(Resource.Drawable.cart_white_24dp);
-            ((RelativeLayout)bge.ActionView).Click += OnCartClicked;
+            ((RelativeLayout)cartMenuItem.ActionView).FindViewById<ImageView>(Resource.Id.cart_view_btn_ImageView).SetImageResource(Resource.Drawable.cart_white_24dp);
+            ((RelativeLayout)cartMenuItem.ActionView).Click += OnCartClicked;
 
             // Quick bets are hidden for guests; showQuickBetIndicator reapplies the same rule
             // after each icon change.
-            bgf.SetVisible(AuthorizationManager.IsAuthorized);
+            quickBetMenuItem.SetVisible(AuthorizationManager.IsAuthorized);
             updateMenuItems();
             AdjustRefreshMenuItem();
             showFilterMenuItem();
@@ -73,22 +73,22 @@ namespace GUIAndroid.Screens
         //------------------------------------------------------------------------------------------
         private void showFilterMenuItem()
         {
-            if (bgg is null)
+            if (filterMenuItem is null)
                 return;
 
             // A null selection and an empty selection both show the plain icon; only a non-empty
             // selection shows the active one.
             if (((LiveBetsEventValuesScreen)Activity).selectedVisualGroups is null)
             {
-                bgg.SetIcon(Resource.Drawable.ic_white_filter_list_black_24dp);
+                filterMenuItem.SetIcon(Resource.Drawable.ic_white_filter_list_black_24dp);
             }
             else if (((LiveBetsEventValuesScreen)Activity).selectedVisualGroups.Count() > 0)
             {
-                bgg.SetIcon(Resource.Drawable.ic_white_filter_list_black_24dp_active);
+                filterMenuItem.SetIcon(Resource.Drawable.ic_white_filter_list_black_24dp_active);
             }
             else
             {
-                bgg.SetIcon(Resource.Drawable.ic_white_filter_list_black_24dp);
+                filterMenuItem.SetIcon(Resource.Drawable.ic_white_filter_list_black_24dp);
             }
         }
 
@@ -201,14 +201,14 @@ namespace GUIAndroid.Screens
         {
             if (bgl)
             {
-                bgf.SetIcon(Resource.Drawable.ic_white_flash_on_black_24dp);
+                quickBetMenuItem.SetIcon(Resource.Drawable.ic_white_flash_on_black_24dp);
             }
             else
             {
-                bgf.SetIcon(Resource.Drawable.ic_white_flash_off_black_24dp);
+                quickBetMenuItem.SetIcon(Resource.Drawable.ic_white_flash_off_black_24dp);
             }
 
-            bgf.SetVisible(AuthorizationManager.IsAuthorized);
+            quickBetMenuItem.SetVisible(AuthorizationManager.IsAuthorized);
         }
 
         private void updateTextTopTV()
@@ -217,15 +217,15 @@ namespace GUIAndroid.Screens
             {
                 if (SportEvent != null)
                 {
-                    bgj.Text = GetClock(SportEvent);
+                    clockTextView.Text = GetClock(SportEvent);
                 }
                 else
                 {
-                    bgj.Text = string.Empty;
+                    clockTextView.Text = string.Empty;
                 }
 
                 //если пустой текст, то скрываем TextView не занимая места
-                bgj.Visibility = string.IsNullOrWhiteSpace(bgj.Text) ? ViewStates.Gone : ViewStates.Visible;
+                clockTextView.Visibility = string.IsNullOrWhiteSpace(clockTextView.Text) ? ViewStates.Gone : ViewStates.Visible;
             }
         }
 
@@ -236,17 +236,17 @@ namespace GUIAndroid.Screens
             if (!IsAdded)
                 return;
 
-            if (bge is null)
+            if (cartMenuItem is null)
                 return;
 
             // Failures reading the badge are logged so the refresh item is still adjusted below.
             try
             {
-                var badgeTextView = ((RelativeLayout)bge.ActionView).FindViewById<TextView>(Resource.Id.cart_view_btn_badge_TextView);
+                var badgeTextView = ((RelativeLayout)cartMenuItem.ActionView).FindViewById<TextView>(Resource.Id.cart_view_btn_badge_TextView);
                 // With no cart the badge text becomes null, and the icon is shown only for an
                 // authorized user with at least one item.
                 badgeTextView.Text = HybridCartManager.CurrentCart?.Items?.Count.ToString();
-                bge.SetVisible(AuthorizationManager.IsAuthorized
+                cartMenuItem.SetVisible(AuthorizationManager.IsAuthorized
                     && HybridCartManager.CurrentCart?.Items?.Count > 0);
             }
             catch (Exception e)
@@ -260,15 +260,15 @@ namespace GUIAndroid.Screens
         private void HideRefreshAndShowFilter()
         {
             refreshMenuItem.SetVisible(false);
-            bge.SetVisible(false);
-            bgf.SetVisible(false);
-            bgg.SetVisible(false);
+            cartMenuItem.SetVisible(false);
+            quickBetMenuItem.SetVisible(false);
+            filterMenuItem.SetVisible(false);
         }
 
         private void StopRefreshAndShowFilter()
         {
             refreshMenuItem.SetVisible(true);
-            bgg.SetVisible(true);
+            filterMenuItem.SetVisible(true);
             updateMenuItems();
         }
 
