@@ -53,13 +53,13 @@ namespace Core.DAL {
                     liveItem.Timestamp = hci.ModifyDate;
                     liveItem.Message = (hci.Message != null) ? hci.Message.Message : null;
                     liveItem.NumPer = hci.NumPer;
-                    liveItem.IsLive = (hci.IsLive == 1) ? true : false;
-                    liveItem.IsOnlyOrdinar = (hci.IsOnlyOrdinar == 1) ? true : false;
+                    liveItem.IsLive = hci.IsLive == 1;
+                    liveItem.IsOnlyOrdinar = hci.IsOnlyOrdinar == 1;
                     liveItem.BettingStatus = (LiveCart.CartItem.EventBettingStatus) hci.EventStatus;
 
                     // An ended item never gets IsActive set here, so it keeps the model's default.
                     // Any other item is active only while the server reports no status change.
-                    if (liveItem.BettingStatus != LiveCart.CartItem.EventBettingStatus.Ended) liveItem.IsActive = (hci.IsStatusChanged == 0) ? true : false;
+                    if (liveItem.BettingStatus != LiveCart.CartItem.EventBettingStatus.Ended) liveItem.IsActive = hci.IsStatusChanged == 0;
 
                     #region Template
                     liveItem.Group = hci.TemplateGroupKey;
@@ -130,7 +130,7 @@ namespace Core.DAL {
                     liveItem.CoefficientValue = hci.Coefficient;
                     liveItem.Symbol = hci.Symbol;
                     liveItem.MaximumBet = hci.MaximumBet;
-                    liveItem.IsLive = (hci.IsLive == 1) ? true : false;
+                    liveItem.IsLive = hci.IsLive == 1;
                     liveItem.Sum = hci.Sum;
                     liveItem.RequestInfo = hci.RequestInfo;
                     cart.Items.Add (liveItem.Id, liveItem);

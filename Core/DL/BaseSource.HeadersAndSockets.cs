@@ -45,7 +45,7 @@ namespace Core.DL
 		{
 			lock (clientSettingsLock)
 			{
-				client.Timeout = new TimeSpan(0, 0, (isTerm ? 1 : 0) == 1 ? 25 : 8);
+				client.Timeout = new TimeSpan(0, 0, isTerm ? 25 : 8);
 
 				Console.WriteLine(global::i.a(17182) /* Timeout sec.  */ + client.Timeout.TotalSeconds.ToString());
 

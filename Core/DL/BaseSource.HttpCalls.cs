@@ -60,8 +60,7 @@ namespace Core.DL
                 // CheckIsAvailable may give back a different token through its out parameter, and
                 // every later await uses that token. The outer finally calls ReleaseIsAvailable
                 // for this code even when this check fails.
-                bool flag = !source.CheckIsAvailable(waitingCode, ctoken, out ctoken);
-                if (flag)
+                if (!source.CheckIsAvailable(waitingCode, ctoken, out ctoken))
                 {
                     result = new ApiCallCompletedEventArgs(null, new CallError(CallError.ErrorTypes.BL, 4L, url, null, login, password), APIActionCodes.NoAction);
                     return result;
@@ -91,17 +90,14 @@ namespace Core.DL
                     // When files are given, the call is sent as multipart. Form fields with null
                     // or empty values are left out, and each file goes in under the part name
                     // "File" with its path as the file name.
-                    bool flag2 = files != null;
-                    if (flag2)
+                    if (files != null)
                     {
                         content = new MultipartFormDataContent();
-                        bool flag3 = containtList != null;
-                        if (flag3)
+                        if (containtList != null)
                         {
                             foreach (KeyValuePair<string, string> current in containtList)
                             {
-                                bool flag4 = !string.IsNullOrEmpty(current.Value);
-                                if (flag4)
+                                if (!string.IsNullOrEmpty(current.Value))
                                 {
                                     ((MultipartFormDataContent)content).Add(new StringContent(current.Value), string.Format("\"{0}\"", current.Key));
                                 }
@@ -114,8 +110,7 @@ namespace Core.DL
                     }
                     else
                     {
-                        bool flag5 = containtList != null;
-                        if (flag5)
+                        if (containtList != null)
                         {
                             // Without files, containtList is sent form-encoded, empty values
                             // included. A null list sends a request with no body.
@@ -155,20 +150,16 @@ namespace Core.DL
                                 }
                                 httpResponseMessage.EnsureSuccessStatusCode();
                                 source._SetPrimaryAddress(httpResponseMessage);
-                                string str = await httpResponseMessage.Content.ReadAsStringAsync();
-                                string json = str;
+                                string json = await httpResponseMessage.Content.ReadAsStringAsync();
                                 ApiCallCompletedEventArgs apiCallCompletedEventArgs = await ParseApiResponse(json, requestUrl, login, password);
                                 // API error 566 shows a modal notice and starts the API check. The
                                 // 10 ms wait on LockUnlockModalAlert lets only a call that gets
                                 // the lock show it. This method never releases that lock.
-                                bool flag6 = apiCallCompletedEventArgs.Error != null && apiCallCompletedEventArgs.Error.ErrorType == CallError.ErrorTypes.API && apiCallCompletedEventArgs.Error.Code == 566L;
-                                if (flag6)
+                                if (apiCallCompletedEventArgs.Error != null && apiCallCompletedEventArgs.Error.ErrorType == CallError.ErrorTypes.API && apiCallCompletedEventArgs.Error.Code == 566L)
                                 {
-                                    bool flag7 = BaseSource.MODAL_USER_MESSAGE_EVENT != null;
-                                    if (flag7)
+                                    if (BaseSource.MODAL_USER_MESSAGE_EVENT != null)
                                     {
-                                        bool flag8 = BaseSource.LockUnlockModalAlert.Wait(10);
-                                        if (flag8)
+                                        if (BaseSource.LockUnlockModalAlert.Wait(10))
                                         {
                                             BaseSource.MODAL_USER_MESSAGE_EVENT.Invoke(source, new ModalUserMessageEventArgs(null, apiCallCompletedEventArgs.Error.Message, false));
                                             source.ApiCheckTask();
@@ -177,14 +168,12 @@ namespace Core.DL
                                 }
                                 // A parse error is treated like a network failure: it is thrown so
                                 // the catch below moves on to the next server.
-                                bool flag9 = apiCallCompletedEventArgs.Error != null && apiCallCompletedEventArgs.Error.ErrorType == CallError.ErrorTypes.Parse;
-                                if (flag9)
+                                if (apiCallCompletedEventArgs.Error != null && apiCallCompletedEventArgs.Error.ErrorType == CallError.ErrorTypes.Parse)
                                 {
                                     lastError = apiCallCompletedEventArgs.Error;
                                     throw new Exception(string.Format("[{0}]: {1}", apiCallCompletedEventArgs.Error.Code, apiCallCompletedEventArgs.Error.Message));
                                 }
-                                bool flag10 = apiCallCompletedEventArgs != null && apiCallCompletedEventArgs.ApiAction != APIActionCodes.NoAction;
-                                if (flag10)
+                                if (apiCallCompletedEventArgs != null && apiCallCompletedEventArgs.ApiAction != APIActionCodes.NoAction)
                                 {
                                     APIActionCodes apiAction = apiCallCompletedEventArgs.ApiAction;
                                     if (apiAction == APIActionCodes.SwitchToNextIp)
@@ -230,8 +219,7 @@ namespace Core.DL
                         currentCoreServer = BaseSource.CyclicSourceSelector(i, BaseSource.CoreIPs, ref BaseSource.CurrentIPIndex) as CoreServer;
                         // While untried servers remain, the call goes on to the next one without
                         // any availability check.
-                        bool flag13 = i < BaseSource.CoreIPs.Count<CoreServer>();
-                        if (flag13)
+                        if (i < BaseSource.CoreIPs.Count<CoreServer>())
                         {
                             continue;
                         }
@@ -239,15 +227,13 @@ namespace Core.DL
                         // the check result. If the check passes, the last error is returned and
                         // NetworkTroubles is raised.
                         HttpServerCheckResult httpServerCheckResult = await source.CheckCanHttpRequest(Ips, ctoken, login, password);
-                        bool flag14 = httpServerCheckResult.Result != CoreServer.Availabiltity.Available;
-                        if (flag14)
+                        if (httpServerCheckResult.Result != CoreServer.Availabiltity.Available)
                         {
                             result = new ApiCallCompletedEventArgs(null, new CallError(CallError.ErrorTypes.Network, 3L, exceptionUrl, "Server is not available. Reason:" + httpServerCheckResult, login, password), APIActionCodes.NoAction);
                             return result;
                         }
-                        bool flag15 = lastError == null;
                         CallError lastError2;
-                        if (flag15)
+                        if (lastError == null)
                         {
                             lastError2 = new CallError(CallError.ErrorTypes.Network, 0L, exceptionUrl, ex_message, login, password);
                         }
@@ -261,9 +247,8 @@ namespace Core.DL
                     }
                     // This is reached only when the loop never runs, for example with an empty
                     // CoreIPs or no current core server.
-                    bool flag16 = lastError == null;
                     CallError lastError3;
-                    if (flag16)
+                    if (lastError == null)
                     {
                         lastError3 = new CallError(CallError.ErrorTypes.Network, 0L, exceptionUrl, "All Servers passed are not available", login, password);
                     }

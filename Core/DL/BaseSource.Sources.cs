@@ -287,14 +287,12 @@ namespace Core.DL
 			// new handler with an old client.
 			lock (clientSettingsLock)
 			{
-				var newHttpHandler = new HttpClientHandler
+				apiClientHandler = new HttpClientHandler
 				{
 					Proxy = proxy,
 					UseProxy = proxy != null,
 					UseCookies = false
 				};
-
-				apiClientHandler = newHttpHandler;
 
 				if (apiClientHandler.SupportsAutomaticDecompression)
 					apiClientHandler.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;

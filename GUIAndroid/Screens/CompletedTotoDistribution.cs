@@ -356,51 +356,51 @@ namespace GUIAndroid.Screens
 
 					textviewScore.Text = bet.Score;
 
-					TextView textview1 = betRow.FindViewById<TextView>(Resource.Id.textview_win);
+					TextView winTextView = betRow.FindViewById<TextView>(Resource.Id.textview_win);
 
-					TextView textview2 = betRow.FindViewById<TextView>(Resource.Id.textview_draw);
+					TextView drawTextView = betRow.FindViewById<TextView>(Resource.Id.textview_draw);
 
-					TextView textview3 = betRow.FindViewById<TextView>(Resource.Id.textview_lose);
+					TextView loseTextView = betRow.FindViewById<TextView>(Resource.Id.textview_lose);
 
 					// Win 4 highlights all three outcomes; 1, 2 and 3 highlight only win, draw or
 					// lose.
-					bool isTextView1Enabled = bet.Win == 1 || bet.Win == 4;
+					bool isWinEnabled = bet.Win == 1 || bet.Win == 4;
 
-					bool isTextView2Enabled = bet.Win == 2 || bet.Win == 4;
+					bool isDrawEnabled = bet.Win == 2 || bet.Win == 4;
 
-					bool isTextView3Enabled = bet.Win == 3 || bet.Win == 4;
+					bool isLoseEnabled = bet.Win == 3 || bet.Win == 4;
 
-					textview1.Text = String.Format("{0:N}", bet.PWinFirst);
+					winTextView.Text = String.Format("{0:N}", bet.PWinFirst);
 
-					if (isTextView1Enabled)
+					if (isWinEnabled)
 					{
-						textview1.SetBackgroundResource(Resource.Drawable.bl_odd_selected);
+						winTextView.SetBackgroundResource(Resource.Drawable.bl_odd_selected);
 
-						textview1.SetTextColor(Color.White);
+						winTextView.SetTextColor(Color.White);
 
-						textview1.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+						winTextView.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
 					}
 
-					textview2.Text = String.Format("{0:N}", bet.PWinDraw);
+					drawTextView.Text = String.Format("{0:N}", bet.PWinDraw);
 
-					if (isTextView2Enabled)
+					if (isDrawEnabled)
 					{
-						textview2.SetBackgroundResource(Resource.Drawable.bl_odd_selected);
+						drawTextView.SetBackgroundResource(Resource.Drawable.bl_odd_selected);
 
-						textview2.SetTextColor(Color.White);
+						drawTextView.SetTextColor(Color.White);
 
-						textview2.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+						drawTextView.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
 					}
 
-					textview3.Text = String.Format("{0:N}", bet.PWinSecond);
+					loseTextView.Text = String.Format("{0:N}", bet.PWinSecond);
 
-					if (isTextView3Enabled)
+					if (isLoseEnabled)
 					{
-						textview3.SetBackgroundResource(Resource.Drawable.bl_odd_selected);
+						loseTextView.SetBackgroundResource(Resource.Drawable.bl_odd_selected);
 
-						textview3.SetTextColor(Color.White);
+						loseTextView.SetTextColor(Color.White);
 
-						textview3.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
+						loseTextView.SetTypeface(null, Android.Graphics.TypefaceStyle.Bold);
 					}
 
 					// rowIndex is counted per tournament, so striping restarts at the first event

@@ -234,7 +234,7 @@ namespace GUIAndroid.Screens
             if (View == null)
                 return;
 
-            TextView tvRO = View.FindViewById<TextView>(Resource.Id.TextView_StatusIsOnline) ?? null;
+            TextView tvRO = View.FindViewById<TextView>(Resource.Id.TextView_StatusIsOnline);
             if (tvRO != null)
                 tvRO.Visibility = ev.IsOnline ? ViewStates.Visible : ViewStates.Gone;
 

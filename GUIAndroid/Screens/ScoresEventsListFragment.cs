@@ -517,12 +517,9 @@ namespace GUIAndroid.Screens
             (Activity as CommonFragmentScreen).DrawerOpened = HideMenuItems;
             IMenuItem item = menu.FindItem(Resource.Id.expandItem);
             ExpandMenuItem = item;
-            IMenuItem item1 = menu.FindItem(Resource.Id.collapseItem);
-            CollapseMenuItem = item1;
-            IMenuItem item2 = menu.FindItem(Resource.Id.refreshItem);
-            refreshMenuItem = item2;
-            IMenuItem item3 = menu.FindItem(Resource.Id.filterItem);
-            FilterMenuItem = item3;
+            CollapseMenuItem = menu.FindItem(Resource.Id.collapseItem);
+            refreshMenuItem = menu.FindItem(Resource.Id.refreshItem);
+            FilterMenuItem = menu.FindItem(Resource.Id.filterItem);
             UpdateFilterIcon();
             AdjustRefreshMenuItem();
             base.OnCreateOptionsMenu(menu, inflater);

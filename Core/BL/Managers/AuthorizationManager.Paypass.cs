@@ -14,13 +14,11 @@ namespace Core.BL.Managers
         #region ResetPaypass
         public static async Task<ResetPaypassCompletedEventArgs> ResetPaypassTask(CancellationToken ct)
         {
-            ResetPaypassCompletedEventArgs t_e;
             if (!IsAuthorized)
             {
                 // Without a session no request is sent; the caller receives status NA and a BL
                 // error with code 0.
-                t_e = new ResetPaypassCompletedEventArgs(PaypassStatus.NA, null, new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null));
-                return t_e;
+                return new ResetPaypassCompletedEventArgs(PaypassStatus.NA, null, new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null));
             }
 
             var t_retVal = await Core.DAL.AuthorizationManager.ResetPaypassTaskAsync(ct, AuthorizationToken, LanguageMapper.CurrentLanguage);
@@ -31,20 +29,16 @@ namespace Core.BL.Managers
             else
                 CheckAuthorizationError(t_retVal.Error);
 
-            t_e = t_retVal;
-
-            return t_e;
+            return t_retVal;
         }
         #endregion
 
         #region GetPaypass
         public static async Task<GetPaypassCompletedEventArgs> GetPaypassTask(CancellationToken ct)
         {
-            GetPaypassCompletedEventArgs t_e;
             if (!IsAuthorized)
             {
-                t_e = new GetPaypassCompletedEventArgs(PaypassStatus.NA, null, new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null));
-                return t_e;
+                return new GetPaypassCompletedEventArgs(PaypassStatus.NA, null, new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null));
             }
 
             var t_retVal = await Core.DAL.AuthorizationManager.GetPaypassTaskAsync(ct, AuthorizationToken, LanguageMapper.CurrentLanguage);
@@ -53,21 +47,17 @@ namespace Core.BL.Managers
             else
                 CheckAuthorizationError(t_retVal.Error);
 
-            t_e = t_retVal;
-
-            return t_e;
+            return t_retVal;
         }
         #endregion
 
         #region CheckPaypassStatus
         public static async Task<CheckPaypassStatusCompletedEventArgs> CheckPaypassStatusTask(CancellationToken ct)
         {
-            CheckPaypassStatusCompletedEventArgs t_e;
             if (!IsAuthorized)
             {
                 // DateTime.MinValue marks that no reset date is known.
-                t_e = new CheckPaypassStatusCompletedEventArgs(PaypassStatus.NA, DateTime.MinValue, new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null));
-                return t_e;
+                return new CheckPaypassStatusCompletedEventArgs(PaypassStatus.NA, DateTime.MinValue, new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null));
             }
 
             var t_retVal = await Core.DAL.AuthorizationManager.CheckPaypassStatusTaskAsync(ct, AuthorizationToken, LanguageMapper.CurrentLanguage);
@@ -81,9 +71,7 @@ namespace Core.BL.Managers
             else
                 CheckAuthorizationError(t_retVal.Error);
 
-            t_e = t_retVal;
-
-            return t_e;
+            return t_retVal;
         }
         #endregion
 
@@ -97,16 +85,13 @@ namespace Core.BL.Managers
         /// </summary>
         public static async Task<RenewTokenWithInfoCompletedEventArgs> RenewTokenWithInfoTask(CancellationToken ct, string v_userId)
         {
-            RenewTokenWithInfoCompletedEventArgs t_e;
             if (string.IsNullOrEmpty(authToken.Value))
             {
-                t_e = new RenewTokenWithInfoCompletedEventArgs(null, null, new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null));
-                return t_e;
+                return new RenewTokenWithInfoCompletedEventArgs(null, null, new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null));
             }
             else if (authToken.Expiration < DateTime.Now)
             {
-                t_e = new RenewTokenWithInfoCompletedEventArgs(null, null, new CallError(CallError.ErrorTypes.BL, 1, null, null, null, null));
-                return t_e;
+                return new RenewTokenWithInfoCompletedEventArgs(null, null, new CallError(CallError.ErrorTypes.BL, 1, null, null, null, null));
             }
 
             RenewTokenWithInfoCompletedEventArgs t_retVal = await Core.DAL.AuthorizationManager.RenewTokenWithInfoTaskAsync(ct, authToken.Value, v_userId);
@@ -126,9 +111,7 @@ namespace Core.BL.Managers
                 // the returned instance.
                 AccountInfoChanged.Invoke(accountInfo);
             }
-            t_e = t_retVal;
-
-            return t_e;
+            return t_retVal;
         }
         #endregion
     }
