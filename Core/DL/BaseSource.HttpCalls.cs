@@ -45,7 +45,7 @@ namespace Core.DL
                     {
                         // Code 5 of type BL marks a cancelled call here and in both cancellation
                         // handlers further down.
-                        result = new ApiCallCompletedEventArgs(null, new CallError(CallError.ErrorTypes.BL, 5L, url, "Waiting for the API is canceled", login, password), APIActionCodes.NoAction);
+                        result = new ApiCallCompletedEventArgs(null, new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.OperationCancelledByUser, url, "Waiting for the API is canceled", login, password), APIActionCodes.NoAction);
                         return result;
                     }
                     finally
@@ -62,7 +62,7 @@ namespace Core.DL
                 // for this code even when this check fails.
                 if (!source.CheckIsAvailable(waitingCode, ctoken, out ctoken))
                 {
-                    result = new ApiCallCompletedEventArgs(null, new CallError(CallError.ErrorTypes.BL, 4L, url, null, login, password), APIActionCodes.NoAction);
+                    result = new ApiCallCompletedEventArgs(null, new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.ManagerIsNotAvailable, url, null, login, password), APIActionCodes.NoAction);
                     return result;
                 }
             }
@@ -146,7 +146,7 @@ namespace Core.DL
                                     // A non-success status is recorded before
                                     // EnsureSuccessStatusCode throws, so the final error keeps the
                                     // HTTP status rather than only the exception text.
-                                    lastError = new CallError(CallError.ErrorTypes.Network, 4L, requestUrl, httpResponseMessage.StatusCode.ToString(), login, password);
+                                    lastError = new CallError(CallError.ErrorTypes.Network, (long)NetworkErrorCodes.HttpError, requestUrl, httpResponseMessage.StatusCode.ToString(), login, password);
                                 }
                                 httpResponseMessage.EnsureSuccessStatusCode();
                                 source._SetPrimaryAddress(httpResponseMessage);
@@ -155,7 +155,7 @@ namespace Core.DL
                                 // API error 566 shows a modal notice and starts the API check. The
                                 // 10 ms wait on LockUnlockModalAlert lets only a call that gets
                                 // the lock show it. This method never releases that lock.
-                                if (apiCallCompletedEventArgs.Error != null && apiCallCompletedEventArgs.Error.ErrorType == CallError.ErrorTypes.API && apiCallCompletedEventArgs.Error.Code == 566L)
+                                if (apiCallCompletedEventArgs.Error != null && apiCallCompletedEventArgs.Error.ErrorType == CallError.ErrorTypes.API && apiCallCompletedEventArgs.Error.Code == (long)APIErrorCodes.CustomUserMessage)
                                 {
                                     if (BaseSource.MODAL_USER_MESSAGE_EVENT != null)
                                     {
@@ -203,7 +203,7 @@ namespace Core.DL
                             bool isCancellationRequested = token.IsCancellationRequested;
                             if (isCancellationRequested)
                             {
-                                result = new ApiCallCompletedEventArgs(null, new CallError(CallError.ErrorTypes.BL, 5L, requestUrl, "Task is canceled by token", login, password), APIActionCodes.NoAction);
+                                result = new ApiCallCompletedEventArgs(null, new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.OperationCancelledByUser, requestUrl, "Task is canceled by token", login, password), APIActionCodes.NoAction);
                                 return result;
                             }
                             ex_message = ex.Message;
@@ -235,7 +235,7 @@ namespace Core.DL
                         CallError lastError2;
                         if (lastError == null)
                         {
-                            lastError2 = new CallError(CallError.ErrorTypes.Network, 0L, exceptionUrl, ex_message, login, password);
+                            lastError2 = new CallError(CallError.ErrorTypes.Network, (long)NetworkErrorCodes.GeneralError, exceptionUrl, ex_message, login, password);
                         }
                         else
                         {
@@ -250,7 +250,7 @@ namespace Core.DL
                     CallError lastError3;
                     if (lastError == null)
                     {
-                        lastError3 = new CallError(CallError.ErrorTypes.Network, 0L, exceptionUrl, "All Servers passed are not available", login, password);
+                        lastError3 = new CallError(CallError.ErrorTypes.Network, (long)NetworkErrorCodes.GeneralError, exceptionUrl, "All Servers passed are not available", login, password);
                     }
                     else
                     {
@@ -264,7 +264,7 @@ namespace Core.DL
                 {
                     // The login and password are left null here, unlike the other cancellation
                     // results.
-                    result = new ApiCallCompletedEventArgs(null, new CallError(CallError.ErrorTypes.BL, 5L, exceptionUrl, "Task is canceled by token", null, null), APIActionCodes.NoAction);
+                    result = new ApiCallCompletedEventArgs(null, new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.OperationCancelledByUser, exceptionUrl, "Task is canceled by token", null, null), APIActionCodes.NoAction);
                     return result;
                 }
                 finally

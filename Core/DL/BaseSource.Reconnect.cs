@@ -31,7 +31,7 @@ namespace Core.DL
           try
           {
             var callError = await ApiCheckTask(CancellationToken.None);
-            if (callError.Error == null || callError.Error.Code != 566)
+            if (callError.Error == null || callError.Error.Code != (long)APIErrorCodes.CustomUserMessage)
             {
               break;
             }

@@ -18,7 +18,7 @@ namespace Core.BL.Managers
             {
                 // Without a session no request is sent; the caller receives status NA and a BL
                 // error with code 0.
-                return new ResetPaypassCompletedEventArgs(PaypassStatus.NA, null, new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null));
+                return new ResetPaypassCompletedEventArgs(PaypassStatus.NA, null, new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.AuthorizationRequired, null, null, null, null));
             }
 
             var t_retVal = await Core.DAL.AuthorizationManager.ResetPaypassTaskAsync(ct, AuthorizationToken, LanguageMapper.CurrentLanguage);
@@ -38,7 +38,7 @@ namespace Core.BL.Managers
         {
             if (!IsAuthorized)
             {
-                return new GetPaypassCompletedEventArgs(PaypassStatus.NA, null, new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null));
+                return new GetPaypassCompletedEventArgs(PaypassStatus.NA, null, new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.AuthorizationRequired, null, null, null, null));
             }
 
             var t_retVal = await Core.DAL.AuthorizationManager.GetPaypassTaskAsync(ct, AuthorizationToken, LanguageMapper.CurrentLanguage);
@@ -57,7 +57,7 @@ namespace Core.BL.Managers
             if (!IsAuthorized)
             {
                 // DateTime.MinValue marks that no reset date is known.
-                return new CheckPaypassStatusCompletedEventArgs(PaypassStatus.NA, DateTime.MinValue, new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null));
+                return new CheckPaypassStatusCompletedEventArgs(PaypassStatus.NA, DateTime.MinValue, new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.AuthorizationRequired, null, null, null, null));
             }
 
             var t_retVal = await Core.DAL.AuthorizationManager.CheckPaypassStatusTaskAsync(ct, AuthorizationToken, LanguageMapper.CurrentLanguage);
@@ -87,11 +87,11 @@ namespace Core.BL.Managers
         {
             if (string.IsNullOrEmpty(authToken.Value))
             {
-                return new RenewTokenWithInfoCompletedEventArgs(null, null, new CallError(CallError.ErrorTypes.BL, 0, null, null, null, null));
+                return new RenewTokenWithInfoCompletedEventArgs(null, null, new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.AuthorizationRequired, null, null, null, null));
             }
             else if (authToken.Expiration < DateTime.Now)
             {
-                return new RenewTokenWithInfoCompletedEventArgs(null, null, new CallError(CallError.ErrorTypes.BL, 1, null, null, null, null));
+                return new RenewTokenWithInfoCompletedEventArgs(null, null, new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.AuthorizationExpired, null, null, null, null));
             }
 
             RenewTokenWithInfoCompletedEventArgs t_retVal = await Core.DAL.AuthorizationManager.RenewTokenWithInfoTaskAsync(ct, authToken.Value, v_userId);

@@ -30,7 +30,7 @@ namespace Core.BL.Managers
                 // check the CallError; the data layer is never reached. Code 6 with type BL marks
                 // a section blocked for the user's segment, and every pool-betting call uses the
                 // same pair.
-                return new GetTotoListCompletedEventArgs((Dictionary<long, TotoItem>)null, 0, new CallError(CallError.ErrorTypes.BL, 6, null, null, null, null));
+                return new GetTotoListCompletedEventArgs((Dictionary<long, TotoItem>)null, 0, new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.ForbiddenSection, null, null, null, null));
             }
 
             return await DAL.BetsManager.GetTotoListTaskAsync(cancellationToken, isUpcoming, pageSize, pageNumber, orderBy);
@@ -43,7 +43,7 @@ namespace Core.BL.Managers
             {
                 // Details come back in the list result type, so a refusal here looks the same as a
                 // refused list call: null items, a count of 0, same error.
-                return new GetTotoListCompletedEventArgs((Dictionary<long, TotoItem>)null, 0, new CallError(CallError.ErrorTypes.BL, 6, null, null, null, null));
+                return new GetTotoListCompletedEventArgs((Dictionary<long, TotoItem>)null, 0, new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.ForbiddenSection, null, null, null, null));
             }
 
             return await DAL.BetsManager.GetTotoListDependenciesTaskAsync(cancellationToken, id, lang,currency_id);
@@ -58,7 +58,7 @@ namespace Core.BL.Managers
                 // A blocked checkout reports GeneralError with an empty string, so callers must
                 // read the CallError to tell a segment refusal from a failed checkout.
                 return new TotoCheckoutCompletedEventArgs(TotoCheckoutCompletedEventArgs.Status.GeneralError,"",
-                    new CallError(CallError.ErrorTypes.BL, 6, null, null, null, null));
+                    new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.ForbiddenSection, null, null, null, null));
             }
 
             return await Core.DAL.BetsManager.TotoCheckoutTaskAsync(cancellationToken, code, stake, match_ids, forecast_1_pos, forecast_x_pos, forecast_2_pos, currency_id, lang, source);
@@ -69,7 +69,7 @@ namespace Core.BL.Managers
             if (!SegmentsManager.IsSectionAllowed(SegmentsManager.AllowedSections.Toto))
             {
                 // Zero counts and null data stand for an empty result alongside the error.
-                return new GetTotoBetsCompletedEventArgs(0, 0, null, new CallError(CallError.ErrorTypes.BL, 6, null, null, null, null));
+                return new GetTotoBetsCompletedEventArgs(0, 0, null, new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.ForbiddenSection, null, null, null, null));
             }
 
             return await Core.DAL.BetsManager.GetTotoBetsTaskAsync(cancellationToken, pageSize, pageNumber, totoTypeCode, centralApiCode, lang);
@@ -79,7 +79,7 @@ namespace Core.BL.Managers
         {
             if (!SegmentsManager.IsSectionAllowed(SegmentsManager.AllowedSections.Toto))
             {
-                return new GetTotoWinBetsCompletedEventArgs(0, null, new CallError(CallError.ErrorTypes.BL, 6, null, null, null, null));
+                return new GetTotoWinBetsCompletedEventArgs(0, null, new CallError(CallError.ErrorTypes.BL, (long)BLErrorCodes.ForbiddenSection, null, null, null, null));
             }
 
             return await Core.DAL.BetsManager.GetTotoWinBetsTaskAsync(cancellationToken, pageSize, pageNumber, id, lang);
