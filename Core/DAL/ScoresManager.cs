@@ -55,7 +55,7 @@ namespace Core.DAL
 
                     if (BaseParser.HasOptionalAttribute(args.Reply, OldScoresParseHelper.BackendSportsArray, typeof(Dictionary<string, object>), OldScoresParseHelper.DictionaryItemType))
                     {
-                        System.Globalization.CultureInfo ciEn = System.Globalization.CultureInfo.InvariantCulture;
+                        System.Globalization.CultureInfo invariantCulture = System.Globalization.CultureInfo.InvariantCulture;
                         const string dateFormat = "yyyy-MM-dd'T'HH:mm:sszzz";
 
                         sports = new Dictionary<long, SportType>();
@@ -150,7 +150,7 @@ namespace Core.DAL
                                                         // The begin time must carry an explicit offset, for
                                                         // example 2020-01-31T18:00:00+03:00. ParseExact with
                                                         // the invariant culture converts it to local time.
-                                                        evt.BeginTime = DateTime.ParseExact(Convert.ToString((sportEvent.Value as Dictionary<string, object>)[OldScoresParseHelper.BackendSportEventBeginTimeAttribute]), dateFormat, ciEn);
+                                                        evt.BeginTime = DateTime.ParseExact(Convert.ToString((sportEvent.Value as Dictionary<string, object>)[OldScoresParseHelper.BackendSportEventBeginTimeAttribute]), dateFormat, invariantCulture);
                                                     }
                                                     catch (Exception e)
                                                     {
@@ -270,7 +270,7 @@ namespace Core.DAL
                 {
                     #region Проверяем составные части на наличие ошибок
 
-                    System.Globalization.CultureInfo ciEn = System.Globalization.CultureInfo.InvariantCulture;
+                    System.Globalization.CultureInfo invariantCulture = System.Globalization.CultureInfo.InvariantCulture;
                     const string dateFormat = "yyyy-MM-dd'T'HH:mm:sszzz";
 
                     // sports is never null after a successful parse, even without a sports block.
@@ -368,7 +368,7 @@ namespace Core.DAL
                                                     {
                                                         try
                                                         {
-                                                            sportEvent.BeginTime = DateTime.ParseExact(Convert.ToString((evt.Value as Dictionary<string, object>)[OldScoresParseHelper.BackendLiveSportEventBeginTimeAttribute]), dateFormat, ciEn);
+                                                            sportEvent.BeginTime = DateTime.ParseExact(Convert.ToString((evt.Value as Dictionary<string, object>)[OldScoresParseHelper.BackendLiveSportEventBeginTimeAttribute]), dateFormat, invariantCulture);
                                                         }
                                                         catch (Exception e)
                                                         {

@@ -215,7 +215,7 @@ namespace Core.DL
                         // The failed server is copied before the index moves on, so the
                         // availability check below tests the server that just failed, not the next
                         // one.
-                        CoreServer Ips = (CoreServer)currentCoreServer.Clone();
+                        CoreServer lastServer = (CoreServer)currentCoreServer.Clone();
                         currentCoreServer = BaseSource.CyclicSourceSelector(i, BaseSource.CoreIPs, ref BaseSource.CurrentIPIndex) as CoreServer;
                         // While untried servers remain, the call goes on to the next one without
                         // any availability check.
@@ -226,7 +226,7 @@ namespace Core.DL
                         // After the last server fails, a failed check returns network error 3 with
                         // the check result. If the check passes, the last error is returned and
                         // NetworkTroubles is raised.
-                        HttpServerCheckResult httpServerCheckResult = await source.CheckCanHttpRequest(Ips, ctoken, login, password);
+                        HttpServerCheckResult httpServerCheckResult = await source.CheckCanHttpRequest(lastServer, ctoken, login, password);
                         if (httpServerCheckResult.Result != CoreServer.Availabiltity.Available)
                         {
                             result = new ApiCallCompletedEventArgs(null, new CallError(CallError.ErrorTypes.Network, 3L, exceptionUrl, "Server is not available. Reason:" + httpServerCheckResult, login, password), APIActionCodes.NoAction);
