@@ -216,7 +216,7 @@ namespace Core.DAL
                 if (args.Error == null)
                 {
                     if (BaseParser.HasOptionalAttribute(args.Reply, ApiConstants.Attributes.Status, typeof(long), ApiConstants.ApiNames.SendAccountDetails))
-                        status = (SendAccountDetailsCompletedEventArgs.StatusEnum)(int)(long)args.Reply[ApiConstants.Attributes.Status];
+                        status = (SendAccountDetailsCompletedEventArgs.StatusEnum)(long)args.Reply[ApiConstants.Attributes.Status];
 
                     if (BaseParser.HasOptionalAttribute(args.Reply, ApiConstants.Attributes.Message, typeof(Dictionary<string, object>), ApiConstants.ApiNames.SendAccountDetails))
                     {

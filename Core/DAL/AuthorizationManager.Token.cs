@@ -98,8 +98,8 @@ namespace Core.DAL
       accountInfo.CupisState = new AccountInfo.CupisStateInfo();
 
       BaseParser.CheckAttribute(node, Res.SI_JSON_ST, typeof(long), sUrl);
-      // The JSON number arrives as a long and is narrowed to int before becoming the enum value.
-      accountInfo.CupisState.State = (AccountInfo.CupisStateInfo.IdentificationState)(int)((long)node[Res.SI_JSON_ST]);
+      // The JSON number arrives as a long and is cast to the enum.
+      accountInfo.CupisState.State = (AccountInfo.CupisStateInfo.IdentificationState)(long)node[Res.SI_JSON_ST];
 
       BaseParser.CheckAttribute(node, Res.AI_JSON_OPOSITIONS, typeof(long), sUrl);
       accountInfo.CupisState.ErrorCode = (long)node[Res.AI_JSON_OPOSITIONS];

@@ -183,7 +183,7 @@ namespace Core.DAL
 																// The cast from long to the enum does not check the
 																// value, so this catch only sees a failed unboxing,
 																// not a status code the enum lacks.
-																Event.Status = (SportEvent.EventStatus)(int)(long)(EItem.Value as Dictionary<string, object>)["Status"];
+																Event.Status = (SportEvent.EventStatus)(long)(EItem.Value as Dictionary<string, object>)["Status"];
 															}
 															catch (Exception)
 															{

@@ -135,10 +135,10 @@ namespace Core.DAL
                                                 }
                                                 if (BaseParser.HasOptionalAttribute(pairEvents.Value, NODE_CURRENT_GIVES_STATUS, typeof(long), path3))
                                                 {
-                                                    // The long is narrowed to int before the enum cast.
+                                                    // The long is cast to the enum.
                                                     // Values outside the enum's defined members are kept
                                                     // as they are, without an error.
-                                                    sportEvent.CurrentGivesStatus = (SportEvent.CurrentGivesStatusEnum)(int)(long)((Dictionary<string, object>)pairEvents.Value)[NODE_CURRENT_GIVES_STATUS];
+                                                    sportEvent.CurrentGivesStatus = (SportEvent.CurrentGivesStatusEnum)(long)((Dictionary<string, object>)pairEvents.Value)[NODE_CURRENT_GIVES_STATUS];
                                                 }
                                                 if (BaseParser.HasOptionalAttribute(pairEvents.Value, NODE_CURRENT_MINUTE, typeof(long), path3))
                                                 {
@@ -150,7 +150,7 @@ namespace Core.DAL
                                                 }
                                                 if (BaseParser.HasOptionalAttribute(pairEvents.Value, NODE_TIME_TYPE, typeof(long), path3))
                                                 {
-                                                    sportEvent.TimeType = (SportEvent.TimeTypesEnum)(int)(long)((Dictionary<string, object>)pairEvents.Value)[NODE_TIME_TYPE];
+                                                    sportEvent.TimeType = (SportEvent.TimeTypesEnum)(long)((Dictionary<string, object>)pairEvents.Value)[NODE_TIME_TYPE];
                                                 }
                                                 if (BaseParser.HasOptionalAttribute(pairEvents.Value, NODE_START_TIME, typeof(string), path3))
                                                 {
@@ -255,7 +255,7 @@ namespace Core.DAL
                                                     // An enum cast alone never throws for an undefined
                                                     // value. This catch only sees failures of the
                                                     // unboxing casts.
-                                                    sportEvent.BettingStatus = (SportEvent.EventBettingStatus)(int)(long)((Dictionary<string, object>)pairEvents.Value)[NODE_BETTING_STATUS];
+                                                    sportEvent.BettingStatus = (SportEvent.EventBettingStatus)(long)((Dictionary<string, object>)pairEvents.Value)[NODE_BETTING_STATUS];
                                                 }
                                                 catch (Exception)
                                                 {

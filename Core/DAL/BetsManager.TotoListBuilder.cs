@@ -76,11 +76,10 @@ namespace Core.DAL
                                 BaseParser.CheckAttribute(element, "VariantsCount", typeof(long), itemContext);
                                 item.VariantsCount = (long) (element as Dictionary<string, object>)["VariantsCount"];
                                 BaseParser.CheckAttribute(element, "GameListStatus", typeof(long), itemContext);
-                                // The value arrives as a boxed long and must be unboxed as long
-                                // before narrowing to int. Casting the object straight to int
-                                // would throw.
+                                // The value arrives as a boxed long and must be unboxed as long.
+                                // Casting the object straight to int would throw.
                                 item.Status =
-                                    (TotoItem.TotoStatus) (int) (long) (element as Dictionary<string, object>)[
+                                    (TotoItem.TotoStatus) (long) (element as Dictionary<string, object>)[
                                         "GameListStatus"];
                                 BaseParser.CheckAttribute(element, "GameListType", typeof(long), itemContext);
                                 item.Type =

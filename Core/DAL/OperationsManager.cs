@@ -117,9 +117,9 @@ namespace Core.DAL
 							string details = Convert.ToString(item[global::i.a(19387)]);
 							BaseParser.CheckAttribute(item, "Status", typeof(long), context);
 							// The boxed value is a long, so it must be unboxed as long before
-							// narrowing to int and converting to the enum. Casting the object
-							// straight to int would throw.
-							Withdrawal.WithdrawalStatus status = (Withdrawal.WithdrawalStatus)(int)(long)item["Status"];
+							// converting to the enum. Casting the object straight to int would
+							// throw.
+							Withdrawal.WithdrawalStatus status = (Withdrawal.WithdrawalStatus)(long)item["Status"];
 
 							BaseParser.CheckAttribute(item, "Date", typeof(string), context);
 							DateTime date;
@@ -259,7 +259,7 @@ namespace Core.DAL
 							{
 								// If the boxed value cannot be cast to the enum, the operation
 								// becomes Unknown instead of failing the whole page.
-								type = (Operation.OperationTypeEnum)(int)(long)(obj as Dictionary<string, object>)["OperationType"];
+								type = (Operation.OperationTypeEnum)(long)(obj as Dictionary<string, object>)["OperationType"];
 							}
 							catch (Exception)
 							{
@@ -371,7 +371,7 @@ namespace Core.DAL
 					}
 
 					BaseParser.CheckAttribute(bet, "Status", typeof(long), context);
-					commonBet.Status = (CommonBet.BetStatus)(int)(long)values["Status"];
+					commonBet.Status = (CommonBet.BetStatus)(long)values["Status"];
 					BaseParser.CheckAttribute(bet, global::i.a(30141), typeof(long), context);
 					commonBet.Order = (long)values[global::i.a(30141)];
 					BaseParser.CheckAttribute(bet, global::i.a(32337), typeof(double), context);
@@ -413,7 +413,7 @@ namespace Core.DAL
 					BaseParser.CheckAttribute(bet, global::i.a(29949), typeof(long), context);
 					try
 					{
-						commonBet.BetType = (CommonBet.BetTypes)(int)(long)values[global::i.a(29949)];
+						commonBet.BetType = (CommonBet.BetTypes)(long)values[global::i.a(29949)];
 					}
 					catch (Exception ex)
 					{
@@ -453,7 +453,7 @@ namespace Core.DAL
 						BaseParser.CheckAttribute(pair.Value, "Status", typeof(long), eventContext);
 						try
 						{
-							eventItem.Status = (CommonBet.BetStatus)(int)(long)eventValues["Status"];
+							eventItem.Status = (CommonBet.BetStatus)(long)eventValues["Status"];
 						}
 						catch (Exception)
 						{

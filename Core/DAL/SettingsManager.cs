@@ -240,10 +240,9 @@ namespace Core.DAL
                 while (args.Error == null)
                 {
                     BaseParser.CheckAttribute(args.Reply, i.a(19744), typeof(string), i.a(17251));
-                    // The status is read from the reply as a long and narrowed to int before the
-                    // enum cast. If the stored value is not a long, this cast throws and lands in
-                    // the catch.
-                    ret.Status = (Core.BL.Managers.SettingsManager.UpdateUserSettingEventArgs.UpdateStatus)(int)(long)args.Reply[i.a(19744)];
+                    // The status is read from the reply as a long and cast to the enum. If the stored
+                    // value is not a long, this cast throws and lands in the catch.
+                    ret.Status = (Core.BL.Managers.SettingsManager.UpdateUserSettingEventArgs.UpdateStatus)(long)args.Reply[i.a(19744)];
 
                     // The message is optional. Without it, Message stays null.
                     if (BaseParser.HasOptionalAttribute(args.Reply, i.a(19696), typeof(string), i.a(17251)))

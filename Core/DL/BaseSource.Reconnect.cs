@@ -81,9 +81,9 @@ namespace Core.DL
         BaseParser.CheckAttribute(dicMsg, BaseParser.KnownAttributes.TransactionData.ToString(), typeof(Dictionary<string, object>), BaseParser.LogAttributes.Yes.ToString());
         var CorrelationId = (long)dicMsg[BaseParser.KnownAttributes.CorrelationId.ToString()];
         var ServiceId = (long)dicMsg[BaseParser.KnownAttributes.ServiceId.ToString()];
-        // fastJSON yields integers as long, so the value is narrowed to int before it is cast to
+        // fastJSON yields integers as long, so the value is unboxed as long before it is cast to
         // the enum.
-        var Message = (WebSocketMessageRawDataReceivedEventArgs.WebSocketMessageType)(int)(long)dicMsg[BaseParser.KnownAttributes.Message.ToString()];
+        var Message = (WebSocketMessageRawDataReceivedEventArgs.WebSocketMessageType)(long)dicMsg[BaseParser.KnownAttributes.Message.ToString()];
         var TransactionData = dicMsg[BaseParser.KnownAttributes.TransactionData.ToString()] as Dictionary<string, object>;
         result = new WebSocketMessageRawDataReceivedEventArgs(ServiceId, wsType, Message, CorrelationId, TransactionData);
       }
