@@ -205,18 +205,18 @@ namespace Core.DL {
         }
 
         private sealed class MissingSourcesFilter {
-            public Tuple<List<CoreServer>, List<CoreWebsocketServer>, List<string>> r;
+            public Tuple<List<CoreServer>, List<CoreWebsocketServer>, List<string>> parsedSources;
 
             /// <summary>
             /// These are set differences against the newly parsed sources. Item1 holds the servers,
             /// Item2 the websocket servers and Item3 the source strings.
             /// </summary>
-            internal bool IsNotInIPs(CoreServer s) => !r.Item1.Contains(s);
+            internal bool IsNotInIPs(CoreServer s) => !parsedSources.Item1.Contains(s);
 
-            internal bool IsNotInWebsocketIPs(CoreWebsocketServer s) => !r.Item2.Contains(s);
+            internal bool IsNotInWebsocketIPs(CoreWebsocketServer s) => !parsedSources.Item2.Contains(s);
 
             internal bool IsNotInSources(string s) {
-                return !r.Item3.Contains(s);
+                return !parsedSources.Item3.Contains(s);
             }
         }
 
