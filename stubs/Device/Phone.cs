@@ -88,9 +88,7 @@ namespace Device
 		/// </summary>
 		public void UseServer(Uri server)
 		{
-			var dir = Path.Combine(Droid.DataDirectory, "files");
-			Directory.CreateDirectory(dir);
-			var file = dir + Core.DL.BaseSource.CONST_COREIP_FNAME;
+			var file = Droid.FilesDirectory + Core.DL.BaseSource.CONST_COREIP_FNAME;
 			File.WriteAllText(file, "[{\"I\":\"" + server.Host + "\",\"P\":" + server.Port + ",\"S\":\"" + server.Scheme + "\"}]");
 		}
 

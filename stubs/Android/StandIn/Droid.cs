@@ -38,6 +38,17 @@ namespace Android.StandIn
 
 		public static Application Application { get; private set; }
 
+		/// <summary>The app's files folder (Context.FilesDir), under DataDirectory; a driver may fill it before the app starts.</summary>
+		public static string FilesDirectory
+		{
+			get
+			{
+				var dir = Path.Combine(DataDirectory, "files");
+				Directory.CreateDirectory(dir);
+				return dir;
+			}
+		}
+
 		/// <summary>Where files, shared preferences and "external storage" go; default: a folder per process under temp.</summary>
 		public static string DataDirectory
 		{
@@ -799,15 +810,7 @@ namespace Android.StandIn
 		public override void SendBroadcast(Intent intent) => Droid.SendBroadcast(this, intent);
 		public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => Droid.RegisterReceiver(receiver, filter);
 		public override void UnregisterReceiver(BroadcastReceiver receiver) => Droid.UnregisterReceiver(receiver);
-		public override Java.IO.File FilesDir
-		{
-			get
-			{
-				var dir = Path.Combine(Droid.DataDirectory, "files");
-				Directory.CreateDirectory(dir);
-				return new Java.IO.File(dir);
-			}
-		}
+		public override Java.IO.File FilesDir => new Java.IO.File(Droid.FilesDirectory);
 
 		public override Java.IO.File CacheDir
 		{
