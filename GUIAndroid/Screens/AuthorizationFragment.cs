@@ -180,7 +180,6 @@ namespace GUIAndroid.Screens
                 .PutValue("Remember", cbRemember.Checked)
                 .PutValue("Autologin", cbAutologin.Checked)
                 .PutValue("Login", etLogin.Text)
-                .PutValue("Password", etPassword.Text)
                 .Commit();
                 // Three separate start requests to the same service, one per action; the first
                 // carries the credentials and the current token.

@@ -20,6 +20,8 @@ namespace Tests.App
 				var guest = phone.Run("tap IViewMenuExit", "tap button1", "screen");
 
 				Assert.Contains("TextView #txtUserName \"player1\"", drawer);
+				// The sign-in keeps the login for the next time, not the password.
+				Assert.Equal("", global::Core.BL.Managers.SettingsManager.localSettings.GetString("Password", null));
 				// The main screen offers the slip to the signed-in player only.
 				Assert.Contains("#shoppingCart", drawer);
 				Assert.DoesNotContain("#shoppingCart", guest);
