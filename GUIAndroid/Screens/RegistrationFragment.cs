@@ -49,7 +49,7 @@ namespace GUIAndroid.Screens
         public override void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
-            _registerButton = view.FindViewById<Button>(Resource.Id.nameEditText);
+            _registerButton = view.FindViewById<Button>(Resource.Id.btnRegister);
             _generalError = view.FindViewById<TextView>(Resource.Id.generalErrorTextView);
             _root = view.FindViewById<NestedScrollView>(Resource.Id.rootView);
             _registerButton.Click += DoRegistration;

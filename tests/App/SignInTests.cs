@@ -40,7 +40,7 @@ namespace Tests.App
 			{
 				phone.Run("tap IBtnMenuAuthorize", "tap tvHaveNoAccount");
 				phone.Run("type 0 newbie", "type 1 pass123", "type 2 new@example.com", "type 3 +375290000000", "item 4 1", "tap 5");
-				var done = phone.Run("tap nameEditText", "tap button1", "screen");
+				var done = phone.Run("tap btnRegister", "tap button1", "screen");
 				phone.Run("type etLogin newbie", "type etPassword pass123", "tap bLogin");
 				var drawer = phone.Run("screen");
 
