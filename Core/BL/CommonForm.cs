@@ -944,10 +944,9 @@ namespace Core.BL
 				if (BaseParser.HasOptionalAttribute(jsonRow, "Label", typeof(Dictionary<string, object>), nowParsingRow))
 					Label = LabelItem.Parse(jsonRow["Label"] as Dictionary<string, object>, nowParsingRow + ".Label");
 				Core.DAL.BaseParser.CheckAttribute(jsonRow, "Items", typeof(List<object>), nowParsingRow);
-				// "IsEmpty": false blanks the label text. This dereferences Label, so a row with
-				// "IsEmpty": false and no "Label" throws NullReferenceException.
+				// "IsEmpty": true blanks the label text of a row that has one.
 				if (BaseParser.HasOptionalAttribute(jsonRow, "IsEmpty", typeof(bool), nowParsingRow))
-					if (!(bool)jsonRow["IsEmpty"])
+					if ((bool)jsonRow["IsEmpty"] && Label != null)
 						Label.Text = "";
 
 				int i = -1;

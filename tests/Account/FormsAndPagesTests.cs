@@ -26,6 +26,8 @@ namespace Tests.Account
 				Assert.Null(result.Error);
 				Assert.Equal("Registration", result.PaymentForm.Title);
 				Assert.Equal(7, result.PaymentForm.Rows.Count);
+				// A row marked as not empty keeps its label.
+				Assert.Equal("Login", result.PaymentForm.Rows[0].Label.Text);
 				Assert.Contains(new KeyValuePair<string, string>("reg_uid", "77"), result.PaymentForm.Values);
 			}
 		}
