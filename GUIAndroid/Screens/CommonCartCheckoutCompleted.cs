@@ -115,11 +115,11 @@ namespace GUIAndroid.Screens
                         using (var txtWinnings = FindViewById<TextView>(Resource.Id.txtCartCheckoutWinnings))
                         {
                             // The format "0.00## " gives two to four decimals plus a trailing
-                            // space. With a bonus, this shows coefficient × stake, e.g. 2.5 × 100
-                            // gives "250.00 ". Without one, it shows coefficient × bonusSum −
-                            // bonusSum. A null bonusSum makes "> 0" false, and any null operand
-                            // yields an empty number.
-                            txtWinnings.Text = bonusSum > 0 ? string.Format(Resources.GetString(Resource.String.cart_edit_checkout_checkout_currency_label), (systemCoef * betSum)?.ToString("0.00## "), currencySymbol) : string.Format(Resources.GetString(Resource.String.cart_edit_checkout_checkout_completed_check_winnings_rub), (systemCoef * bonusSum - bonusSum)?.ToString("0.00## "));
+                            // space. This shows coefficient × stake, e.g. 2.5 × 100 gives
+                            // "250.00 ", with the currency symbol when there is a bonus. A null
+                            // bonusSum makes "> 0" false, and any null operand yields an empty
+                            // number.
+                            txtWinnings.Text = bonusSum > 0 ? string.Format(Resources.GetString(Resource.String.cart_edit_checkout_checkout_currency_label), (systemCoef * betSum)?.ToString("0.00## "), currencySymbol) : string.Format(Resources.GetString(Resource.String.cart_edit_checkout_checkout_completed_check_winnings_rub), (systemCoef * betSum)?.ToString("0.00## "));
                         }
                         using (var txtBonus = FindViewById<TextView>(Resource.Id.txtCartCheckoutBonus))
                         {

@@ -28,6 +28,7 @@ namespace Tests.App
 				var express = await CheckedOut(phone);
 				Assert.Contains("#txtCartCheckoutTitle \"Express\"", express);
 				Assert.Contains("#txtCartCheckoutOdd \"3.15\"", express);
+				Assert.Contains("#txtCartCheckoutWinnings \"9.45 ", express);
 
 				var bets = phone.Run("tap btnClose", "item drawerlistView Current bets", "item CommonBetsRecyclerView 0", "screen");
 				var settled = phone.Run("back") + Until(phone, "Coupon No. 1", "item drawerlistView Calculated bets");
