@@ -34,12 +34,15 @@ namespace Core.DL
                 Console.WriteLine("[CORE REQUEST]: " + url);
                 while (!BaseSource.IsApiReady)
                 {
+                    bool wakeUpTaken = false;
                     try
                     {
                         // The slot is released again in the finally block just below, so each
-                        // waiter passes the wake-up on to the next one. The loop then checks
-                        // IsApiReady again, so waking up does not by itself let a call through.
+                        // waiter passes the wake-up on to the next one; a cancelled waiter took
+                        // none and passes none. The loop then checks IsApiReady again, so waking
+                        // up does not by itself let a call through.
                         await BaseSource.ApiReadySemaphore.WaitAsync(ctoken);
+                        wakeUpTaken = true;
                     }
                     catch (OperationCanceledException)
                     {
@@ -50,7 +53,8 @@ namespace Core.DL
                     }
                     finally
                     {
-                        BaseSource.ApiReadySemaphore.Release();
+                        if (wakeUpTaken)
+                            BaseSource.ApiReadySemaphore.Release();
                     }
                 }
                 Console.WriteLine("[CORE REQUEST READY]: " + url);
@@ -80,11 +84,13 @@ namespace Core.DL
                 // Starts from the shared CurrentIPIndex, so a server chosen by an earlier call is
                 // tried first.
                 CoreServer currentCoreServer = BaseSource.CyclicSourceSelector(0, BaseSource.CoreIPs, ref BaseSource.CurrentIPIndex) as CoreServer;
+                bool slotTaken = false;
                 try
                 {
-                    // If this wait is cancelled, the catch below still leads to the finally that
-                    // releases RequestSemaphore.
+                    // If this wait is cancelled, the catch below returns without a slot, and the
+                    // finally releases RequestSemaphore only when one was taken.
                     await BaseSource.RequestSemaphore.WaitAsync(ctoken);
+                    slotTaken = true;
                     int i = 0;
                     HttpContent content = null;
                     // When files are given, the call is sent as multipart. Form fields with null
@@ -269,7 +275,8 @@ namespace Core.DL
                 }
                 finally
                 {
-                    BaseSource.RequestSemaphore.Release();
+                    if (slotTaken)
+                        BaseSource.RequestSemaphore.Release();
                 }
             }
             finally
