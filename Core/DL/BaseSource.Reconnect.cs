@@ -132,12 +132,12 @@ namespace Core.DL
               }
             case WebSocketType.LineBets:
               {
-                LiveScoresWsMessageReceived = false;
+                LineBetsWsMessageReceived = false;
                 break;
               }
             case WebSocketType.LiveScores:
               {
-                LineBetsWsMessageReceived = false;
+                LiveScoresWsMessageReceived = false;
                 liveScoresReconnectTimer.Stop();
                 break;
               }
