@@ -78,9 +78,9 @@ namespace Core.DAL
             {
                 Logging.Error(err.Message);
 
-                // A parse failure is logged and recorded on the call result as a Parse error with
-                // code 2.
-                res.Error = new CallError(CallError.ErrorTypes.Parse, 2, res.Url, err.Message, null, null);
+                // A parse failure is logged and recorded on the call result and on the returned
+                // args as a Parse error with code 2.
+                api_event_args.Error = res.Error = new CallError(CallError.ErrorTypes.Parse, 2, res.Url, err.Message, null, null);
             }
 
             return api_event_args;
