@@ -307,9 +307,9 @@ namespace Core.BL.Managers
                 return;
             var task = new Task(() =>
             {
-                var query = db.Table<SectionCover<T>>().Where(x => x.Section == Section);
-                // Records beyond the first MaxRecordsCount returned by the query are deleted; a
-                // count of zero empties the section.
+                var query = db.Table<SectionCover<T>>().Where(x => x.Section == Section).OrderByDescending(x => x.Timestamp);
+                // Records beyond the MaxRecordsCount newest are deleted; a count of zero empties
+                // the section.
                 foreach (var el in query.Skip(MaxRecordsCount))
                 {
                     db.Delete(el);
