@@ -36,7 +36,7 @@ namespace Core.BL
 						continue;
 					}
 
-					var mainCoefs = newModifEvents[item.Key].MainCoefficients;
+					var mainCoefs = newModifEvents[item.Key].MainCoefficients ??= new Dictionary<long, SportEvent.GroupsContainer>();
 					MargeGroupContainer(mainCoefs, item.Value);
 				}
 			}
@@ -63,7 +63,7 @@ namespace Core.BL
 				{
 					if (sportEvents.ContainsKey(kvp.Key))
 					{
-						var extrasCoefs = sportEvents[kvp.Key].ExtraCoefficients;
+						var extrasCoefs = sportEvents[kvp.Key].ExtraCoefficients ??= new Dictionary<long, SportEvent.GroupsContainer>();
 						// Extras go through the same merge routine as main odds, then ExtrasCount
 						// is refreshed from the merged collection.
 						MargeGroupContainer(extrasCoefs, kvp.Value);

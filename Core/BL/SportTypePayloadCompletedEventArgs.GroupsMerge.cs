@@ -116,11 +116,9 @@ namespace Core.BL
                                             row.Groups.Remove(str2);
                                         }
                                     }
-                                    // Groups are sorted by ID and re-keyed by a GUID cached from
-                                    // each group's JSON, so the new keys differ from those used
-                                    // when merging. Two groups with identical JSON would give a
-                                    // duplicate key and throw.
-                                    row.Groups = row.Groups.Values.OrderBy(g => g.Id).ToDictionary(g => Utils.ObjectUtils.GuidCached(g.ToJson()));
+                                    // Groups are sorted by ID and keep their keys, so the next
+                                    // delta finds them under the keys it carries.
+                                    row.Groups = row.Groups.OrderBy(g => g.Value.Id).ToDictionary(g => g.Key, g => g.Value);
                                 }
                             }
                             if (container.Rows.Count > 0)
@@ -143,9 +141,8 @@ namespace Core.BL
                                 if (container.IsTabular)
                                 {
                                     // Every sort key here is a constant, so the order stays as it
-                                    // is. Tabular rows are re-keyed by a GUID cached from the row
-                                    // key's JSON rather than by the key itself.
-                                    container.Rows = container.Rows.Values.OrderBy(r => 0).ThenBy(r => 0M).ThenBy(r => 0M).ToDictionary(r => Utils.ObjectUtils.GuidCached(r.Id.ToJson()));
+                                    // is. Tabular rows stay keyed by their Id, as every row is.
+                                    container.Rows = container.Rows.Values.OrderBy(r => 0).ThenBy(r => 0M).ThenBy(r => 0M).ToDictionary(r => r.Id);
                                 }
                                 else
                                 {

@@ -272,8 +272,8 @@ namespace Core.BL
                     {
                         if (UnknownCoeffsBufferDictionary.ContainsKey(sportEvent.Id))
                         {
-                            MargeGroupContainer(sportEvent.MainCoefficients, UnknownCoeffsBufferDictionary[sportEvent.Id].Mains);
-                            MargeGroupContainer(sportEvent.ExtraCoefficients, UnknownCoeffsBufferDictionary[sportEvent.Id].Extras);
+                            MargeGroupContainer(sportEvent.MainCoefficients ??= new Dictionary<long, SportEvent.GroupsContainer>(), UnknownCoeffsBufferDictionary[sportEvent.Id].Mains);
+                            MargeGroupContainer(sportEvent.ExtraCoefficients ??= new Dictionary<long, SportEvent.GroupsContainer>(), UnknownCoeffsBufferDictionary[sportEvent.Id].Extras);
                             // A null extras list counts as zero extras.
                             sportEvent.ExtrasCount = UnknownCoeffsBufferDictionary[sportEvent.Id].Extras == null ? 0 : UnknownCoeffsBufferDictionary[sportEvent.Id].Extras.Count;
                             UnknownCoeffsBufferDictionary.Remove(sportEvent.Id);
