@@ -167,11 +167,18 @@ namespace GUIAndroid.Screens
 
 			var coeffName = string.Join("\n", BetsManager.GetSymbolicRepresentation(coeff));
 			cts = new System.Threading.CancellationTokenSource ();
+			var token = cts.Token;
 
 			var progress = ProgressDialog.Show(Activity, GetString(0x7f0800c2), GetString(0x7f0801c0), true);
 
-			// The request is sent with CancellationToken.None, so cancelling cts does not stop it.
+			// The request is sent with CancellationToken.None, so the bet is added even when cts
+			// is cancelled (a newer tap, or the screen stopped); then only its outcome is dropped.
 			var result = await CartManager.HybridCartAddItemTaskAsync(CancellationToken.None, coeff, linkId, LanguageMapper.CurrentLanguage);
+			if (token.IsCancellationRequested)
+			{
+				progress?.Dismiss();
+				return;
+			}
 
 			if (result.Error == null)
 			{
@@ -402,7 +409,7 @@ namespace GUIAndroid.Screens
 			}
 			else {
 				// With no event in memory the last cached event is tried; it is used only if it is
-				// the event this screen was opened for.
+				// the event this screen was opened for, else the event is loaded.
 				await loadCachedEvent ();
 
 				if (_sportEvent != null) {
@@ -411,6 +418,8 @@ namespace GUIAndroid.Screens
 						this.InitEvent (_sportEvent);
 						await initCoeffs (_sportEvent);
 					}
+					else
+						await refreshEvents ();
 				}
 				else
 					await refreshEvents ();
