@@ -38,7 +38,7 @@ namespace GUIAndroid.Screens
                 SetResult(Result.Ok);
                 Finish();
             };
-            SetSlidingMenuView(Resource.Id.deposit_request_created);
+            SetSlidingMenuView(Resource.Layout.deposit_request_created);
             var accessIconResId = Resource.Drawable.ic_actionbar_close;
             CreateSlidingMenu(accessIconResId);
 
