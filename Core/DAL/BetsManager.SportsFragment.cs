@@ -24,7 +24,7 @@ namespace Core.DAL
 				// The conversion runs only when the call succeeded.
 				await Task.Factory.StartNew(() =>
 				{
-					sports = ops;
+					sports = GetSportsAsync(result).Result;
 				});
 			}
 			return new Core.BL.Managers.BetsManager.GetSportsCompletedEventArgs(sports, result.Error);

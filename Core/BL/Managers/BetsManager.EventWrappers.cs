@@ -24,8 +24,10 @@ namespace Core.BL.Managers
             // The handler subscribes before the request is sent, so a completion raised right away
             // is not missed. It reacts to whichever raise of this shared event comes first after
             // subscribing.
-            GetLiveEventsBySportCompleted += (object sender, SportTypePayloadCompletedEventArgs e) =>
+            void Handler(object sender, SportTypePayloadCompletedEventArgs e)
             {
+                // Each call's handler takes one raise and then leaves the shared event.
+                GetLiveEventsBySportCompleted -= Handler;
                 // The token is only checked when the event fires and is not registered for a
                 // callback, so cancelling does not finish the task before the service answers.
                 // When it is cancelled, this result is set first, and the TrySetResult calls below
@@ -40,7 +42,8 @@ namespace Core.BL.Managers
                     tcs.TrySetResult(null);
                 else
                     tcs.TrySetResult(e);
-            };
+            }
+            GetLiveEventsBySportCompleted += Handler;
             // This runs after subscribing, which is the order the handler comment relies on.
             GetLiveEventsBySportAsync(sportIds, LangIso3);
             // The task completes only when GetLiveEventsBySportCompleted is raised. If it never
@@ -55,8 +58,9 @@ namespace Core.BL.Managers
             TaskCompletionSource<SportTypePayloadCompletedEventArgs> tcs = new TaskCompletionSource<SportTypePayloadCompletedEventArgs>();
             // Subscribes to the same event as the overload without a timestamp, and follows the
             // same outcome rules.
-            GetLiveEventsBySportCompleted += (object sender, SportTypePayloadCompletedEventArgs e) =>
+            void Handler(object sender, SportTypePayloadCompletedEventArgs e)
             {
+                GetLiveEventsBySportCompleted -= Handler;
                 if (token.IsCancellationRequested)
                     tcs.TrySetResult(new SportTypePayloadCompletedEventArgs(null, new OperationCanceledException(token), true, null));
                 if (e.Error != null)
@@ -65,7 +69,8 @@ namespace Core.BL.Managers
                     tcs.TrySetResult(null);
                 else
                     tcs.TrySetResult(e);
-            };
+            }
+            GetLiveEventsBySportCompleted += Handler;
             GetLiveEventsBySportAsync(sportIds, timeStamp, LangIso3);
             return tcs.Task;
         }
@@ -76,8 +81,9 @@ namespace Core.BL.Managers
         public static Task<GetSportsCompletedEventArgs> GetLiveEventsTaskAsync(CancellationToken token, string LangIso3)
         {
             TaskCompletionSource<GetSportsCompletedEventArgs> tcs = new TaskCompletionSource<GetSportsCompletedEventArgs>();
-            GetLiveEventsCompleted += (object sender, GetSportsCompletedEventArgs e) =>
+            void Handler(object sender, GetSportsCompletedEventArgs e)
             {
+                GetLiveEventsCompleted -= Handler;
                 // The cancelled args pass false as the last constructor argument, unlike the
                 // SportTypePayload variant, which has no such argument.
                 if (token.IsCancellationRequested)
@@ -88,7 +94,8 @@ namespace Core.BL.Managers
                     tcs.TrySetResult(null);
                 else
                     tcs.TrySetResult(e);
-            };
+            }
+            GetLiveEventsCompleted += Handler;
             GetLiveEventsAsync(LangIso3);
             return tcs.Task;
         }
@@ -98,8 +105,9 @@ namespace Core.BL.Managers
         public static Task<GetSportsCompletedEventArgs> GetLiveEventsTaskAsync(CancellationToken token, Int64[] eventIds, string LangIso3)
         {
             TaskCompletionSource<GetSportsCompletedEventArgs> tcs = new TaskCompletionSource<GetSportsCompletedEventArgs>();
-            GetLiveEventsCompleted += (object sender, GetSportsCompletedEventArgs e) =>
+            void Handler(object sender, GetSportsCompletedEventArgs e)
             {
+                GetLiveEventsCompleted -= Handler;
                 if (token.IsCancellationRequested)
                     tcs.TrySetResult(new GetSportsCompletedEventArgs(null, new OperationCanceledException(token), true, null, false));
                 if (e.Error != null)
@@ -108,7 +116,8 @@ namespace Core.BL.Managers
                     tcs.TrySetResult(null);
                 else
                     tcs.TrySetResult(e);
-            };
+            }
+            GetLiveEventsCompleted += Handler;
             GetLiveEventsAsync(eventIds, LangIso3);
             return tcs.Task;
         }
@@ -119,8 +128,9 @@ namespace Core.BL.Managers
         public static Task<GetSportsCompletedEventArgs> GetLiveEventsDetailedTaskAsync(CancellationToken token, Int64[] ids, string LangIso3)
         {
             TaskCompletionSource<GetSportsCompletedEventArgs> tcs = new TaskCompletionSource<GetSportsCompletedEventArgs>();
-            GetLiveEventsDetailedCompleted += (object sender, GetSportsCompletedEventArgs e) =>
+            void Handler(object sender, GetSportsCompletedEventArgs e)
             {
+                GetLiveEventsDetailedCompleted -= Handler;
                 if (token.IsCancellationRequested)
                     tcs.TrySetResult(new GetSportsCompletedEventArgs(null, new OperationCanceledException(token), true, null, false));
                 if (e.Error != null)
@@ -129,7 +139,8 @@ namespace Core.BL.Managers
                     tcs.TrySetResult(null);
                 else
                     tcs.TrySetResult(e);
-            };
+            }
+            GetLiveEventsDetailedCompleted += Handler;
             GetLiveEventsDetailedAsync(ids, LangIso3);
             return tcs.Task;
         }
@@ -139,8 +150,9 @@ namespace Core.BL.Managers
         public static Task<GetSportsCompletedEventArgs> GetLiveEventsDetailedTaskAsync(CancellationToken token, string LangIso3)
         {
             TaskCompletionSource<GetSportsCompletedEventArgs> tcs = new TaskCompletionSource<GetSportsCompletedEventArgs>();
-            GetLiveEventsDetailedCompleted += (object sender, GetSportsCompletedEventArgs e) =>
+            void Handler(object sender, GetSportsCompletedEventArgs e)
             {
+                GetLiveEventsDetailedCompleted -= Handler;
                 if (token.IsCancellationRequested)
                     tcs.TrySetResult(new GetSportsCompletedEventArgs(null, new OperationCanceledException(token), true, null, false));
                 if (e.Error != null)
@@ -149,7 +161,8 @@ namespace Core.BL.Managers
                     tcs.TrySetResult(null);
                 else
                     tcs.TrySetResult(e);
-            };
+            }
+            GetLiveEventsDetailedCompleted += Handler;
             GetLiveEventsDetailedAsync(LangIso3);
             return tcs.Task;
         }
@@ -162,8 +175,9 @@ namespace Core.BL.Managers
         public static Task<SportTypePayloadCompletedEventArgs> GetLiveEventsDetailedTaskAsync(CancellationToken token, Int64 timeStamp, string LangIso3, bool forced = false)
         {
             TaskCompletionSource<SportTypePayloadCompletedEventArgs> tcs = new TaskCompletionSource<SportTypePayloadCompletedEventArgs>();
-            GetLiveEventsDetailedCompleted += (object sender, SportTypePayloadCompletedEventArgs e) =>
+            void Handler(object sender, SportTypePayloadCompletedEventArgs e)
             {
+                GetLiveEventsDetailedCompleted -= Handler;
                 if (token.IsCancellationRequested)
                     tcs.TrySetResult(new SportTypePayloadCompletedEventArgs(null, new OperationCanceledException(token), true, null));
                 if (e.Error != null)
@@ -172,7 +186,8 @@ namespace Core.BL.Managers
                     tcs.TrySetResult(null);
                 else
                     tcs.TrySetResult(e);
-            };
+            }
+            GetLiveEventsDetailedCompleted += Handler;
             GetLiveEventsDetailedAsync(timeStamp, LangIso3, forced);
             return tcs.Task;
         }
@@ -183,8 +198,9 @@ namespace Core.BL.Managers
         public static Task<SportTypePayloadCompletedEventArgs> GetLiveEventsDetailedTaskAsync(CancellationToken token, Int64 timeStamp, Int64[] ids, string LangIso3)
         {
             TaskCompletionSource<SportTypePayloadCompletedEventArgs> tcs = new TaskCompletionSource<SportTypePayloadCompletedEventArgs>();
-            GetLiveEventsDetailedCompleted += (object sender, SportTypePayloadCompletedEventArgs e) =>
+            void Handler(object sender, SportTypePayloadCompletedEventArgs e)
             {
+                GetLiveEventsDetailedCompleted -= Handler;
                 if (token.IsCancellationRequested)
                     tcs.TrySetResult(new SportTypePayloadCompletedEventArgs(null, new OperationCanceledException(token), true, null));
                 if (e.Error != null)
@@ -193,7 +209,8 @@ namespace Core.BL.Managers
                     tcs.TrySetResult(null);
                 else
                     tcs.TrySetResult(e);
-            };
+            }
+            GetLiveEventsDetailedCompleted += Handler;
             GetLiveEventsDetailedAsync(timeStamp, ids, LangIso3);
             return tcs.Task;
         }
@@ -204,8 +221,9 @@ namespace Core.BL.Managers
         public static Task<GetFutureLiveEventsCompletedEventArgs> GetFutureLiveEventsTaskAsync(CancellationToken token, bool showEventsAfterDate, DateTime date, string LangIso3)
         {
             TaskCompletionSource<GetFutureLiveEventsCompletedEventArgs> tcs = new TaskCompletionSource<GetFutureLiveEventsCompletedEventArgs>();
-            GetFutureLiveEventsCompleted += (object sender, GetFutureLiveEventsCompletedEventArgs e) =>
+            void Handler(object sender, GetFutureLiveEventsCompletedEventArgs e)
             {
+                GetFutureLiveEventsCompleted -= Handler;
                 if (token.IsCancellationRequested)
                     tcs.TrySetResult(new GetFutureLiveEventsCompletedEventArgs(null, new OperationCanceledException(token), false, null, false, false));
                 if (e.Error != null)
@@ -214,7 +232,8 @@ namespace Core.BL.Managers
                     tcs.TrySetResult(null);
                 else
                     tcs.TrySetResult(e);
-            };
+            }
+            GetFutureLiveEventsCompleted += Handler;
             GetFutureLiveEventsAsync(showEventsAfterDate, date, LangIso3);
             return tcs.Task;
         }
@@ -225,8 +244,9 @@ namespace Core.BL.Managers
         public static Task<GetTotoListCompletedEventArgs> GetTotoListTaskAsync(CancellationToken token, bool archive, Int64 page, Int64 perPage, string LangIso3)
         {
             TaskCompletionSource<GetTotoListCompletedEventArgs> tcs = new TaskCompletionSource<GetTotoListCompletedEventArgs>();
-            GetTotoListCompleted += (object sender, GetTotoListCompletedEventArgs e) =>
+            void Handler(object sender, GetTotoListCompletedEventArgs e)
             {
+                GetTotoListCompleted -= Handler;
                 if (token.IsCancellationRequested)
                     tcs.TrySetResult(new GetTotoListCompletedEventArgs(null, new OperationCanceledException(token), false, null, false, false));
                 if (e.Error != null)
@@ -235,7 +255,8 @@ namespace Core.BL.Managers
                     tcs.TrySetResult(null);
                 else
                     tcs.TrySetResult(e);
-            };
+            }
+            GetTotoListCompleted += Handler;
             GetTotoListAsync(archive, page, perPage, LangIso3);
             return tcs.Task;
         }
@@ -246,8 +267,9 @@ namespace Core.BL.Managers
         public static Task<GetTotoListCompletedEventArgs> GetTotoBetsListTaskAsync(CancellationToken token, Int64 Id, string authToken, string LangIso3)
         {
             TaskCompletionSource<GetTotoListCompletedEventArgs> tcs = new TaskCompletionSource<GetTotoListCompletedEventArgs>();
-            GetTotoBetsListCompleted += (object sender, GetTotoListCompletedEventArgs e) =>
+            void Handler(object sender, GetTotoListCompletedEventArgs e)
             {
+                GetTotoBetsListCompleted -= Handler;
                 if (token.IsCancellationRequested)
                     tcs.TrySetResult(new GetTotoListCompletedEventArgs(null, new OperationCanceledException(token), false, null, false, false));
                 if (e.Error != null)
@@ -256,7 +278,8 @@ namespace Core.BL.Managers
                     tcs.TrySetResult(null);
                 else
                     tcs.TrySetResult(e);
-            };
+            }
+            GetTotoBetsListCompleted += Handler;
             GetTotoBetsListAsync(Id, authToken, LangIso3);
             return tcs.Task;
         }
@@ -269,8 +292,9 @@ namespace Core.BL.Managers
         public static Task<TotoCheckoutCompletedEventArgs> CheckoutTotoTaskAsync(CancellationToken token, Int64 Id, Decimal sum, Int64[] evts, Int64[] win_first, Int64[] draw, Int64[] win_second, string authToken, string hash, string langIso3)
         {
             TaskCompletionSource<TotoCheckoutCompletedEventArgs> tcs = new TaskCompletionSource<TotoCheckoutCompletedEventArgs>();
-            TotoCheckoutCompleted += (object sender, TotoCheckoutCompletedEventArgs e) =>
+            void Handler(object sender, TotoCheckoutCompletedEventArgs e)
             {
+                TotoCheckoutCompleted -= Handler;
                 // A cancelled token replaces the service reply with the cancelled args only when
                 // the reply carries an error or no result, so a processed checkout is passed on.
                 if (token.IsCancellationRequested && (e.Error != null || e.Result == null))
@@ -281,7 +305,8 @@ namespace Core.BL.Managers
                     tcs.TrySetResult(null);
                 else
                     tcs.TrySetResult(e);
-            };
+            }
+            TotoCheckoutCompleted += Handler;
             CheckoutTotoAsync(Id,sum,evts,win_first,draw,win_second,authToken,hash,langIso3);
             return tcs.Task;
         }
@@ -291,8 +316,9 @@ namespace Core.BL.Managers
         public static Task<GetTotoBetsCompletedEventArgs> GetTotoBetsTaskAsync(CancellationToken token, Int64 Id, Int64 WinCount, Int64 page, Int64 perPage, string LangIso3)
         {
             TaskCompletionSource<GetTotoBetsCompletedEventArgs> tcs = new TaskCompletionSource<GetTotoBetsCompletedEventArgs>();
-            GetTotoBetsCompleted += (object sender, GetTotoBetsCompletedEventArgs e) =>
+            void Handler(object sender, GetTotoBetsCompletedEventArgs e)
             {
+                GetTotoBetsCompleted -= Handler;
                 if (token.IsCancellationRequested)
                     tcs.TrySetResult(new GetTotoBetsCompletedEventArgs(null, new OperationCanceledException(token), false, null, false, false));
                 if (e.Error != null)
@@ -301,7 +327,8 @@ namespace Core.BL.Managers
                     tcs.TrySetResult(null);
                 else
                     tcs.TrySetResult(e);
-            };
+            }
+            GetTotoBetsCompleted += Handler;
             GetTotoBetsAsync(Id,WinCount,page,perPage,LangIso3);
             return tcs.Task;
         }
@@ -312,8 +339,9 @@ namespace Core.BL.Managers
         public static Task<GetTotoWinBetsCompletedEventArgs> GetTotoWinBetsTaskAsync(CancellationToken token, Int64 Id, Int64 page, Int64 perPage, string LangIso3)
         {
             TaskCompletionSource<GetTotoWinBetsCompletedEventArgs> tcs = new TaskCompletionSource<GetTotoWinBetsCompletedEventArgs>();
-            GetTotoWinBetsCompleted += (object sender, GetTotoWinBetsCompletedEventArgs e) =>
+            void Handler(object sender, GetTotoWinBetsCompletedEventArgs e)
             {
+                GetTotoWinBetsCompleted -= Handler;
                 if (token.IsCancellationRequested)
                     tcs.TrySetResult(new GetTotoWinBetsCompletedEventArgs(null, new OperationCanceledException(token), false, null, false, false));
                 if (e.Error != null)
@@ -322,7 +350,8 @@ namespace Core.BL.Managers
                     tcs.TrySetResult(null);
                 else
                     tcs.TrySetResult(e);
-            };
+            }
+            GetTotoWinBetsCompleted += Handler;
             GetTotoWinBetsAsync(Id,page,perPage,LangIso3);
             return tcs.Task;
         }
