@@ -38,6 +38,35 @@ namespace Core.DAL
                         Core.BL.Template.ntime = (long)(reply["NTIME"]);
                     }
 
+                    if (BaseParser.HasOptionalAttribute(reply, "VisualGroups", typeof(Dictionary<string, object>), "Markets of odds provider"))
+                    {
+                        // Read before the markets: a template keeps only the visual group ids
+                        // that VisualGroupsData holds when it is built.
+                        // Only cleared when the reply carries VisualGroups; otherwise groups from
+                        // an earlier parse stay in the static collection.
+                        Core.BL.Template.VisualGroupsData.Clear();
+                        foreach (var item in reply["VisualGroups"] as Dictionary<string, object>)
+                        {
+                            try
+                            {
+                                string key = string.Format("VisualGroups {0}", item.Key);
+                                long vgId = 0;
+                                string vgName = "";
+                                long numRow = 0;
+                                BaseParser.CheckAttribute(item.Value, "VisualGroupName", typeof(string), key);
+                                BaseParser.CheckAttribute(item.Value, "NumberOfRow", typeof(long), key);
+                                vgId = long.Parse(item.Key);
+                                vgName = Convert.ToString((item.Value as Dictionary<string, object>)["VisualGroupName"]);
+                                numRow = (long)(item.Value as Dictionary<string, object>)["NumberOfRow"];
+                                Core.BL.Template.VisualGroupsData.Add(vgId, new Core.BL.VisualGroup(vgId, vgName, numRow));
+                            }
+                            catch (Exception ex)
+                            {
+                                CallError.ProcessNotification(e.Url, ex.Message);
+                            }
+                        }
+                    }
+
                     // Markets is required; if it is missing or of the wrong type, the outer catch
                     // logs it and the whole parse yields an empty dictionary.
                     BaseParser.CheckAttribute(reply, "Markets", typeof(Dictionary<string, object>), "Markets of odds provider");
@@ -85,33 +114,6 @@ namespace Core.DAL
                                     // overwritten.
                                     templ.Add(t.Id, t);
                                 }
-                            }
-                            catch (Exception ex)
-                            {
-                                CallError.ProcessNotification(e.Url, ex.Message);
-                            }
-                        }
-                    }
-
-                    if (BaseParser.HasOptionalAttribute(reply, "VisualGroups", typeof(Dictionary<string, object>), "Markets of odds provider"))
-                    {
-                        // Only cleared when the reply carries VisualGroups; otherwise groups from
-                        // an earlier parse stay in the static collection.
-                        Core.BL.Template.VisualGroupsData.Clear();
-                        foreach (var item in reply["VisualGroups"] as Dictionary<string, object>)
-                        {
-                            try
-                            {
-                                string key = string.Format("VisualGroups {0}", item.Key);
-                                long vgId = 0;
-                                string vgName = "";
-                                long numRow = 0;
-                                BaseParser.CheckAttribute(item.Value, "VisualGroupName", typeof(string), key);
-                                BaseParser.CheckAttribute(item.Value, "NumberOfRow", typeof(long), key);
-                                vgId = long.Parse(item.Key);
-                                vgName = Convert.ToString((item.Value as Dictionary<string, object>)["VisualGroupName"]);
-                                numRow = (long)(item.Value as Dictionary<string, object>)["NumberOfRow"];
-                                Core.BL.Template.VisualGroupsData.Add(vgId, new Core.BL.VisualGroup(vgId, vgName, numRow));
                             }
                             catch (Exception ex)
                             {
